@@ -1,0 +1,95 @@
+using UnityEngine;
+
+public class Enemy_Projectile_RPG : Enemy_Projectile_Base
+{
+	public Level_Explosion explosion;
+	private Rigidbody m_rigidbody;
+	private Transform m_transform;
+	private Vector3 m_previousPosition, m_firedFromPosition, m_targetPos;
+	private RaycastHit m_hit;
+	private bool m_fired;
+	public float distance = 15f;
+
+	protected override void Awake ()
+	{
+		base.Awake();
+
+		m_rigidbody = GetComponent<Rigidbody>();
+		m_transform = transform;
+		m_previousPosition = m_transform.position;
+
+		explosion.transform.parent = null;
+		explosion.gameObject.SetActive(false);
+	}
+
+	protected override void OnEnable()
+	{
+		base.OnEnable();
+	}
+
+	protected override void OnDisable() 
+	{
+		base.OnDisable();
+	}
+
+	protected override void Start() 
+	{
+		base.Start();
+	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+	}
+
+	protected override void Update()
+	{
+		if(m_fired)
+		{
+			base.Update();
+			
+			if (Vector3.Distance(m_firedFromPosition, m_targetPos) > distance)
+			{
+				DestroyProjectile();
+			}
+			
+			if (Physics.Linecast(m_previousPosition, m_transform.position, out m_hit, collisionLayers))
+			{
+				if (m_hit.collider.CompareTag("Player"))
+				{
+					Player_Health.Instance.hitPoint = m_hit.point;
+					Player_Health.Instance.hitDirection = m_transform.forward;
+					Player_Health.Instance.SetDamage(damage);
+					owner.OnPlayerHit();
+				}
+				
+				DestroyProjectile();
+			}
+			m_previousPosition = m_transform.position;
+		}
+	}
+
+	public override void FireProjectile(Vector3 muzzlePosition, Vector3 muzzleDirection, Quaternion rotation)
+	{
+		m_previousPosition = muzzlePosition;
+		m_firedFromPosition = muzzlePosition;
+		m_transform.position = muzzlePosition;
+		m_transform.rotation = rotation;
+
+		m_targetPos = Player_Health.Instance.transform.position;
+
+		base.FireProjectile (muzzlePosition, muzzleDirection, rotation);
+		m_rigidbody.velocity = muzzleDirection.normalized * speed;
+		m_fired = true;
+	}
+	
+	public override void DestroyProjectile()
+	{
+		explosion.transform.position = m_transform.position;
+		explosion.gameObject.SetActive(true);
+
+		base.DestroyProjectile ();
+
+		m_fired = false;
+	}
+}

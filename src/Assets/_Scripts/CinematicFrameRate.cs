@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class CinematicFrameRate : MonoBehaviour {
+
+	// Use this for initialization
+	private void Awake () 
+	{
+		Application.targetFrameRate		= 60;
+	}
+}

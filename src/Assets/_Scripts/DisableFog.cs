@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DisableFog : MonoBehaviour 
+{
+	private void Awake()
+	{
+	}
+}
