@@ -98,7 +98,7 @@ public class Level_Arena_GoliswathEngineObjective : Level_Objective, IDestructib
 	
 	protected override void Update()
 	{
-		if (Level_Manager.Instance.gameState != Level_Manager.GameState.Playing
+		if (Level_Manager.Instance.gameState != Level_Manager.GameState.Play
 			 && Level_Manager.Instance.gameState != Level_Manager.GameState.Chopper)
 			return;
 		

@@ -148,7 +148,7 @@ public class Level_Room : MonoBehaviour
 			if(enemy.spawner != null)
 			{
 				//if enemy spawner is a basic spawner
-				if(enemy.spawner.spawnerType == Enemy_Spawner.SpawnerType.Regular)
+				if(enemy.spawner.spawnerType == Enemy_Spawner.SpawnerType.Default)
 				{
 					SpawnEnemy(enemy.spawner);
 				}

@@ -66,7 +66,7 @@ public class Enemy_Boss_Goliswath_Controller : Enemy_Controller_Base {
     }
 
     protected override void Update() {
-        if (Level_Manager.Instance.gameState != Level_Manager.GameState.Ingame &&
+        if (Level_Manager.Instance.gameState != Level_Manager.GameState.Play &&
             Level_Manager.Instance.gameState != Level_Manager.GameState.Chopper) 
             return;
 

@@ -93,7 +93,7 @@ public class Enemy_Boss_BigBoss_RPGProjectile : MonoBehaviour, IDestructible
 
     void Update()
     {
-        if (Level_Manager.Instance.gameState != GameState.PLAYING)
+        if (Level_Manager.Instance.gameState != Level_Manager.GameState.Play)
         {
             return;
         }

@@ -145,7 +145,7 @@ public class Enemy_Boss_FlyingBigBoss_Controller : MonoBehaviour
 			if (magnitude > 5f)
 			{
 				float value = Mathf.PingPong(Time.time, 1f);
-				vector2 = m_playerTransform.position + Vector3.up * Mathf.Lerp(1f, 0f, magnitude / attackDistance) + Vector3.Lerp((0f - m_playerTransform.right) * Mathf.Lerp(0f, 5f, magnitude / attackDistance), m_playerTransform.right * Mathf.Lerp(0f, 5f, magnitude / attackDistance), value);
+				vector2 = m_playerTransform.position + Vector3.up * Mathf.Lerp(1f, 0f, magnitude / attackDistance) + Vector3.Lerp((-m_playerTransform.right) * Mathf.Lerp(0f, 5f, magnitude / attackDistance), m_playerTransform.right * Mathf.Lerp(0f, 5f, magnitude / attackDistance), value);
 			}
 			weapon.SetTarget(vector2);
 			headlook.target = vector2;

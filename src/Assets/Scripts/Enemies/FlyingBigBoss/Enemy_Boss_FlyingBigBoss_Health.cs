@@ -89,9 +89,10 @@ public class Enemy_Boss_FlyingBigBoss_Health : Enemy_Health_Base, ITargetable<Co
 	public override void Kill(bool spawnRagdoll)
 	{
 		m_isTargetable = false;
-		Transform[] explosions = Level_Manager.explosions;
-		foreach (Transform transform in explosions)
+		Level_Explosion[] explosions = Level_Manager.explosions;
+		foreach (Level_Explosion explosion in explosions)
 		{
+			Transform transform = explosion.transform;
 			if (!transform.gameObject.activeInHierarchy)
 			{
 				m_explosion = transform;

@@ -90,7 +90,7 @@ public class Enemy_Tutorial_GrannyController : Enemy_Controller_Base
 
     protected override void Update()
     {
-	    if(Level_Manager.Instance.gameState != Level_Manager.GameStates.Playing)
+	    if(Level_Manager.Instance.gameState != Level_Manager.GameState.Play)
 	    {
 		    m_stateHandler = EnterState_Idle;
 

@@ -1,0 +1,227 @@
+// Stand-in for UnityEngine's Animator (Mecanim): a plain headless engine; no state machine, only parameters and clocks.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum AvatarIKGoal { LeftFoot = 0, RightFoot = 1, LeftHand = 2, RightHand = 3 }
+
+    // A placeholder controller asset; its clips (if the scene gives any) are what the Animator reports as playing.
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+    }
+
+    public struct AnimatorStateInfo
+    {
+        public float normalizedTime { get; internal set; }
+        public float length { get; internal set; }
+        public int nameHash { get; internal set; }
+        public int tagHash { get; internal set; }
+        public bool loop { get; internal set; }
+        public bool IsName(string name) { return Animator.StringToHash(name) == nameHash; }
+        public bool IsTag(string tag) { return Animator.StringToHash(tag) == tagHash; }
+    }
+
+    public struct AnimatorTransitionInfo
+    {
+        public float normalizedTime { get; internal set; }
+        public int nameHash { get; internal set; }
+        public int userNameHash { get; internal set; }
+        public bool IsName(string name) { return Animator.StringToHash(name) == nameHash; }
+        public bool IsUserName(string name) { return Animator.StringToHash(name) == userNameHash; }
+    }
+
+    // Bool, int and trigger changes start a transition of transitionDuration seconds (float parameters feed
+    // blend trees and start none); when it ends the state's normalizedTime runs from 0, one length per second times speed.
+    public class Animator : Behaviour
+    {
+        public const float transitionDuration = 0.25f;
+
+        [field: SerializeField] public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public float speed = 1f;
+        public bool applyRootMotion = true;
+
+        readonly Dictionary<int, float> m_floats = new Dictionary<int, float>();
+        readonly Dictionary<int, int> m_ints = new Dictionary<int, int>();
+        readonly Dictionary<int, bool> m_bools = new Dictionary<int, bool>();
+        readonly HashSet<int> m_triggers = new HashSet<int>();
+
+        float m_stateTime;
+        int m_stateHash;
+        bool m_inTransition;
+        bool m_pending;
+        float m_transitionTime;
+        int m_nextHash;
+
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                uint h = 2166136261;
+                foreach (char c in name) { h ^= c; h *= 16777619; }
+                return (int)h;
+            }
+        }
+
+        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
+        public bool GetBool(int id) { bool v; return m_bools.TryGetValue(id, out v) ? v : m_triggers.Contains(id); }
+        public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
+
+        public void SetBool(int id, bool value)
+        {
+            if (GetBool(id) != value) Changed(id);
+            m_bools[id] = value;
+        }
+
+        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
+        public float GetFloat(int id) { float v; return m_floats.TryGetValue(id, out v) ? v : 0f; }
+        public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
+        public void SetFloat(int id, float value) { m_floats[id] = value; }
+        public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(StringToHash(name), value, dampTime, deltaTime); }
+
+        public void SetFloat(int id, float value, float dampTime, float deltaTime)
+        {
+            float current = GetFloat(id);
+            m_floats[id] = dampTime <= 0f ? value : current + (value - current) * Mathf.Clamp01(deltaTime / dampTime);
+        }
+
+        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
+        public int GetInteger(int id) { int v; return m_ints.TryGetValue(id, out v) ? v : 0; }
+        public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
+
+        public void SetInteger(int id, int value)
+        {
+            if (GetInteger(id) != value) Changed(id);
+            m_ints[id] = value;
+        }
+
+        public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+        public void SetTrigger(int id) { if (m_triggers.Add(id)) Changed(id); }
+        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
+        public void ResetTrigger(int id) { m_triggers.Remove(id); }
+
+        void Changed(int id)
+        {
+            if (m_inTransition) { m_pending = true; m_nextHash = id; return; }
+            StartTransition(id);
+        }
+
+        void StartTransition(int nextHash)
+        {
+            m_inTransition = true;
+            m_transitionTime = 0f;
+            m_nextHash = nextHash;
+        }
+
+        public void Play(string stateName) { Play(StringToHash(stateName), 0, 0f); }
+        public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
+
+        public void Play(int stateNameHash, int layer, float normalizedTime)
+        {
+            m_inTransition = m_pending = false;
+            m_stateHash = stateNameHash;
+            m_stateTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+        }
+
+        public void CrossFade(string stateName, float transitionDuration) { Changed(StringToHash(stateName)); }
+
+        public bool IsInTransition(int layerIndex) { return m_inTransition; }
+        public int layerCount { get { return 1; } }
+
+        AnimationClip CurrentClip
+        {
+            get
+            {
+                var c = runtimeAnimatorController;
+                return c != null && c.animationClips.Length > 0 ? c.animationClips[0] : null;
+            }
+        }
+
+        float StateLength
+        {
+            get { var c = CurrentClip; return c != null && c.length > 0f ? c.length : 1f; }
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo { normalizedTime = m_stateTime, length = StateLength, nameHash = m_stateHash, loop = true };
+        }
+
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
+        {
+            return m_inTransition ? new AnimatorStateInfo { normalizedTime = 0f, length = StateLength, nameHash = m_nextHash, loop = true } : new AnimatorStateInfo();
+        }
+
+        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex)
+        {
+            return m_inTransition ? new AnimatorTransitionInfo { normalizedTime = m_transitionTime / transitionDuration, nameHash = m_nextHash } : new AnimatorTransitionInfo();
+        }
+
+        public AnimationInfo[] GetCurrentAnimationClipState(int layerIndex)
+        {
+            var c = CurrentClip;
+            if (c == null) return new AnimationInfo[0];
+            float w = m_inTransition ? 1f - m_transitionTime / transitionDuration : 1f;
+            return new[] { new AnimationInfo { clip = c, weight = w } };
+        }
+
+        public AnimationInfo[] GetNextAnimationClipState(int layerIndex)
+        {
+            var c = CurrentClip;
+            if (c == null || !m_inTransition) return new AnimationInfo[0];
+            return new[] { new AnimationInfo { clip = c, weight = m_transitionTime / transitionDuration } };
+        }
+
+        public Vector3 deltaPosition { get { return Vector3.zero; } }
+        public Quaternion deltaRotation { get { return Quaternion.identity; } }
+        public Vector3 velocity { get { return Vector3.zero; } }
+        public Vector3 angularVelocity { get { return Vector3.zero; } }
+        public Vector3 rootPosition { get { return transform.position; } set { transform.position = value; } }
+        public Quaternion rootRotation { get { return transform.rotation; } set { transform.rotation = value; } }
+
+        readonly Dictionary<AvatarIKGoal, Vector3> m_ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
+        readonly Dictionary<AvatarIKGoal, Quaternion> m_ikRotations = new Dictionary<AvatarIKGoal, Quaternion>();
+        readonly Dictionary<AvatarIKGoal, float> m_ikPositionWeights = new Dictionary<AvatarIKGoal, float>();
+        readonly Dictionary<AvatarIKGoal, float> m_ikRotationWeights = new Dictionary<AvatarIKGoal, float>();
+        Vector3 m_lookAtPosition;
+        float m_lookAtWeight;
+
+        public void SetLookAtPosition(Vector3 lookAtPosition) { m_lookAtPosition = lookAtPosition; }
+        public void SetLookAtWeight(float weight) { m_lookAtWeight = weight; }
+        public void SetLookAtWeight(float weight, float bodyWeight) { m_lookAtWeight = weight; }
+        public void SetLookAtWeight(float weight, float bodyWeight, float headWeight) { m_lookAtWeight = weight; }
+        public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight) { m_lookAtWeight = weight; }
+        public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight, float clampWeight) { m_lookAtWeight = weight; }
+
+        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { m_ikPositions[goal] = goalPosition; }
+        public Vector3 GetIKPosition(AvatarIKGoal goal) { Vector3 v; return m_ikPositions.TryGetValue(goal, out v) ? v : transform.position; }
+        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { m_ikRotations[goal] = goalRotation; }
+        public Quaternion GetIKRotation(AvatarIKGoal goal) { Quaternion q; return m_ikRotations.TryGetValue(goal, out q) ? q : transform.rotation; }
+        public void SetIKPositionWeight(AvatarIKGoal goal, float value) { m_ikPositionWeights[goal] = value; }
+        public float GetIKPositionWeight(AvatarIKGoal goal) { float w; return m_ikPositionWeights.TryGetValue(goal, out w) ? w : 0f; }
+        public void SetIKRotationWeight(AvatarIKGoal goal, float value) { m_ikRotationWeights[goal] = value; }
+        public float GetIKRotationWeight(AvatarIKGoal goal) { float w; return m_ikRotationWeights.TryGetValue(goal, out w) ? w : 0f; }
+
+        internal void Step(float dt)
+        {
+            float d = dt * speed;
+            if (m_inTransition)
+            {
+                m_transitionTime += d;
+                if (m_transitionTime >= transitionDuration)
+                {
+                    m_inTransition = false;
+                    m_stateHash = m_nextHash;
+                    m_stateTime = 0f;
+                    m_triggers.Clear();
+                    if (m_pending) { m_pending = false; StartTransition(m_nextHash); }
+                }
+                else m_stateTime += d / StateLength;
+            }
+            else m_stateTime += d / StateLength;
+
+            Engine.Send(gameObject, "OnAnimatorMove", null);
+            Engine.Send(gameObject, "OnAnimatorIK", 0);
+        }
+    }
+}

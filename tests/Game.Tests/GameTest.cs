@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Every test runs on the one static stand-in engine: one collection, so they run one at a time.
+[CollectionDefinition("Engine", DisableParallelization = true)]
+public class EngineCollection { }
+
+// Starts each test on a fresh engine with its own empty save folder.
+[Collection("Engine")]
+public abstract class GameTest : IDisposable
+{
+	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+	protected GameTest()
+	{
+		Engine.Reset();
+		Directory.CreateDirectory(dataPath);
+		Application.persistentDataPath = dataPath;
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		Directory.Delete(dataPath, true);
+	}
+
+	// The level with two objectives that most tests play: the first a trigger ahead of spawner 0.
+	protected LevelScene LoadLevel(Level_Room[] rooms = null)
+	{
+		LevelScene level = null;
+		Engine.LoadScene(() =>
+		{
+			Level_Objective[] objectives = {
+				Scenes.ObjectiveTrigger("Reach the door", new Vector3(0f, 1f, 20f), new Vector3(4f, 2f, 2f)),
+				Scenes.ObjectiveTrigger("Find the exit", new Vector3(0f, 1f, 60f), new Vector3(4f, 2f, 2f))
+			};
+			level = Scenes.Level(objectives, rooms ?? new Level_Room[0], new Vector3(0f, 0f, 2f), new Vector3(0f, 0f, 30f));
+		});
+		return level;
+	}
+}
