@@ -151,7 +151,7 @@ public class Player_Weapon_Electrogun : Player_Weapon_Base {
 			else {
 				m_tracers[0].SetTarget(m_transform.position + m_transform.forward * fireDistance);
 			}
-			m_curAmmo++;
+			m_curAmmo--;
 			m_fireRateTimer = m_fireRate;
 		}
 		m_fireRateTimer -= Time.deltaTime;

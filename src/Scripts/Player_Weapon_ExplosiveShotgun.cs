@@ -117,7 +117,7 @@ public class Player_Weapon_ExplosiveShotgun : Player_Weapon_Base {
 				hitAudioSource.clip = hitClips[Random.Range(0, hitClips.Length)];
 				hitAudioSource.Play();
 			}
-			m_curAmmo++;
+			m_curAmmo--;
 			fireAudio.Play();
 			m_fireRateTimer = m_fireRate;
 			m_lastFrameShot = Time.frameCount;

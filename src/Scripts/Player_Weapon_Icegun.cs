@@ -140,7 +140,7 @@ public class Player_Weapon_Icegun : Player_Weapon_Base {
 				}
 			}
 			m_fireRateTimer = m_fireRate;
-			m_curAmmo++;
+			m_curAmmo--;
 		}
 		m_fireRateTimer -= Time.deltaTime;
 		if (!m_isFiring) {

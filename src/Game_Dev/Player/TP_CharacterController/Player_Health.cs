@@ -187,7 +187,7 @@ public class Player_Health : MonoBehaviour
 			return;	
 		}
 		
-		m_curHealth += damage;
+		m_curHealth -= damage;
 		curHealthText.text = m_curHealth.ToString();
 		
 		if(attackerPos != Vector3.zero)

@@ -252,7 +252,7 @@ public class Player_Weapon_Minigun : Player_Weapon_Base {
 				m_curHitDestructible.SetDamage(damage);
 			}
 
-			m_curAmmo++;
+			m_curAmmo--;
 			m_lastFrameShot = Time.frameCount;
 
 			m_fireRateTimer = m_curFireRate;

@@ -119,7 +119,7 @@ public class Player_Weapon_Pistol : Player_Weapon_Base {
 			}
 			m_fireRateTimer = m_fireRate;
 			m_lastFrameShot = Time.frameCount;
-			m_curAmmo++;
+			m_curAmmo--;
 		}
 	}
 

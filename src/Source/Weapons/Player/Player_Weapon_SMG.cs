@@ -135,7 +135,7 @@ public class Player_Weapon_SMG : Player_Weapon_Base {
 			}
 			m_fireRateTimer = m_fireRate;
 			m_lastFrameShot = Time.frameCount;
-			m_curAmmo++;
+			m_curAmmo--;
 		}
 		
 		m_fireRateTimer -= Time.deltaTime;
