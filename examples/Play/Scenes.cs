@@ -41,7 +41,7 @@ public class LevelScene
 	public Level_Manager manager;
 }
 
-public static class Scenes
+public static partial class Scenes
 {
 	public static int playerLayer = LayerMask.NameToLayer("Player");
 	public static int enemyLayer = LayerMask.NameToLayer("Enemy");
@@ -192,7 +192,7 @@ public static class Scenes
 		rig.targeting = rig.root.AddComponent<Player_Targeting>();
 		rig.targeting.crosshair = hud.crosshair;
 		rig.targeting.enemyHealthBar = hud.enemyHealthBar;
-		rig.targeting.visibilityLayers = ~(1 << playerLayer | 1 << 2);
+		rig.targeting.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << 2);
 		rig.animator = rig.root.AddComponent<TP_Animator>();
 		rig.animator.playerMeshTransform = mesh.transform;
 		rig.animator.playerRightShoulder = rightShoulder;
@@ -255,6 +255,14 @@ public static class Scenes
 		taunts.tauntAudio = Audio(taunts.gameObject);
 		taunts.fartAudio = Audio(Obj("Fart", taunts.transform));
 		taunts.fartParticles = Obj("FartParticles", taunts.transform).AddComponent<ParticleSystem>();
+		taunts.betterRunClips = new AudioClip[] { new AudioClip { name = "betterRun" } };
+		taunts.fartClips = new AudioClip[] { new AudioClip { name = "fart" } };
+		taunts.fartVoiceClips = new AudioClip[] { new AudioClip { name = "fartVoice" } };
+		taunts.hitClips = new AudioClip[] { new AudioClip { name = "hit" } };
+		taunts.enemySightedClips = new AudioClip[] { new AudioClip { name = "enemySighted" } };
+		taunts.enemyKilledClips = new AudioClip[] { new AudioClip { name = "enemyKilled" } };
+		taunts.respawnClips = new AudioClip[] { new AudioClip { name = "respawn" } };
+		taunts.healthPickupClips = new AudioClip[] { new AudioClip { name = "healthPickup" } };
 		return rig;
 	}
 

@@ -102,6 +102,7 @@ namespace UnityEngine
                 p.rb.transform.position = p.pos;
                 p.rb.transform.rotation = p.rot;
             }
+            foreach (var p in poses) RestOnGround(p.rb, moved);
 
             List<Collider> colliders = LiveColliders();
             PhysicsShape[] shapes = new PhysicsShape[colliders.Count];
@@ -193,6 +194,34 @@ namespace UnityEngine
                 SendBoth(a, "OnCollisionEnter", NewCollision(b, a, point, normal, va - vb));
                 if (b != null && a != null) SendBoth(b, "OnCollisionEnter", NewCollision(a, b, point, -normal, vb - va));
             }
+        }
+
+        // The one collision response: a body falling onto the top of a static solid collider (the ground) stops on it.
+        static void RestOnGround(Rigidbody rb, Dictionary<Rigidbody, Vector3> moved)
+        {
+            Vector3 shift = moved[rb];
+            if (shift.y >= 0f) return;
+            List<Collider> all = LiveColliders();
+            float lift = 0f;
+            foreach (Collider own in all)
+            {
+                if (own.isTrigger || own.attachedRigidbody != rb) continue;
+                Bounds b = own.bounds;
+                float bottomBefore = b.min.y - shift.y;
+                foreach (Collider c in all)
+                {
+                    if (c.isTrigger || c.attachedRigidbody != null || c is CharacterController) continue;
+                    Bounds g = c.bounds;
+                    if (g.max.y > bottomBefore + 1e-4f || g.max.y <= b.min.y) continue;
+                    if (b.min.x >= g.max.x || b.max.x <= g.min.x || b.min.z >= g.max.z || b.max.z <= g.min.z) continue;
+                    lift = Mathf.Max(lift, g.max.y - b.min.y);
+                }
+            }
+            if (lift <= 0f) return;
+            rb.transform.position += Vector3.up * lift;
+            moved[rb] = shift + Vector3.up * lift;
+            Vector3 v = rb.velocity;
+            if (v.y < 0f) rb.velocity = new Vector3(v.x, 0f, v.z);
         }
 
         static Collision NewCollision(Collider other, Collider self, Vector3 point, Vector3 normal, Vector3 relativeVelocity)
@@ -347,7 +376,7 @@ namespace UnityEngine
             return true;
         }
 
-        // Ray (unit direction) against the shape; a ray that starts inside the shape does not hit it.
+        // Ray (unit direction) against the shape; a ray that starts inside the shape (or on a box face) does not hit it.
         public bool Raycast(Vector3 origin, Vector3 dir, float maxDistance, out float distance, out Vector3 normal)
         {
             distance = 0f; normal = Vector3.zero;
@@ -372,7 +401,7 @@ namespace UnityEngine
                     if (t2 < tmax) tmax = t2;
                     if (tmin > tmax) return false;
                 }
-                if (tmin < 0f || tmin > maxDistance) return false;
+                if (tmin <= 1e-5f || tmin > maxDistance) return false;   // from inside or on the surface: no hit
                 distance = tmin;
                 return true;
             }

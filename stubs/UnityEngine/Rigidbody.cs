@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Rigidbody: a plain headless engine, renders nothing.
-// Velocity and gravity move it each physics step; it meets other colliders only by messages (no collision response).
+// Velocity and gravity move it each physics step; it meets other colliders by messages and comes to rest on the ground (no other collision response).
 namespace UnityEngine
 {
     public class Rigidbody : Component

@@ -29,6 +29,12 @@ public abstract class GameTest : IDisposable
 	// The level with two objectives that most tests play: the first a trigger ahead of spawner 0.
 	protected LevelScene LoadLevel(Level_Room[] rooms = null)
 	{
+		return LoadLevel(() => rooms);
+	}
+
+	// The same level with the rooms that buildRooms makes inside the scene (rooms are scene objects: their Awake needs the load).
+	protected LevelScene LoadLevel(Func<Level_Room[]> buildRooms)
+	{
 		LevelScene level = null;
 		Engine.LoadScene(() =>
 		{
@@ -36,7 +42,7 @@ public abstract class GameTest : IDisposable
 				Scenes.ObjectiveTrigger("Reach the door", new Vector3(0f, 1f, 20f), new Vector3(4f, 2f, 2f)),
 				Scenes.ObjectiveTrigger("Find the exit", new Vector3(0f, 1f, 60f), new Vector3(4f, 2f, 2f))
 			};
-			level = Scenes.Level(objectives, rooms ?? new Level_Room[0], new Vector3(0f, 0f, 2f), new Vector3(0f, 0f, 30f));
+			level = Scenes.Level(objectives, buildRooms() ?? new Level_Room[0], new Vector3(0f, 0f, 2f), new Vector3(0f, 0f, 30f));
 		});
 		return level;
 	}

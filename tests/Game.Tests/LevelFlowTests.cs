@@ -23,4 +23,47 @@ public class LevelFlowTests : GameTest
 		Assert.Equal(0, save.objectiveID);
 		Assert.Equal(0, save.currentPlayerSpawnerID);
 	}
+
+	[Fact]
+	public void L2_ObjectiveTriggerAdvancesTheObjectiveAndTheLastLoadsTheNextLevel()
+	{
+		LevelScene level = null, next = null;
+		Engine.LoadScene(() =>
+		{
+			Level_Objective[] objectives = {
+				Scenes.ObjectiveTrigger("Reach the door", new Vector3(0f, 1f, 20f), new Vector3(4f, 2f, 2f)),
+				Scenes.NextLevelTrigger("Find the exit", new Vector3(0f, 1f, 60f), new Vector3(4f, 2f, 2f))
+			};
+			objectives[0].saveOnCompleted = true;
+			level = Scenes.Level(objectives, new Level_Room[0], new Vector3(0f, 0f, 2f), new Vector3(0f, 0f, 30f));
+			objectives[0].playerSpawner = level.spawners[1];
+		});
+		Engine.RegisterLevel(1, () => Scenes.LoadingScene());
+		Engine.RegisterLevel(2, () => next = Scenes.Level(new Level_Objective[] {
+			Scenes.ObjectiveTrigger("Level two", new Vector3(0f, 1f, 20f), new Vector3(4f, 2f, 2f)) }, new Level_Room[0], new Vector3(0f, 0f, 5f)));
+		Engine.Run(0.3f);
+		CharacterController body = level.player.root.GetComponent<CharacterController>();
+
+		body.Move(new Vector3(0f, 0f, 18f));
+		Engine.Step();
+
+		Assert.True(level.objectives[0].Complete);
+		Assert.True(level.objectives[1].Active);
+		Assert.Equal("Find the exit", level.hud.objectiveText.objectiveText.text);
+		Assert.True(level.hud.objectiveIcon.icon.enabled);
+		Assert.Equal(1, level.manager.CurrentPlayerSpawnerID);
+		SaveData save = level.serializer.Load();
+		Assert.Equal(1, save.objectiveID);
+		Assert.Equal(1, save.currentPlayerSpawnerID);
+
+		body.Move(new Vector3(0f, 0f, 40f));
+		Engine.Run(0.2f);
+
+		Assert.Empty(Engine.exceptions);
+		Assert.Equal(2, Application.loadedLevel);
+		Assert.NotNull(next);
+		Assert.Same(next.manager, Level_Manager.Instance);
+		Assert.True(next.objectives[0].Active);
+		Assert.Equal("Level two", next.hud.objectiveText.objectiveText.text);
+	}
 }

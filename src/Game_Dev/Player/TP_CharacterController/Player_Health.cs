@@ -305,6 +305,8 @@ public class Player_Health : MonoBehaviour
 		TP_Camera.Instance.gameObject.SetActive(true);
 		m_mainAudioListener.enabled = true;
 		m_curHealth = maxHealth;
+		m_healthToAdd = 0.0f;
+		m_healthPickupActive = false;
 		
 		ResetHealthBar();
 		
