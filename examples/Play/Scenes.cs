@@ -273,9 +273,15 @@ public static partial class Scenes
 
 	public static Level_Objective_Trigger ObjectiveTrigger(string text, Vector3 position, Vector3 size)
 	{
+		return Objective<Level_Objective_Trigger>(text, position, size);
+	}
+
+	//an objective reached by walking into its trigger box
+	public static T Objective<T>(string text, Vector3 position, Vector3 size) where T : Level_Objective
+	{
 		BoxCollider box = Box("Objective: " + text, position, size, true);
 		box.gameObject.layer = 2;
-		Level_Objective_Trigger objective = box.gameObject.AddComponent<Level_Objective_Trigger>();
+		T objective = box.gameObject.AddComponent<T>();
 		objective.objectiveText = text;
 		return objective;
 	}
