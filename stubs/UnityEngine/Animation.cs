@@ -370,12 +370,14 @@ namespace UnityEngine
                 if (s.enabled) s.Step(dt);
         }
 
-        internal void FireEvent(AnimationEvent e, AnimationState state)
+        internal void FireEvent(AnimationEvent e, AnimationState state) { FireEvent(gameObject, e, state.name); }
+
+        internal static void FireEvent(GameObject go, AnimationEvent e, string clipName)
         {
             object arg;
-            if (FindReceiver(gameObject, e, out arg)) Engine.Send(gameObject, e.functionName, arg);
+            if (FindReceiver(go, e, out arg)) Engine.Send(go, e.functionName, arg);
             else if (e.messageOptions == SendMessageOptions.RequireReceiver)
-                Debug.LogError("AnimationEvent '" + e.functionName + "' on animation '" + state.name + "' has no receiver!");
+                Debug.LogError("AnimationEvent '" + e.functionName + "' on animation '" + clipName + "' has no receiver!");
         }
 
         // Finds the event's method on the object's scripts and picks the argument its parameter asks for.

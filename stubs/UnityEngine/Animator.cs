@@ -1,11 +1,13 @@
-// Stand-in for UnityEngine's Animator (Mecanim): a plain headless engine; no state machine, only parameters and clocks.
+// Stand-in for UnityEngine's Animator (Mecanim): a plain headless engine; parameters, clocks and a plain state machine:
+// a bool/trigger set (or an int changed) leads into the state of that parameter's name, the bool going false leads back to the default state.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum AvatarIKGoal { LeftFoot = 0, RightFoot = 1, LeftHand = 2, RightHand = 3 }
 
-    // A placeholder controller asset; its clips (if the scene gives any) are what the Animator reports as playing.
+    // A placeholder controller asset; its clips (if the scene gives any) are the states' motions: a state plays the clip
+    // of its name, the default state (and a state without a clip of its name) the first clip.
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
@@ -52,6 +54,8 @@ namespace UnityEngine
         bool m_pending;
         float m_transitionTime;
         int m_nextHash;
+        int m_pendingHash;
+        bool m_fresh = true;
 
         public static int StringToHash(string name)
         {
@@ -69,8 +73,9 @@ namespace UnityEngine
 
         public void SetBool(int id, bool value)
         {
-            if (GetBool(id) != value) Changed(id);
+            bool old = GetBool(id);
             m_bools[id] = value;
+            if (old != value) Changed(id, value);
         }
 
         public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
@@ -91,19 +96,23 @@ namespace UnityEngine
 
         public void SetInteger(int id, int value)
         {
-            if (GetInteger(id) != value) Changed(id);
+            if (GetInteger(id) != value) Changed(id, true);
             m_ints[id] = value;
         }
 
         public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-        public void SetTrigger(int id) { if (m_triggers.Add(id)) Changed(id); }
+        public void SetTrigger(int id) { if (m_triggers.Add(id)) Changed(id, true); }
         public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
         public void ResetTrigger(int id) { m_triggers.Remove(id); }
 
-        void Changed(int id)
+        int Target { get { return m_pending ? m_pendingHash : m_inTransition ? m_nextHash : m_stateHash; } }
+
+        void Changed(int id, bool on)
         {
-            if (m_inTransition) { m_pending = true; m_nextHash = id; return; }
-            StartTransition(id);
+            if (!on && Target != id) return;
+            int target = on ? id : 0;
+            if (m_inTransition) { m_pending = true; m_pendingHash = target; return; }
+            StartTransition(target);
         }
 
         void StartTransition(int nextHash)
@@ -121,26 +130,30 @@ namespace UnityEngine
             m_inTransition = m_pending = false;
             m_stateHash = stateNameHash;
             m_stateTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+            m_fresh = true;
         }
 
-        public void CrossFade(string stateName, float transitionDuration) { Changed(StringToHash(stateName)); }
+        public void CrossFade(string stateName, float transitionDuration) { Changed(StringToHash(stateName), true); }
 
         public bool IsInTransition(int layerIndex) { return m_inTransition; }
         public int layerCount { get { return 1; } }
 
-        AnimationClip CurrentClip
+        AnimationClip StateClip(int hash)
         {
-            get
-            {
-                var c = runtimeAnimatorController;
-                return c != null && c.animationClips.Length > 0 ? c.animationClips[0] : null;
-            }
+            var c = runtimeAnimatorController;
+            if (c == null || c.animationClips.Length == 0) return null;
+            foreach (var clip in c.animationClips)
+                if (clip != null && StringToHash(clip.name) == hash) return clip;
+            return c.animationClips[0];
         }
 
-        float StateLength
+        float LengthOf(int hash)
         {
-            get { var c = CurrentClip; return c != null && c.length > 0f ? c.length : 1f; }
+            var c = StateClip(hash);
+            return c != null && c.length > 0f ? c.length : 1f;
         }
+
+        float StateLength { get { return LengthOf(m_stateHash); } }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -149,7 +162,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
         {
-            return m_inTransition ? new AnimatorStateInfo { normalizedTime = 0f, length = StateLength, nameHash = m_nextHash, loop = true } : new AnimatorStateInfo();
+            return m_inTransition ? new AnimatorStateInfo { normalizedTime = 0f, length = LengthOf(m_nextHash), nameHash = m_nextHash, loop = true } : new AnimatorStateInfo();
         }
 
         public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex)
@@ -159,7 +172,7 @@ namespace UnityEngine
 
         public AnimationInfo[] GetCurrentAnimationClipState(int layerIndex)
         {
-            var c = CurrentClip;
+            var c = StateClip(m_stateHash);
             if (c == null) return new AnimationInfo[0];
             float w = m_inTransition ? 1f - m_transitionTime / transitionDuration : 1f;
             return new[] { new AnimationInfo { clip = c, weight = w } };
@@ -167,7 +180,7 @@ namespace UnityEngine
 
         public AnimationInfo[] GetNextAnimationClipState(int layerIndex)
         {
-            var c = CurrentClip;
+            var c = StateClip(m_nextHash);
             if (c == null || !m_inTransition) return new AnimationInfo[0];
             return new[] { new AnimationInfo { clip = c, weight = m_transitionTime / transitionDuration } };
         }
@@ -213,15 +226,35 @@ namespace UnityEngine
                     m_inTransition = false;
                     m_stateHash = m_nextHash;
                     m_stateTime = 0f;
+                    m_fresh = true;
                     m_triggers.Clear();
-                    if (m_pending) { m_pending = false; StartTransition(m_nextHash); }
+                    if (m_pending) { m_pending = false; if (m_pendingHash != m_stateHash) StartTransition(m_pendingHash); }
+                    Advance(0f);
                 }
-                else m_stateTime += d / StateLength;
+                else Advance(d);
             }
-            else m_stateTime += d / StateLength;
+            else Advance(d);
 
             Engine.Send(gameObject, "OnAnimatorMove", null);
             Engine.Send(gameObject, "OnAnimatorIK", 0);
+        }
+
+        // Runs the state's clock and fires its clip's events whose time it crosses (each cycle of a Loop clip).
+        void Advance(float d)
+        {
+            var clip = StateClip(m_stateHash);
+            float len = StateLength, from = m_stateTime * len;
+            m_stateTime += d / len;
+            float to = m_stateTime * len;
+            bool fresh = m_fresh;
+            m_fresh = false;
+            if (clip == null) return;
+            foreach (var e in clip.events)
+                for (float t = e.time; t <= to; t += len)
+                {
+                    if (t > from || fresh && t == from) Animation.FireEvent(gameObject, e, clip.name);
+                    if (clip.wrapMode != WrapMode.Loop) break;
+                }
         }
     }
 }
