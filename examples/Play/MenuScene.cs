@@ -10,6 +10,7 @@ public class MenuScene
 	public MainMenu_Options options;
 	public GameObject mainPanel, playPanel, optionsPanel, creditsPanel, backButtonParent, quitGameParent;
 	public Button playButton, optionsButton, creditsButton, backButton, loadLevelButton, deleteSavesButton;
+	public Button[] levelButtons;
 	public Button musicOnButton, musicOffButton, soundOnButton, soundOffButton, quitOKButton, quitCancelButton;
 	public AudioSource music;
 	public Camera camera;
@@ -94,6 +95,16 @@ public static partial class Scenes
 		menu.loadLevelButton = MenuButton("LoadLevelButton", menu.playPanel.transform);
 		MainMenu_LoadLevelButton loadLevel = menu.loadLevelButton.gameObject.AddComponent<MainMenu_LoadLevelButton>();
 		menu.loadLevelButton.onClick.AddListener(() => loadLevel.OnClick(levelToLoad));
+
+		//the level select: a button a level, each loading that level's first scene
+		menu.levelButtons = new Button[levelNames.Length];
+		for(int i = 0; i < levelNames.Length; i++)
+		{
+			int level = firstLevelIndex[i];
+			menu.levelButtons[i] = MenuButton("Level " + levelNames[i], menu.playPanel.transform);
+			MainMenu_LoadLevelButton select = menu.levelButtons[i].gameObject.AddComponent<MainMenu_LoadLevelButton>();
+			menu.levelButtons[i].onClick.AddListener(() => select.OnClick(level));
+		}
 
 		//the options panel's toggles and the delete saves button
 		menu.options = Obj("Options", canvas).AddComponent<MainMenu_Options>();

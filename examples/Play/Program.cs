@@ -1,6 +1,8 @@
-// The start: the host's part that Unity plays. It registers the main menu (level 0) and one level (level 1) built
-// from the game's real classes, starts at the menu, presses its load-level button, then plays the level with
-// scripted touches (the left-half move stick forward, the fire button held) and prints what the game did.
+// The start: the host's part that Unity plays. With no argument it registers the main menu (level 0) and the built-in
+// level (level 1), starts at the menu, presses its load-level button, then plays the level with scripted touches (the
+// left-half move stick forward, the fire button held) and prints what the game did. With a level's name (-- Lobby) it
+// registers every level at its build index, goes through the menu's level select into that level and has the scripted
+// player play it until the level loads the next one or the time limit passes.
 using System;
 using System.IO;
 using UnityEngine;
@@ -10,10 +12,16 @@ public static class Program
 	static MenuScene menu;
 	static LevelScene level;
 
-	public static void Main()
+	public static void Main(string[] args)
 	{
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Application.persistentDataPath);
+		if(args.Length > 0)
+		{
+			PlayLevel(args[0]);
+			Directory.Delete(Application.persistentDataPath, true);
+			return;
+		}
 		Engine.RegisterLevel(0, "MainMenu", () => menu = Scenes.Menu(1));
 		Engine.RegisterLevel(1, "Level", () => level = Scenes.StartLevel());
 
@@ -40,6 +48,32 @@ public static class Program
 
 		Print("exceptions: " + Engine.exceptions.Count);
 		Directory.Delete(Application.persistentDataPath, true);
+	}
+
+	//the menu's level select into the named level (or the built-in one, "Level"), then the scripted player plays it
+	static void PlayLevel(string name)
+	{
+		int i = Array.IndexOf(Scenes.levelNames, name);
+		if(i >= 0)
+		{
+			Scenes.RegisterLevels();
+		}
+		else
+		{
+			Engine.RegisterLevel(0, "MainMenu", () => menu = Scenes.Menu(1));
+			Engine.RegisterLevel(1, "Level", () => Scenes.StartLevel());
+		}
+		Engine.LoadScene(() => menu = Scenes.Menu(1));
+		Engine.Run(0.5f);
+		Engine.Click(menu.playButton);
+		Engine.Run(1f);
+		Engine.Click(i >= 0 ? menu.levelButtons[i] : menu.loadLevelButton);
+		Engine.Step();
+		Print("level select: " + name + ", loaded level " + Application.loadedLevel);
+
+		ScriptedPlayer player = new ScriptedPlayer { print = Print, extraInput = i >= 0 ? Scenes.LevelInput(name) : null };
+		int first = Application.loadedLevel;
+		player.Play(first, i >= 0 ? Scenes.lastLevelIndex[i] : first, 600f);
 	}
 
 	//the move stick: a finger on the left half of the screen, put down, then pushed up (forward), then lifted

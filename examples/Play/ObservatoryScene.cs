@@ -1,0 +1,17 @@
+// The Observatory level's scenes, built in code from its own scripts as its scene files would hold them.
+using System;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	// not built yet: the built-in level stands in for it
+	public static Action[] ObservatoryScenes()
+	{
+		return new Action[] { () => StartLevel() };
+	}
+
+	// the extra input that this level's scripts read, beside the scripted player's touches
+	public static void ObservatoryInput(ScriptedPlayer player)
+	{
+	}
+}
