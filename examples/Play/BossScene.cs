@@ -161,4 +161,119 @@ public static partial class Scenes
 		}
 		return turret;
 	}
+
+	// ---- B2 the flying big boss (Factory) ----
+
+	// A cutscene camera with its fade plane and (disabled) audio listener.
+	public static Level_CutsceneCamera CutsceneCamera(string name, Vector3 position)
+	{
+		GameObject go = Obj(name, null, position);
+		Level_CutsceneCamera camera = go.AddComponent<Level_CutsceneCamera>();
+		camera.cam = go.AddComponent<Camera>();
+		camera.fadePlane = Image("FadePlane", go.transform);
+		go.AddComponent<AudioListener>().enabled = false;
+		return camera;
+	}
+
+	// Its taunts: the voice and the boss portrait on the HUD.
+	public static Audio_BigBoss_TauntController BigBossTaunts(Transform parent)
+	{
+		GameObject go = Obj("BossTaunts", parent);
+		Audio_BigBoss_TauntController taunts = go.AddComponent<Audio_BigBoss_TauntController>();
+		taunts.tauntAudio = Audio(go, 2f);
+		taunts.bossGUI = Image("BossPortrait", go.transform);
+		taunts.noClips = Clips("noNo");
+		taunts.youCannotClips = Clips("youCannot");
+		taunts.storyClips = Clips("story");
+		return taunts;
+	}
+
+	// The boss on his drone above position, hovering along two clip waypoints, his burst gun, his health in room, the run
+	// controller he lands as when beaten (it walks off to runTarget), his arrival cutscene on a lift, and the defeat objective that joins them.
+	// Scenes.Level may be built first with an objective array that is filled after (the manager reads it on Awake).
+	public static Level_Factory_DefeatBossObjective FlyingBigBoss(LevelScene level, Level_Room room, Vector3 position, Vector3 runTarget)
+	{
+		GameObject go = Obj("FlyingBigBoss", null, position);
+		go.transform.LookAt(new Vector3(room.transform.position.x, position.y, room.transform.position.z));	//facing his arena
+		Enemy_Boss_FlyingBigBoss_Controller boss = go.AddComponent<Enemy_Boss_FlyingBigBoss_Controller>();
+		boss.headlook = go.AddComponent<HeadLookController>();
+		boss.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << 2);
+		boss.healthBar = Image("BossHealth", level.hud.manager.transform);
+		boss.healthFrame = Image("BossHealthFrame", level.hud.manager.transform);
+		boss.tauntController = BigBossTaunts(go.transform);
+		GameObject drone = Obj("Drone", go.transform, position);
+		boss.droneAnimator = Animation(drone, "hover0", "move0", "hover1", "move1");
+		boss.droneClips = new Enemy_Boss_FlyingBigBoss_Controller.AnimationWaypoint[2];
+		for(int i = 0; i < 2; i++)
+		{
+			boss.droneClips[i] = new Enemy_Boss_FlyingBigBoss_Controller.AnimationWaypoint();
+			boss.droneClips[i].hoverClip = drone.animation.GetClip("hover" + i);
+			boss.droneClips[i].hoverClip.wrapMode = WrapMode.Loop;
+			boss.droneClips[i].nextMoveClip = drone.animation.GetClip("move" + i);
+			boss.droneClips[i].hoverTime = 4f;
+		}
+		boss.lookRotationTransform = Part("Body", drone.transform, Vector3.zero);
+
+		BoxCollider hitBox = boss.lookRotationTransform.gameObject.AddComponent<BoxCollider>();
+		hitBox.size = new Vector3(1.5f, 2f, 1.5f);
+		hitBox.gameObject.layer = enemyLayer;
+		boss.healthScript = hitBox.gameObject.AddComponent<Enemy_Boss_FlyingBigBoss_Health>();
+		boss.healthScript.hitBox = hitBox;
+		boss.healthScript.maxHealth = 300;
+		boss.healthScript.room = room;
+		boss.healthScript.tauntController = boss.tauntController;
+
+		GameObject gun = Obj("BossGun", boss.lookRotationTransform, position + new Vector3(0.5f, 0f, 0.5f));
+		boss.weapon = gun.AddComponent<Enemy_Boss_FlyingBigBoss_Weapon>();
+		boss.weapon.fireRatePerMinute = 600;
+		boss.weapon.burstCount = 15;
+		boss.weapon.burstDelay = 1f;
+		boss.weapon.projectilePrefab = EnemyBulletPrefab();
+		boss.weapon.muzzle = Obj("Muzzle", gun.transform, gun.transform.position + Vector3.forward * 0.5f).transform;
+		boss.weapon.rotateMuzzleFlash = Obj("MuzzleFlashRotate", boss.weapon.muzzle).transform;
+		boss.weapon.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		boss.weapon.scaleMuzzleFlash = Obj("MuzzleFlashScale", boss.weapon.muzzle).transform;
+		boss.weapon.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		boss.weapon.fireAudio = Audio(gun, 0.1f);
+		boss.weapon.casingParticles = Particles("Casings", gun.transform);
+
+		//the boss on foot, left behind when he runs
+		GameObject runner = Obj("BigBossRunning", null, position);
+		CapsuleCollider body = runner.AddComponent<CapsuleCollider>();
+		body.center = Vector3.up;
+		body.height = 2f;
+		runner.AddComponent<Rigidbody>();
+		runner.AddComponent<NavMeshAgent>().speed = 5f;
+		Enemy_Boss_FlyingBigBoss_RunController run = runner.AddComponent<Enemy_Boss_FlyingBigBoss_RunController>();
+		run.target = Obj("RunTarget", null, runTarget).transform;
+		runner.SetActive(false);
+
+		//his arrival: the lift brings him up, his drone picks him up
+		Level_Factory_DefeatBossObjective objective = Objective<Level_Factory_DefeatBossObjective>("Defeat the boss", position, new Vector3(1f, 1f, 1f));
+		objective.bossController = boss;
+		objective.runController = run;
+		boss.healthScript.bossObjective = objective;
+		Level_Factory_BossArriveCutscene cutscene = Obj("BossArriveCutscene").AddComponent<Level_Factory_BossArriveCutscene>();
+		objective.arriveCutscene = cutscene;
+		cutscene.bossController = boss;
+		cutscene.mainCam = level.player.camera;
+		cutscene.mainCamListener = level.player.root.GetComponent<AudioListener>();
+		cutscene.cutsceneCamera = CutsceneCamera("BossArriveCamera", position + new Vector3(6f, 2f, -6f));
+		cutscene.cutsceneCamListener = cutscene.cutsceneCamera.GetComponent<AudioListener>();
+		GameObject lift = Obj("BossLift", null, position - new Vector3(0f, position.y, 4f));
+		cutscene.platformAnimator = Animation(lift, "liftUp", "liftDown");
+		cutscene.platformClip = lift.animation.GetClip("liftUp");
+		cutscene.movingPlatformController = lift.AddComponent<Level_Factory_MovingPlatform>();
+		cutscene.movingPlatformController.platformAnimators = new Animation[] { cutscene.platformAnimator };
+		cutscene.movingPlatformController.upClips = new AnimationClip[] { cutscene.platformClip };
+		cutscene.movingPlatformController.downClips = new AnimationClip[] { lift.animation.GetClip("liftDown") };
+		cutscene.cutsceneBossObject = Obj("CutsceneBigBoss", lift.transform, lift.transform.position);
+		cutscene.cutsceneBossObject.AddComponent<Rigidbody>().useGravity = false;
+		cutscene.bossMoveTarget = Obj("BossMoveTarget", null, position - new Vector3(0f, position.y, 0f)).transform;
+		cutscene.droneObject = Obj("CutsceneDrone", null, position);
+		cutscene.guiObject = Obj("CutsceneGUI", level.hud.manager.transform);
+		cutscene.skipFillImage = Image("SkipFill", level.hud.manager.transform);
+		cutscene.skipText = Text("SkipText", level.hud.manager.transform);
+		return objective;
+	}
 }

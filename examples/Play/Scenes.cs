@@ -107,7 +107,9 @@ public static partial class Scenes
 
 	public static GameObject Floor()
 	{
-		return Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(400f, 1f, 400f)).gameObject;
+		GameObject floor = Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(400f, 1f, 400f)).gameObject;
+		floor.layer = LayerMask.NameToLayer("Floor");
+		return floor;
 	}
 
 	public static SaveGame_Serializer Serializer()

@@ -134,7 +134,7 @@ namespace UnityEngine
                     CharacterController bcc = b as CharacterController;
                     if (bcc != null && !bcc.detectCollisions) continue;
                     if (!sweep.Intersects(boxes[j])) continue;
-                    bool touch = PhysicsShape.Overlap(shapes[i], shapes[j], 0f);
+                    bool touch = PhysicsShape.Overlap(shapes[i], shapes[j], -0.01f);   // Unity's default contact offset: resting on the ground is a contact
                     if (!touch && shift.sqrMagnitude > 0f)
                     {
                         float t; Vector3 n;
@@ -401,7 +401,8 @@ namespace UnityEngine
                     if (t2 < tmax) tmax = t2;
                     if (tmin > tmax) return false;
                 }
-                if (tmin <= 1e-5f || tmin > maxDistance) return false;   // from inside or on the surface: no hit
+                // from inside or on the surface: no hit; nor a ray that only ends on it (a controller's feet, which Unity keeps a skin above the ground)
+                if (tmin <= 1e-5f || tmin > maxDistance - 1e-4f) return false;
                 distance = tmin;
                 return true;
             }

@@ -36,4 +36,41 @@ public class BossTests : GameTest
 		Assert.False(turret.repairmen[0].gameObject.activeSelf || turret.repairmen[1].gameObject.activeSelf);
 		Assert.Empty(Engine.exceptions);
 	}
+
+	[Fact]
+	public void B2_FlyingBigBossFiresBurstsAroundThePlayerMovesBetweenClipsAndRunsAwayAtLowHealth()
+	{
+		LevelScene level = null;
+		Level_Factory_DefeatBossObjective objective = null;
+		Engine.LoadScene(() =>
+		{
+			Level_Objective[] objectives = new Level_Objective[2];
+			Level_Room room = Scenes.Room("BossRoom", new Vector3(0f, 1f, 4f), new Vector3(16f, 2f, 16f));
+			level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
+			objectives[0] = objective = Scenes.FlyingBigBoss(level, room, new Vector3(0f, 4f, 14f), new Vector3(0f, 0f, 24f));
+			objectives[1] = Scenes.ObjectiveTrigger("Follow him", new Vector3(0f, 1f, 60f), new Vector3(4f, 2f, 2f));
+		});
+		Enemy_Boss_FlyingBigBoss_Controller boss = objective.bossController;
+		Engine.Run(9f);	//his arrival cutscene
+		Assert.Equal(Level_Manager.GameState.Play, Level_Manager.Instance.gameState);
+		Assert.True(boss.healthBar.enabled && boss.healthScript.GetIsTargetable());
+		bool moved = false;
+		for(float t = 0f; t < 10f; t += Engine.frameTime)
+		{
+			Engine.Step();
+			moved |= boss.droneAnimator.IsPlaying("move0") && !boss.healthScript.GetIsTargetable();
+		}
+		Assert.True(moved);
+		Assert.InRange(level.player.health.CurHealth, 1, 95);
+
+		//shot down to his run-away health he lands and runs off; the objective is done
+		boss.healthScript.SetDamage(295, true);
+		Assert.True(objective.Complete && level.objectives[1].Active);
+		Assert.False(boss.droneAnimator.gameObject.activeSelf);
+		Engine.Run(3f);
+		Assert.True(objective.runController.Landed);
+		Engine.Run(4f);
+		Assert.False(objective.runController.gameObject.activeSelf);
+		Assert.Empty(Engine.exceptions);
+	}
 }
