@@ -276,4 +276,165 @@ public static partial class Scenes
 		cutscene.skipText = Text("SkipText", level.hud.manager.transform);
 		return objective;
 	}
+
+	// ---- B6 Granzilla (Skytek) ----
+
+	// An Animator whose states play these clips (the first is the default state's), each clip with its events: "state:clip event@time,...".
+	public static Animator StateAnimator(GameObject go, params string[] states)
+	{
+		Animator animator = go.AddComponent<Animator>();
+		AnimationClip[] clips = new AnimationClip[states.Length];
+		for(int i = 0; i < states.Length; i++)
+		{
+			string[] parts = states[i].Split(':');
+			clips[i] = Clip(parts[0], 1.5f);
+			for(int j = 1; j < parts.Length; j++)
+			{
+				string[] ev = parts[j].Split('@');
+				clips[i].AddEvent(new AnimationEvent { functionName = ev[0], time = float.Parse(ev[1], System.Globalization.CultureInfo.InvariantCulture) });
+			}
+		}
+		animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = clips };
+		return animator;
+	}
+
+	// A death ray: its beam (lightning), hit box and the death trigger along it.
+	public static Level_Skytek_DeathRay DeathRay(string name, Vector3 from, Vector3 to)
+	{
+		BoxCollider hitBox = Box(name, from, Vector3.one);
+		hitBox.gameObject.layer = enemyLayer;
+		Level_Skytek_DeathRay ray = hitBox.gameObject.AddComponent<Level_Skytek_DeathRay>();
+		ray.hitBox = hitBox;
+		GameObject bolt = Obj("Beam", hitBox.transform, from);
+		bolt.AddComponent<LineRenderer>().enabled = false;
+		ray.particles = bolt.AddComponent<FX_LightningBolt>();
+		ray.particelTarget = Obj("BeamTarget", hitBox.transform, to).transform;
+		BoxCollider beam = Box("BeamTrigger", (from + to) * 0.5f, new Vector3(0.6f, 0.6f, Vector3.Distance(from, to)), true, hitBox.transform);
+		beam.transform.rotation = Quaternion.LookRotation(to - from);
+		beam.gameObject.layer = 2;
+		ray.deathTrigger = beam.gameObject.AddComponent<Level_PlayerDeathTrigger>();
+		ray.deathTrigger.enabled = false;
+		ray.particleAudio = Audio(hitBox.gameObject);
+		ray.enabledClip = new AudioClip { name = "rayOn", length = 1f };
+		ray.explosionClip = new AudioClip { name = "rayBlast", length = 1f };
+		ray.laserExplosionParticles = new ParticleSystem[] { Particles("Blast", hitBox.transform) };
+		return ray;
+	}
+
+	// Granzilla at position with a body part a phase (0 stone throw on patrol, 1 jump while following, 2 laser from his guard
+	// post, 3 one-handed melee after he grabs his left arm back), his stone, ragdoll, HUD bar and end cutscene; returns the
+	// defeat objective (its intro, granzillaCutscene, is the level's). He faces along facing (the stand-in has no root motion to turn
+	// him far), with his patrol, stone piles, guard post and fallen arm laid out ahead of him.
+	public static Level_Skytek_DefeatGranzillaObjective Granzilla(LevelScene level, Level_Room room, Vector3 position, Vector3 facing)
+	{
+		GameObject go = Obj("Granzilla", null, position);
+		go.transform.rotation = Quaternion.LookRotation(facing);
+		go.layer = enemyLayer;
+		NavMeshAgent agent = go.AddComponent<NavMeshAgent>();
+		agent.speed = 3f;
+		agent.radius = 1f;
+		agent.stoppingDistance = 1f;
+		StateAnimator(go, "idle:PlayLeftFootParticles@0.4:PlayRightFootParticles@1.1", "pickUpStone:OnPickupComplete@1", "throwStone:OnThrowComplete@0.6",
+			"pickUpArm:OnArmPickup@1", "dead:EnableBossRagdoll@1:PlayEndCutscene@1.2", "laser", "jump", "meleeTwoHand", "meleeOneHand", "meleeKick", "cheer");
+		Enemy_Boss_Granzilla_Animator animator = go.AddComponent<Enemy_Boss_Granzilla_Animator>();
+		animator.footSource = Audio(Obj("Feet", go.transform));
+		animator.walkClips = Clips("stomp");
+		animator.leftFootParticles = Particles("LeftFoot", go.transform);
+		animator.rightFootParticles = Particles("RightFoot", go.transform);
+
+		Enemy_Boss_Granzilla_Controller boss = go.AddComponent<Enemy_Boss_Granzilla_Controller>();
+		boss.animationScript = animator;
+		boss.room = room;
+		boss.bossObject = Obj("GranzillaModel", go.transform, position);
+		boss.bossRagdoll = Obj("GranzillaRagdoll", null, position);
+		Obj("RagdollBody", boss.bossRagdoll.transform, position).AddComponent<Rigidbody>();
+		boss.bossRagdollPoition = go.transform;
+		boss.healthBar = Image("GranzillaHealth", level.hud.manager.transform);
+		boss.healthFrame = Image("GranzillaHealthFrame", level.hud.manager.transform);
+		boss.handExplosionParticles = new ParticleSystem[] { Particles("HandBlast", go.transform) };
+		boss.cheerAudio = Audio(go, 2.5f);
+		boss.guardPosition = Obj("GuardPosition", null, position + facing.normalized * 8f).transform;
+		boss.waypoints = new Enemy_Boss_Granzilla_Controller.PatrolPoint[2];
+		for(int i = 0; i < 2; i++)
+		{
+			boss.waypoints[i] = new Enemy_Boss_Granzilla_Controller.PatrolPoint();
+			boss.waypoints[i].waypoint = Obj("Waypoint" + i, null, position + facing.normalized * (4f + 4f * i)).transform;
+			boss.waypoints[i].rangedAttack = true;
+			boss.waypoints[i].stonePickupPos = Obj("StonePile", boss.waypoints[i].waypoint, boss.waypoints[i].waypoint.position + facing.normalized * 2f).transform;
+		}
+		Transform leftShoulder = Part("LeftShoulder", boss.bossObject.transform, new Vector3(-1.5f, 4f, 0f));
+		boss.leftArmHolder = Part("LeftArmHolder", leftShoulder, Vector3.zero);
+		boss.leftArm = Obj("LeftArm", null, position + facing.normalized * 10f + new Vector3(0f, 0.5f, 0f)).transform;
+		boss.leftArm.gameObject.AddComponent<Rigidbody>().useGravity = false;
+		boss.grabHandCollisionLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << 2);
+
+		//the stone he throws, and the pieces it breaks into
+		GameObject stoneObject = Obj("Stone", null, position);
+		stoneObject.AddComponent<SphereCollider>().radius = 0.5f;
+		stoneObject.AddComponent<Rigidbody>();
+		stoneObject.AddComponent<MeshRenderer>();
+		boss.stonePickup = stoneObject.AddComponent<Enemy_Boss_Granzilla_Stone>();
+		boss.stonePickup.explosionRadius = 4f;
+		boss.stonePickup.explosionParticles = new ParticleSystem[] { Particles("StoneBurst", stoneObject.transform) };
+		boss.stonePickup.stoneRagdollParent = Obj("StonePieces", stoneObject.transform, position).transform;
+		Obj("Piece", boss.stonePickup.stoneRagdollParent, position).AddComponent<Rigidbody>();
+		boss.stonePickup.rockBreakAudio = Audio(stoneObject);
+
+		Enemy_Boss_Granzilla_RangedThrow stoneThrow = go.AddComponent<Enemy_Boss_Granzilla_RangedThrow>();
+		stoneThrow.animationScript = animator;
+		stoneThrow.stone = boss.stonePickup;
+		stoneThrow.stoneHolder = Part("RightHand", boss.bossObject.transform, new Vector3(1.5f, 4f, 0.5f));
+		Enemy_Boss_Granzilla_RangedJump jump = go.AddComponent<Enemy_Boss_Granzilla_RangedJump>();
+		jump.animationScript = animator;
+		jump.landParticles = new ParticleSystem[] { Particles("Landing", go.transform) };
+		Enemy_Boss_Granzilla_RangedLaser laser = go.AddComponent<Enemy_Boss_Granzilla_RangedLaser>();
+		laser.laser = DeathRay("GranzillaEyeLaser", position + new Vector3(0f, 5f, 1f), position + new Vector3(0f, 0f, 15f));
+		laser.laser.transform.parent = boss.bossObject.transform;
+
+		//a body part a phase
+		string[] partNames = { "RightArm", "Head", "Chest", "Belly" };
+		Enemy_Boss_Granzilla_Animator.RangedAnimationType[] ranged = { Enemy_Boss_Granzilla_Animator.RangedAnimationType.Throw,
+			Enemy_Boss_Granzilla_Animator.RangedAnimationType.Jump, Enemy_Boss_Granzilla_Animator.RangedAnimationType.Laser, Enemy_Boss_Granzilla_Animator.RangedAnimationType.Jump };
+		Enemy_Boss_Granzilla_RangedBase[] rangedAttacks = { stoneThrow, jump, laser, jump };
+		Enemy_Boss_Granzilla_Animator.MeleeAnimationType[] melee = { Enemy_Boss_Granzilla_Animator.MeleeAnimationType.TwoHand,
+			Enemy_Boss_Granzilla_Animator.MeleeAnimationType.Kick, Enemy_Boss_Granzilla_Animator.MeleeAnimationType.Kick, Enemy_Boss_Granzilla_Animator.MeleeAnimationType.OneHand };
+		Enemy_Boss_Granzilla_Controller.MovementType[] moves = { Enemy_Boss_Granzilla_Controller.MovementType.Patrol,
+			Enemy_Boss_Granzilla_Controller.MovementType.Follow, Enemy_Boss_Granzilla_Controller.MovementType.Guard, Enemy_Boss_Granzilla_Controller.MovementType.Follow };
+		boss.attackStates = new Enemy_Boss_Granzilla_Controller.AttackState[4];
+		for(int i = 0; i < 4; i++)
+		{
+			Enemy_Boss_Granzilla_Controller.AttackState state = new Enemy_Boss_Granzilla_Controller.AttackState();
+			BoxCollider hitBox = Box(partNames[i], position + new Vector3(0f, 1.5f + i, 0f), new Vector3(1.5f, 1f, 1.5f), false, boss.bossObject.transform);
+			hitBox.gameObject.layer = enemyLayer;
+			state.targetable = hitBox.gameObject.AddComponent<Enemy_Boss_Granzilla_Health>();
+			state.targetable.hitBox = hitBox;
+			state.targetable.maxHealth = 200;
+			state.rangedType = ranged[i];
+			state.rangedAttack = rangedAttacks[i];
+			state.meleeType = melee[i];
+			state.meleeAttack = go.AddComponent<Enemy_Boss_Granzilla_MeleeBase>();
+			state.meleeAnimLength = 1.5f;
+			state.moveType = moves[i];
+			boss.attackStates[i] = state;
+		}
+		boss.attackStates[0].handBone = stoneThrow.stoneHolder;
+		boss.attackStates[0].hand = Obj("RightArmFalling", null, stoneThrow.stoneHolder.position);
+		boss.attackStates[0].hand.AddComponent<Rigidbody>();
+
+		//his defeat and the end cutscene it plays
+		Level_Skytek_DefeatGranzillaObjective objective = Objective<Level_Skytek_DefeatGranzillaObjective>("Defeat Granzilla", position, Vector3.one);
+		objective.granzillaTransform = go.transform;
+		boss.granzillaObjective = objective;
+		Level_Skytek_EndCutscene end = Obj("GranzillaEndCutscene").AddComponent<Level_Skytek_EndCutscene>();
+		objective.endCutscene = end;
+		end.mainCam = level.player.camera;
+		end.playerListener = level.player.root.GetComponent<AudioListener>();
+		end.cutsceneCamera = CutsceneCamera("EndCutsceneCamera", position + new Vector3(10f, 3f, 10f));
+		end.cutsceneCameraListener = end.cutsceneCamera.GetComponent<AudioListener>();
+		end.cutsceneGranzillaObject = Obj("CutsceneGranzilla", null, position);
+		end.cutsceneAnimator = Animation(end.cutsceneGranzillaObject, "granzillaFalls");
+		end.cutsceneAnimator.clip = end.cutsceneAnimator.GetClip("granzillaFalls");
+		end.granzillaObject = go;
+		return objective;
+	}
 }

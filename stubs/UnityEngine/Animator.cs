@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's Animator (Mecanim): a plain headless engine; parameters, clocks and a plain state machine:
-// a bool/trigger set (or an int changed) leads into the state of that parameter's name, the bool going false leads back to the default state.
+// a bool/trigger set (or an int changed) leads into the state of that parameter's name, the bool going false leads back to the
+// default state once that state's clip has played through (exit time).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -56,6 +57,8 @@ namespace UnityEngine
         int m_nextHash;
         int m_pendingHash;
         bool m_fresh = true;
+        int m_exitHash;
+        bool m_exitPending;
 
         public static int StringToHash(string name)
         {
@@ -110,7 +113,10 @@ namespace UnityEngine
         void Changed(int id, bool on)
         {
             if (!on && Target != id) return;
-            int target = on ? id : 0;
+            m_exitPending = !on;
+            m_exitHash = id;
+            if (!on) return;
+            int target = id;
             if (m_inTransition) { m_pending = true; m_pendingHash = target; return; }
             StartTransition(target);
         }
@@ -127,7 +133,7 @@ namespace UnityEngine
 
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
-            m_inTransition = m_pending = false;
+            m_inTransition = m_pending = m_exitPending = false;
             m_stateHash = stateNameHash;
             m_stateTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
             m_fresh = true;
@@ -234,6 +240,11 @@ namespace UnityEngine
                 else Advance(d);
             }
             else Advance(d);
+            if (m_exitPending && !m_inTransition && !m_pending && m_stateHash == m_exitHash && m_stateTime >= 1f)
+            {
+                m_exitPending = false;
+                StartTransition(0);
+            }
 
             Engine.Send(gameObject, "OnAnimatorMove", null);
             Engine.Send(gameObject, "OnAnimatorIK", 0);

@@ -73,4 +73,50 @@ public class BossTests : GameTest
 		Assert.False(objective.runController.gameObject.activeSelf);
 		Assert.Empty(Engine.exceptions);
 	}
+
+	[Fact]
+	public void B6_GranzillaThrowsStonesAPhaseABodyPartGrabsHisArmAndHisDeathCompletesTheObjective()
+	{
+		LevelScene level = null;
+		Level_Skytek_DefeatGranzillaObjective objective = null;
+		Engine.LoadScene(() =>
+		{
+			Level_Objective[] objectives = new Level_Objective[2];
+			Level_Room room = Scenes.Room("BossRoom", new Vector3(0f, 1f, 40f), new Vector3(16f, 2f, 4f));
+			level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
+			objectives[0] = Scenes.ObjectiveTrigger("Wait", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
+			objectives[1] = objective = Scenes.Granzilla(level, room, new Vector3(0f, 0f, 16f), Vector3.back);
+		});
+		Enemy_Boss_Granzilla_Controller boss = objective.granzillaTransform.GetComponent<Enemy_Boss_Granzilla_Controller>();
+		Enemy_Boss_Granzilla_Controller.AttackState[] parts = boss.attackStates;
+
+		//phase 0: he patrols to the stone pile, picks a stone up and throws it at the player (clip events)
+		bool held = false;
+		for(float t = 0f; t < 5.5f; t += Engine.frameTime)
+		{
+			Engine.Step();
+			held |= boss.animationScript.HasStone;
+		}
+		Assert.True(held);
+		Assert.InRange(level.player.health.CurHealth, 1, 95);
+		Assert.True(parts[0].targetable.GetIsTargetable() && !parts[1].targetable.GetIsTargetable());
+
+		//each part shot down moves him to the next
+		for(int i = 0; i < 3; i++)
+		{
+			parts[i].targetable.SetDamage(500, true);
+			Assert.True(parts[i + 1].targetable.GetIsTargetable() && !parts[i].targetable.GetIsTargetable());
+			Engine.Run(1f);
+		}
+		Assert.True(parts[0].hand.activeSelf);	//the first part's arm blown off
+		Engine.Run(4.5f);
+		Assert.Same(boss.leftArmHolder.parent, boss.leftArm.parent);	//the one-handed phase: he picked his left arm back up
+
+		//the last part: he falls (ragdoll), and his end cutscene completes the objective
+		parts[3].targetable.SetDamage(500, true);
+		Engine.Run(4f);
+		Assert.True(boss.bossRagdoll.activeSelf && !boss.bossObject.activeSelf);
+		Assert.True(objective.Complete);
+		Assert.Empty(Engine.exceptions);
+	}
 }

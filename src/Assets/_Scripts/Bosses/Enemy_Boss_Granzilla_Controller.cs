@@ -818,6 +818,8 @@ public class Enemy_Boss_Granzilla_Controller: MonoBehaviour
 				attackStates[m_curAttackStateID].targetable.onHitByPlayer += HandleHitByPlayer;
 				m_curMeleeType = attackStates[m_curAttackStateID].meleeType;
 			}
+			else
+				m_handleState = EnterState_Killed;
 		}
 	}
 
