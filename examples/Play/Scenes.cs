@@ -263,6 +263,7 @@ public static partial class Scenes
 		taunts.enemyKilledClips = new AudioClip[] { new AudioClip { name = "enemyKilled" } };
 		taunts.respawnClips = new AudioClip[] { new AudioClip { name = "respawn" } };
 		taunts.healthPickupClips = new AudioClip[] { new AudioClip { name = "healthPickup" } };
+		Melee(rig);
 		return rig;
 	}
 

@@ -125,7 +125,7 @@ public class Player_Targeting : MonoBehaviour
 
 		if(m_targetTransform != null && Level_Manager.Instance.CurrentRoom != null)
 		{
-			m_muzzle.LookAt(m_targetTransform);
+			m_muzzle.LookAt(m_targetTransform.collider.bounds.center);
 			cameraScript.hasAutoAimTarget = true;
 			cameraScript.autoAimTargetPos = m_targetTransform.position;
 			

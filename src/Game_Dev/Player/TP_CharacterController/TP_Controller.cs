@@ -13,6 +13,8 @@ public class TP_Controller : MonoBehaviour
 
 	//MEMBER FIELDS -----------------------
 	private TP_Animator m_animator;
+	private Player_Targeting m_targeting;
+	private Player_Weapon_Melee m_melee;
 	private int m_moveFingerId = -1;
 	private Vector2 m_moveStartPos;
 	private bool m_inControl;
@@ -33,6 +35,8 @@ public class TP_Controller : MonoBehaviour
 			weaponController = GetComponent<Player_WeaponController>();
 		}
 		m_animator = GetComponent<TP_Animator>();
+		m_targeting = GetComponent<Player_Targeting>();
+		m_melee = GetComponentInChildren<Player_Weapon_Melee>();
 	}
 
 	void Update()
@@ -52,9 +56,22 @@ public class TP_Controller : MonoBehaviour
 		m_animator.DetermineMoveDirection();
 		motorScript.UpdateMotor();
 
-		if(GUI_Ingame_FireButton.Instance.ButtonDown && !weaponController.InSwitch)
+		//a swing lasts its melee clip; an enemy locked within the melee weapon's reach is struck rather than shot
+		if(m_animator.InMelee)
 		{
-			weaponController.currentWeapon.FireWeapon();
+			m_melee.attackTime = m_animator.MeleeAnimTime;
+		}
+		else if(GUI_Ingame_FireButton.Instance.ButtonDown && !weaponController.InSwitch)
+		{
+			if(m_melee != null && m_targeting.TargetTransform != null && m_targeting.TargetDistance <= m_melee.attackDistance)
+			{
+				weaponController.currentWeapon.StopFire();
+				m_animator.SetMeleeAnimation(true);
+			}
+			else
+			{
+				weaponController.currentWeapon.FireWeapon();
+			}
 		}
 		else
 		{

@@ -1,0 +1,230 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class WeaponTests : GameTest
+{
+	Level_Room room;
+
+	// A level whose player carries the given weapons (the first one drawn), in a room with a guard standing at each
+	// position; run until the guards are out and the level's explosions are live.
+	LevelScene Arm(GameObject[] weapons, float wait, params Vector3[] guards)
+	{
+		return Arm(weapons, wait, Scenes.GuardPrefab, guards);
+	}
+
+	LevelScene Arm(GameObject[] weapons, float wait, System.Func<GameObject> guard, params Vector3[] guards)
+	{
+		LevelScene level = null;
+		Engine.LoadScene(() =>
+		{
+			Enemy_Spawner[] spawners = guards.Select(g => Scenes.EnemySpawner(g, g, guard())).ToArray();
+			room = Scenes.Room("Room", new Vector3(0f, 1f, 10f), new Vector3(40f, 2f, 40f), spawners);
+			level = Scenes.Level(new Level_Objective[] { Scenes.ObjectiveTrigger("Exit", new Vector3(0f, 1f, 90f), Vector3.one) },
+				new[] { room }, Vector3.zero);
+			level.player.weapons.weaponPrefabs = weapons;
+		});
+		Engine.Run(wait);
+		return level;
+	}
+
+	LevelScene Arm(GameObject weapon, params Vector3[] guards)
+	{
+		return Arm(new[] { weapon }, 3.5f, guards);
+	}
+
+	Enemy_Health_Base Guard(int i)
+	{
+		return room.EnemyList[i].healthScript;
+	}
+
+	void Fire(LevelScene level, float seconds)
+	{
+		level.hud.fireButton.OnPointerDown();
+		Engine.Run(seconds);
+		level.hud.fireButton.OnPointerUp();
+	}
+
+	[Fact]
+	public void W1_PistolShotsHitAGuardLockedFarAway()
+	{
+		LevelScene level = Arm(Scenes.PistolPrefab(), new Vector3(-3f, 0f, 18f));
+		Player_Weapon_Base pistol = level.player.weapons.currentWeapon;
+		Assert.Same(room.EnemyList[0].transform, level.player.targeting.TargetTransform);
+
+		Fire(level, 1.5f);
+		Engine.Run(0.5f);
+		int shots = pistol.startAmmo - pistol.CurAmmo;
+		Assert.True(shots >= 7);
+		//every shot aimed at the locked guard's hit box strikes it, none lands on the floor before him
+		Assert.Equal(Guard(0).maxHealth - 10 * shots, Guard(0).CurHealth);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void W2_SMGSpreadGrowsWhileFiringAndSettlesAfter()
+	{
+		LevelScene level = Arm(Scenes.SMGPrefab(), new Vector3(0f, 0f, 10f));
+		Transform muzzle = level.player.weapons.currentWeapon.muzzle;
+		//the largest angle between the muzzle and the aim at the guard, over a stretch of firing
+		System.Func<float, float> spread = seconds =>
+		{
+			float max = 0f;
+			for(float t = 0f; t < seconds; t += Engine.frameTime)
+			{
+				Engine.Step();
+				max = Mathf.Max(max, Vector3.Angle(muzzle.forward, Guard(0).hitBox.bounds.center - muzzle.position));
+			}
+			return max;
+		};
+
+		level.hud.fireButton.OnPointerDown();
+		float first = spread(0.3f);
+		spread(0.9f);
+		float later = spread(0.6f);
+		level.hud.fireButton.OnPointerUp();
+		Engine.Run(2f);
+		level.hud.fireButton.OnPointerDown();
+		float again = spread(0.3f);
+
+		Assert.True(later > 2f * first && again < later / 2f);
+		Assert.True(Guard(0).CurHealth < Guard(0).maxHealth);
+	}
+
+	[Fact]
+	public void W3_ExplosiveShotgunFiresEightPelletsThatExplode()
+	{
+		LevelScene level = Arm(Scenes.ExplosiveShotgunPrefab(), new Vector3(0f, 0f, 8f));
+		Scenes.Box("Wall", new Vector3(0f, 1f, 11f), new Vector3(20f, 4f, 1f));
+		Player_Weapon_Base shotgun = level.player.weapons.currentWeapon;
+
+		Fire(level, 0.1f);
+		Engine.Run(0.8f);
+		Assert.Equal(shotgun.startAmmo - 1, shotgun.CurAmmo);
+		//each pellet took an explosion from the level's pool where it struck the guard or the wall behind him
+		Level_Explosion[] exploded = Level_Manager.explosions.Where(e => e.gameObject.activeSelf).ToArray();
+		Assert.Equal(8, exploded.Length);
+		Assert.All(exploded, e => Assert.InRange(e.transform.position.z, 7f, 10.6f));
+		Assert.True(Guard(0).CurHealth < Guard(0).maxHealth);
+	}
+
+	[Fact]
+	public void W4_MinigunHitsThenOverheatsAndStaysLockedUntilItCools()
+	{
+		LevelScene level = Arm(Scenes.MinigunPrefab(), new Vector3(0f, 0f, 8f));
+		Player_Weapon_Minigun minigun = (Player_Weapon_Minigun)level.player.weapons.currentWeapon;
+		level.hud.fireButton.OnPointerDown();
+		Engine.Run(0.5f);
+		Assert.True(Guard(0).CurHealth < Guard(0).maxHealth);
+
+		//overheatDelay then overheatTime of firing: red barrel, no more shots while held
+		Engine.Run(4.7f);
+		Assert.Equal(Color.red, minigun.barrelRenderer.material.GetColor("_Color"));
+		int ammo = minigun.CurAmmo;
+		Engine.Run(2f);
+		Assert.Equal(ammo, minigun.CurAmmo);
+		//cooled down, it fires again
+		Engine.Run(1.5f);
+		Assert.True(minigun.CurAmmo < ammo);
+	}
+
+	[Fact]
+	public void W8_MeleeHitsTheGuardInReachAndInFrontOnceASwing()
+	{
+		//guards that hold their ground when the player comes close
+		System.Func<GameObject> guard = () =>
+		{
+			GameObject prefab = Scenes.GuardPrefab();
+			prefab.GetComponent<Enemy_Controller_Guard>().minAttackDistance = 0f;
+			return prefab;
+		};
+		LevelScene level = Arm(new[] { Scenes.PistolPrefab() }, 1f, guard, new Vector3(0f, 0f, 1.5f), new Vector3(0f, 0f, -1.5f));
+		Player_Weapon_Base pistol = level.player.weapons.currentWeapon;
+		level.hud.fireButton.OnPointerDown();
+		Engine.Run(0.9f);
+
+		Assert.True(level.player.animator.InMelee);
+		Assert.Equal(Guard(0).maxHealth - 50, Guard(0).CurHealth);
+		Assert.Equal(Guard(1).maxHealth, Guard(1).CurHealth);
+		Assert.Equal(pistol.startAmmo, pistol.CurAmmo);
+		//the next swing finishes him
+		Engine.Run(1.2f);
+		Assert.Equal(1, room.enemiesKilled);
+	}
+
+	[Fact]
+	public void W9_AnEmptyWeaponSwitchesToOneWithAmmoAndRespawnRefills()
+	{
+		//level select's way to all the weapons: Test_AddAllWeapons on the save object across the level load
+		LevelScene level = null;
+		Engine.LoadScene(() => Scenes.Serializer().gameObject.AddComponent<Test_AddAllWeapons>());
+		Engine.RegisterLevel(1, () =>
+		{
+			level = Scenes.Level(new Level_Objective[] { Scenes.ObjectiveTrigger("Exit", new Vector3(0f, 1f, 90f), Vector3.one) },
+				new Level_Room[0], Vector3.zero);
+			level.player.weapons.weaponPrefabs = Scenes.WeaponPrefabs();
+		});
+		Application.LoadLevel(1);
+		Engine.Run(1.5f);
+		Player_WeaponController weapons = level.player.weapons;
+		Assert.Equal(new[] { typeof(Player_Weapon_Pistol), typeof(Player_Weapon_SMG), typeof(Player_Weapon_ExplosiveShotgun),
+			typeof(Player_Weapon_Minigun), typeof(Player_Weapon_Acidgun), typeof(Player_Weapon_Icegun), typeof(Player_Weapon_Electrogun) },
+			weapons.weapons.Select(w => w.GetType()));
+		Assert.Same(weapons.weapons[6], weapons.currentWeapon);
+
+		//the weapons menu's switch: the model swaps halfway through the switch clip
+		weapons.SwitchWeapon(0);
+		Engine.Run(0.4f);
+		Assert.Same(weapons.weapons[6], weapons.currentWeapon);
+		Engine.Run(0.2f);
+		Assert.Same(weapons.weapons[0], weapons.currentWeapon);
+		Assert.True(weapons.weapons[0].gameObject.activeSelf && !weapons.weapons[6].gameObject.activeSelf);
+		Engine.Run(0.5f);
+
+		//each shot uses a round; the empty pistol gives way to the SMG
+		Fire(level, 12.5f);
+		Assert.Equal(0, weapons.weapons[0].CurAmmo);
+		Assert.Equal(Level_Manager.GameState.SwitchWeapon, level.manager.gameState);
+		Assert.Same(weapons.weapons[1], weapons.currentWeapon);
+
+		//a pickup adds up to maxAmmo; a respawn gives back startAmmo
+		weapons.weapons[0].OnAmmoPickup(500);
+		Assert.Equal(weapons.weapons[0].maxAmmo, weapons.weapons[0].CurAmmo);
+		level.player.health.SetDamage(level.player.health.maxHealth);
+		Engine.Run(8f);
+		Assert.Equal(Level_Manager.GameState.Play, level.manager.gameState);
+		Assert.Equal(weapons.weapons[0].startAmmo, weapons.weapons[0].CurAmmo);
+	}
+
+	[Fact]
+	public void W10_PracticeTargetsRiseFallWhenHitAndRiseAgain()
+	{
+		LevelScene level = null;
+		Level_PracticeTargetTrigger trigger = null;
+		Level_Arena_PracticeTarget arena = null;
+		Engine.LoadScene(() =>
+		{
+			level = Scenes.Level(new Level_Objective[] { Scenes.ObjectiveTrigger("Exit", new Vector3(0f, 1f, 90f), Vector3.one) },
+				new Level_Room[0], Vector3.zero);
+			trigger = Scenes.PracticeTargetTrigger(new Vector3(0f, 1.8f, 12f), new Vector3(0f, 1f, 0f), new Vector3(4f, 2f, 4f));
+			arena = Scenes.ArenaPracticeTarget(new Vector3(10f, 1.8f, 12f));
+		});
+		Engine.Run(1.5f);
+		Assert.Equal(1, trigger.GetCurHealth());
+
+		Fire(level, 0.1f);
+		Engine.Run(0.5f);
+		Assert.Equal(0, trigger.GetCurHealth());
+		Engine.Run(6f);
+		Assert.Equal(1, trigger.GetCurHealth());
+
+		level.player.controller.controller.Move(new Vector3(10f, 0f, 0f));
+		Engine.Run(0.5f);
+		Assert.Equal(1, arena.GetCurHealth());
+		Fire(level, 0.1f);
+		Engine.Run(0.5f);
+		Assert.Equal(0, arena.GetCurHealth());
+		Engine.Run(6f);
+		Assert.Equal(1, arena.GetCurHealth());
+	}
+}
