@@ -134,7 +134,7 @@ namespace UnityEngine
                     CharacterController bcc = b as CharacterController;
                     if (bcc != null && !bcc.detectCollisions) continue;
                     if (!sweep.Intersects(boxes[j])) continue;
-                    bool touch = PhysicsShape.Overlap(shapes[i], shapes[j], 0f);
+                    bool touch = PhysicsShape.Overlap(shapes[i], shapes[j], -1e-3f); // resting on it counts as touching
                     if (!touch && shift.sqrMagnitude > 0f)
                     {
                         float t; Vector3 n;

@@ -67,7 +67,7 @@ public class Enemy_StatusEffect_Corroded : Enemy_StatusEffect_Base
 
 		meshRenderer.material.SetFloat ("_Alpha", Mathf.Lerp (1, minCutout, (float) m_curEffectAmount / (float) maxEffectAmount));
 
-		if (healthScript.CurHealth <= 0)
+		if (healthScript.CurHealth <= 0 && healthScript.GetIsTargetable ())
 		{
 			healthScript.Kill (false);
 		}

@@ -48,7 +48,7 @@ public class Enemy_Projectile_RPG : Enemy_Projectile_Base
 		{
 			base.Update();
 			
-			if (Vector3.Distance(m_firedFromPosition, m_targetPos) > distance)
+			if (Vector3.Distance(m_firedFromPosition, m_transform.position) > distance)
 			{
 				DestroyProjectile();
 			}
