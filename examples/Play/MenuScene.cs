@@ -25,6 +25,12 @@ public static partial class Scenes
 		return go.AddComponent<Button>();
 	}
 
+	static void Swap(Button a, Button b)
+	{
+		a.onClick.AddListener(() => { a.gameObject.SetActive(false); b.gameObject.SetActive(true); });
+		b.onClick.AddListener(() => { b.gameObject.SetActive(false); a.gameObject.SetActive(true); });
+	}
+
 	public static Button ChangeStateButton(string name, Transform parent, MainMenu_Controller controller, MainMenu_Controller.State state)
 	{
 		Button button = MenuButton(name, parent);
@@ -121,6 +127,9 @@ public static partial class Scenes
 		menu.options.musicOffButton = menu.musicOffButton.gameObject;
 		menu.options.soundOnButton = menu.soundOnButton.gameObject;
 		menu.options.soundOffButton = menu.soundOffButton.gameObject;
+		//each toggle's button gives way to the other one, as the scene's OnClick lists do
+		Swap(menu.musicOnButton, menu.musicOffButton);
+		Swap(menu.soundOnButton, menu.soundOffButton);
 		menu.deleteSavesButton = MenuButton("DeleteSaves", menu.optionsPanel.transform);
 		MainMenu_DeleteSaves deleteSaves = menu.deleteSavesButton.gameObject.AddComponent<MainMenu_DeleteSaves>();
 		menu.deleteSavesButton.onClick.AddListener(deleteSaves.OnClick);

@@ -28,6 +28,7 @@ public class Hud
 	public GUI_Ingame_HitIndicator hitIndicator;
 	public Image healthBar, damageBar, lowHealth, crosshair, enemyHealthBar, fadePlane;
 	public Text healthText, wastedText;
+	public HudMenus menus;
 }
 
 public class LevelScene
@@ -263,6 +264,9 @@ public static partial class Scenes
 		taunts.enemyKilledClips = new AudioClip[] { new AudioClip { name = "enemyKilled" } };
 		taunts.respawnClips = new AudioClip[] { new AudioClip { name = "respawn" } };
 		taunts.healthPickupClips = new AudioClip[] { new AudioClip { name = "healthPickup" } };
+		Audio_FootstepPlayer footsteps = rig.root.AddComponent<Audio_FootstepPlayer>();
+		footsteps.footstepAudio = Audio(Obj("Footsteps", rig.root.transform), 0.2f);
+		footsteps.footstepClips = new AudioClip[] { new AudioClip { name = "step1", length = 0.2f }, new AudioClip { name = "step2", length = 0.2f } };
 		return rig;
 	}
 
@@ -302,6 +306,7 @@ public static partial class Scenes
 		level.serializer = SaveGame_Serializer.Instance != null ? SaveGame_Serializer.Instance : Serializer();
 		level.hud = Hud();
 		level.player = Player(level.hud, new GameObject[] { PistolPrefab() });
+		level.hud.menus = HudMenus(level.hud, level.player);
 		level.spawners = new Player_Spawner[spawnPoints.Length];
 		for(int i = 0; i < spawnPoints.Length; i++)
 		{
