@@ -10,7 +10,7 @@ public class WeaponTests : GameTest
 	// position; run until the guards are out and the level's explosions are live.
 	LevelScene Arm(GameObject[] weapons, float wait, params Vector3[] guards)
 	{
-		return Arm(weapons, wait, Scenes.GuardPrefab, guards);
+		return Arm(weapons, wait, () => Scenes.GuardPrefab(), guards);
 	}
 
 	LevelScene Arm(GameObject[] weapons, float wait, System.Func<GameObject> guard, params Vector3[] guards)
