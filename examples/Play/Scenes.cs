@@ -28,6 +28,7 @@ public class Hud
 	public GUI_Ingame_HitIndicator hitIndicator;
 	public Image healthBar, damageBar, lowHealth, crosshair, enemyHealthBar, fadePlane;
 	public Text healthText, wastedText;
+	public HudMenus menus;
 }
 
 public class LevelScene
@@ -127,6 +128,7 @@ public static partial class Scenes
 		hud.fireButton = Obj("FireButton", canvas).AddComponent<GUI_Ingame_FireButton>();
 		hud.actionButton = Obj("ActionButton", canvas).AddComponent<GUI_Ingame_ActionButton>();
 		hud.actionButton.button = Obj("Button", hud.actionButton.transform).AddComponent<Button>();
+		hud.actionButton.button.onClick.AddListener(hud.actionButton.OnClick);
 		hud.objectiveText = Obj("ObjectiveText", ingame.transform).AddComponent<GUI_Ingame_ObjectiveText>();
 		hud.objectiveText.objectiveText = Text("Text", hud.objectiveText.transform);
 		hud.objectiveIcon = Obj("ObjectiveIcon", canvas).AddComponent<GUI_Ingame_ObjectiveIcon>();
@@ -265,6 +267,10 @@ public static partial class Scenes
 		taunts.enemyKilledClips = new AudioClip[] { new AudioClip { name = "enemyKilled" } };
 		taunts.respawnClips = new AudioClip[] { new AudioClip { name = "respawn" } };
 		taunts.healthPickupClips = new AudioClip[] { new AudioClip { name = "healthPickup" } };
+		Melee(rig);
+		Audio_FootstepPlayer footsteps = rig.root.AddComponent<Audio_FootstepPlayer>();
+		footsteps.footstepAudio = Audio(Obj("Footsteps", rig.root.transform), 0.2f);
+		footsteps.footstepClips = new AudioClip[] { new AudioClip { name = "step1", length = 0.2f }, new AudioClip { name = "step2", length = 0.2f } };
 		return rig;
 	}
 
@@ -291,7 +297,7 @@ public static partial class Scenes
 	public static GameObject ExplosionPrefab()
 	{
 		GameObject explosion = Engine.CreatePrefab("Explosion");
-		explosion.AddComponent<Level_Explosion>().explosionAudio = Audio(explosion);
+		Explosion(explosion);
 		return explosion;
 	}
 
@@ -304,6 +310,7 @@ public static partial class Scenes
 		level.serializer = SaveGame_Serializer.Instance != null ? SaveGame_Serializer.Instance : Serializer();
 		level.hud = Hud();
 		level.player = Player(level.hud, new GameObject[] { PistolPrefab() });
+		level.hud.menus = HudMenus(level.hud, level.player);
 		level.spawners = new Player_Spawner[spawnPoints.Length];
 		for(int i = 0; i < spawnPoints.Length; i++)
 		{
