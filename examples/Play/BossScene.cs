@@ -25,73 +25,6 @@ public static partial class Scenes
 		return clips;
 	}
 
-	// A human enemy of controller C and health H (hit box, agent, legacy animations, voice and ragdoll), as a prefab or in the scene.
-	public static C HumanEnemy<C, H>(string name, bool prefab, Vector3 position = default(Vector3)) where C : Enemy_Controller_Base where H : Enemy_Health_Base
-	{
-		GameObject enemy = prefab ? Engine.CreatePrefab(name) : Obj(name, null, position);
-		enemy.tag = "Enemy";
-		enemy.layer = enemyLayer;
-		CapsuleCollider hitBox = enemy.AddComponent<CapsuleCollider>();
-		hitBox.center = new Vector3(0f, 1f, 0f);
-		hitBox.radius = 0.4f;
-		hitBox.height = 2f;
-		Rigidbody body = enemy.AddComponent<Rigidbody>();
-		body.isKinematic = true;
-		body.useGravity = false;
-		NavMeshAgent agent = enemy.AddComponent<NavMeshAgent>();
-		agent.speed = 3.5f;
-		agent.stoppingDistance = 1f;
-
-		GameObject mesh = Obj(name + "Mesh", enemy.transform);
-		//in the order of Enemy_Animator_Human.AnimationState
-		string[] clips = { "idle", "walkForward", "runForward", "walkBackward", "runBackward", "strafeLeft", "strafeRight",
-			"strafeLeftForward", "strafeRightForward" };
-		Animation animation = Animation(mesh, clips);
-		foreach(string clip in new[] { "fireOneHand", "aimOneHand", "melee1", "hit1", "cheer1" })
-		{
-			animation.AddClip(Clip(clip), clip);
-		}
-		Enemy_Animator_Human animator = enemy.AddComponent<Enemy_Animator_Human>();
-		animator.enemyMeshTransform = mesh.transform;
-		animator.enemyMixingSpine = Obj("Spine", mesh.transform, new Vector3(0f, 1.2f, 0f)).transform;
-		animator.moveAnimations = new Enemy_Animator_Human.MoveAnimation[clips.Length];
-		for(int i = 0; i < clips.Length; i++)
-		{
-			animator.moveAnimations[i] = new Enemy_Animator_Human.MoveAnimation();
-			animator.moveAnimations[i].direction = (Enemy_Animator_Human.AnimationState)i;
-			animator.moveAnimations[i].animClip = mesh.animation.GetClip(clips[i]);
-		}
-		animator.weaponAnimations = new Enemy_Animator_Human.WeaponAnimation[1];
-		animator.weaponAnimations[0] = new Enemy_Animator_Human.WeaponAnimation();
-		animator.weaponAnimations[0].type = Enemy_Animator_Base.FireAnimationType.OneHand;
-		animator.weaponAnimations[0].fireAnimation = mesh.animation.GetClip("fireOneHand");
-		animator.weaponAnimations[0].aimAnimation = mesh.animation.GetClip("aimOneHand");
-		animator.meleeAnimations = new AnimationClip[] { mesh.animation.GetClip("melee1") };
-		animator.hitAnimations = new AnimationClip[] { mesh.animation.GetClip("hit1") };
-		animator.cheerAnimations = new AnimationClip[] { mesh.animation.GetClip("cheer1") };
-
-		GameObject ragdollObject = Obj(name + "Ragdoll", enemy.transform);
-		ragdollObject.layer = ragdollLayer;
-		Enemy_Ragdoll ragdoll = ragdollObject.AddComponent<Enemy_Ragdoll>();
-		ragdoll.ownerMesh = mesh.transform;
-		ragdoll.modelMesh = Obj(name + "Mesh", ragdollObject.transform).transform;
-		ragdoll.modelMesh.gameObject.AddComponent<Rigidbody>().useGravity = false;
-		ragdoll.dieSoundClips = Clips("die");
-		Audio(ragdollObject);
-
-		H health = enemy.AddComponent<H>();
-		health.hitBox = hitBox;
-		health.ragdoll = ragdoll;
-		C controller = enemy.AddComponent<C>();
-		controller.animationScript = animator;
-		controller.healthScript = health;
-		controller.speechAudio = Audio(Obj("Speech", enemy.transform));
-		controller.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
-		animator.enemyController = controller;
-		animator.agent = agent;
-		return controller;
-	}
-
 	// ---- B1 the turret boss (Lobby) ----
 
 	// The turret on its mount at position, its pooled explosive shells, a generator at each of generatorPositions (with its
@@ -148,16 +81,15 @@ public static partial class Scenes
 
 		Enemy_Spawner spawner = EnemySpawner(repairmanSpawn, repairmanSpawn + new Vector3(0f, 0f, 2f));
 		spawner.enemyPrefabs = new GameObject[0];
+		Enemy_Boss_Turret_RepairmanController prefab = HumanEnemy<Enemy_Boss_Turret_RepairmanController, Enemy_Boss_Turret_RepairmanHealth>("TurretRepairman", EnemyGun.None, 60);
+		prefab.meleeHitAudio = Audio(Obj("Wrench", prefab.transform));
+		prefab.hitClips = Clips("wrenchHit");
+		prefab.hitVoiceClips = Clips("ouch");
 		turret.repairmen = new Enemy_Boss_Turret_RepairmanController[2];
 		for(int i = 0; i < turret.repairmen.Length; i++)
 		{
-			Enemy_Boss_Turret_RepairmanController repairman = HumanEnemy<Enemy_Boss_Turret_RepairmanController, Enemy_Boss_Turret_RepairmanHealth>("Repairman" + i, false, repairmanSpawn);
-			repairman.spawner = spawner;
-			repairman.meleeHitAudio = Audio(Obj("Wrench", repairman.transform));
-			repairman.hitClips = Clips("wrenchHit");
-			repairman.hitVoiceClips = Clips("ouch");
-			repairman.healthScript.maxHealth = 60;
-			turret.repairmen[i] = repairman;
+			turret.repairmen[i] = (Enemy_Boss_Turret_RepairmanController)Object.Instantiate(prefab, repairmanSpawn, Quaternion.identity);
+			turret.repairmen[i].spawner = spawner;
 		}
 		return turret;
 	}
@@ -175,19 +107,6 @@ public static partial class Scenes
 		return camera;
 	}
 
-	// Its taunts: the voice and the boss portrait on the HUD.
-	public static Audio_BigBoss_TauntController BigBossTaunts(Transform parent)
-	{
-		GameObject go = Obj("BossTaunts", parent);
-		Audio_BigBoss_TauntController taunts = go.AddComponent<Audio_BigBoss_TauntController>();
-		taunts.tauntAudio = Audio(go, 2f);
-		taunts.bossGUI = Image("BossPortrait", go.transform);
-		taunts.noClips = Clips("noNo");
-		taunts.youCannotClips = Clips("youCannot");
-		taunts.storyClips = Clips("story");
-		return taunts;
-	}
-
 	// The boss on his drone above position, hovering along two clip waypoints, his burst gun, his health in room, the run
 	// controller he lands as when beaten (it walks off to runTarget), his arrival cutscene on a lift, and the defeat objective that joins them.
 	// Scenes.Level may be built first with an objective array that is filled after (the manager reads it on Awake).
@@ -200,7 +119,7 @@ public static partial class Scenes
 		boss.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << 2);
 		boss.healthBar = Image("BossHealth", level.hud.manager.transform);
 		boss.healthFrame = Image("BossHealthFrame", level.hud.manager.transform);
-		boss.tauntController = BigBossTaunts(go.transform);
+		boss.tauntController = BossTaunts(level.hud.manager.transform);
 		GameObject drone = Obj("Drone", go.transform, position);
 		boss.droneAnimator = Animation(drone, "hover0", "move0", "hover1", "move1");
 		boss.droneClips = new Enemy_Boss_FlyingBigBoss_Controller.AnimationWaypoint[2];
