@@ -74,19 +74,27 @@ public class BossTests : GameTest
 		Assert.Empty(Engine.exceptions);
 	}
 
-	[Fact]
-	public void B6_GranzillaThrowsStonesAPhaseABodyPartGrabsHisArmAndHisDeathCompletesTheObjective()
+	Level_Skytek_DefeatGranzillaObjective LoadGranzilla(out LevelScene level)
 	{
-		LevelScene level = null;
+		LevelScene scene = null;
 		Level_Skytek_DefeatGranzillaObjective objective = null;
 		Engine.LoadScene(() =>
 		{
 			Level_Objective[] objectives = new Level_Objective[2];
 			Level_Room room = Scenes.Room("BossRoom", new Vector3(0f, 1f, 40f), new Vector3(16f, 2f, 4f));
-			level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
+			scene = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
 			objectives[0] = Scenes.ObjectiveTrigger("Wait", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
-			objectives[1] = objective = Scenes.Granzilla(level, room, new Vector3(0f, 0f, 16f), Vector3.back);
+			objectives[1] = objective = Scenes.Granzilla(scene, room, new Vector3(0f, 0f, 16f), Vector3.back);
 		});
+		level = scene;
+		return objective;
+	}
+
+	[Fact]
+	public void B6_GranzillaThrowsStonesAPhaseABodyPartGrabsHisArmAndHisDeathCompletesTheObjective()
+	{
+		LevelScene level;
+		Level_Skytek_DefeatGranzillaObjective objective = LoadGranzilla(out level);
 		Enemy_Boss_Granzilla_Controller boss = objective.granzillaTransform.GetComponent<Enemy_Boss_Granzilla_Controller>();
 		Enemy_Boss_Granzilla_Controller.AttackState[] parts = boss.attackStates;
 
@@ -118,5 +126,17 @@ public class BossTests : GameTest
 		Assert.True(boss.bossRagdoll.activeSelf && !boss.bossObject.activeSelf);
 		Assert.True(objective.Complete);
 		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void GranzillaPartShotDownMidThrowEndsTheThrowWithoutStartingTheNextPhasesJump()
+	{
+		LevelScene level;
+		Enemy_Boss_Granzilla_Controller boss = LoadGranzilla(out level).granzillaTransform.GetComponent<Enemy_Boss_Granzilla_Controller>();
+		Engine.Run(2.5f);
+		Assert.True(boss.animationScript.HasStone);	//about to throw
+		boss.attackStates[0].targetable.SetDamage(500, true);
+		Engine.Run(0.3f);
+		Assert.False(boss.GetComponent<Enemy_Boss_Granzilla_RangedJump>().InJump);
 	}
 }

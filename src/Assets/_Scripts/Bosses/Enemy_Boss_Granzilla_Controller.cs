@@ -298,7 +298,10 @@ public class Enemy_Boss_Granzilla_Controller: MonoBehaviour
 
 		//exit when finish
 		if(attackStates[m_curAttackStateID].rangedType != m_curRangedType)
+		{
 			ExitState_RangedAttack(m_stateMoveType[attackStates[m_curAttackStateID].moveType]);
+			return;
+		}
 
 		if(Vector3.Angle(m_transform.forward, m_playerTransform.position -  m_transform.position) > 20)
 		{
