@@ -356,4 +356,70 @@ public static partial class Scenes
 		end.granzillaObject = go;
 		return objective;
 	}
+
+	// ---- B7 Granny (Tutorial) and the ally guard ----
+
+	// Granny, a non-spawnable enemy of room at position facing facing, with her pistol (her bullets hurt the player, or the allies
+	// given) and melee; each ally guard given fights her (Scenes.TutorialGuard). Build the allies first.
+	public static Enemy_Tutorial_GrannyController Granny(Level_Room room, Vector3 position, Vector3 facing, params Player_Tutorial_GuardController[] allies)
+	{
+		Enemy_Tutorial_GrannyController prefab = HumanEnemy<Enemy_Tutorial_GrannyController, Enemy_Health_Base>("Granny", EnemyGun.None, 300);
+		prefab.headLook = prefab.gameObject.AddComponent<HeadLookController>();
+		prefab.meleeHitAudio = Audio(Obj("Slap", prefab.transform));
+		prefab.meleeHitClips = Clips("slap");
+		prefab.cheerVoiceClips = Clips("hehe");
+		prefab.hitVoiceClips = Clips("ouch");
+		prefab.enemyList = new Enemy_Health_Base[allies.Length];
+		GameObject gun = Obj("GrannyPistol", prefab.transform.Find("GrannyMesh/Spine"), new Vector3(0.3f, 1.4f, 0.5f));
+		Audio(gun, 0.2f);
+		Enemy_Tutorial_GrannyWeaponPistol pistol = gun.AddComponent<Enemy_Tutorial_GrannyWeaponPistol>();
+		pistol.animationType = Enemy_Animator_Base.FireAnimationType.OneHand;
+		pistol.fireRatePerMinute = 60;
+		pistol.muzzle = Obj("Muzzle", gun.transform, new Vector3(0.3f, 1.4f, 0.8f)).transform;
+		pistol.rotateMuzzleFlash = Obj("MuzzleFlashRotate", pistol.muzzle, pistol.muzzle.position).transform;
+		pistol.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		pistol.scaleMuzzleFlash = Obj("MuzzleFlashScale", pistol.muzzle, pistol.muzzle.position).transform;
+		pistol.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		pistol.projectilePrefab = Engine.CreatePrefab("GrannyBullet");
+		pistol.projectilePrefab.AddComponent<Rigidbody>().useGravity = false;
+		Enemy_Tutorial_GrannyPistolProjectile bullet = pistol.projectilePrefab.AddComponent<Enemy_Tutorial_GrannyPistolProjectile>();
+		bullet.collisionLayers = ~(1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+		bullet.speed = 30f;
+		bullet.damage = 5;
+		pistol.enemyHealthList = new System.Collections.Generic.List<Enemy_Health_Base>();
+		for(int i = 0; i < allies.Length; i++)
+		{
+			prefab.enemyList[i] = allies[i].healthScript;
+			pistol.enemyHealthList.Add(allies[i].healthScript);
+		}
+		prefab.weapon = pistol;
+
+		Enemy_Tutorial_GrannyController granny = (Enemy_Tutorial_GrannyController)Object.Instantiate(prefab, position, Quaternion.LookRotation(facing));
+		room.nonSpawnableEnemies = new Enemy_Controller_Base[] { granny };
+		foreach(Player_Tutorial_GuardController ally in allies)
+		{
+			ally.grannyTransform = granny.transform;
+		}
+		return granny;
+	}
+
+	// A guard on the player's side at position: he follows the player and shoots at Granny; her bullets tell him from the player by his hit box.
+	public static Player_Tutorial_GuardController TutorialGuard(PlayerRig player, Audio_BigBoss_TauntController bossSpeech, Vector3 position)
+	{
+		Player_Tutorial_GuardController prefab = HumanEnemy<Player_Tutorial_GuardController, Enemy_Health_Base>("AllyGuard", EnemyGun.Pistol);
+		prefab.tag = "Player";
+		prefab.gameObject.layer = playerLayer;
+		prefab.cheerVoiceClips = Clips("cheer");
+		prefab.panicVoiceClips = Clips("panic");
+		prefab.hitVoiceClips = Clips("hit");
+		prefab.playerSpottedClips = Clips("spotted");
+		prefab.playerTransform = player.root.transform;
+		prefab.bossSpeech = bossSpeech;
+		prefab.statusEffects = null;	//the player's shots pass him by: no ice, shocks or acid
+		prefab.healthScript.frozenStatusEffect = null;
+		prefab.healthScript.shockedStatusEffect = null;
+		prefab.healthScript.corrodedStatusEffect = null;
+		((Enemy_Weapon_Pistol)prefab.weapon).projectilePrefab.GetComponent<Enemy_Projectile_Base>().collisionLayers = ~(1 << playerLayer | 1 << ragdollLayer | 1 << 2);
+		return (Player_Tutorial_GuardController)Object.Instantiate(prefab, position, Quaternion.identity);
+	}
 }

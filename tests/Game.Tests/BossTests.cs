@@ -139,4 +139,41 @@ public class BossTests : GameTest
 		Engine.Run(0.3f);
 		Assert.False(boss.GetComponent<Enemy_Boss_Granzilla_RangedJump>().InJump);
 	}
+
+	[Fact]
+	public void B7_GrannyShootsTheAllyGuardFirstThenThePlayerWhileTheAllyGuardFightsHer()
+	{
+		LevelScene level = null;
+		Enemy_Tutorial_GrannyController granny = null;
+		Player_Tutorial_GuardController ally = null;
+		Engine.LoadScene(() =>
+		{
+			Level_Objective[] objectives = new Level_Objective[1];
+			Level_Room room = Scenes.Room("GrannyRoom", new Vector3(0f, 1f, 10f), new Vector3(20f, 2f, 20f));
+			level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
+			objectives[0] = Scenes.ObjectiveTrigger("Defeat Granny", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
+			ally = Scenes.TutorialGuard(level.player, Scenes.BossTaunts(level.hud.manager.transform), new Vector3(2f, 0f, 3f));
+			granny = Scenes.Granny(room, new Vector3(0f, 0f, 14f), Vector3.back, ally);
+		});
+
+		//the player walks into her room and on; his guard follows and takes her on
+		bool allyFired = false;
+		Vector3 grannyStart = granny.transform.position;
+		for(float t = 0f; t < 10f; t += Engine.frameTime)
+		{
+			level.player.controller.controller.Move(new Vector3(0f, 0f, t < 4f ? 2f * Engine.frameTime : 0f));
+			Engine.Step();
+			allyFired |= System.Array.Exists(((Enemy_Weapon_Pistol)ally.weapon).projectiles, p => p.gameObject.activeSelf);
+		}
+		Assert.True(allyFired);
+		Assert.InRange(ally.healthScript.CurHealth, 1, 90);	//she shoots the ally first
+		Assert.Equal(100, level.player.health.CurHealth);
+		Assert.True(Vector3.Distance(granny.transform.position, grannyStart) > 1f);
+
+		//with the ally down her bullets find the player
+		ally.healthScript.SetDamage(1000, true);
+		Engine.Run(4f);
+		Assert.InRange(level.player.health.CurHealth, 1, 95);
+		Assert.Empty(Engine.exceptions);
+	}
 }
