@@ -422,4 +422,85 @@ public static partial class Scenes
 		((Enemy_Weapon_Pistol)prefab.weapon).projectilePrefab.GetComponent<Enemy_Projectile_Base>().collisionLayers = ~(1 << playerLayer | 1 << ragdollLayer | 1 << 2);
 		return (Player_Tutorial_GuardController)Object.Instantiate(prefab, position, Quaternion.identity);
 	}
+
+	// ---- B3 the chopper boss (Oldtown) ----
+
+	// The boss chopper: the player walking into the trigger at triggerPosition starts its fly-in cutscene; then it hovers at
+	// hoverPosition while its gunners (one a hover state, two of them) strafe the ground in turn, and swoops at the player when he
+	// comes near. Its controller, chopper and cutscene sit under the returned trigger's chopperParent, inactive until then.
+	public static Enemy_Boss_Chopper_FlyInTrigger ChopperBoss(LevelScene level, Level_Room room, Vector3 triggerPosition, Vector3 hoverPosition)
+	{
+		GameObject parent = Obj("BossChopper", null, hoverPosition);
+		Enemy_Boss_Chopper_Controller boss = parent.AddComponent<Enemy_Boss_Chopper_Controller>();
+		boss.room = room;
+		boss.playerTransform = level.player.root.transform;
+		boss.healthBar = Image("ChopperHealth", level.hud.manager.transform);
+		boss.healthFrame = Image("ChopperHealthFrame", level.hud.manager.transform);
+		boss.hoverPosition = Obj("HoverPosition", parent.transform, hoverPosition).transform;
+		boss.dustParticles = Particles("Dust", parent.transform);
+
+		GameObject chopper = Obj("Chopper", parent.transform, hoverPosition + new Vector3(0f, 20f, 40f));
+		boss.chopperTransform = chopper.transform;
+		boss.explosionPosition = chopper.transform;
+		Animation clips = Animation(chopper, "flyIn", "hover0", "move0", "melee0", "hover1", "move1", "melee1", "crash");
+		boss.chopperAnimator = chopper.AddComponent<Enemy_Boss_Chopper_Animator>();
+		boss.chopperAnimator.chopperAnimator = clips;
+		boss.chopperAnimator.killedAnimation = clips.GetClip("crash");
+		boss.chopperAnimator.rotors = new Transform[] { Part("Rotor", chopper.transform, new Vector3(0f, 2f, 0f)) };
+		boss.hoverStates = new Enemy_Boss_Chopper_Controller.HoverState[2];
+		for(int i = 0; i < 2; i++)
+		{
+			Enemy_Boss_Chopper_Controller.HoverState state = new Enemy_Boss_Chopper_Controller.HoverState();
+			state.hoverClip = clips.GetClip("hover" + i);
+			state.moveClip = clips.GetClip("move" + i);
+			state.meleeClip = clips.GetClip("melee" + i);
+			BoxCollider gunner = Box("Gunner" + i, Vector3.zero, new Vector3(0.8f, 1.6f, 0.8f), false, chopper.transform);
+			gunner.transform.localPosition = new Vector3(i == 0 ? 1.2f : -1.2f, -0.5f, 0.5f);
+			gunner.gameObject.layer = enemyLayer;
+			gunner.gameObject.tag = "Enemy";
+			state.targetable = gunner.gameObject.AddComponent<Enemy_Boss_Chopper_GunnerHealth>();
+			state.targetable.hitBox = gunner;
+			state.targetable.maxHealth = 100;
+			Enemy_Boss_Chopper_GunnerController gun = new Enemy_Boss_Chopper_GunnerController();
+			gun.muzzle = Part("Muzzle", gunner.transform, new Vector3(0f, 0.5f, 0.8f));
+			gun.playerHealth = level.player.health;
+			gun.hitParticles = new Enemy_Boss_Chopper_GunnerController.HitParticles[] { new Enemy_Boss_Chopper_GunnerController.HitParticles() };
+			gun.hitParticles[0].particles = new ParticleSystem[] { Particles("Hits", gunner.transform) };
+			gun.tracerParticles = Particles("Tracers", gun.muzzle);
+			gun.horizontalMuzzleFlash = Obj("FlashH", gun.muzzle).transform;
+			gun.horizontalMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+			gun.verticalMuzzleFlash = Obj("FlashV", gun.muzzle).transform;
+			gun.verticalMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+			gun.fireAudio = Audio(gunner.gameObject);
+			gun.fireMainClip = new AudioClip { name = "gunLoop", length = 1f };
+			gun.fireEndClip = new AudioClip { name = "gunEnd", length = 0.5f };
+			gun.rotateTowardsPlayer = true;
+			gun.damage = 2;
+			gun.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+			state.controller = gun;
+			boss.hoverStates[i] = state;
+		}
+
+		//its fly-in, and the trigger that starts it
+		Enemy_Boss_Chopper_FlyInCutscene cutscene = parent.AddComponent<Enemy_Boss_Chopper_FlyInCutscene>();
+		boss.flyInCutscene = cutscene;
+		cutscene.chopperObject = chopper;
+		cutscene.chopperAnimation = clips;
+		cutscene.flyInAnimation = clips.GetClip("flyIn");
+		cutscene.chopperToLookAt = chopper.transform;
+		cutscene.cutsceneCamera = CutsceneCamera("ChopperCutsceneCamera", triggerPosition + new Vector3(0f, 2f, -4f));
+		cutscene.cutsceneCamPos = Obj("CutsceneCamPos", parent.transform, triggerPosition + new Vector3(0f, 3f, -6f)).transform;
+		cutscene.cameraMoveTarget = Obj("CameraMoveTarget", parent.transform, hoverPosition + new Vector3(0f, 2f, -10f)).transform;
+		cutscene.guiObject = Obj("CutsceneGUI", level.hud.manager.transform);
+		cutscene.skipFillImage = Image("SkipFill", level.hud.manager.transform);
+		cutscene.skipText = Text("SkipText", level.hud.manager.transform);
+		parent.SetActive(false);
+
+		BoxCollider box = Box("ChopperFlyInTrigger", triggerPosition, new Vector3(6f, 2f, 2f), true);
+		box.gameObject.layer = 2;
+		Enemy_Boss_Chopper_FlyInTrigger trigger = box.gameObject.AddComponent<Enemy_Boss_Chopper_FlyInTrigger>();
+		trigger.chopperParent = parent;
+		trigger.flyInCutscene = cutscene;
+		return trigger;
+	}
 }

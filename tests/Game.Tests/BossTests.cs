@@ -176,4 +176,49 @@ public class BossTests : GameTest
 		Assert.InRange(level.player.health.CurHealth, 1, 95);
 		Assert.Empty(Engine.exceptions);
 	}
+
+	[Fact]
+	public void B3_ChopperBossGunnersStrafeInTurnItSwoopsOnANearPlayerAndItsDeathOpensTheRoom()
+	{
+		LevelScene level = null;
+		Enemy_Boss_Chopper_FlyInTrigger trigger = null;
+		Level_Room room = null;
+		Engine.LoadScene(() =>
+		{
+			Level_Objective[] objectives = new Level_Objective[1];
+			room = Scenes.Room("ChopperRoom", new Vector3(0f, 1f, 40f), new Vector3(20f, 2f, 4f));
+			level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
+			objectives[0] = Scenes.ObjectiveTrigger("Kill the chopper", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
+			trigger = Scenes.ChopperBoss(level, room, new Vector3(0f, 1f, 6f), new Vector3(0f, 4f, 18f));
+		});
+		Enemy_Boss_Chopper_Controller boss = trigger.chopperParent.GetComponent<Enemy_Boss_Chopper_Controller>();
+		Enemy_Boss_Chopper_Controller.HoverState[] gunners = boss.hoverStates;
+		CharacterController player = level.player.controller.controller;
+		Engine.Run(0.5f);
+		player.Move(new Vector3(0f, 0f, 4f));	//into the fly-in trigger
+		Engine.Run(4.5f);
+		Assert.True(boss.flyInCutscene.CutsceneFinished && room.doors[0].doorAnimator.GetBool("close"));
+
+		//the first gunner strafes the player; the second waits his turn
+		Engine.Run(6f);
+		Assert.InRange(level.player.health.CurHealth, 1, 98);
+		Assert.True(gunners[0].targetable.GetIsTargetable() && !gunners[1].targetable.GetIsTargetable());
+
+		//the player comes near: the chopper swoops at him (he steps back out of its reach)
+		player.Move(new Vector3(2f, 0f, 10f));
+		Engine.Run(0.3f);
+		Assert.True(Vector3.Distance(boss.chopperTransform.position, boss.hoverPosition.position) > 0.2f);
+		player.Move(new Vector3(0f, 0f, -10f));
+		Engine.Run(6f);	//it flies back to its hover point
+
+		//each gunner shot down in turn; the last one's fall blows the chopper up and opens the room
+		gunners[0].targetable.SetDamage(100, true);
+		Engine.Run(3f);
+		Assert.True(gunners[1].targetable.GetIsTargetable());
+		gunners[1].targetable.SetDamage(100, true);
+		Engine.Run(6f);
+		Assert.False(trigger.chopperParent.activeSelf || room.doors[0].doorAnimator.GetBool("close"));
+		Assert.Contains(Level_Manager.explosions, e => e.gameObject.activeSelf);
+		Assert.Empty(Engine.exceptions);
+	}
 }
