@@ -503,4 +503,105 @@ public static partial class Scenes
 		trigger.flyInCutscene = cutscene;
 		return trigger;
 	}
+
+	// ---- B4 Goliswath (Arena) ----
+
+	// Goliswath at position facing facing, enemy of room: he guards firing homing rockets (which can be shot down), then patrols
+	// his waypoints; a destructible wall stands at wallPosition across his way to the first of them.
+	public static Enemy_Boss_Goliswath_Controller Goliswath(LevelScene level, Level_Room room, Vector3 position, Vector3 facing, Vector3[] waypoints, Vector3 wallPosition)
+	{
+		GameObject go = Obj("Goliswath", null, position);
+		go.transform.rotation = Quaternion.LookRotation(facing);
+		go.tag = "Enemy";
+		go.layer = enemyLayer;
+		CapsuleCollider hitBox = go.AddComponent<CapsuleCollider>();
+		hitBox.center = new Vector3(0f, 2f, 0f);
+		hitBox.radius = 1.2f;
+		hitBox.height = 4f;
+		Rigidbody body = go.AddComponent<Rigidbody>();
+		body.isKinematic = true;
+		body.useGravity = false;
+		NavMeshAgent agent = go.AddComponent<NavMeshAgent>();
+		agent.speed = 3f;
+		agent.stoppingDistance = 0f;	//he patrols on when the agent drops its path at a waypoint
+
+		GameObject mesh = Obj("GoliswathMesh", go.transform, position);
+		string[] clips = { "idle", "walkForward", "runForward", "walkBackward", "runBackward", "strafeLeft", "strafeRight", "strafeLeftForward", "strafeRightForward" };
+		Animation(mesh, clips);
+		Enemy_Boss_Goliswath_Animator animator = go.AddComponent<Enemy_Boss_Goliswath_Animator>();
+		animator.enemyMeshTransform = mesh.transform;
+		animator.agent = agent;
+		animator.moveAnimations = new Enemy_Boss_Goliswath_Animator.MoveAnimation[clips.Length];
+		for(int i = 0; i < clips.Length; i++)
+		{
+			animator.moveAnimations[i] = new Enemy_Boss_Goliswath_Animator.MoveAnimation();
+			animator.moveAnimations[i].direction = (Enemy_Boss_Goliswath_Animator.AnimationState)i;
+			animator.moveAnimations[i].animClip = mesh.animation.GetClip(clips[i]);
+		}
+
+		Enemy_Health_Base health = go.AddComponent<Enemy_Health_Base>();
+		health.hitBox = hitBox;
+		health.maxHealth = 2000;
+		health.maxImpactThreshold = 10000;
+		health.ragdoll = Ragdoll<Enemy_Ragdoll>(go.transform, mesh.transform);
+
+		//his rocket launcher and its homing rockets
+		GameObject launcher = Obj("RocketLauncher", go.transform, position + new Vector3(0f, 3.5f, 0f) + facing.normalized * 1.5f);
+		Audio(launcher, 0.5f);
+		Enemy_Boss_Goliswath_Weapon weapon = launcher.AddComponent<Enemy_Boss_Goliswath_Weapon>();
+		weapon.muzzle = Obj("Muzzle", launcher.transform, launcher.transform.position + facing.normalized * 0.5f).transform;
+		weapon.minFireRatePerMinute = 30;
+		GameObject rocket = Engine.CreatePrefab("GoliswathRocket");
+		rocket.layer = enemyLayer;
+		rocket.AddComponent<Rigidbody>().useGravity = false;
+		Enemy_Boss_Goliswath_Projectile projectile = rocket.AddComponent<Enemy_Boss_Goliswath_Projectile>();
+		SphereCollider rocketBox = rocket.AddComponent<SphereCollider>();
+		rocketBox.radius = 0.3f;
+		projectile.hitBox = rocketBox;
+		projectile.collisionLayers = ~(1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+		projectile.maxHealth = 10;
+		projectile.speed = 12f;
+		projectile.distance = 40f;
+		projectile.explodeDistanceFromPlayer = 1f;
+		projectile.explosion = Explosion(Obj("RocketExplosion", rocket.transform), true);
+		projectile.explosion.damage = 15;
+		projectile.explosion.radius = 3f;
+		projectile.trailParticles = Particles("Trail", rocket.transform);
+		projectile.flameParticles = Particles("Flame", rocket.transform);
+		weapon.projectilePrefab = rocket;
+
+		Enemy_Boss_Goliswath_Controller boss = go.AddComponent<Enemy_Boss_Goliswath_Controller>();
+		boss.healthScript = health;
+		boss.bossWeapon = weapon;
+		boss.currentRoom = room;
+		boss.speechAudio = Audio(Obj("Voice", go.transform));
+		boss.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+		boss.hitVoiceClips = Clips("grunt");
+		boss.attackVoiceClips = Clips("roar");
+		boss.healthBar = Image("GoliswathHealth", level.hud.manager.transform);
+		boss.healthFrame = Image("GoliswathHealthFrame", level.hud.manager.transform);
+		boss.engineFallPosition = Obj("EngineFallPosition", null, position).transform;
+		boss.waypoints = new Transform[waypoints.Length];
+		for(int i = 0; i < waypoints.Length; i++)
+		{
+			boss.waypoints[i] = Obj("GoliswathWaypoint" + i, null, waypoints[i]).transform;
+		}
+		animator.enemyController = boss;
+
+		//the wall he smashes through, and its pieces
+		BoxCollider trigger = Box("DestructibleWall", wallPosition + Vector3.up * 2f, new Vector3(4f, 4f, 1f), true);
+		trigger.transform.rotation = Quaternion.LookRotation(waypoints[0] - position);
+		trigger.gameObject.layer = 2;
+		Enemy_Boss_Goliswath_DestructibleWallTrigger wall = trigger.gameObject.AddComponent<Enemy_Boss_Goliswath_DestructibleWallTrigger>();
+		wall.bossHitBox = hitBox;
+		wall.wallParent = Box("Wall", wallPosition + Vector3.up * 2f, new Vector3(4f, 4f, 0.5f), false, trigger.transform).gameObject;
+		wall.ragdollParent = Obj("WallPieces", trigger.transform, wallPosition);
+		for(int i = 0; i < 3; i++)
+		{
+			Box("WallPiece" + i, wallPosition + new Vector3(0f, 1f + i, 0f), Vector3.one, false, wall.ragdollParent.transform).gameObject.AddComponent<Rigidbody>();
+		}
+		wall.particles = new ParticleSystem[] { Particles("Dust", trigger.transform) };
+		wall.destroyAudio = Audio(trigger.gameObject);
+		return boss;
+	}
 }

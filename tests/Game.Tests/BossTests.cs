@@ -221,4 +221,41 @@ public class BossTests : GameTest
 		Assert.Contains(Level_Manager.explosions, e => e.gameObject.activeSelf);
 		Assert.Empty(Engine.exceptions);
 	}
+
+	[Fact]
+	public void B4_GoliswathFiresHomingRocketsThatCanBeShotDownPatrolsAndSmashesTheWall()
+	{
+		LevelScene level = null;
+		Enemy_Boss_Goliswath_Controller boss = null;
+		Engine.LoadScene(() =>
+		{
+			Level_Objective[] objectives = new Level_Objective[1];
+			Level_Room room = Scenes.Room("Arena", new Vector3(0f, 1f, 60f), new Vector3(30f, 2f, 4f));
+			level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
+			objectives[0] = Scenes.ObjectiveTrigger("Stop him", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
+			boss = Scenes.Goliswath(level, room, new Vector3(0f, 0f, 20f), Vector3.back, new[] { new Vector3(12f, 0f, 20f), new Vector3(0f, 0f, 20f) }, new Vector3(6f, 0f, 20f));
+		});
+		Enemy_Boss_Goliswath_DestructibleWallTrigger wall = Object.FindObjectOfType<Enemy_Boss_Goliswath_DestructibleWallTrigger>();
+		Engine.Run(0.5f);
+		boss.Spawn(boss.spawner);	//as the radar cutscene's end does
+
+		//on guard he fires a rocket that homes in on the player; the next one is shot down in flight
+		Engine.Run(4f);
+		Assert.InRange(level.player.health.CurHealth, 1, 99);
+		Enemy_Boss_Goliswath_Projectile rocket = null;
+		while(rocket == null)
+		{
+			Engine.Step();
+			rocket = System.Array.Find(boss.bossWeapon.projectiles, p => p.gameObject.activeSelf);
+		}
+		rocket.SetDamage(20);
+		Assert.False(rocket.gameObject.activeSelf);
+		Assert.True(rocket.explosion.gameObject.activeSelf);
+
+		//then he patrols to his next waypoint, straight through the wall
+		Engine.Run(6f);
+		Assert.False(wall.wallParent.activeSelf);
+		Assert.True(Vector3.Distance(boss.transform.position, boss.waypoints[0].position) < 0.5f);
+		Assert.Empty(Engine.exceptions);
+	}
 }
