@@ -604,4 +604,153 @@ public static partial class Scenes
 		wall.destroyAudio = Audio(trigger.gameObject);
 		return boss;
 	}
+
+	// ---- B5 the big boss (Skytek) ----
+
+	// A homing rocket like Goliswath's and the big boss's RPG fire: its hit box can be shot down, its explosion hurts the player.
+	static GameObject BigBossRocketPrefab()
+	{
+		GameObject rocket = Engine.CreatePrefab("BigBossRocket");
+		rocket.layer = enemyLayer;
+		rocket.AddComponent<Rigidbody>().useGravity = false;
+		Enemy_Boss_BigBoss_RPGProjectile projectile = rocket.AddComponent<Enemy_Boss_BigBoss_RPGProjectile>();
+		SphereCollider box = rocket.AddComponent<SphereCollider>();
+		box.radius = 0.3f;
+		projectile.hitBox = box;
+		projectile.collisionLayers = ~(1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+		projectile.maxHealth = 10;
+		projectile.speed = 12f;
+		projectile.distance = 40f;
+		projectile.explodeDistanceFromPlayer = 1f;
+		projectile.explosion = Explosion(Obj("RocketExplosion", rocket.transform), true);
+		projectile.explosion.damage = 15;
+		projectile.explosion.radius = 3f;
+		projectile.trailParticles = Particles("Trail", rocket.transform);
+		projectile.flameParticles = Particles("Flame", rocket.transform);
+		return rocket;
+	}
+
+	// The big boss on guard at position facing facing, his minigun and RPG, the generator he repairs beside him and two death rays
+	// behind him (the first the current one, the second current while the player stands in the arena before him), the jump
+	// from behind his post down into the arena, his entrance cutscene, and the defeat objective that starts it.
+	public static Level_Skytek_DefeatBossObjective BigBoss(LevelScene level, Level_Room room, Vector3 position, Vector3 facing)
+	{
+		Vector3 f = facing.normalized, r = Vector3.Cross(Vector3.up, f);
+		GameObject go = Obj("BigBoss", null, position);
+		go.tag = "Enemy";
+		go.layer = enemyLayer;
+		CapsuleCollider hitBox = go.AddComponent<CapsuleCollider>();
+		hitBox.center = Vector3.up;
+		hitBox.height = 2f;
+		go.AddComponent<Rigidbody>();
+		NavMeshAgent agent = go.AddComponent<NavMeshAgent>();
+		agent.speed = 4f;
+		agent.stoppingDistance = 0f;
+		GameObject mesh = Obj("BigBossMesh", go.transform, position);
+		string[] clips = { "idle", "walkForward", "runForward", "walkBackward", "runBackward", "strafeLeft", "strafeRight", "strafeLeftForward", "strafeRightForward" };
+		Animation animation = Animation(mesh, clips);
+		foreach(string clip in new[] { "fireMinigun", "repair", "jump", "fly", "land", "kick" })
+		{
+			animation.AddClip(Clip(clip), clip);
+		}
+		Enemy_Boss_BigBoss_Animator animator = go.AddComponent<Enemy_Boss_BigBoss_Animator>();
+		animator.agent = agent;
+		animator.enemyMeshTransform = mesh.transform;
+		animator.enemyMixingSpine = Part("Spine", mesh.transform, Vector3.up * 1.2f);
+		animator.wrenchMixingTransform = Part("RightArm", animator.enemyMixingSpine, Vector3.right * 0.3f);
+		animator.moveAnimations = new Enemy_Boss_BigBoss_Animator.MoveAnimation[clips.Length];
+		for(int i = 0; i < clips.Length; i++)
+		{
+			animator.moveAnimations[i] = new Enemy_Boss_BigBoss_Animator.MoveAnimation();
+			animator.moveAnimations[i].direction = (Enemy_Boss_BigBoss_Animator.AnimationState)i;
+			animator.moveAnimations[i].animClip = animation.GetClip(clips[i]);
+		}
+		animator.minigunFireAnimation = animation.GetClip("fireMinigun");
+		animator.repairAnimations = new AnimationClip[] { animation.GetClip("repair") };
+		animator.jumpAnimation = animation.GetClip("jump");
+		animator.flyAnimation = animation.GetClip("fly");
+		animator.landAnimation = animation.GetClip("land");
+		animator.kickAnimation = animation.GetClip("kick");
+
+		Enemy_Boss_BigBoss_Controller boss = go.AddComponent<Enemy_Boss_BigBoss_Controller>();
+		boss.enabled = false;	//his entrance cutscene's end starts him
+		boss.bossAnimator = animator;
+		boss.headlook = go.AddComponent<HeadLookController>();
+		boss.healthScript = go.AddComponent<Enemy_Boss_BigBoss_Health>();
+		boss.healthScript.hitBox = hitBox;
+		boss.healthScript.maxHealth = 500;
+		boss.healthScript.room = room;
+		boss.healthBar = Image("BigBossHealth", level.hud.manager.transform);
+		boss.healthFrame = Image("BigBossHealthFrame", level.hud.manager.transform);
+		boss.repairAudio = Audio(Obj("Wrench", go.transform));
+		boss.tauntController = BossTaunts(level.hud.manager.transform);
+		boss.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+		boss.guardPosition = Obj("BossGuardPosition", null, position).transform;
+		boss.guardPosition.rotation = Quaternion.LookRotation(f);
+		boss.generator = Obj("BossGenerator", null, position + r * 6f).transform;
+		boss.generatorExplosionParticles = new ParticleSystem[] { Particles("GeneratorSparks", boss.generator) };
+		boss.jumpFromPos = Obj("JumpFrom", null, position - f * 2f).transform;
+		boss.jumpPosition = Obj("JumpTo", null, position + f * 10f).transform;
+		boss.jetpackParticles = new ParticleSystem[] { Particles("Jetpack", go.transform) };
+		boss.jetpackAudio = Audio(Obj("JetpackAudio", go.transform));
+		boss.lasers = new Level_Skytek_DeathRay[2];
+		for(int i = 0; i < 2; i++)
+		{
+			Vector3 middle = position - f * (6f + 3f * i) + Vector3.up;
+			boss.lasers[i] = DeathRay("DeathRay" + i, middle - r * 8f, middle + r * 8f);
+			boss.lasers[i].maxHealth = 200;
+			BoxCollider area = Box("DeathRayArea" + i, i == 0 ? position - f * 20f : position + f * 12f, new Vector3(40f, 6f, 40f), true);
+			area.gameObject.layer = 2;
+			boss.lasers[i].activationTrigger = area;
+		}
+
+		//his minigun and RPG
+		GameObject minigun = Obj("BossMinigun", animator.enemyMixingSpine, position + Vector3.up * 1.3f + f * 0.6f);
+		boss.minigun = minigun.AddComponent<Enemy_Boss_BigBoss_WeaponMinigun>();
+		boss.minigun.muzzle = Obj("Muzzle", minigun.transform, minigun.transform.position + f * 0.5f).transform;
+		boss.minigun.damage = 2;
+		boss.minigun.fireAudio = Audio(minigun);
+		boss.minigun.mainClip = new AudioClip { name = "minigunLoop", length = 1f };
+		boss.minigun.endClip = new AudioClip { name = "minigunEnd", length = 0.5f };
+		boss.minigun.rotateMuzzleFlash = Obj("FlashRotate", boss.minigun.muzzle).transform;
+		boss.minigun.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		boss.minigun.scaleMuzzleFlash = Obj("FlashScale", boss.minigun.muzzle).transform;
+		boss.minigun.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		boss.minigun.hitParticles = new Enemy_Boss_BigBoss_WeaponMinigun.HitParticles[] { new Enemy_Boss_BigBoss_WeaponMinigun.HitParticles() };
+		boss.minigun.hitParticles[0].particles = new ParticleSystem[] { Particles("Hits", minigun.transform) };
+		boss.minigun.tracerParticles = Particles("Tracers", boss.minigun.muzzle);
+		boss.minigun.casingParticles = Particles("Casings", minigun.transform);
+		boss.minigun.layersChecked = ~(1 << enemyLayer | 1 << 2);
+		GameObject rpg = Obj("BossRPG", animator.enemyMixingSpine, position + Vector3.up * 1.6f + f * 0.6f);
+		Audio(rpg, 0.5f);
+		boss.rpg = rpg.AddComponent<Enemy_Boss_BigBoss_WeaponRPG>();
+		boss.rpg.muzzle = Obj("Muzzle", rpg.transform, rpg.transform.position + f * 0.5f).transform;
+		boss.rpg.minFireRatePerMinute = 30;
+		boss.rpg.projectilePrefab = BigBossRocketPrefab();
+
+		//his entrance: he walks up to his post while the camera watches
+		Level_Skytek_DefeatBossObjective objective = Objective<Level_Skytek_DefeatBossObjective>("Defeat the boss", position, Vector3.one);
+		boss.healthScript.bossObjective = objective;
+		Level_CutsceneCamera camera = CutsceneCamera("BossEntranceCamera", position + f * 8f + Vector3.up * 3f);
+		Level_Skytek_BossEntranceCutscene cutscene = camera.gameObject.AddComponent<Level_Skytek_BossEntranceCutscene>();
+		objective.entranceCutscene = cutscene;
+		cutscene.bossController = boss;
+		cutscene.bossAgent = agent;
+		cutscene.bossStartPos = Obj("BossStart", null, position - f * 4f).transform;
+		cutscene.bossTargetPos = boss.guardPosition;
+		cutscene.mainCamera = level.player.camera;
+		cutscene.mainCamListener = level.player.root.GetComponent<AudioListener>();
+		cutscene.cutsceneCamera = camera;
+		cutscene.cutsceneCamListener = camera.GetComponent<AudioListener>();
+		cutscene.cutsceneCameraClip = Clip("bossEntrance", 4f);
+		for(int i = 0; i < 2; i++)
+		{
+			cutscene.cutsceneCameraClip.AddEvent(new AnimationEvent { functionName = "EnableLaserParticles", time = 1f + i });	//each death ray lights up
+		}
+		cutscene.cutsceneAnimator = camera.gameObject.AddComponent<Animation>();
+		cutscene.cutsceneAnimator.AddClip(cutscene.cutsceneCameraClip, "bossEntrance");
+		cutscene.skipFillImage = Image("SkipFill", level.hud.manager.transform);
+		cutscene.skipText = Text("SkipText", level.hud.manager.transform);
+		return objective;
+	}
 }

@@ -258,4 +258,47 @@ public class BossTests : GameTest
 		Assert.True(Vector3.Distance(boss.transform.position, boss.waypoints[0].position) < 0.5f);
 		Assert.Empty(Engine.exceptions);
 	}
+
+	[Fact]
+	public void B5_BigBossMinigunsRepairsHisDeathRaysJumpsDownFiresRocketsAndHisDefeatCompletesTheObjective()
+	{
+		LevelScene level = null;
+		Level_Skytek_DefeatBossObjective objective = null;
+		Engine.LoadScene(() =>
+		{
+			Level_Objective[] objectives = new Level_Objective[2];
+			Level_Room room = Scenes.Room("BossRoom", new Vector3(0f, 1f, 60f), new Vector3(30f, 2f, 4f));
+			level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
+			objectives[0] = Scenes.ObjectiveTrigger("Enter", new Vector3(0f, 1f, 2f), new Vector3(4f, 2f, 2f));
+			objectives[1] = objective = Scenes.BigBoss(level, room, new Vector3(0f, 0f, 16f), Vector3.back);
+		});
+		Enemy_Boss_BigBoss_Controller boss = objective.entranceCutscene.bossController;
+		Level_Skytek_DeathRay[] lasers = boss.lasers;
+		Engine.Run(4.5f);	//his entrance cutscene
+		Assert.True(boss.enabled && lasers[0].deathTrigger.enabled);
+
+		//minigun phase: he sweeps the player's ground; shot down, the first death ray sends him to repair it
+		Engine.Run(3f);
+		int afterMinigun = level.player.health.CurHealth;
+		Assert.InRange(afterMinigun, 1, 98);
+		lasers[0].SetDamage(300);
+		Engine.Run(1f);
+		Assert.False(lasers[0].deathTrigger.enabled);
+		Assert.True(Vector3.Distance(boss.transform.position, boss.generator.position) < 3f);
+		Engine.Run(3f);
+		Assert.True(lasers[0].deathTrigger.enabled && lasers[1].GetIsTargetable());	//repaired; the player stands in the second's area
+
+		//the last death ray down: he jumps into the arena and fires rockets
+		Engine.Run(1f);
+		lasers[1].SetDamage(300);
+		Engine.Run(3f);
+		Assert.True(boss.rpg.gameObject.activeSelf && !boss.minigun.gameObject.activeSelf && boss.healthScript.GetIsTargetable());
+		int beforeRockets = level.player.health.CurHealth;
+		Engine.Run(6f);
+		Assert.True(level.player.health.CurHealth < beforeRockets);
+
+		boss.healthScript.SetDamage(600, true);
+		Assert.True(objective.Complete);
+		Assert.Empty(Engine.exceptions);
+	}
 }
