@@ -128,6 +128,105 @@ public class WeaponTests : GameTest
 		Assert.True(minigun.CurAmmo < ammo);
 	}
 
+	// The guard with the effects that the acid, ice and electro guns put on him (frozen with its icedoll, corroded, shocked).
+	static GameObject EffectGuard()
+	{
+		GameObject guard = Scenes.GuardPrefab();
+		Enemy_Controller_Base controller = guard.GetComponent<Enemy_Controller_Base>();
+		Enemy_Health_Base health = controller.healthScript;
+		if(health.frozenStatusEffect != null)
+		{
+			return guard;
+		}
+		SkinnedMeshRenderer skin = guard.transform.Find("GuardMesh").gameObject.AddComponent<SkinnedMeshRenderer>();
+		health.frozenStatusEffect = guard.AddComponent<Enemy_StatusEffect_Frozen>();
+		health.frozenStatusEffect.maxEffectAmount = 60;
+		health.frozenStatusEffect.enemyAnimator = controller.animationScript;
+		health.frozenStatusEffect.meshRenderer = skin;
+		health.frozenStatusEffect.frozenMaterial = new Material(Shader.Find("Frozen"));
+		health.frozenStatusEffect.healthScript = health;
+		health.frozenStatusEffect.particlePrefabs = new GameObject[0];
+		health.frozenStatusEffect.iceDoll = Scenes.Obj("Icedoll", guard.transform).AddComponent<Enemy_Icedoll>();
+		health.frozenStatusEffect.iceDoll.iceCubeParent = Scenes.Obj("IceCubes", health.frozenStatusEffect.iceDoll.transform).transform;
+		Scenes.Obj("IceCube", health.frozenStatusEffect.iceDoll.iceCubeParent).AddComponent<Rigidbody>();
+		health.corrodedStatusEffect = guard.AddComponent<Enemy_StatusEffect_Corroded>();
+		health.corrodedStatusEffect.maxEffectAmount = 100;
+		health.corrodedStatusEffect.meshRenderer = skin;
+		health.corrodedStatusEffect.healthScript = health;
+		health.shockedStatusEffect = guard.AddComponent<Enemy_StatusEffect_Shocked>();
+		health.shockedStatusEffect.maxEffectAmount = 100;
+		health.shockedStatusEffect.enemyAnimator = controller.animationScript;
+		health.shockedStatusEffect.healthScript = health;
+		health.shockedStatusEffect.hitAudio = Scenes.Audio(Scenes.Obj("ShockAudio", guard.transform));
+		health.shockedStatusEffect.hitClips = new AudioClip[] { new AudioClip() };
+		health.shockedStatusEffect.particlePrefabs = new GameObject[0];
+		return guard;
+	}
+
+	[Fact]
+	public void W5_AcidgunCorrodesTheGuardAndSplashesTheOneBehind()
+	{
+		LevelScene level = Arm(new[] { Scenes.AcidgunPrefab() }, 3.5f, EffectGuard, new Vector3(0f, 0f, 8f), new Vector3(0f, 0f, 9.5f));
+		Fire(level, 0.1f);
+		Engine.Run(0.4f);
+		Assert.True(Guard(0).corrodedStatusEffect.StatusEffectActive);
+		Assert.True(Guard(1).CurHealth < Guard(1).maxHealth);
+		//the acid keeps eating him after the hit
+		int health = Guard(0).CurHealth;
+		Engine.Run(0.5f);
+		Assert.True(Guard(0).CurHealth < health);
+		Assert.Equal(level.player.weapons.currentWeapon.startAmmo - 1, level.player.weapons.currentWeapon.CurAmmo);
+	}
+
+	[Fact]
+	public void W6_IcegunSlowsAndFreezesTheGuardThenAFrozenGenerator()
+	{
+		Level_Arena_GeneratorFrozenEffect generator = null;
+		LevelScene level = Arm(new[] { Scenes.IcegunPrefab() }, 3.5f, () =>
+		{
+			BoxCollider box = Scenes.Box("Generator", new Vector3(0f, 1.8f, 12f), new Vector3(2f, 2f, 1f));
+			generator = box.gameObject.AddComponent<Level_Arena_GeneratorFrozenEffect>();
+			generator.hitBox = box;
+			generator.maxEffectAmount = 20;
+			generator.meshRenderer = box.gameObject.AddComponent<MeshRenderer>();
+			generator.frozenMaterial = new Material(Shader.Find("Frozen"));
+			generator.electroParticles = box.gameObject.AddComponent<ParticleSystem>();
+			generator.iceCubeParent = Scenes.Obj("IceCubes", box.transform).transform;
+			Scenes.Obj("IceCube", generator.iceCubeParent);
+			generator.cableParicles = new ParticleSystem[0];
+			generator.cableDeathTriggers = new Collider[0];
+			generator.enabledAudio = Scenes.Audio(box.gameObject);
+			return EffectGuard();
+		}, new Vector3(0f, 0f, 8f));
+		NavMeshAgent agent = room.EnemyList[0].GetComponent<NavMeshAgent>();
+		float speed = agent.speed;
+		level.hud.fireButton.OnPointerDown();
+		Engine.Run(0.5f);
+		Assert.True(agent.speed < speed);
+
+		Engine.Run(1.5f);
+		Assert.True(Guard(0).frozenStatusEffect.StatusEffectActive);
+		Assert.False(Guard(0).GetIsTargetable());
+		//frozen solid, he shatters; the ray then reaches the generator behind him
+		Engine.Run(3.5f);
+		Assert.Equal(1, room.enemiesKilled);
+		Assert.True(Guard(0).frozenStatusEffect.iceDoll.Destroyed);
+		Engine.Run(1f);
+		Assert.True(generator.StatusEffectActive);
+	}
+
+	[Fact]
+	public void W7_ElectrogunShocksTheGuardAndChainsToTheNextWithLightning()
+	{
+		LevelScene level = Arm(new[] { Scenes.ElectrogunPrefab() }, 3.5f, EffectGuard, new Vector3(0f, 0f, 8f), new Vector3(2.5f, 0f, 10f));
+		level.hud.fireButton.OnPointerDown();
+		Engine.Run(0.5f);
+		Assert.True(Guard(0).shockedStatusEffect.StatusEffectActive);
+		Assert.True(Guard(1).CurHealth < Guard(1).maxHealth);
+		//a bolt from the muzzle to the guard and one on to the next
+		Assert.Equal(2, Object.FindObjectsOfType<FX_LightningBolt>().Count(b => b.GetComponent<LineRenderer>().enabled));
+	}
+
 	[Fact]
 	public void W8_MeleeHitsTheGuardInReachAndInFrontOnceASwing()
 	{
