@@ -46,18 +46,19 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W1_PistolShotsHitAGuardLockedFarAway()
+	public void W1_PistolShotsHitALockedGuardFarAway()
 	{
 		LevelScene level = Arm(Scenes.PistolPrefab(), new Vector3(-3f, 0f, 18f));
 		Player_Weapon_Base pistol = level.player.weapons.currentWeapon;
 		Assert.Same(room.EnemyList[0].transform, level.player.targeting.TargetTransform);
 
-		Fire(level, 1.5f);
+		Fire(level, 1f);
 		Engine.Run(0.5f);
 		int shots = pistol.startAmmo - pistol.CurAmmo;
-		Assert.True(shots >= 7);
-		//every shot aimed at the locked guard's hit box strikes it, none lands on the floor before him
+		Assert.True(shots >= 4);
+		//every shot strikes the guard standing 15 m away, in the body rather than grazing the floor at his feet
 		Assert.Equal(Guard(0).maxHealth - 10 * shots, Guard(0).CurHealth);
+		Assert.InRange(Guard(0).hitPoint.y, 0.5f, 1.5f);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -109,7 +110,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W4_MinigunHitsThenOverheatsAndStaysLockedUntilItCools()
+	public void W4_MinigunHitsSpinsUpThenOverheatsAndStaysLockedUntilItCools()
 	{
 		LevelScene level = Arm(Scenes.MinigunPrefab(), new Vector3(0f, 0f, 8f));
 		Player_Weapon_Minigun minigun = (Player_Weapon_Minigun)level.player.weapons.currentWeapon;
@@ -117,10 +118,19 @@ public class WeaponTests : GameTest
 		Engine.Run(0.5f);
 		Assert.True(Guard(0).CurHealth < Guard(0).maxHealth);
 
-		//overheatDelay then overheatTime of firing: red barrel, no more shots while held
-		Engine.Run(4.7f);
-		Assert.Equal(Color.red, minigun.barrelRenderer.material.GetColor("_Color"));
+		//past overheatDelay the barrel spins up from minFireRate as it heats
+		Engine.Run(1.7f);
 		int ammo = minigun.CurAmmo;
+		Engine.Run(0.5f);
+		int slow = ammo - minigun.CurAmmo;
+		Engine.Run(1.7f);
+		ammo = minigun.CurAmmo;
+		Engine.Run(0.5f);
+		Assert.True(ammo - minigun.CurAmmo > slow);
+		//overheatTime on, it overheats: red barrel, no more shots while held
+		Engine.Run(0.3f);
+		Assert.Equal(Color.red, minigun.barrelRenderer.material.GetColor("_Color"));
+		ammo = minigun.CurAmmo;
 		Engine.Run(2f);
 		Assert.Equal(ammo, minigun.CurAmmo);
 		//cooled down, it fires again
