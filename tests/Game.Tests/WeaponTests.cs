@@ -6,14 +6,14 @@ public class WeaponTests : GameTest
 {
 	Level_Room room;
 
-	// A level whose player carries the given weapons (the first one drawn), in a room with a guard standing at each
-	// position; run until the guards are out and the level's explosions are live.
-	LevelScene Arm(GameObject[] weapons, float wait, params Vector3[] guards)
+	// A level whose player carries the given weapon, in a room with a guard standing at each position; run until
+	// the guards are out and the level's explosions are live.
+	LevelScene Arm(GameObject weapon, params Vector3[] guards)
 	{
-		return Arm(weapons, wait, Scenes.GuardPrefab, guards);
+		return Arm(weapon, Scenes.GuardPrefab, guards);
 	}
 
-	LevelScene Arm(GameObject[] weapons, float wait, System.Func<GameObject> guard, params Vector3[] guards)
+	LevelScene Arm(GameObject weapon, System.Func<GameObject> guard, params Vector3[] guards)
 	{
 		LevelScene level = null;
 		Engine.LoadScene(() =>
@@ -22,15 +22,10 @@ public class WeaponTests : GameTest
 			room = Scenes.Room("Room", new Vector3(0f, 1f, 10f), new Vector3(40f, 2f, 40f), spawners);
 			level = Scenes.Level(new Level_Objective[] { Scenes.ObjectiveTrigger("Exit", new Vector3(0f, 1f, 90f), Vector3.one) },
 				new[] { room }, Vector3.zero);
-			level.player.weapons.weaponPrefabs = weapons;
+			level.player.weapons.weaponPrefabs = new[] { weapon };
 		});
-		Engine.Run(wait);
+		Engine.Run(3.5f);
 		return level;
-	}
-
-	LevelScene Arm(GameObject weapon, params Vector3[] guards)
-	{
-		return Arm(new[] { weapon }, 3.5f, guards);
 	}
 
 	Enemy_Health_Base Guard(int i)
@@ -176,7 +171,7 @@ public class WeaponTests : GameTest
 	[Fact]
 	public void W5_AcidgunCorrodesTheGuardAndSplashesTheOneBehind()
 	{
-		LevelScene level = Arm(new[] { Scenes.AcidgunPrefab() }, 3.5f, EffectGuard, new Vector3(0f, 0f, 8f), new Vector3(0f, 0f, 9.5f));
+		LevelScene level = Arm(Scenes.AcidgunPrefab(), EffectGuard, new Vector3(0f, 0f, 8f), new Vector3(0f, 0f, 9.5f));
 		Fire(level, 0.1f);
 		Engine.Run(0.4f);
 		Assert.True(Guard(0).corrodedStatusEffect.StatusEffectActive);
@@ -192,7 +187,7 @@ public class WeaponTests : GameTest
 	public void W6_IcegunSlowsAndFreezesTheGuardThenAFrozenGenerator()
 	{
 		Level_Arena_GeneratorFrozenEffect generator = null;
-		LevelScene level = Arm(new[] { Scenes.IcegunPrefab() }, 3.5f, () =>
+		LevelScene level = Arm(Scenes.IcegunPrefab(), () =>
 		{
 			BoxCollider box = Scenes.Box("Generator", new Vector3(0f, 1.8f, 12f), new Vector3(2f, 2f, 1f));
 			generator = box.gameObject.AddComponent<Level_Arena_GeneratorFrozenEffect>();
@@ -228,7 +223,7 @@ public class WeaponTests : GameTest
 	[Fact]
 	public void W7_ElectrogunShocksTheGuardAndChainsToTheNextWithLightning()
 	{
-		LevelScene level = Arm(new[] { Scenes.ElectrogunPrefab() }, 3.5f, EffectGuard, new Vector3(0f, 0f, 8f), new Vector3(2.5f, 0f, 10f));
+		LevelScene level = Arm(Scenes.ElectrogunPrefab(), EffectGuard, new Vector3(0f, 0f, 8f), new Vector3(2.5f, 0f, 10f));
 		level.hud.fireButton.OnPointerDown();
 		Engine.Run(0.5f);
 		Assert.True(Guard(0).shockedStatusEffect.StatusEffectActive);
@@ -247,7 +242,7 @@ public class WeaponTests : GameTest
 			prefab.GetComponent<Enemy_Controller_Guard>().minAttackDistance = 0f;
 			return prefab;
 		};
-		LevelScene level = Arm(new[] { Scenes.PistolPrefab() }, 1f, guard, new Vector3(0f, 0f, 1.5f), new Vector3(0f, 0f, -1.5f));
+		LevelScene level = Arm(Scenes.PistolPrefab(), guard, new Vector3(0f, 0f, 1.5f), new Vector3(0f, 0f, -1.5f));
 		Player_Weapon_Base pistol = level.player.weapons.currentWeapon;
 		level.hud.fireButton.OnPointerDown();
 		Engine.Run(0.9f);
