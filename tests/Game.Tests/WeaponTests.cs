@@ -6,14 +6,14 @@ public class WeaponTests : GameTest
 {
 	Level_Room room;
 
-	// A level whose player carries the given weapons (the first one drawn), in a room with a guard standing at each
-	// position; run until the guards are out and the level's explosions are live.
-	LevelScene Arm(GameObject[] weapons, float wait, params Vector3[] guards)
+	// A level whose player carries the given weapon, in a room with a guard standing at each position; run until
+	// the guards are out and the level's explosions are live.
+	LevelScene Arm(GameObject weapon, params Vector3[] guards)
 	{
-		return Arm(weapons, wait, () => Scenes.GuardPrefab(), guards);
+		return Arm(weapon, Scenes.GuardPrefab, guards);
 	}
 
-	LevelScene Arm(GameObject[] weapons, float wait, System.Func<GameObject> guard, params Vector3[] guards)
+	LevelScene Arm(GameObject weapon, System.Func<GameObject> guard, params Vector3[] guards)
 	{
 		LevelScene level = null;
 		Engine.LoadScene(() =>
@@ -22,15 +22,10 @@ public class WeaponTests : GameTest
 			room = Scenes.Room("Room", new Vector3(0f, 1f, 10f), new Vector3(40f, 2f, 40f), spawners);
 			level = Scenes.Level(new Level_Objective[] { Scenes.ObjectiveTrigger("Exit", new Vector3(0f, 1f, 90f), Vector3.one) },
 				new[] { room }, Vector3.zero);
-			level.player.weapons.weaponPrefabs = weapons;
+			level.player.weapons.weaponPrefabs = new[] { weapon };
 		});
-		Engine.Run(wait);
+		Engine.Run(3.5f);
 		return level;
-	}
-
-	LevelScene Arm(GameObject weapon, params Vector3[] guards)
-	{
-		return Arm(new[] { weapon }, 3.5f, guards);
 	}
 
 	Enemy_Health_Base Guard(int i)
@@ -46,18 +41,19 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W1_PistolShotsHitAGuardLockedFarAway()
+	public void W1_PistolShotsHitALockedGuardFarAway()
 	{
 		LevelScene level = Arm(Scenes.PistolPrefab(), new Vector3(-3f, 0f, 18f));
 		Player_Weapon_Base pistol = level.player.weapons.currentWeapon;
 		Assert.Same(room.EnemyList[0].transform, level.player.targeting.TargetTransform);
 
-		Fire(level, 1.5f);
+		Fire(level, 1f);
 		Engine.Run(0.5f);
 		int shots = pistol.startAmmo - pistol.CurAmmo;
-		Assert.True(shots >= 7);
-		//every shot aimed at the locked guard's hit box strikes it, none lands on the floor before him
+		Assert.True(shots >= 4);
+		//every shot strikes the guard standing 15 m away, in the body rather than grazing the floor at his feet
 		Assert.Equal(Guard(0).maxHealth - 10 * shots, Guard(0).CurHealth);
+		Assert.InRange(Guard(0).hitPoint.y, 0.5f, 1.5f);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -109,7 +105,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W4_MinigunHitsThenOverheatsAndStaysLockedUntilItCools()
+	public void W4_MinigunHitsSpinsUpThenOverheatsAndStaysLockedUntilItCools()
 	{
 		LevelScene level = Arm(Scenes.MinigunPrefab(), new Vector3(0f, 0f, 8f));
 		Player_Weapon_Minigun minigun = (Player_Weapon_Minigun)level.player.weapons.currentWeapon;
@@ -117,15 +113,123 @@ public class WeaponTests : GameTest
 		Engine.Run(0.5f);
 		Assert.True(Guard(0).CurHealth < Guard(0).maxHealth);
 
-		//overheatDelay then overheatTime of firing: red barrel, no more shots while held
-		Engine.Run(4.7f);
-		Assert.Equal(Color.red, minigun.barrelRenderer.material.GetColor("_Color"));
+		//past overheatDelay the barrel spins up from minFireRate as it heats
+		Engine.Run(1.7f);
 		int ammo = minigun.CurAmmo;
+		Engine.Run(0.5f);
+		int slow = ammo - minigun.CurAmmo;
+		Engine.Run(1.7f);
+		ammo = minigun.CurAmmo;
+		Engine.Run(0.5f);
+		Assert.True(ammo - minigun.CurAmmo > slow);
+		//overheatTime on, it overheats: red barrel, no more shots while held
+		Engine.Run(0.3f);
+		Assert.Equal(Color.red, minigun.barrelRenderer.material.GetColor("_Color"));
+		ammo = minigun.CurAmmo;
 		Engine.Run(2f);
 		Assert.Equal(ammo, minigun.CurAmmo);
 		//cooled down, it fires again
 		Engine.Run(1.5f);
 		Assert.True(minigun.CurAmmo < ammo);
+	}
+
+	// The guard with the effects that the acid, ice and electro guns put on him (frozen with its icedoll, corroded, shocked).
+	static GameObject EffectGuard()
+	{
+		GameObject guard = Scenes.GuardPrefab();
+		Enemy_Controller_Base controller = guard.GetComponent<Enemy_Controller_Base>();
+		Enemy_Health_Base health = controller.healthScript;
+		if(health.frozenStatusEffect != null)
+		{
+			return guard;
+		}
+		SkinnedMeshRenderer skin = guard.transform.Find("GuardMesh").gameObject.AddComponent<SkinnedMeshRenderer>();
+		health.frozenStatusEffect = guard.AddComponent<Enemy_StatusEffect_Frozen>();
+		health.frozenStatusEffect.maxEffectAmount = 60;
+		health.frozenStatusEffect.enemyAnimator = controller.animationScript;
+		health.frozenStatusEffect.meshRenderer = skin;
+		health.frozenStatusEffect.frozenMaterial = new Material(Shader.Find("Frozen"));
+		health.frozenStatusEffect.healthScript = health;
+		health.frozenStatusEffect.particlePrefabs = new GameObject[0];
+		health.frozenStatusEffect.iceDoll = Scenes.Obj("Icedoll", guard.transform).AddComponent<Enemy_Icedoll>();
+		health.frozenStatusEffect.iceDoll.iceCubeParent = Scenes.Obj("IceCubes", health.frozenStatusEffect.iceDoll.transform).transform;
+		Scenes.Obj("IceCube", health.frozenStatusEffect.iceDoll.iceCubeParent).AddComponent<Rigidbody>();
+		health.corrodedStatusEffect = guard.AddComponent<Enemy_StatusEffect_Corroded>();
+		health.corrodedStatusEffect.maxEffectAmount = 100;
+		health.corrodedStatusEffect.meshRenderer = skin;
+		health.corrodedStatusEffect.healthScript = health;
+		health.shockedStatusEffect = guard.AddComponent<Enemy_StatusEffect_Shocked>();
+		health.shockedStatusEffect.maxEffectAmount = 100;
+		health.shockedStatusEffect.enemyAnimator = controller.animationScript;
+		health.shockedStatusEffect.healthScript = health;
+		health.shockedStatusEffect.hitAudio = Scenes.Audio(Scenes.Obj("ShockAudio", guard.transform));
+		health.shockedStatusEffect.hitClips = new AudioClip[] { new AudioClip() };
+		health.shockedStatusEffect.particlePrefabs = new GameObject[0];
+		return guard;
+	}
+
+	[Fact]
+	public void W5_AcidgunCorrodesTheGuardAndSplashesTheOneBehind()
+	{
+		LevelScene level = Arm(Scenes.AcidgunPrefab(), EffectGuard, new Vector3(0f, 0f, 8f), new Vector3(0f, 0f, 9.5f));
+		Fire(level, 0.1f);
+		Engine.Run(0.4f);
+		Assert.True(Guard(0).corrodedStatusEffect.StatusEffectActive);
+		Assert.True(Guard(1).CurHealth < Guard(1).maxHealth);
+		//the acid keeps eating him after the hit
+		int health = Guard(0).CurHealth;
+		Engine.Run(0.5f);
+		Assert.True(Guard(0).CurHealth < health);
+		Assert.Equal(level.player.weapons.currentWeapon.startAmmo - 1, level.player.weapons.currentWeapon.CurAmmo);
+	}
+
+	[Fact]
+	public void W6_IcegunSlowsAndFreezesTheGuardThenAFrozenGenerator()
+	{
+		Level_Arena_GeneratorFrozenEffect generator = null;
+		LevelScene level = Arm(Scenes.IcegunPrefab(), () =>
+		{
+			BoxCollider box = Scenes.Box("Generator", new Vector3(0f, 1.8f, 12f), new Vector3(2f, 2f, 1f));
+			generator = box.gameObject.AddComponent<Level_Arena_GeneratorFrozenEffect>();
+			generator.hitBox = box;
+			generator.maxEffectAmount = 20;
+			generator.meshRenderer = box.gameObject.AddComponent<MeshRenderer>();
+			generator.frozenMaterial = new Material(Shader.Find("Frozen"));
+			generator.electroParticles = box.gameObject.AddComponent<ParticleSystem>();
+			generator.iceCubeParent = Scenes.Obj("IceCubes", box.transform).transform;
+			Scenes.Obj("IceCube", generator.iceCubeParent);
+			generator.cableParicles = new ParticleSystem[0];
+			generator.cableDeathTriggers = new Collider[0];
+			generator.enabledAudio = Scenes.Audio(box.gameObject);
+			return EffectGuard();
+		}, new Vector3(0f, 0f, 8f));
+		NavMeshAgent agent = room.EnemyList[0].GetComponent<NavMeshAgent>();
+		float speed = agent.speed;
+		level.hud.fireButton.OnPointerDown();
+		Engine.Run(0.5f);
+		Assert.True(agent.speed < speed);
+
+		Engine.Run(1.5f);
+		Assert.True(Guard(0).frozenStatusEffect.StatusEffectActive);
+		Assert.False(Guard(0).GetIsTargetable());
+		//frozen solid, he shatters; the ray then reaches the generator behind him
+		Engine.Run(3.5f);
+		Assert.Equal(1, room.enemiesKilled);
+		Assert.True(Guard(0).frozenStatusEffect.iceDoll.Destroyed);
+		Engine.Run(1f);
+		Assert.True(generator.StatusEffectActive);
+	}
+
+	[Fact]
+	public void W7_ElectrogunShocksTheGuardAndChainsToTheNextWithLightning()
+	{
+		LevelScene level = Arm(Scenes.ElectrogunPrefab(), EffectGuard, new Vector3(0f, 0f, 8f), new Vector3(2.5f, 0f, 10f));
+		level.hud.fireButton.OnPointerDown();
+		Engine.Run(0.5f);
+		Assert.True(Guard(0).shockedStatusEffect.StatusEffectActive);
+		Assert.True(Guard(1).CurHealth < Guard(1).maxHealth);
+		//a bolt from the muzzle to the guard and one on to the next
+		Assert.Equal(2, Object.FindObjectsOfType<FX_LightningBolt>().Count(b => b.GetComponent<LineRenderer>().enabled));
 	}
 
 	[Fact]
@@ -138,7 +242,7 @@ public class WeaponTests : GameTest
 			prefab.GetComponent<Enemy_Controller_Guard>().minAttackDistance = 0f;
 			return prefab;
 		};
-		LevelScene level = Arm(new[] { Scenes.PistolPrefab() }, 1f, guard, new Vector3(0f, 0f, 1.5f), new Vector3(0f, 0f, -1.5f));
+		LevelScene level = Arm(Scenes.PistolPrefab(), guard, new Vector3(0f, 0f, 1.5f), new Vector3(0f, 0f, -1.5f));
 		Player_Weapon_Base pistol = level.player.weapons.currentWeapon;
 		level.hud.fireButton.OnPointerDown();
 		Engine.Run(0.9f);
@@ -184,6 +288,7 @@ public class WeaponTests : GameTest
 		//each shot uses a round; the empty pistol gives way to the SMG
 		Fire(level, 12.5f);
 		Assert.Equal(0, weapons.weapons[0].CurAmmo);
+		Assert.Equal(Level_Manager.GameState.SwitchWeapon, level.manager.gameState);
 		Assert.Same(weapons.weapons[1], weapons.currentWeapon);
 
 		//a pickup adds up to maxAmmo; a respawn gives back startAmmo
