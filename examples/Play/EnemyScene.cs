@@ -95,6 +95,12 @@ public static partial class Scenes
 		return repairman.gameObject;
 	}
 
+	// An enemy standing in the scene from the start (for a room's nonSpawnableEnemies): idle until he sees the player.
+	public static Enemy_Controller_Base PlaceEnemy(GameObject prefab, Vector3 position, Quaternion rotation)
+	{
+		return ((GameObject)Object.Instantiate(prefab, position, rotation)).GetComponent<Enemy_Controller_Base>();
+	}
+
 	// The body all human enemies share: hit box, kinematic rigidbody, agent, the model with its legacy clips and
 	// the human animator, the gun in his hand, health, ragdoll and status effects. Returns the controller of type T.
 	public static T HumanEnemy<T, THealth>(string name, EnemyGun gun, int maxHealth = 100) where T : Enemy_Controller_Base where THealth : Enemy_Health_Base

@@ -82,6 +82,23 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
+	public void E1_AnIdleGuardWaitsUntilTheWallBetweenThemIsGone()
+	{
+		GameObject wall = null;
+		Fight(() => new Enemy_Spawner[0], () =>
+		{
+			room.nonSpawnableEnemies = new[] { Scenes.PlaceEnemy(Scenes.GuardPrefab(), new Vector3(0f, 0f, 18f), Quaternion.LookRotation(Vector3.forward)) };
+			wall = Scenes.Box("Wall", new Vector3(0f, 0.9f, 15f), new Vector3(6f, 2.2f, 0.5f)).gameObject;
+		});
+		Enemy_Controller_Base guard = room.EnemyList[0];
+		Assert.DoesNotContain("State_Guard", Watch(guard, 2f));
+		Assert.Equal("State_Idle", State(guard));
+		wall.SetActive(false);
+		Assert.Contains("State_Guard", Watch(guard, 0.5f));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void E2_MeleeGuardFollowsAndHitsOnceASwingWithCameraShake()
 	{
 		Fight(() => Spawner(Scenes.MeleeGuardPrefab()));
@@ -400,7 +417,8 @@ public class EnemyTests : GameTest
 		//the fence and the bus let all theirs out without a kill; the chopper's first wave lands after its fly-in
 		Engine.Run(5f);
 		Assert.Equal(5, room.EnemyList.Count);
-		Assert.Equal(0, chopper.enemySpawners[0].SpawnQueue.Count + bus.enemySpawner.SpawnQueue.Count - 1);
+		Assert.Empty(bus.enemySpawner.SpawnQueue);
+		Assert.Single(chopper.enemySpawners[0].SpawnQueue);
 
 		//each kill counts; the chopper's next wave comes once its wave is down; the last kill clears the room
 		for(float t = 0f; t < 20f && !room.cleared; t += 0.5f)
@@ -425,21 +443,24 @@ public class EnemyTests : GameTest
 	{
 		Level_Factory_ProductionLine line = null;
 		Fight(() => new[] { Scenes.EnemySpawner(new Vector3(-2f, 0f, 22f), new Vector3(-2f, 0f, 18f), Scenes.GuardPrefab()),
-			Scenes.EnemySpawner(new Vector3(2f, 0f, 22f), new Vector3(2f, 0f, 18f), Scenes.GuardPrefab()) }, () =>
+			Scenes.EnemySpawner(new Vector3(4f, 0f, 22f), new Vector3(4f, 0f, 18f), Scenes.GuardPrefab()),
+			Scenes.EnemySpawner(new Vector3(-5f, 0f, 22f), new Vector3(-5f, 0f, 18f), Scenes.GuardPrefab()) }, () =>
 		{
 			line = Scenes.ProductionLine(new Vector3(-4f, 0f, 13f));
 			Scenes.Box("Wall", new Vector3(3.5f, 1f, 16f), new Vector3(4f, 2f, 0.5f)).gameObject.layer = Scenes.obstacleLayer;
 		});
 		line.Init();
-		Enemy_Controller_Base open = room.EnemyList[0], sheltered = room.EnemyList[1];
-		RunUntil(() => open.healthScript.GetIsTargetable() && sheltered.healthScript.GetIsTargetable(), 6f);
-		open.transform.position = new Vector3(-2f, 0f, 13f);
-		sheltered.transform.position = new Vector3(4f, 0f, 18f);
-		Engine.Run(3f);
+		Enemy_Controller_Base open = room.EnemyList[0], sheltered = room.EnemyList[1], dead = room.EnemyList[2];
+		RunUntil(() => room.EnemyList.TrueForAll(e => e.healthScript.GetIsTargetable()) && Time.timeSinceLevelLoad > 3f, 6f);
+		dead.healthScript.SetDamage(dead.healthScript.maxHealth, true);
+		Rigidbody body = dead.healthScript.ragdoll.modelMesh.rigidbody;
+		Engine.Step();
+		Vector3 velocity = body.velocity;
 		int playerHealth = level.player.health.CurHealth;
 
+		//an explosion in the room: the guard in the open dies, the one behind the wall and the player are spared
 		Level_Explosion explosion = Level_Manager.explosions[0];
-		explosion.transform.position = new Vector3(0f, 0.5f, 13f);
+		explosion.transform.position = open.transform.position + new Vector3(1f, 0.5f, -3f);
 		explosion.gameObject.SetActive(true);
 		Engine.Run(0.2f);
 
@@ -447,8 +468,8 @@ public class EnemyTests : GameTest
 		Assert.Equal(sheltered.healthScript.maxHealth, sheltered.healthScript.CurHealth);
 		Assert.True(line.CurHealth < line.maxHealth);
 		Assert.Equal(playerHealth, level.player.health.CurHealth);
-		Assert.Equal(1, room.enemiesKilled);
-		Assert.NotEqual(Vector3.zero, open.healthScript.ragdoll.modelMesh.rigidbody.velocity);
+		Assert.Equal(2, room.enemiesKilled);
+		Assert.True(Vector3.Dot(body.velocity - velocity, body.transform.position - explosion.transform.position) > 0f);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -457,14 +478,18 @@ public class EnemyTests : GameTest
 	{
 		Level_Turret turret = null;
 		Level_TurretSwitch turretSwitch = null;
-		level = LoadLevel(() =>
+		Engine.LoadScene(() =>
 		{
-			turret = Scenes.Turret(new Vector3(0f, 0f, 14f), Quaternion.LookRotation(Vector3.back));
-			turretSwitch = Scenes.TurretSwitch(turret, new Vector3(3f, 1f, 2f), null);
-			return null;
+			level = Scenes.Level(new Level_Objective[] { Scenes.ObjectiveTrigger("Turn the turret off", new Vector3(0f, 1f, 40f), new Vector3(4f, 2f, 2f)) },
+				new Level_Room[0], new Vector3(0f, 0f, 2f));
+			turret = Scenes.Turret(new Vector3(0f, 0f, 14f), Quaternion.LookRotation(new Vector3(-0.5f, 0f, -1f)));
+			turretSwitch = Scenes.TurretSwitch(turret, new Vector3(3f, 1f, 2f), level.hud.actionButton);
 		});
-		turretSwitch.actionButton = level.hud.actionButton; //the HUD is built after the test's scene objects
+		//it sweeps until its laser falls on the player, then fires at him
+		Engine.Step();
+		Quaternion start = turret.rotationRoot.rotation;
 		RunUntil(() => level.player.health.CurHealth < level.player.health.maxHealth, 10f);
+		Assert.True(Quaternion.Angle(start, turret.rotationRoot.rotation) > 10f);
 		Assert.True(level.player.health.CurHealth < level.player.health.maxHealth);
 
 		//at the switch the action button shows; pressing it turns the turret off
