@@ -32,7 +32,12 @@ public static partial class Scenes
 	// ---- human enemies ----
 
 	// The plain guard: guards and fires, flees, panics, follows, wanders, staggers and cheers.
-	public static GameObject GuardPrefab(EnemyGun gun = EnemyGun.Pistol)
+	public static GameObject GuardPrefab()
+	{
+		return GuardPrefab(EnemyGun.Pistol);
+	}
+
+	public static GameObject GuardPrefab(EnemyGun gun)
 	{
 		Enemy_Controller_Guard guard = HumanEnemy<Enemy_Controller_Guard, Enemy_Health_Base>("Guard", gun);
 		guard.cheerVoiceClips = Clips("cheer");
@@ -55,7 +60,12 @@ public static partial class Scenes
 	}
 
 	// The officer: strafes while he fires, his head turned to the player.
-	public static GameObject OfficerPrefab(EnemyGun gun = EnemyGun.Pistol)
+	public static GameObject OfficerPrefab()
+	{
+		return OfficerPrefab(EnemyGun.Pistol);
+	}
+
+	public static GameObject OfficerPrefab(EnemyGun gun)
 	{
 		Enemy_Controller_Officer officer = HumanEnemy<Enemy_Controller_Officer, Enemy_Health_Base>("Officer", gun);
 		officer.headLook = officer.gameObject.AddComponent<HeadLookController>();
@@ -65,7 +75,12 @@ public static partial class Scenes
 	}
 
 	// The swat: fire bursts and reloads.
-	public static GameObject SwatPrefab(EnemyGun gun = EnemyGun.AR)
+	public static GameObject SwatPrefab()
+	{
+		return SwatPrefab(EnemyGun.AR);
+	}
+
+	public static GameObject SwatPrefab(EnemyGun gun)
 	{
 		Enemy_Controller_Swat swat = HumanEnemy<Enemy_Controller_Swat, Enemy_Health_Base>("Swat", gun, 150);
 		swat.headLook = swat.gameObject.AddComponent<HeadLookController>();
@@ -75,7 +90,12 @@ public static partial class Scenes
 	}
 
 	// The swat with a shield held before him, which stops the player's bullets; he turns only between bursts.
-	public static GameObject SwatShieldPrefab(EnemyGun gun = EnemyGun.SMG)
+	public static GameObject SwatShieldPrefab()
+	{
+		return SwatShieldPrefab(EnemyGun.SMG);
+	}
+
+	public static GameObject SwatShieldPrefab(EnemyGun gun)
 	{
 		Enemy_Controller_SwatShield swat = HumanEnemy<Enemy_Controller_SwatShield, Enemy_Health_Base>("SwatShield", gun, 150);
 		BoxCollider shield = Box("Shield", new Vector3(0f, 1.1f, 0.6f), new Vector3(1f, 1.6f, 0.1f), false, swat.transform);
