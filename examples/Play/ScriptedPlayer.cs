@@ -108,6 +108,13 @@ public class ScriptedPlayer
 		Look(touches, yaw, Mathf.Abs(yaw) > 3f);
 		Input.SetTouches(touches.ToArray());
 
+		//at the marker of an objective not yet done, a tap on the objective text shows where it is now
+		UnityEngine.UI.Button objectiveButton = manager.objectiveGUI.GetComponent<UnityEngine.UI.Button>();
+		if(toObjective.magnitude <= 0.5f && enemy == null && objectiveButton != null)
+		{
+			Engine.Click(objectiveButton);
+		}
+
 		GUI_Ingame_ActionButton action = UnityEngine.Object.FindObjectOfType<GUI_Ingame_ActionButton>();
 		if(action != null && action.button.gameObject.activeInHierarchy)
 		{
@@ -125,6 +132,16 @@ public class ScriptedPlayer
 			if(target.GetIsTargetable() && collider != null && collider.gameObject.activeInHierarchy && Vector3.Distance(position, collider.transform.position) < best)
 			{
 				best = Vector3.Distance(position, collider.transform.position);
+				nearest = collider.transform;
+			}
+		}
+		//with no enemy in reach, what can be destroyed (generators, tanks, targets) is shot at
+		foreach(IDestructible target in nearest == null && Level_Manager.destructibles != null ? Level_Manager.destructibles : new List<IDestructible>())
+		{
+			Collider collider = target.GetCollider();
+			if(target.GetCurHealth() > 0 && collider != null && collider.gameObject.activeInHierarchy && Vector3.Distance(position, collider.bounds.center) < best)
+			{
+				best = Vector3.Distance(position, collider.bounds.center);
 				nearest = collider.transform;
 			}
 		}
@@ -159,7 +176,7 @@ public class ScriptedPlayer
 	//finger 1 drags the view on the right half of the screen, a few degrees a frame
 	private void Look(List<Touch> touches, float yaw, bool down)
 	{
-		Vector2 start = new Vector2(Screen.width * 0.6f, Screen.height * 0.6f);
+		Vector2 start = new Vector2(Screen.width * 0.75f, Screen.height * 0.6f);
 		if(down && m_lookDown && m_lookPos.x > Screen.width * 0.55f && m_lookPos.x < Screen.width * 0.95f)
 		{
 			m_lookPos.x += Mathf.Clamp(yaw, -8f, 8f) * Screen.width / (TP_Camera.Instance.orbitSpeed * TP_Camera.Instance.touchSensitivity);

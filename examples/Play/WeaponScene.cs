@@ -30,11 +30,6 @@ public static partial class Scenes
 		return flash.transform;
 	}
 
-	static ParticleSystem Particles(string name, Transform parent)
-	{
-		return Obj(name, parent).AddComponent<ParticleSystem>();
-	}
-
 	static AudioClip Sound(string name, float length = 1f)
 	{
 		return new AudioClip { name = name, length = length };

@@ -162,7 +162,7 @@ public class Level_Lobby_GasCutscene : MonoBehaviour
                         break;
                 }
 
-                if(m_nextPointTimer <= 0f)
+                if(m_nextPointTimer <= 0f && m_curCamPointID < camPoints.Length - 1)
 				{
 					m_prevPointPos = camPoints[m_curCamPointID].targetPos.position;
 					m_curCamPointID++;
