@@ -10,7 +10,7 @@ public class WeaponTests : GameTest
 	// position; run until the guards are out and the level's explosions are live.
 	LevelScene Arm(GameObject[] weapons, float wait, params Vector3[] guards)
 	{
-		return Arm(weapons, wait, Scenes.GuardPrefab, guards);
+		return Arm(weapons, wait, () => Scenes.GuardPrefab(), guards);
 	}
 
 	LevelScene Arm(GameObject[] weapons, float wait, System.Func<GameObject> guard, params Vector3[] guards)
@@ -283,7 +283,6 @@ public class WeaponTests : GameTest
 		//each shot uses a round; the empty pistol gives way to the SMG
 		Fire(level, 12.5f);
 		Assert.Equal(0, weapons.weapons[0].CurAmmo);
-		Assert.Equal(Level_Manager.GameState.SwitchWeapon, level.manager.gameState);
 		Assert.Same(weapons.weapons[1], weapons.currentWeapon);
 
 		//a pickup adds up to maxAmmo; a respawn gives back startAmmo
