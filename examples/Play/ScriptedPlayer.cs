@@ -159,7 +159,7 @@ public class ScriptedPlayer
 	//finger 1 drags the view on the right half of the screen, a few degrees a frame
 	private void Look(List<Touch> touches, float yaw, bool down)
 	{
-		Vector2 start = new Vector2(Screen.width * 0.6f, Screen.height * 0.6f);
+		Vector2 start = new Vector2(Screen.width * 0.7f, Screen.height * 0.6f);
 		if(down && m_lookDown && m_lookPos.x > Screen.width * 0.55f && m_lookPos.x < Screen.width * 0.95f)
 		{
 			m_lookPos.x += Mathf.Clamp(yaw, -8f, 8f) * Screen.width / (TP_Camera.Instance.orbitSpeed * TP_Camera.Instance.touchSensitivity);

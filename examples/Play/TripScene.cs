@@ -1,12 +1,69 @@
 // The Trip level's scenes, built in code from its own scripts as its scene files would hold them.
 using System;
 using UnityEngine;
+using UnityEngine.UI;
+
+public class TripScene
+{
+	public LevelScene level;
+	public Level_Trip_SetGravity gravity;
+	public Level_Room room;
+	public Level_Trip_EndCutscene endCutscene;
+}
 
 public static partial class Scenes
 {
-	// not built yet: the built-in level stands in for it
 	public static Action[] TripScenes()
 	{
-		return new Action[] { () => StartLevel() };
+		return new Action[] { () => Trip() };
+	}
+
+	// A cutscene camera with its own listener and fade plane, off until a cutscene turns it on.
+	public static Level_CutsceneCamera CutsceneCameraAt(string name, Hud hud, Vector3 position, Vector3 lookAt)
+	{
+		GameObject go = Obj(name, null, position);
+		go.transform.LookAt(lookAt);
+		go.AddComponent<Camera>().enabled = false;
+		go.AddComponent<AudioListener>();
+		Level_CutsceneCamera camera = go.AddComponent<Level_CutsceneCamera>();
+		camera.fadePlane = Image(name + "Fade", hud.manager.transform);
+		return camera;
+	}
+
+	// the cutscene's skip hint: a fill image and a text, shown while it plays
+	public static Image SkipFill(Hud hud)
+	{
+		return Image("SkipFill", hud.manager.transform);
+	}
+
+	// Zero gravity in one room of guards; clearing it fades into the end cutscene that walks the player out and
+	// loads the next level. Its only objective is the end cutscene: nothing completes Level_Trip_GetToExitObjective.
+	public static TripScene Trip()
+	{
+		TripScene trip = new TripScene();
+		trip.gravity = Obj("ZeroGravity").AddComponent<Level_Trip_SetGravity>();
+		trip.room = Room("Room", new Vector3(0f, 1f, 24f), new Vector3(16f, 2f, 24f),
+			EnemySpawner(new Vector3(-5f, 0f, 34f), new Vector3(-3f, 0f, 28f), GuardPrefab()),
+			EnemySpawner(new Vector3(5f, 0f, 34f), new Vector3(3f, 0f, 28f), GuardPrefab(), GuardPrefab()));
+		trip.endCutscene = Obj("Objective: Clear the room and get to the exit", null, new Vector3(0f, 0f, 44f)).AddComponent<Level_Trip_EndCutscene>();
+		trip.endCutscene.objectiveText = "Clear the room and get to the exit";
+		trip.level = Level(new Level_Objective[] { trip.endCutscene }, new Level_Room[] { trip.room }, new Vector3(0f, 0f, 2f));
+
+		Level_Trip_EndCutscene end = trip.endCutscene;
+		end.room = trip.room;
+		end.cutsceneCamera = CutsceneCameraAt("EndCutsceneCamera", trip.level.hud, new Vector3(6f, 2f, 38f), new Vector3(0f, 1f, 44f));
+		end.cutsceneCameraListener = end.cutsceneCamera.GetComponent<AudioListener>();
+		end.cameraPosition = end.cutsceneCamera.transform;
+		end.cameraLookTarget = Obj("CameraLookTarget", null, new Vector3(0f, 1f, 46f)).transform;
+		end.playerStartPos = Obj("PlayerStartPos", null, new Vector3(0f, 0f, 38f)).transform;
+		end.playerEndPos = Obj("PlayerEndPos", null, new Vector3(0f, 0f, 50f)).transform;
+		end.playerAnimator = trip.level.player.animator;
+		end.playerMotor = trip.level.player.motor;
+		end.playerController = trip.level.player.controller;
+		end.mainCam = trip.level.player.camera;
+		end.mainCameraListener = trip.level.player.root.GetComponent<AudioListener>();
+		end.skipFillImage = SkipFill(trip.level.hud);
+		end.skipText = Text("SkipText", trip.level.hud.manager.transform);
+		return trip;
 	}
 }
