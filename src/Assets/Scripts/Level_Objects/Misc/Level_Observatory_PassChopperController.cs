@@ -112,6 +112,7 @@ public class Level_Observatory_PassChopperController : MonoBehaviour {
 
     public void Init() {
         m_curWaypointID = -1;
+        m_isMoving = false;
         chopperTransform.gameObject.SetActive(false);
         tracerParticles.Stop();
         fireAudio.Stop();
