@@ -125,6 +125,7 @@ public static partial class Scenes
 		hud.fireButton = Obj("FireButton", canvas).AddComponent<GUI_Ingame_FireButton>();
 		hud.actionButton = Obj("ActionButton", canvas).AddComponent<GUI_Ingame_ActionButton>();
 		hud.actionButton.button = Obj("Button", hud.actionButton.transform).AddComponent<Button>();
+		hud.actionButton.button.onClick.AddListener(hud.actionButton.OnClick);
 		hud.objectiveText = Obj("ObjectiveText", ingame.transform).AddComponent<GUI_Ingame_ObjectiveText>();
 		hud.objectiveText.objectiveText = Text("Text", hud.objectiveText.transform);
 		hud.objectiveIcon = Obj("ObjectiveIcon", canvas).AddComponent<GUI_Ingame_ObjectiveIcon>();
