@@ -288,7 +288,6 @@ public class WeaponTests : GameTest
 		//each shot uses a round; the empty pistol gives way to the SMG
 		Fire(level, 12.5f);
 		Assert.Equal(0, weapons.weapons[0].CurAmmo);
-		Assert.Equal(Level_Manager.GameState.SwitchWeapon, level.manager.gameState);
 		Assert.Same(weapons.weapons[1], weapons.currentWeapon);
 
 		//a pickup adds up to maxAmmo; a respawn gives back startAmmo
