@@ -129,7 +129,7 @@ public class ScriptedPlayer
 		foreach(ITargetable<Collider> target in Level_Manager.targetables ?? new List<ITargetable<Collider>>())
 		{
 			Collider collider = target.GetCollider();
-			if(target.GetIsTargetable() && collider != null && collider.gameObject.activeInHierarchy && Vector3.Distance(position, collider.transform.position) < best)
+			if(target.GetIsTargetable() && collider != null && collider.gameObject.activeInHierarchy && !collider.CompareTag("Player") && Vector3.Distance(position, collider.transform.position) < best)
 			{
 				best = Vector3.Distance(position, collider.transform.position);
 				nearest = collider.transform;

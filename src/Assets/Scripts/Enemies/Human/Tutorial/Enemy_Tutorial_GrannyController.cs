@@ -628,10 +628,10 @@ public class Enemy_Tutorial_GrannyController : Enemy_Controller_Base
 			{
 				if(target == Player_Health.Instance.transform)
 				{
-					Player_Health.Instance.attackerPos = transform.position;
-					Player_Health.Instance.hitPoint = transform.position;
-					Player_Health.Instance.hitDirection = target.position - transform.position;
-					Player_Health.Instance.SetDamage(meleeDamage);
+					Player_Health.Instance.GetComponent<Player_Tutorial_Health>().attackerPos = transform.position;
+					Player_Health.Instance.GetComponent<Player_Tutorial_Health>().hitPoint = transform.position;
+					Player_Health.Instance.GetComponent<Player_Tutorial_Health>().hitDirection = target.position - transform.position;
+					Player_Health.Instance.GetComponent<Player_Tutorial_Health>().SetDamage(meleeDamage);
 					TP_Camera.Instance.StartShake(0.2f, 0.5f);
 				}
 				else

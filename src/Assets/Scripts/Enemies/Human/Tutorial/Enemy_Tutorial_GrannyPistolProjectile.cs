@@ -86,10 +86,10 @@ public class Enemy_Tutorial_GrannyPistolProjectile : Enemy_Projectile_Base
 					}
 					else
 					{
-						Player_Health.Instance.hitPoint = m_hit.point;
-						Player_Health.Instance.hitDirection = m_transform.forward;
-						Player_Health.Instance.attackerPos = m_firedFromPosition;
-						Player_Health.Instance.SetDamage(damage);
+						Player_Health.Instance.GetComponent<Player_Tutorial_Health>().hitPoint = m_hit.point;
+						Player_Health.Instance.GetComponent<Player_Tutorial_Health>().hitDirection = m_transform.forward;
+						Player_Health.Instance.GetComponent<Player_Tutorial_Health>().attackerPos = m_firedFromPosition;
+						Player_Health.Instance.GetComponent<Player_Tutorial_Health>().SetDamage(damage);
 						TP_Camera.Instance.StartShake(0.2f, 0.3f);
 					}
 
