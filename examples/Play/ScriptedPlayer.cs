@@ -12,7 +12,7 @@ public class ScriptedPlayer
 	public Action<ScriptedPlayer> extraInput;
 	public Action<string> print = Console.WriteLine;
 
-	private bool m_stickDown, m_lookDown, m_fireDown;
+	private bool m_stickDown, m_lookDown, m_fireDown, m_objectiveReached;
 	private Vector2 m_lookPos;
 	private Level_Objective m_objective;
 	private Level_Manager.GameState m_state;
@@ -48,12 +48,15 @@ public class ScriptedPlayer
 		{
 			return;
 		}
+		//the last objective's completion shows no next objective: it is printed as it happens
+		if(m_objective != null && m_objective.Complete && !m_objectiveReached)
+		{
+			m_objectiveReached = true;
+			print("objective reached: " + m_objective.objectiveText);
+		}
 		if(manager.CurObjective != m_objective)
 		{
-			if(m_objective != null && m_objective.Complete)
-			{
-				print("objective reached: " + m_objective.objectiveText);
-			}
+			m_objectiveReached = false;
 			m_objective = manager.CurObjective;
 			print("objective: " + (m_objective != null ? m_objective.objectiveText : "none"));
 		}
