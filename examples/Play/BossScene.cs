@@ -395,7 +395,10 @@ public static partial class Scenes
 		prefab.weapon = pistol;
 
 		Enemy_Tutorial_GrannyController granny = (Enemy_Tutorial_GrannyController)Object.Instantiate(prefab, position, Quaternion.LookRotation(facing));
-		room.nonSpawnableEnemies = new Enemy_Controller_Base[] { granny };
+		if(room != null)	//the Tutorial's Granny is in no room: her cutscene brings her
+		{
+			room.nonSpawnableEnemies = new Enemy_Controller_Base[] { granny };
+		}
 		foreach(Player_Tutorial_GuardController ally in allies)
 		{
 			ally.grannyTransform = granny.transform;

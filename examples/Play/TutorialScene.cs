@@ -32,49 +32,12 @@ public static partial class Scenes
 		LevelScene level = tutorial.level;
 		Text skipText;
 
-		//the player's tutorial health: Granny's blows end the fight
-		Player_Health playerHealth = level.player.health;
-		tutorial.health = level.player.root.AddComponent<Player_Tutorial_Health>();
-		tutorial.health.ragdoll = playerHealth.ragdoll;
-		tutorial.health.controller = playerHealth.controller;
-		tutorial.health.grannyObjective = tutorial.grannyObjective;
-		tutorial.health.healthBar = playerHealth.healthBar;
-		tutorial.health.damageBar = playerHealth.damageBar;
-		tutorial.health.curHealthText = playerHealth.curHealthText;
-		tutorial.health.lowHealthSprite = playerHealth.lowHealthSprite;
-		tutorial.health.lowHealthAudio = playerHealth.lowHealthAudio;
-		tutorial.health.hitIndicator = playerHealth.hitIndicator;
+		tutorial.health = TutorialHealth(level.player, tutorial.grannyObjective);
 
-		//the guards at the player's side, and Granny with her story taunts
-		Audio_BigBoss_TauntController grannySpeech = Obj("GrannySpeech").AddComponent<Audio_BigBoss_TauntController>();
-		grannySpeech.tauntAudio = Audio(grannySpeech.gameObject, 3f);
-		grannySpeech.bossGUI = Image("GrannyPortrait", level.hud.manager.transform);
-		grannySpeech.noClips = grannySpeech.youCannotClips = grannySpeech.storyClips = new AudioClip[] { new AudioClip { name = "grannyStory", length = 3f } };
-		tutorial.allies = new Player_Tutorial_GuardController[2];
-		Enemy_Health_Base[] allyHealth = new Enemy_Health_Base[tutorial.allies.Length];
-		for(int i = 0; i < tutorial.allies.Length; i++)
-		{
-			Player_Tutorial_GuardController ally = HumanEnemy<Player_Tutorial_GuardController, Enemy_Health_Base>("AllyGuard", EnemyGun.Pistol);
-			//the guards at his side take no status effects
-			ally.healthScript.frozenStatusEffect = null;
-			ally.healthScript.corrodedStatusEffect = null;
-			ally.healthScript.shockedStatusEffect = null;
-			ally.statusEffects = null;
-			((Enemy_Weapon_Pistol)ally.weapon).projectilePrefab.GetComponent<Enemy_Projectile_Base>().collisionLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
-			ally = ((GameObject)UnityEngine.Object.Instantiate(ally.gameObject, new Vector3(i == 0 ? -2f : 2f, 0f, 6f), Quaternion.identity)).GetComponent<Player_Tutorial_GuardController>();
-			ally.tag = "Player";
-			ally.gameObject.layer = playerLayer;
-			ally.playerTransform = level.player.root.transform;
-			ally.bossSpeech = grannySpeech;
-			ally.cheerVoiceClips = ally.panicVoiceClips = ally.hitVoiceClips = ally.playerSpottedClips = new AudioClip[] { new AudioClip { name = "allyVoice" } };
-			tutorial.allies[i] = ally;
-			allyHealth[i] = ally.healthScript;
-		}
-		tutorial.granny = TutorialGranny(new Vector3(0f, 0f, 40f), allyHealth);
-		foreach(Player_Tutorial_GuardController ally in tutorial.allies)
-		{
-			ally.grannyTransform = tutorial.granny.transform;
-		}
+		//the guards at the player's side, and Granny: in no room, nothing spawns her health, so she cannot be beaten; the fight ends when the player falls
+		Audio_BigBoss_TauntController grannySpeech = BossTaunts(level.hud.manager.transform);
+		tutorial.allies = new Player_Tutorial_GuardController[] { TutorialGuard(level.player, grannySpeech, new Vector3(-2f, 0f, 6f)), TutorialGuard(level.player, grannySpeech, new Vector3(2f, 0f, 6f)) };
+		tutorial.granny = Granny(null, new Vector3(0f, 0f, 40f), Vector3.back, tutorial.allies);
 
 		//Granny's arrival: she walks up while the cutscene camera watches her, then the guards gather near her
 		Level_Tutorial_GrannyCutscene intro = tutorial.grannyCutscene = Obj("GrannyCutscene").AddComponent<Level_Tutorial_GrannyCutscene>();
@@ -120,33 +83,19 @@ public static partial class Scenes
 		return tutorial;
 	}
 
-	// stand-in until the bosses' Granny (B7) lands
-	static Enemy_Tutorial_GrannyController TutorialGranny(Vector3 position, Enemy_Health_Base[] allies)
+	// The player's tutorial health beside his Player_Health, on the same HUD: Granny's blows and bullets go to it, and his fall completes objective.
+	public static Player_Tutorial_Health TutorialHealth(PlayerRig player, Level_Tutorial_DefeatGrannyObjective objective)
 	{
-		Enemy_Tutorial_GrannyController granny = HumanEnemy<Enemy_Tutorial_GrannyController, Enemy_Health_Base>("Granny", EnemyGun.None);
-		granny.enemyList = allies;
-		granny.meleeHitAudio = Audio(Obj("Cane", granny.transform));
-		granny.meleeHitClips = granny.hitVoiceClips = granny.cheerVoiceClips = new AudioClip[] { new AudioClip { name = "granny" } };
-		granny.headLook = granny.gameObject.AddComponent<HeadLookController>();
-		GameObject bullet = Engine.CreatePrefab("GrannyBullet");
-		bullet.AddComponent<Rigidbody>().useGravity = false;
-		Enemy_Tutorial_GrannyPistolProjectile projectile = bullet.AddComponent<Enemy_Tutorial_GrannyPistolProjectile>();
-		projectile.collisionLayers = ~(1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
-		projectile.speed = 40f;
-		projectile.damage = 5;
-		GameObject pistol = Obj("GrannyPistol", granny.transform, new Vector3(0.3f, 1.4f, 0.5f));
-		Audio(pistol, 0.2f);
-		Enemy_Tutorial_GrannyWeaponPistol weapon = pistol.AddComponent<Enemy_Tutorial_GrannyWeaponPistol>();
-		weapon.projectilePrefab = bullet;
-		weapon.enemyHealthList = new System.Collections.Generic.List<Enemy_Health_Base>(allies);
-		weapon.fireRatePerMinute = 120;
-		weapon.animationType = Enemy_Animator_Base.FireAnimationType.OneHand;
-		weapon.muzzle = Obj("Muzzle", pistol.transform, new Vector3(0.3f, 1.4f, 0.8f)).transform;
-		weapon.rotateMuzzleFlash = Obj("FlashRotate", weapon.muzzle).transform;
-		weapon.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
-		weapon.scaleMuzzleFlash = Obj("FlashScale", weapon.muzzle).transform;
-		weapon.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
-		granny.weapon = weapon;
-		return ((GameObject)UnityEngine.Object.Instantiate(granny.gameObject, position, Quaternion.identity)).GetComponent<Enemy_Tutorial_GrannyController>();
+		Player_Tutorial_Health health = player.root.AddComponent<Player_Tutorial_Health>();
+		health.ragdoll = player.health.ragdoll;
+		health.controller = player.health.controller;
+		health.grannyObjective = objective;
+		health.healthBar = player.health.healthBar;
+		health.damageBar = player.health.damageBar;
+		health.curHealthText = player.health.curHealthText;
+		health.lowHealthSprite = player.health.lowHealthSprite;
+		health.lowHealthAudio = player.health.lowHealthAudio;
+		health.hitIndicator = player.health.hitIndicator;
+		return health;
 	}
 }

@@ -146,12 +146,14 @@ public class BossTests : GameTest
 		LevelScene level = null;
 		Enemy_Tutorial_GrannyController granny = null;
 		Player_Tutorial_GuardController ally = null;
+		Player_Tutorial_Health health = null;
 		Engine.LoadScene(() =>
 		{
 			Level_Objective[] objectives = new Level_Objective[1];
 			Level_Room room = Scenes.Room("GrannyRoom", new Vector3(0f, 1f, 10f), new Vector3(20f, 2f, 20f));
 			level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
 			objectives[0] = Scenes.ObjectiveTrigger("Defeat Granny", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
+			health = Scenes.TutorialHealth(level.player, null);	//her blows and bullets go to the tutorial's player health
 			ally = Scenes.TutorialGuard(level.player, Scenes.BossTaunts(level.hud.manager.transform), new Vector3(2f, 0f, 3f));
 			granny = Scenes.Granny(room, new Vector3(0f, 0f, 14f), Vector3.back, ally);
 		});
@@ -167,13 +169,13 @@ public class BossTests : GameTest
 		}
 		Assert.True(allyFired);
 		Assert.InRange(ally.healthScript.CurHealth, 1, 90);	//she shoots the ally first
-		Assert.Equal(100, level.player.health.CurHealth);
+		Assert.Equal(100, health.CurHealth);
 		Assert.True(Vector3.Distance(granny.transform.position, grannyStart) > 1f);
 
 		//with the ally down her bullets find the player
 		ally.healthScript.SetDamage(1000, true);
 		Engine.Run(4f);
-		Assert.InRange(level.player.health.CurHealth, 1, 95);
+		Assert.InRange(health.CurHealth, 1, 95);
 		Assert.Empty(Engine.exceptions);
 	}
 }
