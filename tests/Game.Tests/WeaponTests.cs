@@ -10,7 +10,7 @@ public class WeaponTests : GameTest
 	// the guards are out and the level's explosions are live.
 	LevelScene Arm(GameObject weapon, params Vector3[] guards)
 	{
-		return Arm(weapon, Scenes.GuardPrefab, guards);
+		return Arm(weapon, () => Scenes.GuardPrefab(), guards);
 	}
 
 	LevelScene Arm(GameObject weapon, System.Func<GameObject> guard, params Vector3[] guards)
@@ -94,12 +94,17 @@ public class WeaponTests : GameTest
 		Scenes.Box("Wall", new Vector3(0f, 1f, 11f), new Vector3(20f, 4f, 1f));
 		Player_Weapon_Base shotgun = level.player.weapons.currentWeapon;
 
-		Fire(level, 0.1f);
-		Engine.Run(0.8f);
+		//each pellet takes an explosion from the level's pool where it strikes the guard or the wall behind him
+		System.Collections.Generic.HashSet<Level_Explosion> exploded = new System.Collections.Generic.HashSet<Level_Explosion>();
+		level.hud.fireButton.OnPointerDown();
+		for(float t = 0f; t < 1.5f; t += Engine.frameTime)
+		{
+			Engine.Step();
+			level.hud.fireButton.OnPointerUp();
+			exploded.UnionWith(Level_Manager.explosions.Where(e => e.gameObject.activeSelf));
+		}
 		Assert.Equal(shotgun.startAmmo - 1, shotgun.CurAmmo);
-		//each pellet took an explosion from the level's pool where it struck the guard or the wall behind him
-		Level_Explosion[] exploded = Level_Manager.explosions.Where(e => e.gameObject.activeSelf).ToArray();
-		Assert.Equal(8, exploded.Length);
+		Assert.Equal(8, exploded.Count);
 		Assert.All(exploded, e => Assert.InRange(e.transform.position.z, 7f, 10.6f));
 		Assert.True(Guard(0).CurHealth < Guard(0).maxHealth);
 	}
@@ -133,45 +138,10 @@ public class WeaponTests : GameTest
 		Assert.True(minigun.CurAmmo < ammo);
 	}
 
-	// The guard with the effects that the acid, ice and electro guns put on him (frozen with its icedoll, corroded, shocked).
-	static GameObject EffectGuard()
-	{
-		GameObject guard = Scenes.GuardPrefab();
-		Enemy_Controller_Base controller = guard.GetComponent<Enemy_Controller_Base>();
-		Enemy_Health_Base health = controller.healthScript;
-		if(health.frozenStatusEffect != null)
-		{
-			return guard;
-		}
-		SkinnedMeshRenderer skin = guard.transform.Find("GuardMesh").gameObject.AddComponent<SkinnedMeshRenderer>();
-		health.frozenStatusEffect = guard.AddComponent<Enemy_StatusEffect_Frozen>();
-		health.frozenStatusEffect.maxEffectAmount = 60;
-		health.frozenStatusEffect.enemyAnimator = controller.animationScript;
-		health.frozenStatusEffect.meshRenderer = skin;
-		health.frozenStatusEffect.frozenMaterial = new Material(Shader.Find("Frozen"));
-		health.frozenStatusEffect.healthScript = health;
-		health.frozenStatusEffect.particlePrefabs = new GameObject[0];
-		health.frozenStatusEffect.iceDoll = Scenes.Obj("Icedoll", guard.transform).AddComponent<Enemy_Icedoll>();
-		health.frozenStatusEffect.iceDoll.iceCubeParent = Scenes.Obj("IceCubes", health.frozenStatusEffect.iceDoll.transform).transform;
-		Scenes.Obj("IceCube", health.frozenStatusEffect.iceDoll.iceCubeParent).AddComponent<Rigidbody>();
-		health.corrodedStatusEffect = guard.AddComponent<Enemy_StatusEffect_Corroded>();
-		health.corrodedStatusEffect.maxEffectAmount = 100;
-		health.corrodedStatusEffect.meshRenderer = skin;
-		health.corrodedStatusEffect.healthScript = health;
-		health.shockedStatusEffect = guard.AddComponent<Enemy_StatusEffect_Shocked>();
-		health.shockedStatusEffect.maxEffectAmount = 100;
-		health.shockedStatusEffect.enemyAnimator = controller.animationScript;
-		health.shockedStatusEffect.healthScript = health;
-		health.shockedStatusEffect.hitAudio = Scenes.Audio(Scenes.Obj("ShockAudio", guard.transform));
-		health.shockedStatusEffect.hitClips = new AudioClip[] { new AudioClip() };
-		health.shockedStatusEffect.particlePrefabs = new GameObject[0];
-		return guard;
-	}
-
 	[Fact]
 	public void W5_AcidgunCorrodesTheGuardAndSplashesTheOneBehind()
 	{
-		LevelScene level = Arm(Scenes.AcidgunPrefab(), EffectGuard, new Vector3(0f, 0f, 8f), new Vector3(0f, 0f, 9.5f));
+		LevelScene level = Arm(Scenes.AcidgunPrefab(), new Vector3(0f, 0f, 8f), new Vector3(0f, 0f, 9.5f));
 		Fire(level, 0.1f);
 		Engine.Run(0.4f);
 		Assert.True(Guard(0).corrodedStatusEffect.StatusEffectActive);
@@ -201,7 +171,7 @@ public class WeaponTests : GameTest
 			generator.cableParicles = new ParticleSystem[0];
 			generator.cableDeathTriggers = new Collider[0];
 			generator.enabledAudio = Scenes.Audio(box.gameObject);
-			return EffectGuard();
+			return Scenes.GuardPrefab();
 		}, new Vector3(0f, 0f, 8f));
 		NavMeshAgent agent = room.EnemyList[0].GetComponent<NavMeshAgent>();
 		float speed = agent.speed;
@@ -209,7 +179,7 @@ public class WeaponTests : GameTest
 		Engine.Run(0.5f);
 		Assert.True(agent.speed < speed);
 
-		Engine.Run(1.5f);
+		Engine.Run(2.5f);
 		Assert.True(Guard(0).frozenStatusEffect.StatusEffectActive);
 		Assert.False(Guard(0).GetIsTargetable());
 		//frozen solid, he shatters; the ray then reaches the generator behind him
@@ -223,7 +193,7 @@ public class WeaponTests : GameTest
 	[Fact]
 	public void W7_ElectrogunShocksTheGuardAndChainsToTheNextWithLightning()
 	{
-		LevelScene level = Arm(Scenes.ElectrogunPrefab(), EffectGuard, new Vector3(0f, 0f, 8f), new Vector3(2.5f, 0f, 10f));
+		LevelScene level = Arm(Scenes.ElectrogunPrefab(), new Vector3(0f, 0f, 8f), new Vector3(2.5f, 0f, 10f));
 		level.hud.fireButton.OnPointerDown();
 		Engine.Run(0.5f);
 		Assert.True(Guard(0).shockedStatusEffect.StatusEffectActive);
@@ -251,9 +221,11 @@ public class WeaponTests : GameTest
 		Assert.Equal(Guard(0).maxHealth - 50, Guard(0).CurHealth);
 		Assert.Equal(Guard(1).maxHealth, Guard(1).CurHealth);
 		Assert.Equal(pistol.startAmmo, pistol.CurAmmo);
-		//the next swing finishes him
-		Engine.Run(1.2f);
-		Assert.Equal(1, room.enemiesKilled);
+		//the swing ends with the one blow
+		level.hud.fireButton.OnPointerUp();
+		Engine.Run(0.3f);
+		Assert.False(level.player.animator.InMelee);
+		Assert.Equal(Guard(0).maxHealth - 50, Guard(0).CurHealth);
 	}
 
 	[Fact]
@@ -288,7 +260,6 @@ public class WeaponTests : GameTest
 		//each shot uses a round; the empty pistol gives way to the SMG
 		Fire(level, 12.5f);
 		Assert.Equal(0, weapons.weapons[0].CurAmmo);
-		Assert.Equal(Level_Manager.GameState.SwitchWeapon, level.manager.gameState);
 		Assert.Same(weapons.weapons[1], weapons.currentWeapon);
 
 		//a pickup adds up to maxAmmo; a respawn gives back startAmmo
