@@ -17,11 +17,6 @@ public static partial class Scenes
 	// Walls that stop explosions go on this layer (the explosions' obstacleLayers).
 	public static int obstacleLayer = LayerMask.NameToLayer("Obstacle");
 
-	static AudioClip[] Clips(string name)
-	{
-		return new AudioClip[] { new AudioClip { name = name } };
-	}
-
 	public static GameObject ParticlePrefab(string name)
 	{
 		GameObject particles = Engine.CreatePrefab(name);
@@ -397,7 +392,7 @@ public static partial class Scenes
 		shield.shieldCollider = shieldBox;
 		shield.handTransform = shieldHand;
 		shield.maxHealth = 100;
-		shield.hitParticles = Obj("ShieldHit", shieldBox.transform).AddComponent<ParticleSystem>();
+		shield.hitParticles = Particles("ShieldHit", shieldBox.transform);
 		shield.damagedStates = new Enemy_Shield.ShieldState[3];
 		for(int i = 0; i < 3; i++)
 		{
@@ -448,8 +443,8 @@ public static partial class Scenes
 
 		Enemy_Ragdoll_Drone wreck = Ragdoll<Enemy_Ragdoll_Drone>(drone.transform, mesh.transform);
 		wreck.gameObject.AddComponent<Rigidbody>();
-		wreck.smokeTrailParticles = Obj("SmokeTrail", wreck.transform).AddComponent<ParticleSystem>();
-		wreck.fireParticles = Obj("Fire", wreck.transform).AddComponent<ParticleSystem>();
+		wreck.smokeTrailParticles = Particles("SmokeTrail", wreck.transform);
+		wreck.fireParticles = Particles("Fire", wreck.transform);
 		wreck.disableOnTimer = true;
 		wreck.killTimer = 2f;
 
@@ -524,8 +519,8 @@ public static partial class Scenes
 		line.enabledAudio.loop = true;
 		line.normalMesh = Obj("Mesh", box.transform).AddComponent<MeshRenderer>();
 		line.destroyedMesh = Obj("DestroyedMesh", box.transform).AddComponent<MeshRenderer>();
-		line.enabledParticles = new ParticleSystem[] { Obj("Steam", box.transform).AddComponent<ParticleSystem>() };
-		line.disabledParticles = new ParticleSystem[] { Obj("Smoke", box.transform).AddComponent<ParticleSystem>() };
+		line.enabledParticles = new ParticleSystem[] { Particles("Steam", box.transform) };
+		line.disabledParticles = new ParticleSystem[] { Particles("Smoke", box.transform) };
 		line.repairPositions = new Transform[] { Obj("RepairPosition", box.transform, position + new Vector3(0f, 0f, -1.5f)).transform };
 		line.explosionPosition = box.transform;
 		line.animator = Animation(Obj("Belt", box.transform), "run");
@@ -546,7 +541,7 @@ public static partial class Scenes
 		explosion.obstacleLayers = 1 << obstacleLayer;
 		explosion.canDamagePlayer = canDamagePlayer;
 		explosion.explosionAudio = Audio(go);
-		explosion.particles = new ParticleSystem[] { Obj("ExplosionParticles", go.transform).AddComponent<ParticleSystem>() };
+		explosion.particles = new ParticleSystem[] { Particles("ExplosionParticles", go.transform) };
 		return explosion;
 	}
 
@@ -558,7 +553,7 @@ public static partial class Scenes
 		gas.damageLayers = 1 << playerLayer;
 		gas.obstacleLayers = 1 << obstacleLayer;
 		gas.explosionAudio = Audio(go);
-		gas.particles = new ParticleSystem[] { Obj("GasParticles", go.transform).AddComponent<ParticleSystem>() };
+		gas.particles = new ParticleSystem[] { Particles("GasParticles", go.transform) };
 		return gas;
 	}
 
