@@ -159,4 +159,17 @@ public static partial class Scenes
 		taunts.storyClips = new AudioClip[] { new AudioClip { name = "story", length = 2f } };
 		return taunts;
 	}
+
+	// A trigger that unlocks weapon weaponID through the level's unlock screen when the player walks in. Call inside
+	// Engine.LoadScene, after the level is built.
+	public static Level_UnlockWeaponTrigger UnlockWeaponTrigger(LevelScene level, int weaponID, Vector3 position, Vector3 size)
+	{
+		BoxCollider box = Box("UnlockWeapon" + weaponID, position, size, true);
+		box.gameObject.layer = 2;
+		Level_UnlockWeaponTrigger trigger = box.gameObject.AddComponent<Level_UnlockWeaponTrigger>();
+		trigger.weaponUnlockGUI = level.hud.menus.unlock;
+		trigger.playerWeaponController = level.player.weapons;
+		trigger.weaponID = weaponID;
+		return trigger;
+	}
 }

@@ -313,7 +313,7 @@ public static partial class Scenes
 		Floor();
 		level.serializer = SaveGame_Serializer.Instance != null ? SaveGame_Serializer.Instance : Serializer();
 		level.hud = Hud();
-		level.player = Player(level.hud, new GameObject[] { PistolPrefab() });
+		level.player = Player(level.hud, WeaponPrefabs());
 		level.hud.menus = HudMenus(level.hud, level.player);
 		level.spawners = new Player_Spawner[spawnPoints.Length];
 		for(int i = 0; i < spawnPoints.Length; i++)

@@ -1,6 +1,7 @@
 // The start's scripted player: one small routine shared by all levels that does what a player's fingers do, and prints
 // what the game did. It pushes the move stick toward the current objective's marker, drags the view to the nearest
-// enemy in reach and holds the fire button, presses the action button when it shows, and waits while a cutscene runs.
+// enemy in reach and holds the fire button, presses the action button when it shows, switches weapons through the weapons
+// menu when the current one is empty, and waits while a cutscene runs.
 // A level whose scripts read another input (steering, a chopper's minigun) adds it through extraInput.
 using System;
 using System.Collections.Generic;
@@ -115,10 +116,29 @@ public class ScriptedPlayer
 			Engine.Click(objectiveButton);
 		}
 
+		SwitchEmptyWeapon();
 		GUI_Ingame_ActionButton action = UnityEngine.Object.FindObjectOfType<GUI_Ingame_ActionButton>();
 		if(action != null && action.button.gameObject.activeInHierarchy)
 		{
 			Engine.Click(action.button);
+		}
+	}
+
+	//the current weapon is empty: open the weapons menu and press the first slot whose weapon has ammo
+	private void SwitchEmptyWeapon()
+	{
+		GUI_Ingame_WeaponSelectionButton menu = UnityEngine.Object.FindObjectOfType<GUI_Ingame_WeaponSelectionButton>();
+		Player_WeaponController weapons = menu != null ? menu.weaponController : null;
+		if(weapons == null || weapons.InSwitch || weapons.currentWeapon == null || weapons.currentWeapon.CurAmmo > 0)
+		{
+			return;
+		}
+		int slot = weapons.weapons.FindIndex(w => w.CurAmmo > 0);
+		if(slot >= 0)
+		{
+			Engine.Click(menu.switchButton);
+			Engine.Click(menu.slotBackgrounds[slot].GetComponent<UnityEngine.UI.Button>());
+			print("weapon empty: weapons menu, slot " + slot + " chosen");
 		}
 	}
 

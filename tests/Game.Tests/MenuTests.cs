@@ -69,6 +69,88 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void M3_LevelSelectLoadsTheLevelWithAllWeapons()
+	{
+		LevelScene level = null;
+		Scenes.RegisterLevels();
+		int lobby = Scenes.firstLevelIndex[1];
+		Engine.RegisterLevel(lobby, () => level = SaveLevel());
+		LoadMenu();
+		Engine.Click(menu.playButton);
+		Engine.Run(0.4f);
+
+		Engine.Click(menu.levelButtons[1]);
+		Assert.True(menu.serializer.debugOverride);
+		Engine.Run(1f);
+		Assert.Equal(lobby, Application.loadedLevel);
+		Assert.NotNull(menu.serializer.GetComponent<Test_AddAllWeapons>());
+		Player_WeaponController weapons = level.player.weapons;
+		Assert.Equal(weapons.weaponPrefabs.Length, weapons.weapons.Count);
+		Assert.Same(weapons.weapons[weapons.weapons.Count - 1], weapons.currentWeapon);
+		Assert.Single(weapons.weapons, w => w.gameObject.activeSelf);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	// A level with a room, two objectives (the first saves and moves the respawn to spawner 1) and two spawners.
+	static LevelScene SaveLevel()
+	{
+		Level_Room room = Scenes.Room("Room", new Vector3(0f, 1f, 40f), new Vector3(8f, 2f, 8f),
+			Scenes.EnemySpawner(new Vector3(0f, 0f, 42f), new Vector3(0f, 0f, 40f), Scenes.GuardPrefab()));
+		Level_Objective[] objectives = {
+			Scenes.ObjectiveTrigger("Reach the door", new Vector3(0f, 1f, 20f), new Vector3(4f, 2f, 2f)),
+			Scenes.ObjectiveTrigger("Find the exit", new Vector3(0f, 1f, 60f), new Vector3(4f, 2f, 2f))
+		};
+		objectives[0].saveOnCompleted = true;
+		LevelScene level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f), new Vector3(0f, 0f, 30f));
+		objectives[0].playerSpawner = level.spawners[1];
+		return level;
+	}
+
+	[Fact]
+	public void M4_ASaveResumesItsLevelKeepsTheWeaponsInTheNextAndTheMenuDeletesIt()
+	{
+		LevelScene level = null;
+		Engine.RegisterLevel(0, () => menu = Scenes.Menu());
+		Engine.RegisterLevel(1, () => level = SaveLevel());
+		Engine.RegisterLevel(2, () => level = SaveLevel());
+		Engine.LoadScene(() => menu = Scenes.Menu());
+		Application.LoadLevel(1);
+		Engine.Run(0.3f);
+
+		//he unlocks a weapon, the room is cleared and he reaches the first objective, which saves
+		level.player.weapons.UnlockWeapon(1);
+		level.manager.SetRoomCleared(level.rooms[0]);
+		level.player.controller.controller.Move(new Vector3(0f, 0f, 18f));
+		Engine.Step();
+
+		Application.LoadLevel(1);
+		Engine.Run(0.3f);
+		Assert.True(level.rooms[0].cleared);
+		Assert.True(level.objectives[0].Complete && level.objectives[1].Active);
+		Assert.Equal("Find the exit", level.hud.objectiveText.objectiveText.text);
+		Assert.Equal(level.spawners[1].transform.position, level.player.root.transform.position);
+		Assert.Equal(2, level.player.weapons.weapons.Count);
+
+		//the next level keeps only the weapons
+		Application.LoadLevel(2);
+		Engine.Run(0.3f);
+		Assert.False(level.rooms[0].cleared || level.objectives[0].Complete);
+		Assert.True(level.objectives[0].Active);
+		Assert.Equal(level.spawners[0].transform.position, level.player.root.transform.position);
+		Assert.Equal(2, level.player.weapons.weapons.Count);
+		Assert.Equal(2, level.serializer.Load().levelID);
+
+		//the menu's delete saves button
+		Application.LoadLevel(0);
+		Engine.Run(0.5f);
+		Engine.Click(menu.optionsButton);
+		Engine.Run(0.4f);
+		Engine.Click(menu.deleteSavesButton);
+		Assert.Null(menu.serializer.Load());
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void M5_PauseMenuPausesTogglesSoundSetsSensitivityAndLoadsTheMainMenu()
 	{
 		MenuScene menu = null;
@@ -92,6 +174,10 @@ public class MenuTests : GameTest
 		Assert.Equal(6, PlayerPrefs.GetInt("settings_sensitivity"));
 		Assert.Equal(1.1f, level.player.camera.touchSensitivity, 3);
 
+		//the weapons preview and back: resume still returns to play
+		Engine.Click(menus.showWeaponsButton);
+		Assert.True(menus.showWeaponsMenu.MenuEnabled);
+		Engine.Click(menus.showWeaponsExitButton);
 		Engine.Click(menus.resumeButton);
 		Engine.Step();
 		Assert.Equal(1f, Time.timeScale);
@@ -106,6 +192,69 @@ public class MenuTests : GameTest
 		Engine.Run(1f);
 		Assert.True(menu.mainPanel.activeSelf);
 		Assert.Equal(0, Application.loadedLevel);
+	}
+
+	[Fact]
+	public void M6_WeaponsMenuPausesShowsEachSlotsAmmoAndSwitchesToTheChosenWeapon()
+	{
+		LevelScene level = LoadLevel();
+		HudMenus menus = level.hud.menus;
+		Player_WeaponController weapons = level.player.weapons;
+		Engine.Run(0.3f);
+		weapons.UnlockWeapon(1);
+		level.hud.fireButton.OnPointerDown();
+		Engine.Run(0.5f);
+		level.hud.fireButton.OnPointerUp();
+
+		Engine.Click(menus.switchButton);
+		Assert.Equal(Level_Manager.GameState.SwitchWeapon, level.manager.gameState);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.False(level.hud.manager.GuiEnabled);
+		Assert.True(weapons.weapons[0].CurAmmo < weapons.weapons[0].startAmmo);
+		Assert.Equal(weapons.weapons[0].CurAmmo.ToString(), menus.weaponSelection.curAmmoTexts[0].text);
+		Assert.Equal(weapons.weapons[1].maxAmmo.ToString(), menus.weaponSelection.maxAmmoTexts[1].text);
+		Engine.Click(menus.switchButton);
+		Assert.Equal(Level_Manager.GameState.Play, level.manager.gameState);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(level.hud.manager.GuiEnabled);
+
+		Engine.Click(menus.switchButton);
+		Engine.Click(menus.weaponSlots[1]);
+		Engine.Run(1f);
+		Assert.Equal(Level_Manager.GameState.Play, level.manager.gameState);
+		Assert.Same(weapons.weapons[1], weapons.currentWeapon);
+		Assert.True(weapons.currentWeapon.gameObject.activeSelf);
+		Assert.False(weapons.weapons[0].gameObject.activeSelf);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void M7_UnlockTriggerShowsTheNewWeaponCurrentAndSavesIt()
+	{
+		LevelScene level = LoadLevel();
+		HudMenus menus = level.hud.menus;
+		Player_WeaponController weapons = level.player.weapons;
+		Engine.LoadScene(() => Scenes.UnlockWeaponTrigger(level, 1, new Vector3(0f, 1f, 10f), new Vector3(4f, 2f, 2f)));
+		Engine.Run(0.3f);
+
+		level.player.controller.controller.Move(new Vector3(0f, 0f, 8f));
+		Engine.Step();
+		Assert.Equal(Level_Manager.GameState.Cutscene, level.manager.gameState);
+		Assert.False(level.hud.manager.GuiEnabled || menus.pauseButton.gameObject.activeSelf);
+		Engine.Run(1f);
+		Assert.True(menus.unlock.guiParent.activeSelf && menus.unlockCloseButton.gameObject.activeInHierarchy);
+		Assert.True(menus.unlock.weapons[1].weaponIcon.enabled && !menus.unlock.weapons[0].weaponIcon.enabled);
+		Assert.Equal(2, weapons.weapons.Count);
+		Assert.Same(weapons.weapons[1], weapons.currentWeapon);
+		Assert.False(weapons.weapons[0].gameObject.activeSelf);
+
+		Engine.Click(menus.unlockCloseButton);
+		Engine.Run(0.5f);
+		Assert.Equal(Level_Manager.GameState.Play, level.manager.gameState);
+		Assert.True(level.hud.manager.GuiEnabled && level.player.camera.cam.enabled);
+		Assert.False(menus.unlock.guiParent.activeSelf);
+		Assert.Equal(1, level.serializer.Load().lastUnlockedWeaponID);
+		Assert.Empty(Engine.exceptions);
 	}
 
 	//the footsteps heard in a second of running with the stick pushed as far as push (of the stick's radius)

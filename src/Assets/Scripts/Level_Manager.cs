@@ -149,6 +149,8 @@ public class Level_Manager : MonoBehaviour
 				m_curObjective = objectiveList[m_curObjectiveID];
 				objectiveGUI.SetText(m_curObjective.objectiveText);
 				objectiveList[m_curObjectiveID].SetActive();
+				if(playerSpawnPoints != null && playerSpawnPoints.Length > 0)
+					playerSpawnPoints[m_curPlayerSpawnerID].SpawnPlayer();
 				
 				SaveGame_Serializer.Instance.Save();
 			}

@@ -191,7 +191,7 @@ public class GUI_Ingame_PauseMenu : MonoBehaviour {
 
         GUI_Ingame_Manager.Instance.ToggleGUI(false);
 
-        m_previousGameState = Level_Manager.Instance.gameState;
+        if (Level_Manager.Instance.gameState != Level_Manager.GameState.Pause) m_previousGameState = Level_Manager.Instance.gameState;
 
         Level_Manager.Instance.gameState = Level_Manager.GameState.Pause;
         m_enabled = true;
