@@ -217,6 +217,7 @@ public static partial class Scenes
 		BoxCollider hitBox = boss.lookRotationTransform.gameObject.AddComponent<BoxCollider>();
 		hitBox.size = new Vector3(1.5f, 2f, 1.5f);
 		hitBox.gameObject.layer = enemyLayer;
+		hitBox.gameObject.tag = "Enemy";
 		boss.healthScript = hitBox.gameObject.AddComponent<Enemy_Boss_FlyingBigBoss_Health>();
 		boss.healthScript.hitBox = hitBox;
 		boss.healthScript.maxHealth = 300;

@@ -1,7 +1,6 @@
 // The Trip level's scenes, built in code from its own scripts as its scene files would hold them.
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class TripScene
 {
@@ -18,24 +17,6 @@ public static partial class Scenes
 		return new Action[] { () => Trip() };
 	}
 
-	// A cutscene camera with its own listener and fade plane, off until a cutscene turns it on.
-	public static Level_CutsceneCamera CutsceneCameraAt(string name, Hud hud, Vector3 position, Vector3 lookAt)
-	{
-		GameObject go = Obj(name, null, position);
-		go.transform.LookAt(lookAt);
-		go.AddComponent<Camera>().enabled = false;
-		go.AddComponent<AudioListener>();
-		Level_CutsceneCamera camera = go.AddComponent<Level_CutsceneCamera>();
-		camera.fadePlane = Image(name + "Fade", hud.manager.transform);
-		return camera;
-	}
-
-	// the cutscene's skip hint: a fill image and a text, shown while it plays
-	public static Image SkipFill(Hud hud)
-	{
-		return Image("SkipFill", hud.manager.transform);
-	}
-
 	// Zero gravity in one room of guards; clearing it fades into the end cutscene that walks the player out and
 	// loads the next level. Its only objective is the end cutscene: nothing completes Level_Trip_GetToExitObjective.
 	public static TripScene Trip()
@@ -49,12 +30,14 @@ public static partial class Scenes
 		trip.endCutscene.objectiveText = "Clear the room and get to the exit";
 		trip.level = Level(new Level_Objective[] { trip.endCutscene }, new Level_Room[] { trip.room }, new Vector3(0f, 0f, 2f));
 
+		trip.level.player.weapons.weaponPrefabs = WeaponPrefabs();
 		Level_Trip_EndCutscene end = trip.endCutscene;
 		end.room = trip.room;
-		end.cutsceneCamera = CutsceneCameraAt("EndCutsceneCamera", trip.level.hud, new Vector3(6f, 2f, 38f), new Vector3(0f, 1f, 44f));
+		end.cutsceneCamera = CutsceneCamera("EndCutsceneCamera", new Vector3(6f, 2f, 38f));
 		end.cutsceneCameraListener = end.cutsceneCamera.GetComponent<AudioListener>();
 		end.cameraPosition = end.cutsceneCamera.transform;
 		end.cameraLookTarget = Obj("CameraLookTarget", null, new Vector3(0f, 1f, 46f)).transform;
+		end.cutsceneCamera.transform.LookAt(end.cameraLookTarget);
 		end.playerStartPos = Obj("PlayerStartPos", null, new Vector3(0f, 0f, 38f)).transform;
 		end.playerEndPos = Obj("PlayerEndPos", null, new Vector3(0f, 0f, 50f)).transform;
 		end.playerAnimator = trip.level.player.animator;
@@ -62,7 +45,7 @@ public static partial class Scenes
 		end.playerController = trip.level.player.controller;
 		end.mainCam = trip.level.player.camera;
 		end.mainCameraListener = trip.level.player.root.GetComponent<AudioListener>();
-		end.skipFillImage = SkipFill(trip.level.hud);
+		end.skipFillImage = Image("SkipFill", trip.level.hud.manager.transform);
 		end.skipText = Text("SkipText", trip.level.hud.manager.transform);
 		return trip;
 	}

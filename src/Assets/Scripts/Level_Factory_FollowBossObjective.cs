@@ -6,6 +6,7 @@ public class Level_Factory_FollowBossObjective : Level_Objective
     public Enemy_Boss_FlyingBigBoss_RunController runController;
     public Level_Factory_MovingPlatform platformController;
     public Level_Factory_EndCutscene endCutscene;
+    public Level_Factory_BossRunCutscene bossRunCutscene;
 
     // Unity callbacks
     protected override void Awake()
@@ -46,6 +47,7 @@ public class Level_Factory_FollowBossObjective : Level_Objective
         base.SetActive();    
         
         endCutscene.enabled = true;
+        bossRunCutscene.PlayCutscene();
         
         if (!runController.Spawned)
         {

@@ -265,6 +265,8 @@ public class Level_Factory_ProductionLineObjective : Level_Objective
     {
         yield return new WaitForSeconds(spawnDelay);
 
+        if (repairman.repairTarget == null) yield break;
+
         if (!spawnerDoorAnimator.GetBool("open"))
         {
             spawnerDoorAnimator.SetBool("open", true);

@@ -1,0 +1,189 @@
+using System.IO;
+using System.Xml.Serialization;
+using UnityEngine;
+using Xunit;
+
+public class FactoryTests : GameTest
+{
+	FactoryScene f;
+
+	// Loads the factory as its build index would, resumed at objective k from a save of this level (as a reload does).
+	FactoryScene Load(int k)
+	{
+		Scenes.RegisterLevels();
+		int index = Scenes.firstLevelIndex[2];
+		Engine.RegisterLevel(index, () => f = Scenes.Factory());
+		if(k > 0)
+		{
+			SaveData save = new SaveData { levelID = index, objectiveID = k, currentPlayerSpawnerID = k, clearedSectorIDs = new bool[3] };
+			using(FileStream stream = File.Create(Path.Combine(dataPath, "savegame.xml")))
+			{
+				new XmlSerializer(typeof(SaveData)).Serialize(stream, save);
+			}
+		}
+		Application.LoadLevel(index);
+		Engine.Run(0.2f);
+		return f;
+	}
+
+	void Walk(Vector3 to)
+	{
+		f.level.player.root.GetComponent<CharacterController>().Move(to - f.level.player.root.transform.position);
+		Engine.Step();
+	}
+
+	void Press()
+	{
+		Assert.True(f.level.hud.actionButton.button.gameObject.activeInHierarchy);
+		Engine.Click(f.level.hud.actionButton.button);
+		Engine.Step();
+	}
+
+	void Clear(Level_Room room)
+	{
+		for(int i = 0; i < 20 && !room.cleared; i++)
+		{
+			foreach(Enemy_Health_Base enemy in room.HealthList.ToArray()) enemy.SetDamage(1000, true);
+			Engine.Run(0.5f);
+		}
+	}
+
+	[Fact]
+	public void F1_StartCutsceneRidesTheElevatorThenTheJarsAreTakenWithTheActionButton()
+	{
+		Load(0);
+		Assert.Equal(Level_Manager.GameState.Cutscene, f.level.manager.gameState);
+		Assert.False(f.level.player.camera.cam.enabled);
+		Assert.True(f.startCutscene.fakePlayer.activeSelf);
+		Engine.Run(5.5f);
+
+		Assert.Equal(Level_Manager.GameState.Play, f.level.manager.gameState);
+		Assert.True(f.level.player.camera.cam.enabled);
+		Assert.Equal(f.startCutscene.fakePlayer.transform.position, f.level.player.root.transform.position);
+		Assert.True(f.startCutscene.doorAnimator.IsPlaying("doorOpen"));
+		Walk(new Vector3(0f, 0f, 14f));
+		Press();
+
+		Assert.True(f.jars.Complete);
+		Assert.False(f.jars.jarObjects[0].activeSelf);
+		Assert.True(f.pumps.Active);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void F2_EachPumpStationCountsAndTheLastCompletesTheObjective()
+	{
+		Load(1);
+		Assert.Equal("Activate the pump stations 0/2", f.level.hud.objectiveText.objectiveText.text);
+		Walk(new Vector3(0f, 0f, 21.5f));
+		Press();
+		Assert.Equal("Activate the pump stations 1/2", f.level.hud.objectiveText.objectiveText.text);
+		Assert.True(f.pumps.pumpStations[1].fullJar.activeSelf);
+		Assert.False(f.pumps.pumpStations[1].gameObject.activeSelf);
+		Assert.False(f.pumps.Complete);
+		Walk(new Vector3(0f, 0f, 24f));
+		Press();
+
+		Assert.True(f.pumps.Complete);
+		Assert.True(f.botStorage.Active);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void F3_BurnedBarrelsSetOffTheSprinklersAndTheClearedRoomEndsTheBotStorage()
+	{
+		Load(2);
+		foreach(Level_Factory_AcidSprinkler sprinkler in f.botStorage.sprinklers)
+		{
+			sprinkler.barrels[0].SetDamage(80);
+		}
+		Engine.Run(5f);	//burning down
+		Assert.True(f.botStorage.sprinklers[1].Activated);
+		Assert.True(f.botStorage.sprinklers[1].sprinklerParticles[0].isPlaying);
+		Assert.False(f.botStorage.Complete);
+
+		Walk(new Vector3(0f, 0f, 40f));
+		Engine.Run(1f);
+		Clear(f.botStorageRoom);
+
+		Assert.True(f.botStorage.Complete);
+		Assert.True(f.productionLines.Active);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void F4_DamagedLinesCallRepairmenAndDestroyedLinesInAClearedHallEndTheObjective()
+	{
+		Load(3);
+		Level_Factory_ProductionLine line = f.productionLines.productionLines[0];
+		Assert.False(line.enabled);
+		Walk(new Vector3(0f, 0f, 63f));
+		Assert.True(line.enabled && line.CurHealth == line.maxHealth);
+
+		line.SetDamage(30);
+		Engine.Run(4f);
+		Enemy_Repairman_Controller repairman = f.productionLines.repairmen[0];
+		Assert.True(repairman.Spawned && repairman.gameObject.activeSelf);
+		Assert.Same(line, repairman.repairTarget);
+		Clear(f.productionHall);
+		Assert.False(f.productionLines.Complete);
+
+		foreach(Level_Factory_ProductionLine each in f.productionLines.productionLines)
+		{
+			each.SetDamage(200);
+		}
+		Engine.Step();
+		Assert.True(f.productionLines.Complete);
+		Assert.True(f.defeatBoss.Active);
+		Engine.Run(4f);	//a repairman killed before the lines went down is not sent again
+		Assert.False(repairman.Spawned || repairman.gameObject.activeSelf);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void F5_TheBossArrivesOnTheLiftIsGrabbedByHisDroneAndRunsWhenBeaten()
+	{
+		Load(4);
+		Engine.Run(1f);
+		Assert.Equal(Level_Manager.GameState.Cutscene, f.level.manager.gameState);
+		Level_Factory_BossArriveCutscene arrive = f.defeatBoss.arriveCutscene;
+		Assert.True(arrive.IsPlaying);
+		Engine.Run(3f);
+		Transform hook = arrive.droneObject.GetComponent<Level_Factory_BossArriveCutscene_DroneAnimationController>().bossDroneParent;
+		Assert.Equal(hook, arrive.cutsceneBossObject.GetComponent<Enemy_Boss_BigBoss_CutsceneAnimator>().enemyMeshTransform.parent);
+		Engine.Run(5f);
+
+		Assert.Equal(Level_Manager.GameState.Play, f.level.manager.gameState);
+		Assert.True(f.defeatBoss.bossController.healthScript.GetIsTargetable());
+		f.defeatBoss.bossController.healthScript.SetDamage(295, true);
+		Assert.True(f.defeatBoss.Complete);
+		Assert.True(f.followBoss.Active);
+		Assert.True(f.defeatBoss.runController.Spawned);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void F6_TheBossRunCutsceneThenFollowingHimToTheBunkerPlaysTheEndCutsceneWhichLoadsTheNextLevel()
+	{
+		Load(5);
+		Assert.True(f.bossRun.IsPlaying);
+		Assert.Equal(Level_Manager.GameState.Cutscene, f.level.manager.gameState);
+		Engine.Run(1f);
+		Assert.True(f.bossRun.bossDetached);
+		Assert.Null(f.bossRun.cutsceneBossObject.transform.parent);
+		Engine.Run(5f);
+		Assert.Equal(Level_Manager.GameState.Play, f.level.manager.gameState);
+		Assert.True(f.defeatBoss.runController.Landed);
+
+		Walk(new Vector3(0f, 0f, 127f));
+		Engine.Run(1f);
+		Assert.True(f.endCutscene.IsPlaying);
+		for(int i = 0; i < 300 && Application.loadedLevel == Scenes.firstLevelIndex[2]; i++)
+		{
+			Engine.Step();
+		}
+
+		Assert.Empty(Engine.exceptions);
+		Assert.Equal(Scenes.firstLevelIndex[2] + 1, Application.loadedLevel);
+	}
+}
