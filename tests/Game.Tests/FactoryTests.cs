@@ -107,6 +107,7 @@ public class FactoryTests : GameTest
 		Clear(f.botStorageRoom);
 
 		Assert.True(f.botStorage.Complete);
+		Assert.True(f.botStorage.movingPlatforms.enabled);
 		Assert.True(f.productionLines.Active);
 		Assert.Empty(Engine.exceptions);
 	}
@@ -119,6 +120,7 @@ public class FactoryTests : GameTest
 		Assert.False(line.enabled);
 		Walk(new Vector3(0f, 0f, 63f));
 		Assert.True(line.enabled && line.CurHealth == line.maxHealth);
+		Assert.False(f.productionLines.platformController.PlatformDown);
 
 		line.SetDamage(30);
 		Engine.Run(4f);
@@ -174,6 +176,7 @@ public class FactoryTests : GameTest
 		Engine.Run(5f);
 		Assert.Equal(Level_Manager.GameState.Play, f.level.manager.gameState);
 		Assert.True(f.defeatBoss.runController.Landed);
+		Assert.True(f.followBoss.platformController.PlatformDown);
 
 		Walk(new Vector3(0f, 0f, 127f));
 		Engine.Run(1f);
