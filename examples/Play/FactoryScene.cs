@@ -106,7 +106,6 @@ public static partial class Scenes
 		Level_Room bossArena = Room("BossArena", new Vector3(0f, 1f, 95f), new Vector3(30f, 2f, 30f));
 		Level_Objective[] objectives = new Level_Objective[6];
 		LevelScene level = f.level = Level(objectives, new Level_Room[] { f.botStorageRoom, f.productionHall, bossArena }, spawnPoints);
-		level.player.weapons.weaponPrefabs = WeaponPrefabs();
 		start.playerController = level.player.controller;
 		start.mainCam = level.player.camera;
 		start.skipFillImage = Image("SkipFill", level.hud.manager.transform);

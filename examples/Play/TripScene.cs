@@ -30,7 +30,6 @@ public static partial class Scenes
 		trip.endCutscene.objectiveText = "Clear the room and get to the exit";
 		trip.level = Level(new Level_Objective[] { trip.endCutscene }, new Level_Room[] { trip.room }, new Vector3(0f, 0f, 2f));
 
-		trip.level.player.weapons.weaponPrefabs = WeaponPrefabs();
 		Level_Trip_EndCutscene end = trip.endCutscene;
 		end.room = trip.room;
 		end.cutsceneCamera = CutsceneCamera("EndCutsceneCamera", new Vector3(6f, 2f, 38f));
