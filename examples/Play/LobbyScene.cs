@@ -19,17 +19,6 @@ public static partial class Scenes
 		return new Action[] { () => Lobby() };
 	}
 
-	// A cutscene's own camera (off until its cutscene runs) that fades through the HUD's fade plane.
-	public static Level_CutsceneCamera CutsceneCamera(string name, Hud hud, Vector3 position)
-	{
-		GameObject go = Obj(name, null, position);
-		Level_CutsceneCamera camera = go.AddComponent<Level_CutsceneCamera>();
-		camera.cam = go.AddComponent<Camera>();
-		camera.fadePlane = hud.fadePlane;
-		go.AddComponent<AudioListener>();
-		return camera;
-	}
-
 	// The hold-to-skip fill and text a cutscene shows.
 	public static Image SkipImage(Hud hud, out Text skipText)
 	{
@@ -83,7 +72,7 @@ public static partial class Scenes
 		lobby.turretCutscene = Obj("TurretCutscene").AddComponent<Level_Lobby_TurretCutscene>();
 		lobby.turretObjective.turretCutscene = lobby.turretCutscene;
 		lobby.turretCutscene.turretController = turret;
-		lobby.turretCutscene.cutsceneCamera = CutsceneCamera("TurretCutsceneCamera", level.hud, new Vector3(0f, 3f, 50f));
+		lobby.turretCutscene.cutsceneCamera = CutsceneCamera("TurretCutsceneCamera", new Vector3(0f, 3f, 50f));
 		lobby.turretCutscene.cutsceneCamListener = lobby.turretCutscene.cutsceneCamera.GetComponent<AudioListener>();
 		lobby.turretCutscene.mainCam = level.player.camera;
 		lobby.turretCutscene.mainCamListener = level.player.root.GetComponent<AudioListener>();
@@ -99,7 +88,7 @@ public static partial class Scenes
 		lobby.gasCutscene = Box("GasCutscene", new Vector3(0f, 1f, 74f), new Vector3(4f, 2f, 2f), true).gameObject.AddComponent<Level_Lobby_GasCutscene>();
 		lobby.gasCutscene.gameObject.layer = 2;
 		Level_Lobby_GasCutscene gas = lobby.gasCutscene;
-		gas.cutsceneCamera = CutsceneCamera("GasCutsceneCamera", level.hud, new Vector3(0f, 3f, 70f));
+		gas.cutsceneCamera = CutsceneCamera("GasCutsceneCamera", new Vector3(0f, 3f, 70f));
 		gas.cutsceneCameraListener = gas.cutsceneCamera.GetComponent<AudioListener>();
 		gas.mainCam = level.player.camera;
 		gas.mainCamListener = level.player.root.GetComponent<AudioListener>();

@@ -48,7 +48,7 @@ public static partial class Scenes
 		intro.grannyStartPos.rotation = Quaternion.Euler(0f, 180f, 0f);
 		intro.grannyEndPos = Obj("GrannyEndPos", null, new Vector3(0f, 0f, 30f)).transform;
 		intro.followerTransforms = new Transform[] { tutorial.allies[0].transform, tutorial.allies[1].transform };
-		intro.cutsceneCamera = CutsceneCamera("GrannyCutsceneCamera", level.hud, new Vector3(4f, 2f, 26f));
+		intro.cutsceneCamera = CutsceneCamera("GrannyCutsceneCamera", new Vector3(4f, 2f, 26f));
 		intro.cutsceneCamListener = intro.cutsceneCamera.GetComponent<AudioListener>();
 		intro.mainCam = level.player.camera;
 		intro.mainCamListener = level.player.root.GetComponent<AudioListener>();
@@ -73,7 +73,7 @@ public static partial class Scenes
 		end.chopperAudio = Audio(chopper, 5f);
 		end.cameraPosition = Obj("EndCameraPos", null, new Vector3(0f, 3f, 34f)).transform;
 		end.cameraLookTarget = chopper.transform;
-		end.cutsceneCamera = CutsceneCamera("EndCutsceneCamera", level.hud, end.cameraPosition.position);
+		end.cutsceneCamera = CutsceneCamera("EndCutsceneCamera", end.cameraPosition.position);
 		end.cutsceneCameraListener = end.cutsceneCamera.GetComponent<AudioListener>();
 		end.mainCam = level.player.camera;
 		end.mainCameraListener = level.player.root.GetComponent<AudioListener>();
