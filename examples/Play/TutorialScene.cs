@@ -83,7 +83,7 @@ public static partial class Scenes
 		return tutorial;
 	}
 
-	// The player's tutorial health beside his Player_Health, on the same HUD: Granny's blows and bullets go to it, and his fall completes objective.
+	// The player's tutorial health beside his Player_Health, on the same HUD: Granny's blows and bullets go to it, and his fall completes the objective.
 	public static Player_Tutorial_Health TutorialHealth(PlayerRig player, Level_Tutorial_DefeatGrannyObjective objective)
 	{
 		Player_Tutorial_Health health = player.root.AddComponent<Player_Tutorial_Health>();
