@@ -17,11 +17,6 @@ public static partial class Scenes
 	// Walls that stop explosions go on this layer (the explosions' obstacleLayers).
 	public static int obstacleLayer = LayerMask.NameToLayer("Obstacle");
 
-	static AudioClip[] Clips(string name)
-	{
-		return new AudioClip[] { new AudioClip { name = name } };
-	}
-
 	public static GameObject ParticlePrefab(string name)
 	{
 		GameObject particles = Engine.CreatePrefab(name);
@@ -32,7 +27,12 @@ public static partial class Scenes
 	// ---- human enemies ----
 
 	// The plain guard: guards and fires, flees, panics, follows, wanders, staggers and cheers.
-	public static GameObject GuardPrefab(EnemyGun gun = EnemyGun.Pistol)
+	public static GameObject GuardPrefab()
+	{
+		return GuardPrefab(EnemyGun.Pistol);
+	}
+
+	public static GameObject GuardPrefab(EnemyGun gun)
 	{
 		Enemy_Controller_Guard guard = HumanEnemy<Enemy_Controller_Guard, Enemy_Health_Base>("Guard", gun);
 		guard.cheerVoiceClips = Clips("cheer");
@@ -55,7 +55,12 @@ public static partial class Scenes
 	}
 
 	// The officer: strafes while he fires, his head turned to the player.
-	public static GameObject OfficerPrefab(EnemyGun gun = EnemyGun.Pistol)
+	public static GameObject OfficerPrefab()
+	{
+		return OfficerPrefab(EnemyGun.Pistol);
+	}
+
+	public static GameObject OfficerPrefab(EnemyGun gun)
 	{
 		Enemy_Controller_Officer officer = HumanEnemy<Enemy_Controller_Officer, Enemy_Health_Base>("Officer", gun);
 		officer.headLook = officer.gameObject.AddComponent<HeadLookController>();
@@ -65,7 +70,12 @@ public static partial class Scenes
 	}
 
 	// The swat: fire bursts and reloads.
-	public static GameObject SwatPrefab(EnemyGun gun = EnemyGun.AR)
+	public static GameObject SwatPrefab()
+	{
+		return SwatPrefab(EnemyGun.AR);
+	}
+
+	public static GameObject SwatPrefab(EnemyGun gun)
 	{
 		Enemy_Controller_Swat swat = HumanEnemy<Enemy_Controller_Swat, Enemy_Health_Base>("Swat", gun, 150);
 		swat.headLook = swat.gameObject.AddComponent<HeadLookController>();
@@ -75,7 +85,12 @@ public static partial class Scenes
 	}
 
 	// The swat with a shield held before him, which stops the player's bullets; he turns only between bursts.
-	public static GameObject SwatShieldPrefab(EnemyGun gun = EnemyGun.SMG)
+	public static GameObject SwatShieldPrefab()
+	{
+		return SwatShieldPrefab(EnemyGun.SMG);
+	}
+
+	public static GameObject SwatShieldPrefab(EnemyGun gun)
 	{
 		Enemy_Controller_SwatShield swat = HumanEnemy<Enemy_Controller_SwatShield, Enemy_Health_Base>("SwatShield", gun, 150);
 		BoxCollider shield = Box("Shield", new Vector3(0f, 1.1f, 0.6f), new Vector3(1f, 1.6f, 0.1f), false, swat.transform);
@@ -93,6 +108,12 @@ public static partial class Scenes
 		repairman.hitClips = Clips("wrench");
 		repairman.hitVoiceClips = Clips("hit");
 		return repairman.gameObject;
+	}
+
+	// An enemy standing in the scene from the start (for a room's nonSpawnableEnemies): idle until he sees the player.
+	public static Enemy_Controller_Base PlaceEnemy(GameObject prefab, Vector3 position, Quaternion rotation)
+	{
+		return ((GameObject)Object.Instantiate(prefab, position, rotation)).GetComponent<Enemy_Controller_Base>();
 	}
 
 	// The body all human enemies share: hit box, kinematic rigidbody, agent, the model with its legacy clips and
@@ -371,7 +392,7 @@ public static partial class Scenes
 		shield.shieldCollider = shieldBox;
 		shield.handTransform = shieldHand;
 		shield.maxHealth = 100;
-		shield.hitParticles = Obj("ShieldHit", shieldBox.transform).AddComponent<ParticleSystem>();
+		shield.hitParticles = Particles("ShieldHit", shieldBox.transform);
 		shield.damagedStates = new Enemy_Shield.ShieldState[3];
 		for(int i = 0; i < 3; i++)
 		{
@@ -422,8 +443,8 @@ public static partial class Scenes
 
 		Enemy_Ragdoll_Drone wreck = Ragdoll<Enemy_Ragdoll_Drone>(drone.transform, mesh.transform);
 		wreck.gameObject.AddComponent<Rigidbody>();
-		wreck.smokeTrailParticles = Obj("SmokeTrail", wreck.transform).AddComponent<ParticleSystem>();
-		wreck.fireParticles = Obj("Fire", wreck.transform).AddComponent<ParticleSystem>();
+		wreck.smokeTrailParticles = Particles("SmokeTrail", wreck.transform);
+		wreck.fireParticles = Particles("Fire", wreck.transform);
 		wreck.disableOnTimer = true;
 		wreck.killTimer = 2f;
 
@@ -498,8 +519,8 @@ public static partial class Scenes
 		line.enabledAudio.loop = true;
 		line.normalMesh = Obj("Mesh", box.transform).AddComponent<MeshRenderer>();
 		line.destroyedMesh = Obj("DestroyedMesh", box.transform).AddComponent<MeshRenderer>();
-		line.enabledParticles = new ParticleSystem[] { Obj("Steam", box.transform).AddComponent<ParticleSystem>() };
-		line.disabledParticles = new ParticleSystem[] { Obj("Smoke", box.transform).AddComponent<ParticleSystem>() };
+		line.enabledParticles = new ParticleSystem[] { Particles("Steam", box.transform) };
+		line.disabledParticles = new ParticleSystem[] { Particles("Smoke", box.transform) };
 		line.repairPositions = new Transform[] { Obj("RepairPosition", box.transform, position + new Vector3(0f, 0f, -1.5f)).transform };
 		line.explosionPosition = box.transform;
 		line.animator = Animation(Obj("Belt", box.transform), "run");
@@ -520,7 +541,7 @@ public static partial class Scenes
 		explosion.obstacleLayers = 1 << obstacleLayer;
 		explosion.canDamagePlayer = canDamagePlayer;
 		explosion.explosionAudio = Audio(go);
-		explosion.particles = new ParticleSystem[] { Obj("ExplosionParticles", go.transform).AddComponent<ParticleSystem>() };
+		explosion.particles = new ParticleSystem[] { Particles("ExplosionParticles", go.transform) };
 		return explosion;
 	}
 
@@ -532,7 +553,7 @@ public static partial class Scenes
 		gas.damageLayers = 1 << playerLayer;
 		gas.obstacleLayers = 1 << obstacleLayer;
 		gas.explosionAudio = Audio(go);
-		gas.particles = new ParticleSystem[] { Obj("GasParticles", go.transform).AddComponent<ParticleSystem>() };
+		gas.particles = new ParticleSystem[] { Particles("GasParticles", go.transform) };
 		return gas;
 	}
 

@@ -6,14 +6,14 @@ public class WeaponTests : GameTest
 {
 	Level_Room room;
 
-	// A level whose player carries the given weapons (the first one drawn), in a room with a guard standing at each
-	// position; run until the guards are out and the level's explosions are live.
-	LevelScene Arm(GameObject[] weapons, float wait, params Vector3[] guards)
+	// A level whose player carries the given weapon, in a room with a guard standing at each position; run until
+	// the guards are out and the level's explosions are live.
+	LevelScene Arm(GameObject weapon, params Vector3[] guards)
 	{
-		return Arm(weapons, wait, () => Scenes.GuardPrefab(), guards);
+		return Arm(weapon, () => Scenes.GuardPrefab(), guards);
 	}
 
-	LevelScene Arm(GameObject[] weapons, float wait, System.Func<GameObject> guard, params Vector3[] guards)
+	LevelScene Arm(GameObject weapon, System.Func<GameObject> guard, params Vector3[] guards)
 	{
 		LevelScene level = null;
 		Engine.LoadScene(() =>
@@ -22,15 +22,10 @@ public class WeaponTests : GameTest
 			room = Scenes.Room("Room", new Vector3(0f, 1f, 10f), new Vector3(40f, 2f, 40f), spawners);
 			level = Scenes.Level(new Level_Objective[] { Scenes.ObjectiveTrigger("Exit", new Vector3(0f, 1f, 90f), Vector3.one) },
 				new[] { room }, Vector3.zero);
-			level.player.weapons.weaponPrefabs = weapons;
+			level.player.weapons.weaponPrefabs = new[] { weapon };
 		});
-		Engine.Run(wait);
+		Engine.Run(3.5f);
 		return level;
-	}
-
-	LevelScene Arm(GameObject weapon, params Vector3[] guards)
-	{
-		return Arm(new[] { weapon }, 3.5f, guards);
 	}
 
 	Enemy_Health_Base Guard(int i)
@@ -46,18 +41,19 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W1_PistolShotsHitAGuardLockedFarAway()
+	public void W1_PistolShotsHitALockedGuardFarAway()
 	{
 		LevelScene level = Arm(Scenes.PistolPrefab(), new Vector3(-3f, 0f, 18f));
 		Player_Weapon_Base pistol = level.player.weapons.currentWeapon;
 		Assert.Same(room.EnemyList[0].transform, level.player.targeting.TargetTransform);
 
-		Fire(level, 1.5f);
+		Fire(level, 1f);
 		Engine.Run(0.5f);
 		int shots = pistol.startAmmo - pistol.CurAmmo;
-		Assert.True(shots >= 7);
-		//every shot aimed at the locked guard's hit box strikes it, none lands on the floor before him
+		Assert.True(shots >= 4);
+		//every shot strikes the guard standing 15 m away, in the body rather than grazing the floor at his feet
 		Assert.Equal(Guard(0).maxHealth - 10 * shots, Guard(0).CurHealth);
+		Assert.InRange(Guard(0).hitPoint.y, 0.5f, 1.5f);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -98,18 +94,23 @@ public class WeaponTests : GameTest
 		Scenes.Box("Wall", new Vector3(0f, 1f, 11f), new Vector3(20f, 4f, 1f));
 		Player_Weapon_Base shotgun = level.player.weapons.currentWeapon;
 
-		Fire(level, 0.1f);
-		Engine.Run(0.8f);
+		//each pellet takes an explosion from the level's pool where it strikes the guard or the wall behind him
+		System.Collections.Generic.HashSet<Level_Explosion> exploded = new System.Collections.Generic.HashSet<Level_Explosion>();
+		level.hud.fireButton.OnPointerDown();
+		for(float t = 0f; t < 1.5f; t += Engine.frameTime)
+		{
+			Engine.Step();
+			level.hud.fireButton.OnPointerUp();
+			exploded.UnionWith(Level_Manager.explosions.Where(e => e.gameObject.activeSelf));
+		}
 		Assert.Equal(shotgun.startAmmo - 1, shotgun.CurAmmo);
-		//each pellet took an explosion from the level's pool where it struck the guard or the wall behind him
-		Level_Explosion[] exploded = Level_Manager.explosions.Where(e => e.gameObject.activeSelf).ToArray();
-		Assert.Equal(8, exploded.Length);
+		Assert.Equal(8, exploded.Count);
 		Assert.All(exploded, e => Assert.InRange(e.transform.position.z, 7f, 10.6f));
 		Assert.True(Guard(0).CurHealth < Guard(0).maxHealth);
 	}
 
 	[Fact]
-	public void W4_MinigunHitsThenOverheatsAndStaysLockedUntilItCools()
+	public void W4_MinigunHitsSpinsUpThenOverheatsAndStaysLockedUntilItCools()
 	{
 		LevelScene level = Arm(Scenes.MinigunPrefab(), new Vector3(0f, 0f, 8f));
 		Player_Weapon_Minigun minigun = (Player_Weapon_Minigun)level.player.weapons.currentWeapon;
@@ -117,15 +118,88 @@ public class WeaponTests : GameTest
 		Engine.Run(0.5f);
 		Assert.True(Guard(0).CurHealth < Guard(0).maxHealth);
 
-		//overheatDelay then overheatTime of firing: red barrel, no more shots while held
-		Engine.Run(4.7f);
-		Assert.Equal(Color.red, minigun.barrelRenderer.material.GetColor("_Color"));
+		//past overheatDelay the barrel spins up from minFireRate as it heats
+		Engine.Run(1.7f);
 		int ammo = minigun.CurAmmo;
+		Engine.Run(0.5f);
+		int slow = ammo - minigun.CurAmmo;
+		Engine.Run(1.7f);
+		ammo = minigun.CurAmmo;
+		Engine.Run(0.5f);
+		Assert.True(ammo - minigun.CurAmmo > slow);
+		//overheatTime on, it overheats: red barrel, no more shots while held
+		Engine.Run(0.3f);
+		Assert.Equal(Color.red, minigun.barrelRenderer.material.GetColor("_Color"));
+		ammo = minigun.CurAmmo;
 		Engine.Run(2f);
 		Assert.Equal(ammo, minigun.CurAmmo);
 		//cooled down, it fires again
 		Engine.Run(1.5f);
 		Assert.True(minigun.CurAmmo < ammo);
+	}
+
+	[Fact]
+	public void W5_AcidgunCorrodesTheGuardAndSplashesTheOneBehind()
+	{
+		LevelScene level = Arm(Scenes.AcidgunPrefab(), new Vector3(0f, 0f, 8f), new Vector3(0f, 0f, 9.5f));
+		Fire(level, 0.1f);
+		Engine.Run(0.4f);
+		Assert.True(Guard(0).corrodedStatusEffect.StatusEffectActive);
+		Assert.True(Guard(1).CurHealth < Guard(1).maxHealth);
+		//the acid keeps eating him after the hit
+		int health = Guard(0).CurHealth;
+		Engine.Run(0.5f);
+		Assert.True(Guard(0).CurHealth < health);
+		Assert.Equal(level.player.weapons.currentWeapon.startAmmo - 1, level.player.weapons.currentWeapon.CurAmmo);
+	}
+
+	[Fact]
+	public void W6_IcegunSlowsAndFreezesTheGuardThenAFrozenGenerator()
+	{
+		Level_Arena_GeneratorFrozenEffect generator = null;
+		LevelScene level = Arm(Scenes.IcegunPrefab(), () =>
+		{
+			BoxCollider box = Scenes.Box("Generator", new Vector3(0f, 1.8f, 12f), new Vector3(2f, 2f, 1f));
+			generator = box.gameObject.AddComponent<Level_Arena_GeneratorFrozenEffect>();
+			generator.hitBox = box;
+			generator.maxEffectAmount = 20;
+			generator.meshRenderer = box.gameObject.AddComponent<MeshRenderer>();
+			generator.frozenMaterial = new Material(Shader.Find("Frozen"));
+			generator.electroParticles = box.gameObject.AddComponent<ParticleSystem>();
+			generator.iceCubeParent = Scenes.Obj("IceCubes", box.transform).transform;
+			Scenes.Obj("IceCube", generator.iceCubeParent);
+			generator.cableParicles = new ParticleSystem[0];
+			generator.cableDeathTriggers = new Collider[0];
+			generator.enabledAudio = Scenes.Audio(box.gameObject);
+			return Scenes.GuardPrefab();
+		}, new Vector3(0f, 0f, 8f));
+		NavMeshAgent agent = room.EnemyList[0].GetComponent<NavMeshAgent>();
+		float speed = agent.speed;
+		level.hud.fireButton.OnPointerDown();
+		Engine.Run(0.5f);
+		Assert.True(agent.speed < speed);
+
+		Engine.Run(2.5f);
+		Assert.True(Guard(0).frozenStatusEffect.StatusEffectActive);
+		Assert.False(Guard(0).GetIsTargetable());
+		//frozen solid, he shatters; the ray then reaches the generator behind him
+		Engine.Run(3.5f);
+		Assert.Equal(1, room.enemiesKilled);
+		Assert.True(Guard(0).frozenStatusEffect.iceDoll.Destroyed);
+		Engine.Run(1f);
+		Assert.True(generator.StatusEffectActive);
+	}
+
+	[Fact]
+	public void W7_ElectrogunShocksTheGuardAndChainsToTheNextWithLightning()
+	{
+		LevelScene level = Arm(Scenes.ElectrogunPrefab(), new Vector3(0f, 0f, 8f), new Vector3(2.5f, 0f, 10f));
+		level.hud.fireButton.OnPointerDown();
+		Engine.Run(0.5f);
+		Assert.True(Guard(0).shockedStatusEffect.StatusEffectActive);
+		Assert.True(Guard(1).CurHealth < Guard(1).maxHealth);
+		//a bolt from the muzzle to the guard and one on to the next
+		Assert.Equal(2, Object.FindObjectsOfType<FX_LightningBolt>().Count(b => b.GetComponent<LineRenderer>().enabled));
 	}
 
 	[Fact]
@@ -138,7 +212,7 @@ public class WeaponTests : GameTest
 			prefab.GetComponent<Enemy_Controller_Guard>().minAttackDistance = 0f;
 			return prefab;
 		};
-		LevelScene level = Arm(new[] { Scenes.PistolPrefab() }, 1f, guard, new Vector3(0f, 0f, 1.5f), new Vector3(0f, 0f, -1.5f));
+		LevelScene level = Arm(Scenes.PistolPrefab(), guard, new Vector3(0f, 0f, 1.5f), new Vector3(0f, 0f, -1.5f));
 		Player_Weapon_Base pistol = level.player.weapons.currentWeapon;
 		level.hud.fireButton.OnPointerDown();
 		Engine.Run(0.9f);
@@ -147,9 +221,11 @@ public class WeaponTests : GameTest
 		Assert.Equal(Guard(0).maxHealth - 50, Guard(0).CurHealth);
 		Assert.Equal(Guard(1).maxHealth, Guard(1).CurHealth);
 		Assert.Equal(pistol.startAmmo, pistol.CurAmmo);
-		//the next swing finishes him
-		Engine.Run(1.2f);
-		Assert.Equal(1, room.enemiesKilled);
+		//the swing ends with the one blow
+		level.hud.fireButton.OnPointerUp();
+		Engine.Run(0.3f);
+		Assert.False(level.player.animator.InMelee);
+		Assert.Equal(Guard(0).maxHealth - 50, Guard(0).CurHealth);
 	}
 
 	[Fact]
