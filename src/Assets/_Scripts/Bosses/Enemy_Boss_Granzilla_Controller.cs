@@ -822,7 +822,10 @@ public class Enemy_Boss_Granzilla_Controller: MonoBehaviour
 				m_curMeleeType = attackStates[m_curAttackStateID].meleeType;
 			}
 			else
+			{
+				attackStates[attackStates.Length - 1].rangedAttack.Stop();
 				m_handleState = EnterState_Killed;
+			}
 		}
 	}
 
