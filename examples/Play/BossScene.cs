@@ -273,7 +273,7 @@ public static partial class Scenes
 		boss.healthFrame = Image("GranzillaHealthFrame", level.hud.manager.transform);
 		boss.handExplosionParticles = new ParticleSystem[] { Particles("HandBlast", go.transform) };
 		boss.cheerAudio = Audio(go, 2.5f);
-		boss.guardPosition = Obj("GuardPosition", null, position + facing.normalized * 8f).transform;
+		boss.guardPosition = Obj("GuardPosition", null, position + facing.normalized * 14f).transform;
 		boss.waypoints = new Enemy_Boss_Granzilla_Controller.PatrolPoint[2];
 		for(int i = 0; i < 2; i++)
 		{
@@ -284,7 +284,7 @@ public static partial class Scenes
 		}
 		Transform leftShoulder = Part("LeftShoulder", boss.bossObject.transform, new Vector3(-1.5f, 4f, 0f));
 		boss.leftArmHolder = Part("LeftArmHolder", leftShoulder, Vector3.zero);
-		boss.leftArm = Obj("LeftArm", null, position + facing.normalized * 10f + new Vector3(0f, 0.5f, 0f)).transform;
+		boss.leftArm = Obj("LeftArm", null, position + facing.normalized * 16f + new Vector3(0f, 0.5f, 0f)).transform;
 		boss.leftArm.gameObject.AddComponent<Rigidbody>().useGravity = false;
 		boss.grabHandCollisionLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << 2);
 
@@ -308,7 +308,7 @@ public static partial class Scenes
 		jump.animationScript = animator;
 		jump.landParticles = new ParticleSystem[] { Particles("Landing", go.transform) };
 		Enemy_Boss_Granzilla_RangedLaser laser = go.AddComponent<Enemy_Boss_Granzilla_RangedLaser>();
-		laser.laser = DeathRay("GranzillaEyeLaser", position + new Vector3(0f, 5f, 1f), position + new Vector3(0f, 0f, 15f));
+		laser.laser = DeathRay("GranzillaEyeLaser", position + Vector3.up * 5f + facing.normalized, position + facing.normalized * 6f);
 		laser.laser.transform.parent = boss.bossObject.transform;
 
 		//a body part a phase

@@ -84,7 +84,7 @@ public class BossTests : GameTest
 			Level_Room room = Scenes.Room("BossRoom", new Vector3(0f, 1f, 40f), new Vector3(16f, 2f, 4f));
 			scene = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
 			objectives[0] = Scenes.ObjectiveTrigger("Wait", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
-			objectives[1] = objective = Scenes.Granzilla(scene, room, new Vector3(0f, 0f, 16f), Vector3.back);
+			objectives[1] = objective = Scenes.Granzilla(scene, room, new Vector3(0f, 0f, 24f), Vector3.back);
 		});
 		level = scene;
 		return objective;
@@ -109,16 +109,23 @@ public class BossTests : GameTest
 		Assert.InRange(level.player.health.CurHealth, 1, 95);
 		Assert.True(parts[0].targetable.GetIsTargetable() && !parts[1].targetable.GetIsTargetable());
 
-		//each part shot down moves him to the next
-		for(int i = 0; i < 3; i++)
+		//shot down mid-throw with the next part too, he takes his guard post and fires his laser
+		while(!boss.animationScript.HasStone)
 		{
-			parts[i].targetable.SetDamage(500, true);
-			Assert.True(parts[i + 1].targetable.GetIsTargetable() && !parts[i].targetable.GetIsTargetable());
-			Engine.Run(1f);
+			Engine.Step();
 		}
+		Engine.Run(0.2f);
+		parts[0].targetable.SetDamage(500, true);
+		parts[1].targetable.SetDamage(500, true);
+		Assert.True(parts[2].targetable.GetIsTargetable() && !parts[1].targetable.GetIsTargetable());
 		Assert.True(parts[0].hand.activeSelf);	//the first part's arm blown off
+		Engine.Run(6f);
+		Assert.True(boss.GetComponent<Enemy_Boss_Granzilla_RangedLaser>().laser.deathTrigger.enabled);
+
+		//the one-handed phase: he picks his left arm back up first
+		parts[2].targetable.SetDamage(500, true);
 		Engine.Run(4.5f);
-		Assert.Same(boss.leftArmHolder.parent, boss.leftArm.parent);	//the one-handed phase: he picked his left arm back up
+		Assert.Same(boss.leftArmHolder.parent, boss.leftArm.parent);
 
 		//the last part: he falls (ragdoll), and his end cutscene completes the objective
 		parts[3].targetable.SetDamage(500, true);
