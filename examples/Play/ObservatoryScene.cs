@@ -32,7 +32,7 @@ public static partial class Scenes
 		return new Action[] { () => Observatory() };
 	}
 
-	static ParticleSystem Particles(string name, Transform parent, Vector3 position = default(Vector3))
+	static ParticleSystem Particles(string name, Transform parent, Vector3 position)
 	{
 		return Obj(name, parent, position).AddComponent<ParticleSystem>();
 	}

@@ -89,6 +89,19 @@ public static partial class Scenes
 			EnemySpawner(new Vector3(-8f, 0f, 120f), new Vector3(-4f, 0f, 116f), GuardPrefab()));
 		Level_Room ghostHouse = Room("GhostHouse", new Vector3(0f, 1f, 145f), new Vector3(24f, 2f, 20f),
 			EnemySpawner(new Vector3(8f, 0f, 152f), new Vector3(4f, 0f, 148f), GuardPrefab()));
+		//O4: the jerry cans, each picked up with the action button; built before the level manager, whose Awake shows them on a resumed save
+		s.jerryCans = Obj("Objective: Collect the jerry cans", null, new Vector3(0f, 1f, 70f)).AddComponent<Level_Oldtown_CollectJerryCans>();
+		s.jerryCans.objectiveText = "Collect the jerry cans";
+		s.jerryCans.collectAudio = Audio(Obj("CanCollectAudio", s.jerryCans.transform));
+		Vector3[] canPositions = { new Vector3(10f, 1f, 70f), new Vector3(-10f, 1f, 80f), new Vector3(0f, 1f, 92f) };
+		s.jerryCans.jerryCans = new Level_Oldtown_JerryCan[canPositions.Length];
+		for(int i = 0; i < canPositions.Length; i++)
+		{
+			s.jerryCans.jerryCans[i] = Trigger<Level_Oldtown_JerryCan>("JerryCan" + i, canPositions[i], new Vector3(2f, 2f, 2f));
+		}
+		s.jerryCans.saveOnCompleted = true;
+		objectives[2] = s.jerryCans;
+
 		s.level = Level(objectives, new Level_Room[] { crashSite, gasStation, ghostHouse }, Vector3.zero, new Vector3(0f, 0f, 62f), new Vector3(0f, 0f, 100f), new Vector3(0f, 0f, 132f));
 		LevelScene level = s.level;
 		Transform canvas = level.hud.fadePlane.transform.parent;
@@ -96,6 +109,11 @@ public static partial class Scenes
 		Text skipText = Text("SkipText", canvas);
 		AudioListener playerListener = level.player.root.GetComponent<AudioListener>();
 		GUI_Ingame_ActionButton action = level.hud.actionButton;
+		foreach(Level_Oldtown_JerryCan can in s.jerryCans.jerryCans)
+		{
+			can.actionButton = action;
+		}
+		s.jerryCans.playerSpawner = level.spawners[2];
 
 		//O1: the skydive. The player falls around a pivot and steers round it to the parachute bag, past a seagull
 		Vector3 sky = new Vector3(0f, 400f, -60f);
@@ -241,21 +259,6 @@ public static partial class Scenes
 		s.reachChopper.collectCutscene = gas;
 		objectives[1] = s.reachChopper;
 
-		//O4: the jerry cans, each picked up with the action button
-		s.jerryCans = Obj("Objective: Collect the jerry cans", null, new Vector3(0f, 1f, 70f)).AddComponent<Level_Oldtown_CollectJerryCans>();
-		s.jerryCans.objectiveText = "Collect the jerry cans";
-		s.jerryCans.collectAudio = Audio(Obj("CanCollectAudio", s.jerryCans.transform));
-		Vector3[] canPositions = { new Vector3(10f, 1f, 70f), new Vector3(-10f, 1f, 80f), new Vector3(0f, 1f, 92f) };
-		s.jerryCans.jerryCans = new Level_Oldtown_JerryCan[canPositions.Length];
-		for(int i = 0; i < canPositions.Length; i++)
-		{
-			s.jerryCans.jerryCans[i] = Trigger<Level_Oldtown_JerryCan>("JerryCan" + i, canPositions[i], new Vector3(2f, 2f, 2f));
-			s.jerryCans.jerryCans[i].actionButton = action;
-		}
-		s.jerryCans.saveOnCompleted = true;
-		s.jerryCans.playerSpawner = level.spawners[2];
-		objectives[2] = s.jerryCans;
-
 		//O5: push the cart of cans to the chopper through the gas station's guards; the keys cutscene and its clip events
 		s.cart = Trigger<Level_Oldtown_PushCart>("Objective: Push the cart", new Vector3(0f, 1f, 108f), new Vector3(3f, 2f, 3f));
 		s.cart.objectiveText = "Push the cart to the chopper";
@@ -371,13 +374,12 @@ public static partial class Scenes
 		{
 			return;
 		}
-		string status = "skydiver " + (s.fall.playerObject.activeSelf ? "at height " + ((int)s.fall.playerObject.transform.position.y / 50 * 50) : "down")
+		string status = !s.landingCutscene.CutsceneFinished ? "skydiver " + (s.fall.playerObject.activeSelf ? "at height " + ((int)s.fall.playerObject.transform.position.y / 50 * 50) : "in the chopper")
 			+ ", seagull " + (s.seagull.gameObject.activeSelf ? "flying" : "hit") + ", parachute " + (s.fall.paraObject.activeSelf ? "open" : "packed")
-			+ ", cans " + Array.FindAll(s.jerryCans.jerryCans, c => c.Collected).Length + ", keys " + (s.keys.keyObject.activeSelf ? "in the container" : "away")
-			+ ", hot ride " + (s.hotRide.cartPlayerObject.activeSelf ? "riding" : "waiting") + ", cutscene: "
-			+ (s.crashCutscene.IsPlaying ? "seagull crash" : s.landingCutscene.IsPlaying ? "landing" : s.outOfGasCutscene.IsPlaying ? "out of gas"
+			: "jerry cans " + Array.FindAll(s.jerryCans.jerryCans, c => c.Collected).Length + "/" + s.jerryCans.jerryCans.Length + ", keys " + (s.keys.Complete ? "taken" : "in the container")
+			+ ", hot ride " + (s.hotRide.cartPlayerObject.activeSelf ? "riding" : "waiting");
+		status += ", cutscene: " + (s.crashCutscene.IsPlaying ? "seagull crash" : s.landingCutscene.IsPlaying ? "landing" : s.outOfGasCutscene.IsPlaying ? "out of gas"
 			: s.keysCutscene.IsPlaying ? "keys" : s.endCutscene.IsPlaying ? "end" : "none");
-		if(Time.frameCount % 90 == 0) player.print("DBG " + s.level.player.root.transform.position + " obj " + manager.CurObjective.transform.position + " state " + manager.gameState + " btn " + s.level.hud.actionButton.button.gameObject.activeSelf);
 		if(status != g_oldtownStatus && Time.timeSinceLevelLoad > 0.1f)
 		{
 			player.print(g_oldtownStatus = status);
