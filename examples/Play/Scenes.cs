@@ -24,6 +24,7 @@ public class Hud
 	public GUI_Ingame_ActionButton actionButton;
 	public GUI_Ingame_ObjectiveText objectiveText;
 	public GUI_Ingame_ObjectiveIcon objectiveIcon;
+	public Button objectiveButton;
 	public GUI_Ingame_SectorClearMessage sectorClear;
 	public GUI_Ingame_HitIndicator hitIndicator;
 	public Image healthBar, damageBar, lowHealth, crosshair, enemyHealthBar, fadePlane;
@@ -108,7 +109,9 @@ public static partial class Scenes
 
 	public static GameObject Floor()
 	{
-		return Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(400f, 1f, 400f)).gameObject;
+		GameObject floor = Box("Floor", new Vector3(0f, -0.5f, 0f), new Vector3(400f, 1f, 400f)).gameObject;
+		floor.layer = LayerMask.NameToLayer("Floor");
+		return floor;
 	}
 
 	public static SaveGame_Serializer Serializer()
@@ -131,6 +134,9 @@ public static partial class Scenes
 		hud.objectiveText.objectiveText = Text("Text", hud.objectiveText.transform);
 		hud.objectiveIcon = Obj("ObjectiveIcon", canvas).AddComponent<GUI_Ingame_ObjectiveIcon>();
 		hud.objectiveIcon.icon = Image("Icon", hud.objectiveIcon.transform);
+		//tapping the objective text shows the way to it again
+		hud.objectiveButton = hud.objectiveText.gameObject.AddComponent<Button>();
+		hud.objectiveButton.onClick.AddListener(hud.objectiveIcon.ShowIcon);
 		hud.sectorClear = Obj("SectorClear", canvas).AddComponent<GUI_Ingame_SectorClearMessage>();
 		hud.sectorClear.messageText = Text("Text", hud.sectorClear.transform);
 		hud.hitIndicator = Obj("HitIndicator", canvas).AddComponent<GUI_Ingame_HitIndicator>();
