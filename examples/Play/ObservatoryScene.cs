@@ -254,7 +254,7 @@ public static partial class Scenes
 		for(int i = 0; i < 3; i++)
 		{
 			Vector3 at = i == 0 ? new Vector3(-2.5f, 1.5f, 82.5f) : new Vector3(12f + (i == 1 ? -2f : 2f), 1.5f, 82.5f);
-			BoxCollider barrelBox = Box("Barrel" + i, at, new Vector3(1f, 4f, 1f));
+			BoxCollider barrelBox = Box("Barrel" + i, at, new Vector3(1.5f, 4f, 1.5f));
 			s.barrels[i] = barrelBox.gameObject.AddComponent<Level_Observatory_PlatformBarrel>();
 			s.barrels[i].barrelCollider = barrelBox;
 			s.barrels[i].barrelObject = Obj("BarrelMesh", barrelBox.transform, at);
@@ -336,6 +336,8 @@ public static partial class Scenes
 		{
 			return;
 		}
+		//the balconies are narrow: the player fights at closer range than in the open
+		player.reach = 12f;
 		string status = "chopper health " + s.chopperHealth.CurHealth / 10 * 10 + (s.chopperHealth.Dead ? " (shot down)" : "") + ", enemy choppers "
 			+ Array.FindAll(s.enemyChoppers, e => e.CurHealth > 0).Length + " flying, passing chopper " + (s.passChopper.chopperTransform.gameObject.activeSelf ? "in sight" : "away")
 			+ ", platform weights " + s.platforms[0].CurWeight + "/" + s.platforms[1].CurWeight + (s.platforms[0].PlayerInTrigger ? " (player on)" : "")
