@@ -365,7 +365,7 @@ public static partial class Scenes
 	static string g_oldtownStatus;
 
 	// During the skydive: hold a finger on the side of the screen that turns the player round the pivot toward the
-	// parachute bag. On foot: tap the objective marker when the one it shows is done (the jerry cans' nearest can).
+	// parachute bag, and print the level's own progress.
 	public static void OldtownInput(ScriptedPlayer player)
 	{
 		OldtownScene s = oldtown;
@@ -395,11 +395,6 @@ public static partial class Scenes
 				Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(Screen.width * 0.9f, Screen.height * 0.5f), phase = TouchPhase.Stationary });
 			}
 			return;
-		}
-		Level_Oldtown_CollectJerryCans cans = manager.CurObjective as Level_Oldtown_CollectJerryCans;
-		if(cans != null && manager.gameState == Level_Manager.GameState.Play && Array.Exists(cans.jerryCans, c => c.Collected && c.transform.position == cans.transform.position))
-		{
-			manager.objectiveIcon.ShowIcon();
 		}
 	}
 }
