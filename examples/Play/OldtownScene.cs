@@ -24,6 +24,8 @@ public class OldtownScene
 	public Level_Oldtown_CollectKeysObjective keys;
 	public Level_Oldtown_HotRide hotRide;
 	public Level_Oldtown_GhostController[] ghosts;
+	public Player_Follower_Controller follower;
+	public Level_Oldtown_DroneCutscene droneCutscene;
 	public Level_Oldtown_EndCutscene endCutscene;
 }
 
@@ -303,6 +305,28 @@ public static partial class Scenes
 		keysCut.containerDoorAnimator = s.keys.containerDoorAnimator;
 		keysCut.containerCloseClip = s.keys.containerCloseClip;
 		s.keys.keyObject = Obj("ChopperKeys", s.keys.transform, new Vector3(0f, 1f, 156f));
+
+		//O7: the player's follower, and the drone that carries it off when the container opens (the open clip's event)
+		s.follower = Obj("Follower", null, new Vector3(2f, 0f, -2f)).AddComponent<Player_Follower_Controller>();
+		s.follower.GetComponent<NavMeshAgent>().speed = 6f;
+		ClipEvents(s.keys.containerDoorAnimator, "containerOpen", 1f, 0.5f, "PlayCutscene");
+		s.droneCutscene = s.keys.containerDoorAnimator.gameObject.AddComponent<Level_Oldtown_DroneCutscene>();
+		Level_Oldtown_DroneCutscene drone = s.droneCutscene;
+		drone.cutsceneCamera = Obj("DroneCutsceneCamera", null, new Vector3(0f, 4f, 140f)).AddComponent<Camera>();
+		drone.cameraPosition = Obj("DroneCamEnd", null, new Vector3(6f, 6f, 146f)).transform;
+		drone.skipFillImage = skipFill;
+		drone.drone = Obj("Drone", null, new Vector3(0f, 20f, 170f));
+		drone.droneAnimator = Animation(drone.drone, "droneFlyIn", "droneFlyOut");
+		drone.droneAnimator.playAutomatically = false;
+		drone.droneFlyInClip = drone.droneAnimator.GetClip("droneFlyIn");
+		drone.droneFlyInClip.length = 3f;
+		drone.droneFlyOutClip = drone.droneAnimator.GetClip("droneFlyOut");
+		drone.droneFlyOutClip.length = 3f;
+		drone.droneArm = Obj("DroneArm", drone.drone.transform, new Vector3(0f, 19f, 170f)).transform;
+		drone.cameraLookTarget = drone.drone.transform;
+		drone.cutsceneTime = 6f;
+		drone.playerFollower = s.follower;
+		drone.playerFollowerCutscene = Obj("FollowerCutscene", null, new Vector3(0f, 0f, 152f));
 		s.keys.collectAudio = Audio(Obj("KeysCollectAudio", s.keys.transform));
 		s.keys.saveOnCompleted = true;
 		objectives[4] = s.keys;
@@ -379,7 +403,7 @@ public static partial class Scenes
 			: "jerry cans " + Array.FindAll(s.jerryCans.jerryCans, c => c.Collected).Length + "/" + s.jerryCans.jerryCans.Length + ", keys " + (s.keys.Complete ? "taken" : "in the container")
 			+ ", hot ride " + (s.hotRide.cartPlayerObject.activeSelf ? "riding" : "waiting");
 		status += ", cutscene: " + (s.crashCutscene.IsPlaying ? "seagull crash" : s.landingCutscene.IsPlaying ? "landing" : s.outOfGasCutscene.IsPlaying ? "out of gas"
-			: s.keysCutscene.IsPlaying ? "keys" : s.endCutscene.IsPlaying ? "end" : "none");
+			: s.keysCutscene.IsPlaying ? "keys" : s.droneCutscene.IsPlaying ? "drone takes the follower" : s.endCutscene.IsPlaying ? "end" : "none");
 		if(status != g_oldtownStatus && Time.timeSinceLevelLoad > 0.1f)
 		{
 			player.print(g_oldtownStatus = status);

@@ -150,13 +150,19 @@ public class OldtownTests : GameTest
 	}
 
 	[Fact]
-	public void O6_KeysOnceTheGhostHouseIsClearedThenTheHotRide()
+	public void O6_GhostHouseClearedOpensTheKeysWhileADroneTakesTheFollowerThenTheHotRide()
 	{
 		OldtownScene s = Load(4);
 		Walk(s, new Vector3(0f, 0f, 154f));
 		Assert.False(s.level.hud.actionButton.button.gameObject.activeSelf);
 
 		s.level.manager.SetRoomCleared(s.level.rooms[2]);
+		Engine.Run(1f);
+		Assert.True(s.droneCutscene.IsPlaying);
+		Engine.Run(6f);
+		Assert.False(s.follower.gameObject.activeSelf);
+		Assert.Same(s.droneCutscene.droneArm, s.droneCutscene.playerFollowerCutscene.transform.parent);
+		Assert.Equal(Level_Manager.GameState.Play, s.level.manager.gameState);
 		Walk(s, new Vector3(0f, 0f, 150f));
 		Walk(s, new Vector3(0f, 0f, 154f));
 		Engine.Click(s.level.hud.actionButton.button);
