@@ -25,73 +25,6 @@ public static partial class Scenes
 		return clips;
 	}
 
-	// A human enemy of controller C and health H (hit box, agent, legacy animations, voice and ragdoll), as a prefab or in the scene.
-	public static C HumanEnemy<C, H>(string name, bool prefab, Vector3 position = default(Vector3)) where C : Enemy_Controller_Base where H : Enemy_Health_Base
-	{
-		GameObject enemy = prefab ? Engine.CreatePrefab(name) : Obj(name, null, position);
-		enemy.tag = "Enemy";
-		enemy.layer = enemyLayer;
-		CapsuleCollider hitBox = enemy.AddComponent<CapsuleCollider>();
-		hitBox.center = new Vector3(0f, 1f, 0f);
-		hitBox.radius = 0.4f;
-		hitBox.height = 2f;
-		Rigidbody body = enemy.AddComponent<Rigidbody>();
-		body.isKinematic = true;
-		body.useGravity = false;
-		NavMeshAgent agent = enemy.AddComponent<NavMeshAgent>();
-		agent.speed = 3.5f;
-		agent.stoppingDistance = 1f;
-
-		GameObject mesh = Obj(name + "Mesh", enemy.transform);
-		//in the order of Enemy_Animator_Human.AnimationState
-		string[] clips = { "idle", "walkForward", "runForward", "walkBackward", "runBackward", "strafeLeft", "strafeRight",
-			"strafeLeftForward", "strafeRightForward" };
-		Animation animation = Animation(mesh, clips);
-		foreach(string clip in new[] { "fireOneHand", "aimOneHand", "melee1", "hit1", "cheer1" })
-		{
-			animation.AddClip(Clip(clip), clip);
-		}
-		Enemy_Animator_Human animator = enemy.AddComponent<Enemy_Animator_Human>();
-		animator.enemyMeshTransform = mesh.transform;
-		animator.enemyMixingSpine = Obj("Spine", mesh.transform, new Vector3(0f, 1.2f, 0f)).transform;
-		animator.moveAnimations = new Enemy_Animator_Human.MoveAnimation[clips.Length];
-		for(int i = 0; i < clips.Length; i++)
-		{
-			animator.moveAnimations[i] = new Enemy_Animator_Human.MoveAnimation();
-			animator.moveAnimations[i].direction = (Enemy_Animator_Human.AnimationState)i;
-			animator.moveAnimations[i].animClip = mesh.animation.GetClip(clips[i]);
-		}
-		animator.weaponAnimations = new Enemy_Animator_Human.WeaponAnimation[1];
-		animator.weaponAnimations[0] = new Enemy_Animator_Human.WeaponAnimation();
-		animator.weaponAnimations[0].type = Enemy_Animator_Base.FireAnimationType.OneHand;
-		animator.weaponAnimations[0].fireAnimation = mesh.animation.GetClip("fireOneHand");
-		animator.weaponAnimations[0].aimAnimation = mesh.animation.GetClip("aimOneHand");
-		animator.meleeAnimations = new AnimationClip[] { mesh.animation.GetClip("melee1") };
-		animator.hitAnimations = new AnimationClip[] { mesh.animation.GetClip("hit1") };
-		animator.cheerAnimations = new AnimationClip[] { mesh.animation.GetClip("cheer1") };
-
-		GameObject ragdollObject = Obj(name + "Ragdoll", enemy.transform);
-		ragdollObject.layer = ragdollLayer;
-		Enemy_Ragdoll ragdoll = ragdollObject.AddComponent<Enemy_Ragdoll>();
-		ragdoll.ownerMesh = mesh.transform;
-		ragdoll.modelMesh = Obj(name + "Mesh", ragdollObject.transform).transform;
-		ragdoll.modelMesh.gameObject.AddComponent<Rigidbody>().useGravity = false;
-		ragdoll.dieSoundClips = Clips("die");
-		Audio(ragdollObject);
-
-		H health = enemy.AddComponent<H>();
-		health.hitBox = hitBox;
-		health.ragdoll = ragdoll;
-		C controller = enemy.AddComponent<C>();
-		controller.animationScript = animator;
-		controller.healthScript = health;
-		controller.speechAudio = Audio(Obj("Speech", enemy.transform));
-		controller.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
-		animator.enemyController = controller;
-		animator.agent = agent;
-		return controller;
-	}
-
 	// ---- B1 the turret boss (Lobby) ----
 
 	// The turret on its mount at position, its pooled explosive shells, a generator at each of generatorPositions (with its
@@ -148,16 +81,15 @@ public static partial class Scenes
 
 		Enemy_Spawner spawner = EnemySpawner(repairmanSpawn, repairmanSpawn + new Vector3(0f, 0f, 2f));
 		spawner.enemyPrefabs = new GameObject[0];
+		Enemy_Boss_Turret_RepairmanController prefab = HumanEnemy<Enemy_Boss_Turret_RepairmanController, Enemy_Boss_Turret_RepairmanHealth>("TurretRepairman", EnemyGun.None, 60);
+		prefab.meleeHitAudio = Audio(Obj("Wrench", prefab.transform));
+		prefab.hitClips = Clips("wrenchHit");
+		prefab.hitVoiceClips = Clips("ouch");
 		turret.repairmen = new Enemy_Boss_Turret_RepairmanController[2];
 		for(int i = 0; i < turret.repairmen.Length; i++)
 		{
-			Enemy_Boss_Turret_RepairmanController repairman = HumanEnemy<Enemy_Boss_Turret_RepairmanController, Enemy_Boss_Turret_RepairmanHealth>("Repairman" + i, false, repairmanSpawn);
-			repairman.spawner = spawner;
-			repairman.meleeHitAudio = Audio(Obj("Wrench", repairman.transform));
-			repairman.hitClips = Clips("wrenchHit");
-			repairman.hitVoiceClips = Clips("ouch");
-			repairman.healthScript.maxHealth = 60;
-			turret.repairmen[i] = repairman;
+			turret.repairmen[i] = (Enemy_Boss_Turret_RepairmanController)Object.Instantiate(prefab, repairmanSpawn, Quaternion.identity);
+			turret.repairmen[i].spawner = spawner;
 		}
 		return turret;
 	}
@@ -175,19 +107,6 @@ public static partial class Scenes
 		return camera;
 	}
 
-	// Its taunts: the voice and the boss portrait on the HUD.
-	public static Audio_BigBoss_TauntController BigBossTaunts(Transform parent)
-	{
-		GameObject go = Obj("BossTaunts", parent);
-		Audio_BigBoss_TauntController taunts = go.AddComponent<Audio_BigBoss_TauntController>();
-		taunts.tauntAudio = Audio(go, 2f);
-		taunts.bossGUI = Image("BossPortrait", go.transform);
-		taunts.noClips = Clips("noNo");
-		taunts.youCannotClips = Clips("youCannot");
-		taunts.storyClips = Clips("story");
-		return taunts;
-	}
-
 	// The boss on his drone above position, hovering along two clip waypoints, his burst gun, his health in room, the run
 	// controller he lands as when beaten (it walks off to runTarget), his arrival cutscene on a lift, and the defeat objective that joins them.
 	// Scenes.Level may be built first with an objective array that is filled after (the manager reads it on Awake).
@@ -200,7 +119,7 @@ public static partial class Scenes
 		boss.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << 2);
 		boss.healthBar = Image("BossHealth", level.hud.manager.transform);
 		boss.healthFrame = Image("BossHealthFrame", level.hud.manager.transform);
-		boss.tauntController = BigBossTaunts(go.transform);
+		boss.tauntController = BossTaunts(level.hud.manager.transform);
 		GameObject drone = Obj("Drone", go.transform, position);
 		boss.droneAnimator = Animation(drone, "hover0", "move0", "hover1", "move1");
 		boss.droneClips = new Enemy_Boss_FlyingBigBoss_Controller.AnimationWaypoint[2];
@@ -436,5 +355,152 @@ public static partial class Scenes
 		end.cutsceneAnimator.clip = end.cutsceneAnimator.GetClip("granzillaFalls");
 		end.granzillaObject = go;
 		return objective;
+	}
+
+	// ---- B7 Granny (Tutorial) and the ally guard ----
+
+	// Granny, a non-spawnable enemy of room at position facing facing, with her pistol (her bullets hurt the player, or the allies
+	// given) and melee; each ally guard given fights her (Scenes.TutorialGuard). Build the allies first.
+	public static Enemy_Tutorial_GrannyController Granny(Level_Room room, Vector3 position, Vector3 facing, params Player_Tutorial_GuardController[] allies)
+	{
+		Enemy_Tutorial_GrannyController prefab = HumanEnemy<Enemy_Tutorial_GrannyController, Enemy_Health_Base>("Granny", EnemyGun.None, 300);
+		prefab.headLook = prefab.gameObject.AddComponent<HeadLookController>();
+		prefab.meleeHitAudio = Audio(Obj("Slap", prefab.transform));
+		prefab.meleeHitClips = Clips("slap");
+		prefab.cheerVoiceClips = Clips("hehe");
+		prefab.hitVoiceClips = Clips("ouch");
+		prefab.enemyList = new Enemy_Health_Base[allies.Length];
+		GameObject gun = Obj("GrannyPistol", prefab.transform.Find("GrannyMesh/Spine"), new Vector3(0.3f, 1.4f, 0.5f));
+		Audio(gun, 0.2f);
+		Enemy_Tutorial_GrannyWeaponPistol pistol = gun.AddComponent<Enemy_Tutorial_GrannyWeaponPistol>();
+		pistol.animationType = Enemy_Animator_Base.FireAnimationType.OneHand;
+		pistol.fireRatePerMinute = 60;
+		pistol.muzzle = Obj("Muzzle", gun.transform, new Vector3(0.3f, 1.4f, 0.8f)).transform;
+		pistol.rotateMuzzleFlash = Obj("MuzzleFlashRotate", pistol.muzzle, pistol.muzzle.position).transform;
+		pistol.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		pistol.scaleMuzzleFlash = Obj("MuzzleFlashScale", pistol.muzzle, pistol.muzzle.position).transform;
+		pistol.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		pistol.projectilePrefab = Engine.CreatePrefab("GrannyBullet");
+		pistol.projectilePrefab.AddComponent<Rigidbody>().useGravity = false;
+		Enemy_Tutorial_GrannyPistolProjectile bullet = pistol.projectilePrefab.AddComponent<Enemy_Tutorial_GrannyPistolProjectile>();
+		bullet.collisionLayers = ~(1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+		bullet.speed = 30f;
+		bullet.damage = 5;
+		pistol.enemyHealthList = new System.Collections.Generic.List<Enemy_Health_Base>();
+		for(int i = 0; i < allies.Length; i++)
+		{
+			prefab.enemyList[i] = allies[i].healthScript;
+			pistol.enemyHealthList.Add(allies[i].healthScript);
+		}
+		prefab.weapon = pistol;
+
+		Enemy_Tutorial_GrannyController granny = (Enemy_Tutorial_GrannyController)Object.Instantiate(prefab, position, Quaternion.LookRotation(facing));
+		room.nonSpawnableEnemies = new Enemy_Controller_Base[] { granny };
+		foreach(Player_Tutorial_GuardController ally in allies)
+		{
+			ally.grannyTransform = granny.transform;
+		}
+		return granny;
+	}
+
+	// A guard on the player's side at position: he follows the player and shoots at Granny; her bullets tell him from the player by his hit box.
+	public static Player_Tutorial_GuardController TutorialGuard(PlayerRig player, Audio_BigBoss_TauntController bossSpeech, Vector3 position)
+	{
+		Player_Tutorial_GuardController prefab = HumanEnemy<Player_Tutorial_GuardController, Enemy_Health_Base>("AllyGuard", EnemyGun.Pistol);
+		prefab.tag = "Player";
+		prefab.gameObject.layer = playerLayer;
+		prefab.cheerVoiceClips = Clips("cheer");
+		prefab.panicVoiceClips = Clips("panic");
+		prefab.hitVoiceClips = Clips("hit");
+		prefab.playerSpottedClips = Clips("spotted");
+		prefab.playerTransform = player.root.transform;
+		prefab.bossSpeech = bossSpeech;
+		prefab.statusEffects = null;	//the player's shots pass him by: no ice, shocks or acid
+		prefab.healthScript.frozenStatusEffect = null;
+		prefab.healthScript.shockedStatusEffect = null;
+		prefab.healthScript.corrodedStatusEffect = null;
+		((Enemy_Weapon_Pistol)prefab.weapon).projectilePrefab.GetComponent<Enemy_Projectile_Base>().collisionLayers = ~(1 << playerLayer | 1 << ragdollLayer | 1 << 2);
+		return (Player_Tutorial_GuardController)Object.Instantiate(prefab, position, Quaternion.identity);
+	}
+
+	// ---- B3 the chopper boss (Oldtown) ----
+
+	// The boss chopper: the player walking into the trigger at triggerPosition starts its fly-in cutscene; then it hovers at
+	// hoverPosition while its gunners (one a hover state, two of them) strafe the ground in turn, and swoops at the player when he
+	// comes near. Its controller, chopper and cutscene sit under the returned trigger's chopperParent, inactive until then.
+	public static Enemy_Boss_Chopper_FlyInTrigger ChopperBoss(LevelScene level, Level_Room room, Vector3 triggerPosition, Vector3 hoverPosition)
+	{
+		GameObject parent = Obj("BossChopper", null, hoverPosition);
+		Enemy_Boss_Chopper_Controller boss = parent.AddComponent<Enemy_Boss_Chopper_Controller>();
+		boss.room = room;
+		boss.playerTransform = level.player.root.transform;
+		boss.healthBar = Image("ChopperHealth", level.hud.manager.transform);
+		boss.healthFrame = Image("ChopperHealthFrame", level.hud.manager.transform);
+		boss.hoverPosition = Obj("HoverPosition", parent.transform, hoverPosition).transform;
+		boss.dustParticles = Particles("Dust", parent.transform);
+
+		GameObject chopper = Obj("Chopper", parent.transform, hoverPosition + new Vector3(0f, 20f, 40f));
+		boss.chopperTransform = chopper.transform;
+		boss.explosionPosition = chopper.transform;
+		Animation clips = Animation(chopper, "flyIn", "hover0", "move0", "melee0", "hover1", "move1", "melee1", "crash");
+		boss.chopperAnimator = chopper.AddComponent<Enemy_Boss_Chopper_Animator>();
+		boss.chopperAnimator.chopperAnimator = clips;
+		boss.chopperAnimator.killedAnimation = clips.GetClip("crash");
+		boss.chopperAnimator.rotors = new Transform[] { Part("Rotor", chopper.transform, new Vector3(0f, 2f, 0f)) };
+		boss.hoverStates = new Enemy_Boss_Chopper_Controller.HoverState[2];
+		for(int i = 0; i < 2; i++)
+		{
+			Enemy_Boss_Chopper_Controller.HoverState state = new Enemy_Boss_Chopper_Controller.HoverState();
+			state.hoverClip = clips.GetClip("hover" + i);
+			state.moveClip = clips.GetClip("move" + i);
+			state.meleeClip = clips.GetClip("melee" + i);
+			BoxCollider gunner = Box("Gunner" + i, Vector3.zero, new Vector3(0.8f, 1.6f, 0.8f), false, chopper.transform);
+			gunner.transform.localPosition = new Vector3(i == 0 ? 1.2f : -1.2f, -0.5f, 0.5f);
+			gunner.gameObject.layer = enemyLayer;
+			gunner.gameObject.tag = "Enemy";
+			state.targetable = gunner.gameObject.AddComponent<Enemy_Boss_Chopper_GunnerHealth>();
+			state.targetable.hitBox = gunner;
+			state.targetable.maxHealth = 100;
+			Enemy_Boss_Chopper_GunnerController gun = new Enemy_Boss_Chopper_GunnerController();
+			gun.muzzle = Part("Muzzle", gunner.transform, new Vector3(0f, 0.5f, 0.8f));
+			gun.playerHealth = level.player.health;
+			gun.hitParticles = new Enemy_Boss_Chopper_GunnerController.HitParticles[] { new Enemy_Boss_Chopper_GunnerController.HitParticles() };
+			gun.hitParticles[0].particles = new ParticleSystem[] { Particles("Hits", gunner.transform) };
+			gun.tracerParticles = Particles("Tracers", gun.muzzle);
+			gun.horizontalMuzzleFlash = Obj("FlashH", gun.muzzle).transform;
+			gun.horizontalMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+			gun.verticalMuzzleFlash = Obj("FlashV", gun.muzzle).transform;
+			gun.verticalMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+			gun.fireAudio = Audio(gunner.gameObject);
+			gun.fireMainClip = new AudioClip { name = "gunLoop", length = 1f };
+			gun.fireEndClip = new AudioClip { name = "gunEnd", length = 0.5f };
+			gun.rotateTowardsPlayer = true;
+			gun.damage = 2;
+			gun.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+			state.controller = gun;
+			boss.hoverStates[i] = state;
+		}
+
+		//its fly-in, and the trigger that starts it
+		Enemy_Boss_Chopper_FlyInCutscene cutscene = parent.AddComponent<Enemy_Boss_Chopper_FlyInCutscene>();
+		boss.flyInCutscene = cutscene;
+		cutscene.chopperObject = chopper;
+		cutscene.chopperAnimation = clips;
+		cutscene.flyInAnimation = clips.GetClip("flyIn");
+		cutscene.chopperToLookAt = chopper.transform;
+		cutscene.cutsceneCamera = CutsceneCamera("ChopperCutsceneCamera", triggerPosition + new Vector3(0f, 2f, -4f));
+		cutscene.cutsceneCamPos = Obj("CutsceneCamPos", parent.transform, triggerPosition + new Vector3(0f, 3f, -6f)).transform;
+		cutscene.cameraMoveTarget = Obj("CameraMoveTarget", parent.transform, hoverPosition + new Vector3(0f, 2f, -10f)).transform;
+		cutscene.guiObject = Obj("CutsceneGUI", level.hud.manager.transform);
+		cutscene.skipFillImage = Image("SkipFill", level.hud.manager.transform);
+		cutscene.skipText = Text("SkipText", level.hud.manager.transform);
+		parent.SetActive(false);
+
+		BoxCollider box = Box("ChopperFlyInTrigger", triggerPosition, new Vector3(6f, 2f, 2f), true);
+		box.gameObject.layer = 2;
+		Enemy_Boss_Chopper_FlyInTrigger trigger = box.gameObject.AddComponent<Enemy_Boss_Chopper_FlyInTrigger>();
+		trigger.chopperParent = parent;
+		trigger.flyInCutscene = cutscene;
+		return trigger;
 	}
 }
