@@ -26,6 +26,9 @@ public class OldtownScene
 	public Level_Oldtown_GhostController[] ghosts;
 	public Player_Follower_Controller follower;
 	public Level_Oldtown_DroneCutscene droneCutscene;
+	public Enemy_Boss_Chopper_Controller boss;
+	public Level_Oldtown_KillBossObjective killBoss;
+	public Level_Oldtown_KillBossCutscene killBossCutscene;
 	public Level_Oldtown_EndCutscene endCutscene;
 }
 
@@ -84,13 +87,14 @@ public static partial class Scenes
 	public static OldtownScene Oldtown()
 	{
 		OldtownScene s = oldtown = new OldtownScene();
-		Level_Objective[] objectives = new Level_Objective[6];
+		Level_Objective[] objectives = new Level_Objective[7];
 		Level_Room crashSite = Room("CrashSite", new Vector3(0f, 1f, 45f), new Vector3(24f, 2f, 30f),
 			EnemySpawner(new Vector3(8f, 0f, 56f), new Vector3(5f, 0f, 50f), GuardPrefab()));
 		Level_Room gasStation = Room("GasStation", new Vector3(0f, 1f, 112f), new Vector3(24f, 2f, 20f),
 			EnemySpawner(new Vector3(-8f, 0f, 120f), new Vector3(-4f, 0f, 116f), GuardPrefab()));
 		Level_Room ghostHouse = Room("GhostHouse", new Vector3(0f, 1f, 145f), new Vector3(24f, 2f, 20f),
 			EnemySpawner(new Vector3(8f, 0f, 152f), new Vector3(4f, 0f, 148f), GuardPrefab()));
+		Level_Room square = Room("Square", new Vector3(0f, 1f, 78f), new Vector3(24f, 2f, 12f));
 		//O4: the jerry cans, each picked up with the action button; built before the level manager, whose Awake shows them on a resumed save
 		s.jerryCans = Obj("Objective: Collect the jerry cans", null, new Vector3(0f, 1f, 70f)).AddComponent<Level_Oldtown_CollectJerryCans>();
 		s.jerryCans.objectiveText = "Collect the jerry cans";
@@ -104,7 +108,7 @@ public static partial class Scenes
 		s.jerryCans.saveOnCompleted = true;
 		objectives[2] = s.jerryCans;
 
-		s.level = Level(objectives, new Level_Room[] { crashSite, gasStation, ghostHouse }, Vector3.zero, new Vector3(0f, 0f, 62f), new Vector3(0f, 0f, 100f), new Vector3(0f, 0f, 132f));
+		s.level = Level(objectives, new Level_Room[] { crashSite, gasStation, ghostHouse, square }, Vector3.zero, new Vector3(0f, 0f, 62f), new Vector3(0f, 0f, 100f), new Vector3(0f, 0f, 132f));
 		LevelScene level = s.level;
 		Transform canvas = level.hud.fadePlane.transform.parent;
 		Image skipFill = Image("SkipFill", canvas);
@@ -357,6 +361,31 @@ public static partial class Scenes
 		s.hotRide.cartAudio = Audio(s.hotRide.cartAnimator.gameObject);
 		s.hotRide.accelerateTime = 2f;
 
+		//O7: the boss chopper, in the scene from the start; its fly-in is started by the objective, its clip's event
+		//shows the boss's name frozen on screen; both its gunners shot down play the kill cutscene
+		Enemy_Boss_Chopper_FlyInTrigger flyIn = ChopperBoss(level, square, new Vector3(0f, 1f, 84f), new Vector3(8f, 5f, 70f));
+		flyIn.gameObject.SetActive(false);
+		flyIn.chopperParent.SetActive(true);
+		s.boss = flyIn.chopperParent.GetComponent<Enemy_Boss_Chopper_Controller>();
+		GameObject bossChopper = s.boss.flyInCutscene.chopperObject;
+		ClipEvents(s.boss.flyInCutscene.chopperAnimation, "flyIn", 3f, 1.5f, "EnableGUI");
+		bossChopper.AddComponent<Level_Oldtown_EnableBossGUI>().flyInCutscene = s.boss.flyInCutscene;
+		bossChopper.AddComponent<Level_Oldtown_ShowBossGUI>().flyInCutscene = s.boss.flyInCutscene;
+		Level_CutsceneCamera killCam = CutsceneCamera("KillBossCutsceneCamera", new Vector3(-6f, 4f, 84f), canvas);
+		s.killBossCutscene = killCam.gameObject.AddComponent<Level_Oldtown_KillBossCutscene>();
+		s.killBossCutscene.cutsceneCamera = killCam;
+		s.killBossCutscene.cameraEndPosition = Obj("KillCamEnd", null, new Vector3(-2f, 3f, 80f)).transform;
+		s.killBossCutscene.cameraLookTarget = bossChopper.transform;
+		s.killBossCutscene.skipFillImage = skipFill;
+		s.killBossCutscene.skipText = skipText;
+		s.killBossCutscene.mainCam = level.player.camera;
+		s.killBoss = Obj("Objective: Shoot down the chopper", null, new Vector3(0f, 1f, 82f)).AddComponent<Level_Oldtown_KillBossObjective>();
+		s.killBoss.objectiveText = "Shoot down the chopper";
+		s.killBoss.chopperController = s.boss;
+		s.killBoss.chopperCutscene = s.boss.flyInCutscene;
+		s.killBoss.killBossCutscene = s.killBossCutscene;
+		objectives[5] = s.killBoss;
+
 		//O8: board the chopper: the end cutscene flies it out and loads the next level
 		s.boardChopper = Trigger<Level_Oldtown_EnterChopper>("Objective: Board the chopper", new Vector3(0f, 1f, 53f), new Vector3(4f, 2f, 4f));
 		s.boardChopper.objectiveText = "Board the chopper";
@@ -380,7 +409,7 @@ public static partial class Scenes
 		end.rotors = new RoatateMe_Euler[] { Obj("Rotor", end.chopper).AddComponent<RoatateMe_Euler>() };
 		end.chopperFlyAudio = Audio(end.chopper.gameObject);
 		s.boardChopper.endLevelCutscene = end;
-		objectives[5] = s.boardChopper;
+		objectives[6] = s.boardChopper;
 		return s;
 	}
 
@@ -401,9 +430,10 @@ public static partial class Scenes
 		string status = !s.landingCutscene.CutsceneFinished ? "skydiver " + (s.fall.playerObject.activeSelf ? "at height " + ((int)s.fall.playerObject.transform.position.y / 50 * 50) : "in the chopper")
 			+ ", seagull " + (s.seagull.gameObject.activeSelf ? "flying" : "hit") + ", parachute " + (s.fall.paraObject.activeSelf ? "open" : "packed")
 			: "jerry cans " + Array.FindAll(s.jerryCans.jerryCans, c => c.Collected).Length + "/" + s.jerryCans.jerryCans.Length + ", keys " + (s.keys.Complete ? "taken" : "in the container")
-			+ ", hot ride " + (s.hotRide.cartPlayerObject.activeSelf ? "riding" : "waiting");
+			+ ", hot ride " + (s.hotRide.cartPlayerObject.activeSelf ? "riding" : "waiting") + ", boss gunners " + Array.FindAll(s.boss.hoverStates, h => h.targetable.CurHealth > 0).Length;
 		status += ", cutscene: " + (s.crashCutscene.IsPlaying ? "seagull crash" : s.landingCutscene.IsPlaying ? "landing" : s.outOfGasCutscene.IsPlaying ? "out of gas"
-			: s.keysCutscene.IsPlaying ? "keys" : s.droneCutscene.IsPlaying ? "drone takes the follower" : s.endCutscene.IsPlaying ? "end" : "none");
+			: s.keysCutscene.IsPlaying ? "keys" : s.droneCutscene.IsPlaying ? "drone takes the follower" : s.boss.flyInCutscene.IsPlaying ? "boss fly-in"
+			: s.killBossCutscene.IsPlaying ? "boss killed" : s.endCutscene.IsPlaying ? "end" : "none") + (s.boss.flyInCutscene.guiObject.activeSelf ? ", boss GUI shown" : "");
 		if(status != g_oldtownStatus && Time.timeSinceLevelLoad > 0.1f)
 		{
 			player.print(g_oldtownStatus = status);

@@ -12,7 +12,7 @@ public class OldtownTests : GameTest
 		int index = Scenes.firstLevelIndex[4];
 		if(objective > 0)
 		{
-			SaveData save = new SaveData { levelID = index, objectiveID = objective, clearedSectorIDs = new bool[3] };
+			SaveData save = new SaveData { levelID = index, objectiveID = objective, clearedSectorIDs = new bool[4] };
 			using(FileStream stream = File.Create(Path.Combine(dataPath, "savegame.xml")))
 			{
 				new XmlSerializer(typeof(SaveData)).Serialize(stream, save);
@@ -169,6 +169,7 @@ public class OldtownTests : GameTest
 		Engine.Step();
 		Assert.True(s.keys.Complete);
 		Assert.False(s.keys.keyObject.activeSelf);
+		Engine.Run(8f);	//the boss chopper's fly-in that the next objective starts
 
 		Walk(s, new Vector3(0f, 0f, 128f));
 		Engine.Click(s.level.hud.actionButton.button);
@@ -185,9 +186,39 @@ public class OldtownTests : GameTest
 	}
 
 	[Fact]
-	public void O8_BoardingTheChopperPlaysTheEndCutsceneAndLoadsTheNextLevel()
+	public void O7_BossChopperFliesInWithItsGUIAndShootingItsGunnersPlaysTheKillCutscene()
 	{
 		OldtownScene s = Load(5);
+		Engine.Run(1.5f);
+		Assert.True(s.boss.flyInCutscene.IsPlaying);
+		Engine.Run(0.5f);
+		Assert.True(s.boss.flyInCutscene.guiObject.activeSelf);
+		Assert.Equal(0f, Time.timeScale);
+
+		Engine.Run(6f);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(Level_Manager.GameState.Play, s.level.manager.gameState);
+		Assert.True(s.boss.hoverStates[0].targetable.GetIsTargetable());
+
+		s.boss.hoverStates[0].targetable.SetDamage(100, true);
+		Engine.Run(3f);
+		s.boss.hoverStates[1].targetable.SetDamage(100, true);
+		Engine.Run(1.5f);
+		Assert.True(s.killBossCutscene.IsPlaying);
+		Assert.Same(s.boardChopper, s.level.manager.CurObjective);
+
+		Engine.Run(6f);
+
+		Assert.Empty(Engine.exceptions);
+		Assert.True(s.killBossCutscene.CutsceneFinished);
+		Assert.Equal(Level_Manager.GameState.Play, s.level.manager.gameState);
+		Assert.True(TP_Camera.Instance.cam.enabled);
+	}
+
+	[Fact]
+	public void O8_BoardingTheChopperPlaysTheEndCutsceneAndLoadsTheNextLevel()
+	{
+		OldtownScene s = Load(6);
 		int level = Application.loadedLevel;
 		Walk(s, new Vector3(0f, 0f, 53f));
 		Engine.Run(1f);
