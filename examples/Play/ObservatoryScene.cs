@@ -295,13 +295,11 @@ public static partial class Scenes
 		s.chopperScene.playerTransform = s.level.player.root.transform;
 
 		//the end cutscene: the player walks out of the observatory while the cutscene camera watches
-		GameObject cutCam = Obj("EndCutsceneCamera", null, new Vector3(6f, 4f, 120f));
-		Level_CutsceneCamera cutsceneCamera = cutCam.AddComponent<Level_CutsceneCamera>();
-		cutsceneCamera.cam = cutCam.AddComponent<Camera>();
-		cutsceneCamera.fadePlane = Image("CutsceneFadePlane", s.level.hud.fadePlane.transform.parent);
+		Level_CutsceneCamera cutsceneCamera = CutsceneCamera("EndCutsceneCamera", new Vector3(6f, 4f, 120f));
+		GameObject cutCam = cutsceneCamera.gameObject;
 		Level_Observatory_EndCutscene end = s.endCutscene;
 		end.cutsceneCamera = cutsceneCamera;
-		end.cutsceneCameraListener = cutCam.AddComponent<AudioListener>();
+		end.cutsceneCameraListener = cutCam.GetComponent<AudioListener>();
 		end.mainCameraListener = s.level.player.camera.gameObject.AddComponent<AudioListener>();
 		end.room = room;
 		end.playerStartPos = Obj("EndPlayerStart", null, new Vector3(0f, 0f, 125f)).transform;

@@ -41,17 +41,6 @@ public static partial class Scenes
 		return new Action[] { () => Oldtown() };
 	}
 
-	// a cutscene camera: a Level_CutsceneCamera with its camera, listener and own fade plane
-	static Level_CutsceneCamera CutsceneCamera(string name, Vector3 position, Transform canvas)
-	{
-		GameObject go = Obj(name, null, position);
-		Level_CutsceneCamera cutsceneCamera = go.AddComponent<Level_CutsceneCamera>();
-		cutsceneCamera.cam = go.AddComponent<Camera>();
-		go.AddComponent<AudioListener>();
-		cutsceneCamera.fadePlane = Image(name + "Fade", canvas);
-		return cutsceneCamera;
-	}
-
 	// a player ragdoll for the cutscenes and the fall, copying the given model
 	static Player_Ragdoll PlayerRagdoll(string name, Transform owner)
 	{
@@ -190,7 +179,7 @@ public static partial class Scenes
 		fall.fallChopper = s.fallChopper;
 
 		//O1: the seagull crash cutscene that opens the level, its clip's event crashing the seagull into the chopper
-		Level_CutsceneCamera crashCam = CutsceneCamera("SeagullCutsceneCamera", sky + new Vector3(-15f, 5f, -10f), canvas);
+		Level_CutsceneCamera crashCam = CutsceneCamera("SeagullCutsceneCamera", sky + new Vector3(-15f, 5f, -10f));
 		s.crashCutscene = crashCam.gameObject.AddComponent<Level_Oldtown_ChopperFallCutscene>();
 		Level_Oldtown_ChopperFallCutscene crash = s.crashCutscene;
 		crash.fallController = fall;
@@ -225,7 +214,7 @@ public static partial class Scenes
 		crash.lowHealthAudio = Audio(Obj("CockpitAlarmAudio", crash.chopperObject.transform));
 
 		//O2: the landing cutscene: the parachutist glides down to where the player stands
-		Level_CutsceneCamera landCam = CutsceneCamera("LandingCutsceneCamera", new Vector3(10f, 8f, -15f), canvas);
+		Level_CutsceneCamera landCam = CutsceneCamera("LandingCutsceneCamera", new Vector3(10f, 8f, -15f));
 		s.landingCutscene = landCam.gameObject.AddComponent<Level_Oldtown_StartCutscene>();
 		Level_Oldtown_StartCutscene land = s.landingCutscene;
 		land.cutsceneCamera = landCam;
@@ -248,7 +237,7 @@ public static partial class Scenes
 		s.reachChopper = Trigger<Level_Oldtown_EnterChopper>("Objective: Reach the chopper", new Vector3(0f, 1f, 50f), new Vector3(4f, 2f, 4f));
 		s.reachChopper.objectiveText = "Reach the chopper";
 		s.reachChopper.room = crashSite;
-		Level_CutsceneCamera gasCam = CutsceneCamera("OutOfGasCutsceneCamera", new Vector3(6f, 4f, 44f), canvas);
+		Level_CutsceneCamera gasCam = CutsceneCamera("OutOfGasCutsceneCamera", new Vector3(6f, 4f, 44f));
 		s.outOfGasCutscene = gasCam.gameObject.AddComponent<Level_Oldtown_CollectJerryCansCutscene>();
 		Level_Oldtown_CollectJerryCansCutscene gas = s.outOfGasCutscene;
 		gas.cutsceneCamera = gasCam;
@@ -278,7 +267,7 @@ public static partial class Scenes
 		s.cart.ghostHouseOpenAudio = Audio(ghostDoor);
 		s.cart.jerryCans = new GameObject[] { Obj("CartCan0", s.cart.transform, s.cart.transform.position), Obj("CartCan1", s.cart.transform, s.cart.transform.position) };
 		s.cart.playerTransform = level.player.root.transform;
-		Level_CutsceneCamera keysCam = CutsceneCamera("KeysCutsceneCamera", new Vector3(6f, 5f, 100f), canvas);
+		Level_CutsceneCamera keysCam = CutsceneCamera("KeysCutsceneCamera", new Vector3(6f, 5f, 100f));
 		s.keysCutscene = keysCam.gameObject.AddComponent<Level_Oldtown_CollectKeysCutscene>();
 		Level_Oldtown_CollectKeysCutscene keysCut = s.keysCutscene;
 		keysCut.cutsceneCamera = keysCam;
@@ -371,7 +360,7 @@ public static partial class Scenes
 		ClipEvents(s.boss.flyInCutscene.chopperAnimation, "flyIn", 3f, 1.5f, "EnableGUI");
 		bossChopper.AddComponent<Level_Oldtown_EnableBossGUI>().flyInCutscene = s.boss.flyInCutscene;
 		bossChopper.AddComponent<Level_Oldtown_ShowBossGUI>().flyInCutscene = s.boss.flyInCutscene;
-		Level_CutsceneCamera killCam = CutsceneCamera("KillBossCutsceneCamera", new Vector3(-6f, 4f, 84f), canvas);
+		Level_CutsceneCamera killCam = CutsceneCamera("KillBossCutsceneCamera", new Vector3(-6f, 4f, 84f));
 		s.killBossCutscene = killCam.gameObject.AddComponent<Level_Oldtown_KillBossCutscene>();
 		s.killBossCutscene.cutsceneCamera = killCam;
 		s.killBossCutscene.cameraEndPosition = Obj("KillCamEnd", null, new Vector3(-2f, 3f, 80f)).transform;
@@ -390,7 +379,7 @@ public static partial class Scenes
 		s.boardChopper = Trigger<Level_Oldtown_EnterChopper>("Objective: Board the chopper", new Vector3(0f, 1f, 53f), new Vector3(4f, 2f, 4f));
 		s.boardChopper.objectiveText = "Board the chopper";
 		s.boardChopper.lastObjective = true;
-		Level_CutsceneCamera endCam = CutsceneCamera("EndCutsceneCamera", new Vector3(10f, 4f, 40f), canvas);
+		Level_CutsceneCamera endCam = CutsceneCamera("EndCutsceneCamera", new Vector3(10f, 4f, 40f));
 		s.endCutscene = endCam.gameObject.AddComponent<Level_Oldtown_EndCutscene>();
 		Level_Oldtown_EndCutscene end = s.endCutscene;
 		end.cutsceneCamera = endCam;
