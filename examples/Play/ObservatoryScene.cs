@@ -287,7 +287,6 @@ public static partial class Scenes
 
 		s.level = Level(new Level_Objective[] { land, road, platform, gate, s.endCutscene }, new Level_Room[] { room },
 			new Vector3(0f, 0f, 4f), new Vector3(0f, 0f, 64f), new Vector3(0f, 0f, 104f));
-		s.level.manager.explosionPrefab.GetComponent<Level_Explosion>().damageLayers = ~(1 << 2);
 		road.playerSpawner = s.level.spawners[1];
 		gate.playerSpawner = s.level.spawners[2];
 		s.chopperController.fireButton = s.level.hud.fireButton.gameObject;
@@ -324,8 +323,7 @@ public static partial class Scenes
 	static bool g_observatoryDragging;
 
 	// In the chopper: drag the chopper camera onto the nearest enemy chopper and fire the minigun in bursts short of
-	// overheating. On foot: stand on the balance platform and shoot a barrel of the heavier one, and shoot the petrol
-	// tank when a guard walks up to it.
+	// overheating. On foot: stand on the balance platform and shoot a barrel of the heavier one.
 	public static void ObservatoryInput(ScriptedPlayer player)
 	{
 		Level_Manager manager = Level_Manager.Instance;
@@ -376,16 +374,6 @@ public static partial class Scenes
 			foreach(Level_Observatory_PlatformBarrel barrel in s.platforms[1].barrels)
 			{
 				shoot = shoot == null && barrel.gameObject.activeInHierarchy ? barrel.transform : shoot;
-			}
-		}
-		if(s.petrolTank.tankObject.activeSelf && Vector3.Distance(playerTransform.position, s.petrolTank.transform.position) < 25f)
-		{
-			foreach(Enemy_Controller_Base guard in manager.CurrentRoom != null ? manager.CurrentRoom.EnemyList : new System.Collections.Generic.List<Enemy_Controller_Base>())
-			{
-				if(guard.healthScript.GetIsTargetable() && Vector3.Distance(guard.transform.position, s.petrolTank.transform.position) < 5f)
-				{
-					shoot = s.petrolTank.transform;
-				}
 			}
 		}
 		if(shoot == null)
