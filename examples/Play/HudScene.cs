@@ -37,8 +37,7 @@ public static partial class Scenes
 		GUI_Ingame_WeaponSelectionButton selection = menus.weaponSelection;
 		selection.weaponController = player.weapons;
 		selection.selectedBackgroundColor = Color.yellow;
-		menus.switchButton = MenuButton("SwitchWeaponButton", selection.transform);
-		menus.switchButton.onClick.AddListener(selection.OnWeaponSelectionOpenClick);
+		menus.switchButton = MenuButton("SwitchWeaponButton", selection.transform, selection.OnWeaponSelectionOpenClick);
 		selection.switchButton = menus.switchButton;
 		selection.weaponSelectionParent = Obj("WeaponSlots", selection.transform);
 		menus.weaponSlots = new Button[slots];
@@ -50,8 +49,7 @@ public static partial class Scenes
 		for(int i = 0; i < slots; i++)
 		{
 			int id = i;
-			menus.weaponSlots[i] = MenuButton("Slot" + i, selection.weaponSelectionParent.transform);
-			menus.weaponSlots[i].onClick.AddListener(() => selection.OnSelectWeaponClick(id));
+			menus.weaponSlots[i] = MenuButton("Slot" + i, selection.weaponSelectionParent.transform, () => selection.OnSelectWeaponClick(id));
 			selection.slotBackgrounds[i] = menus.weaponSlots[i].image;
 			selection.weaponIcons[i] = Image("Icon", menus.weaponSlots[i].transform);
 			selection.curAmmoTexts[i] = Text("CurAmmo", menus.weaponSlots[i].transform);
@@ -68,26 +66,18 @@ public static partial class Scenes
 		pause.backgroundCamera = Obj("PauseBackgroundCamera").AddComponent<Camera>();
 		pause.background = Image("PauseBackground", pause.transform);
 		pause.mainMenuLevelID = 0;
-		pause.pauseMenuButton = menus.pauseButton = MenuButton("PauseButton", pause.transform);
-		menus.pauseButton.onClick.AddListener(pause.OnPauseMenuButton);
-		pause.mainMenuButton = menus.mainMenuButton = MenuButton("MainMenuButton", pause.transform);
-		menus.mainMenuButton.onClick.AddListener(pause.OnMainMenuButton);
-		pause.resumeButton = menus.resumeButton = MenuButton("ResumeButton", pause.transform);
-		menus.resumeButton.onClick.AddListener(pause.OnResumeButton);
-		pause.toggleSoundButton = menus.soundButton = MenuButton("SoundButton", pause.transform);
-		menus.soundButton.onClick.AddListener(pause.OnToggleSoundButton);
+		pause.pauseMenuButton = menus.pauseButton = MenuButton("PauseButton", pause.transform, pause.OnPauseMenuButton);
+		pause.mainMenuButton = menus.mainMenuButton = MenuButton("MainMenuButton", pause.transform, pause.OnMainMenuButton);
+		pause.resumeButton = menus.resumeButton = MenuButton("ResumeButton", pause.transform, pause.OnResumeButton);
+		pause.toggleSoundButton = menus.soundButton = MenuButton("SoundButton", pause.transform, pause.OnToggleSoundButton);
 		pause.soundOnImage = Image("SoundOn", menus.soundButton.transform);
 		pause.soundOffImage = Image("SoundOff", menus.soundButton.transform);
-		pause.toggleMusicButton = menus.musicButton = MenuButton("MusicButton", pause.transform);
-		menus.musicButton.onClick.AddListener(pause.OnToggleMusicButton);
+		pause.toggleMusicButton = menus.musicButton = MenuButton("MusicButton", pause.transform, pause.OnToggleMusicButton);
 		pause.musicOnImage = Image("MusicOn", menus.musicButton.transform);
 		pause.musicOffImage = Image("MusicOff", menus.musicButton.transform);
-		pause.showWeaponsButton = menus.showWeaponsButton = MenuButton("ShowWeaponsButton", pause.transform);
-		menus.showWeaponsButton.onClick.AddListener(pause.OnShowWeaponsButton);
-		pause.sensitivityPlusButton = menus.sensitivityPlus = MenuButton("SensitivityPlus", pause.transform);
-		menus.sensitivityPlus.onClick.AddListener(pause.OnSensitivityPlus);
-		pause.sensitivityMinusButton = menus.sensitivityMinus = MenuButton("SensitivityMinus", pause.transform);
-		menus.sensitivityMinus.onClick.AddListener(pause.OnSensitivityMinus);
+		pause.showWeaponsButton = menus.showWeaponsButton = MenuButton("ShowWeaponsButton", pause.transform, pause.OnShowWeaponsButton);
+		pause.sensitivityPlusButton = menus.sensitivityPlus = MenuButton("SensitivityPlus", pause.transform, pause.OnSensitivityPlus);
+		pause.sensitivityMinusButton = menus.sensitivityMinus = MenuButton("SensitivityMinus", pause.transform, pause.OnSensitivityMinus);
 		pause.sensitivityLabel = Text("SensitivityLabel", pause.transform);
 		pause.sensitivityText = Text("Sensitivity", pause.transform);
 
@@ -99,8 +89,7 @@ public static partial class Scenes
 		preview.pauseMenu = pause;
 		preview.pauseCamera = pause.backgroundCamera;
 		preview.backgroundCanvas = Image("PreviewBackground", canvas);
-		preview.exitButton = menus.showWeaponsExitButton = MenuButton("PreviewExit", canvas);
-		menus.showWeaponsExitButton.onClick.AddListener(preview.HideMenu);
+		preview.exitButton = menus.showWeaponsExitButton = MenuButton("PreviewExit", canvas, preview.HideMenu);
 		preview.previewPoints = new Transform[Mathf.Max(2, slots)];
 		for(int i = 0; i < preview.previewPoints.Length; i++)
 		{
@@ -123,8 +112,7 @@ public static partial class Scenes
 		unlock.guiParent = Obj("UnlockPanel", unlock.transform);
 		unlock.unlockText = Text("UnlockText", unlock.guiParent.transform);
 		unlock.closeButtonParent = Obj("CloseParent", unlock.transform);
-		menus.unlockCloseButton = MenuButton("Close", unlock.closeButtonParent.transform);
-		menus.unlockCloseButton.onClick.AddListener(unlock.HandleCloseClick);
+		menus.unlockCloseButton = MenuButton("Close", unlock.closeButtonParent.transform, unlock.HandleCloseClick);
 		GameObject unlockCamera = Obj("UnlockCamera");
 		unlock.unlockCamera = unlockCamera.AddComponent<Level_CutsceneCamera>();
 		unlock.unlockCamera.cam = unlockCamera.AddComponent<Camera>();

@@ -25,6 +25,14 @@ public static partial class Scenes
 		return go.AddComponent<Button>();
 	}
 
+	// A button whose OnClick calls onClick.
+	static Button MenuButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+	{
+		Button button = MenuButton(name, parent);
+		button.onClick.AddListener(onClick);
+		return button;
+	}
+
 	static void Swap(Button a, Button b)
 	{
 		a.onClick.AddListener(() => { a.gameObject.SetActive(false); b.gameObject.SetActive(true); });
@@ -91,10 +99,8 @@ public static partial class Scenes
 		menu.controller.backButtonParent = menu.backButtonParent;
 
 		menu.quitGameParent = Obj("QuitGameParent", canvas);
-		menu.quitOKButton = MenuButton("OK", menu.quitGameParent.transform);
-		menu.quitOKButton.onClick.AddListener(menu.controller.OnQuitOK);
-		menu.quitCancelButton = MenuButton("Cancel", menu.quitGameParent.transform);
-		menu.quitCancelButton.onClick.AddListener(menu.controller.OnQuitCancel);
+		menu.quitOKButton = MenuButton("OK", menu.quitGameParent.transform, menu.controller.OnQuitOK);
+		menu.quitCancelButton = MenuButton("Cancel", menu.quitGameParent.transform, menu.controller.OnQuitCancel);
 		menu.controller.quitGameParent = menu.quitGameParent;
 
 		//the play panel's button that starts the level
@@ -115,14 +121,10 @@ public static partial class Scenes
 		//the options panel's toggles and the delete saves button
 		menu.options = Obj("Options", canvas).AddComponent<MainMenu_Options>();
 		menu.options.musicPlayer = menu.music;
-		menu.musicOnButton = MenuButton("MusicOn", menu.optionsPanel.transform);
-		menu.musicOnButton.onClick.AddListener(menu.options.HandleMusicOnClick);
-		menu.musicOffButton = MenuButton("MusicOff", menu.optionsPanel.transform);
-		menu.musicOffButton.onClick.AddListener(menu.options.HandleMusicOffClick);
-		menu.soundOnButton = MenuButton("SoundOn", menu.optionsPanel.transform);
-		menu.soundOnButton.onClick.AddListener(menu.options.HandleSoundOnClick);
-		menu.soundOffButton = MenuButton("SoundOff", menu.optionsPanel.transform);
-		menu.soundOffButton.onClick.AddListener(menu.options.HandleSoundOffClick);
+		menu.musicOnButton = MenuButton("MusicOn", menu.optionsPanel.transform, menu.options.HandleMusicOnClick);
+		menu.musicOffButton = MenuButton("MusicOff", menu.optionsPanel.transform, menu.options.HandleMusicOffClick);
+		menu.soundOnButton = MenuButton("SoundOn", menu.optionsPanel.transform, menu.options.HandleSoundOnClick);
+		menu.soundOffButton = MenuButton("SoundOff", menu.optionsPanel.transform, menu.options.HandleSoundOffClick);
 		menu.options.musicOnButton = menu.musicOnButton.gameObject;
 		menu.options.musicOffButton = menu.musicOffButton.gameObject;
 		menu.options.soundOnButton = menu.soundOnButton.gameObject;

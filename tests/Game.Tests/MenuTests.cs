@@ -152,7 +152,6 @@ public class MenuTests : GameTest
 	[Fact]
 	public void M5_PauseMenuPausesTogglesSoundSetsSensitivityAndLoadsTheMainMenu()
 	{
-		MenuScene menu = null;
 		Engine.RegisterLevel(0, () => menu = Scenes.Menu());
 		LevelScene level = LoadLevel();
 		HudMenus menus = level.hud.menus;
