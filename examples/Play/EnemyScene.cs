@@ -255,10 +255,8 @@ public static partial class Scenes
 		GameObject go = Obj("Enemy" + gun, hand, position);
 		Audio(go, 0.2f);
 		Transform muzzle = Obj("Muzzle", go.transform, position + new Vector3(0f, 0f, 0.3f)).transform;
-		Transform rotateFlash = Obj("MuzzleFlashRotate", muzzle, muzzle.position).transform;
-		rotateFlash.gameObject.AddComponent<MeshRenderer>();
-		Transform scaleFlash = Obj("MuzzleFlashScale", muzzle, muzzle.position).transform;
-		scaleFlash.gameObject.AddComponent<MeshRenderer>();
+		Transform rotateFlash = MuzzleFlash("MuzzleFlashRotate", muzzle, muzzle.position);
+		Transform scaleFlash = MuzzleFlash("MuzzleFlashScale", muzzle, muzzle.position);
 		Enemy_Weapon_Base weapon;
 		if(gun == EnemyGun.Pistol)
 		{
@@ -566,10 +564,8 @@ public static partial class Scenes
 		turret.rotationRoot = Obj("RotationRoot", go.transform, position).transform;
 		turret.laserTransform = Obj("Laser", turret.rotationRoot, position + new Vector3(0f, 1f, 0.5f)).transform;
 		turret.muzzle = Obj("Muzzle", turret.rotationRoot, position + new Vector3(0f, 1f, 0.6f)).transform;
-		turret.horizontalMuzzleFlash = Obj("MuzzleFlashH", turret.muzzle, turret.muzzle.position).transform;
-		turret.horizontalMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
-		turret.verticalMuzzleFlash = Obj("MuzzleFlashV", turret.muzzle, turret.muzzle.position).transform;
-		turret.verticalMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		turret.horizontalMuzzleFlash = MuzzleFlash("MuzzleFlashH", turret.muzzle, turret.muzzle.position);
+		turret.verticalMuzzleFlash = MuzzleFlash("MuzzleFlashV", turret.muzzle, turret.muzzle.position);
 		turret.tracerParticles = Obj("Tracers", turret.muzzle, turret.muzzle.position).AddComponent<ParticleSystem>();
 		turret.visibilityLayers = ~(1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
 		turret.spread = 0.01f;

@@ -23,9 +23,9 @@ public static partial class Scenes
 		return Obj("Muzzle", weapon.transform, new Vector3(0f, 0f, 0.5f)).transform;
 	}
 
-	static Transform MuzzleFlash(string name, Transform muzzle)
+	static Transform MuzzleFlash(string name, Transform muzzle, Vector3 position = default(Vector3))
 	{
-		GameObject flash = Obj(name, muzzle);
+		GameObject flash = Obj(name, muzzle, position);
 		flash.AddComponent<MeshRenderer>();
 		return flash.transform;
 	}

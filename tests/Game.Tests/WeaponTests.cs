@@ -20,12 +20,17 @@ public class WeaponTests : GameTest
 		{
 			Enemy_Spawner[] spawners = guards.Select(g => Scenes.EnemySpawner(g, g, guard())).ToArray();
 			room = Scenes.Room("Room", new Vector3(0f, 1f, 10f), new Vector3(40f, 2f, 40f), spawners);
-			level = Scenes.Level(new Level_Objective[] { Scenes.ObjectiveTrigger("Exit", new Vector3(0f, 1f, 90f), Vector3.one) },
-				new[] { room }, Vector3.zero);
+			level = ExitLevel(room);
 			level.player.weapons.weaponPrefabs = new[] { weapon };
 		});
 		Engine.Run(3.5f);
 		return level;
+	}
+
+	// A level with the player at the origin and its one objective far off; call inside the scene's load.
+	static LevelScene ExitLevel(params Level_Room[] rooms)
+	{
+		return Scenes.Level(new Level_Objective[] { Scenes.ObjectiveTrigger("Exit", new Vector3(0f, 1f, 90f), Vector3.one) }, rooms, Vector3.zero);
 	}
 
 	Enemy_Health_Base Guard(int i)
@@ -236,8 +241,7 @@ public class WeaponTests : GameTest
 		Engine.LoadScene(() => Scenes.Serializer().gameObject.AddComponent<Test_AddAllWeapons>());
 		Engine.RegisterLevel(1, () =>
 		{
-			level = Scenes.Level(new Level_Objective[] { Scenes.ObjectiveTrigger("Exit", new Vector3(0f, 1f, 90f), Vector3.one) },
-				new Level_Room[0], Vector3.zero);
+			level = ExitLevel();
 			level.player.weapons.weaponPrefabs = Scenes.WeaponPrefabs();
 		});
 		Application.LoadLevel(1);
@@ -279,27 +283,26 @@ public class WeaponTests : GameTest
 		Level_Arena_PracticeTarget arena = null;
 		Engine.LoadScene(() =>
 		{
-			level = Scenes.Level(new Level_Objective[] { Scenes.ObjectiveTrigger("Exit", new Vector3(0f, 1f, 90f), Vector3.one) },
-				new Level_Room[0], Vector3.zero);
+			level = ExitLevel();
 			trigger = Scenes.PracticeTargetTrigger(new Vector3(0f, 1.8f, 12f), new Vector3(0f, 1f, 0f), new Vector3(4f, 2f, 4f));
 			arena = Scenes.ArenaPracticeTarget(new Vector3(10f, 1.8f, 12f));
 		});
 		Engine.Run(1.5f);
-		Assert.Equal(1, trigger.GetCurHealth());
-
-		Fire(level, 0.1f);
-		Engine.Run(0.5f);
-		Assert.Equal(0, trigger.GetCurHealth());
-		Engine.Run(6f);
-		Assert.Equal(1, trigger.GetCurHealth());
+		RiseFallRise(level, trigger);
 
 		level.player.controller.controller.Move(new Vector3(10f, 0f, 0f));
 		Engine.Run(0.5f);
-		Assert.Equal(1, arena.GetCurHealth());
+		RiseFallRise(level, arena);
+	}
+
+	// The target is up; a shot brings it down; it comes up again.
+	void RiseFallRise(LevelScene level, IDestructible target)
+	{
+		Assert.Equal(1, target.GetCurHealth());
 		Fire(level, 0.1f);
 		Engine.Run(0.5f);
-		Assert.Equal(0, arena.GetCurHealth());
+		Assert.Equal(0, target.GetCurHealth());
 		Engine.Run(6f);
-		Assert.Equal(1, arena.GetCurHealth());
+		Assert.Equal(1, target.GetCurHealth());
 	}
 }
