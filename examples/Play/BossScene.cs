@@ -426,4 +426,335 @@ public static partial class Scenes
 		((Enemy_Weapon_Pistol)prefab.weapon).projectilePrefab.GetComponent<Enemy_Projectile_Base>().collisionLayers = ~(1 << playerLayer | 1 << ragdollLayer | 1 << 2);
 		return (Player_Tutorial_GuardController)Object.Instantiate(prefab, position, Quaternion.identity);
 	}
+
+	// ---- B3 the chopper boss (Oldtown) ----
+
+	// The boss chopper: the player walking into the trigger at triggerPosition starts its fly-in cutscene; then it hovers at
+	// hoverPosition while its gunners (one a hover state, two of them) strafe the ground in turn, and swoops at the player when he
+	// comes near. Its controller, chopper and cutscene sit under the returned trigger's chopperParent, inactive until then.
+	public static Enemy_Boss_Chopper_FlyInTrigger ChopperBoss(LevelScene level, Level_Room room, Vector3 triggerPosition, Vector3 hoverPosition)
+	{
+		GameObject parent = Obj("BossChopper", null, hoverPosition);
+		Enemy_Boss_Chopper_Controller boss = parent.AddComponent<Enemy_Boss_Chopper_Controller>();
+		boss.room = room;
+		boss.playerTransform = level.player.root.transform;
+		boss.healthBar = Image("ChopperHealth", level.hud.manager.transform);
+		boss.healthFrame = Image("ChopperHealthFrame", level.hud.manager.transform);
+		boss.hoverPosition = Obj("HoverPosition", parent.transform, hoverPosition).transform;
+		boss.dustParticles = Particles("Dust", parent.transform);
+
+		GameObject chopper = Obj("Chopper", parent.transform, hoverPosition + new Vector3(0f, 20f, 40f));
+		boss.chopperTransform = chopper.transform;
+		boss.explosionPosition = chopper.transform;
+		Animation clips = Animation(chopper, "flyIn", "hover0", "move0", "melee0", "hover1", "move1", "melee1", "crash");
+		boss.chopperAnimator = chopper.AddComponent<Enemy_Boss_Chopper_Animator>();
+		boss.chopperAnimator.chopperAnimator = clips;
+		boss.chopperAnimator.killedAnimation = clips.GetClip("crash");
+		boss.chopperAnimator.rotors = new Transform[] { Part("Rotor", chopper.transform, new Vector3(0f, 2f, 0f)) };
+		boss.hoverStates = new Enemy_Boss_Chopper_Controller.HoverState[2];
+		for(int i = 0; i < 2; i++)
+		{
+			Enemy_Boss_Chopper_Controller.HoverState state = new Enemy_Boss_Chopper_Controller.HoverState();
+			state.hoverClip = clips.GetClip("hover" + i);
+			state.moveClip = clips.GetClip("move" + i);
+			state.meleeClip = clips.GetClip("melee" + i);
+			BoxCollider gunner = Box("Gunner" + i, Vector3.zero, new Vector3(0.8f, 1.6f, 0.8f), false, chopper.transform);
+			gunner.transform.localPosition = new Vector3(i == 0 ? 1.2f : -1.2f, -0.5f, 0.5f);
+			gunner.gameObject.layer = enemyLayer;
+			gunner.gameObject.tag = "Enemy";
+			state.targetable = gunner.gameObject.AddComponent<Enemy_Boss_Chopper_GunnerHealth>();
+			state.targetable.hitBox = gunner;
+			state.targetable.maxHealth = 100;
+			Enemy_Boss_Chopper_GunnerController gun = new Enemy_Boss_Chopper_GunnerController();
+			gun.muzzle = Part("Muzzle", gunner.transform, new Vector3(0f, 0.5f, 0.8f));
+			gun.playerHealth = level.player.health;
+			gun.hitParticles = new Enemy_Boss_Chopper_GunnerController.HitParticles[] { new Enemy_Boss_Chopper_GunnerController.HitParticles() };
+			gun.hitParticles[0].particles = new ParticleSystem[] { Particles("Hits", gunner.transform) };
+			gun.tracerParticles = Particles("Tracers", gun.muzzle);
+			gun.horizontalMuzzleFlash = Obj("FlashH", gun.muzzle).transform;
+			gun.horizontalMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+			gun.verticalMuzzleFlash = Obj("FlashV", gun.muzzle).transform;
+			gun.verticalMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+			gun.fireAudio = Audio(gunner.gameObject);
+			gun.fireMainClip = new AudioClip { name = "gunLoop", length = 1f };
+			gun.fireEndClip = new AudioClip { name = "gunEnd", length = 0.5f };
+			gun.rotateTowardsPlayer = true;
+			gun.damage = 2;
+			gun.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+			state.controller = gun;
+			boss.hoverStates[i] = state;
+		}
+
+		//its fly-in, and the trigger that starts it
+		Enemy_Boss_Chopper_FlyInCutscene cutscene = parent.AddComponent<Enemy_Boss_Chopper_FlyInCutscene>();
+		boss.flyInCutscene = cutscene;
+		cutscene.chopperObject = chopper;
+		cutscene.chopperAnimation = clips;
+		cutscene.flyInAnimation = clips.GetClip("flyIn");
+		cutscene.chopperToLookAt = chopper.transform;
+		cutscene.cutsceneCamera = CutsceneCamera("ChopperCutsceneCamera", triggerPosition + new Vector3(0f, 2f, -4f));
+		cutscene.cutsceneCamPos = Obj("CutsceneCamPos", parent.transform, triggerPosition + new Vector3(0f, 3f, -6f)).transform;
+		cutscene.cameraMoveTarget = Obj("CameraMoveTarget", parent.transform, hoverPosition + new Vector3(0f, 2f, -10f)).transform;
+		cutscene.guiObject = Obj("CutsceneGUI", level.hud.manager.transform);
+		cutscene.skipFillImage = Image("SkipFill", level.hud.manager.transform);
+		cutscene.skipText = Text("SkipText", level.hud.manager.transform);
+		parent.SetActive(false);
+
+		BoxCollider box = Box("ChopperFlyInTrigger", triggerPosition, new Vector3(6f, 2f, 2f), true);
+		box.gameObject.layer = 2;
+		Enemy_Boss_Chopper_FlyInTrigger trigger = box.gameObject.AddComponent<Enemy_Boss_Chopper_FlyInTrigger>();
+		trigger.chopperParent = parent;
+		trigger.flyInCutscene = cutscene;
+		return trigger;
+	}
+
+	// ---- B4 Goliswath (Arena) ----
+
+	// Goliswath at position facing facing, enemy of room: he guards firing homing rockets (which can be shot down), then patrols
+	// his waypoints; a destructible wall stands at wallPosition across his way to the first of them.
+	public static Enemy_Boss_Goliswath_Controller Goliswath(LevelScene level, Level_Room room, Vector3 position, Vector3 facing, Vector3[] waypoints, Vector3 wallPosition)
+	{
+		GameObject go = Obj("Goliswath", null, position);
+		go.transform.rotation = Quaternion.LookRotation(facing);
+		go.tag = "Enemy";
+		go.layer = enemyLayer;
+		CapsuleCollider hitBox = go.AddComponent<CapsuleCollider>();
+		hitBox.center = new Vector3(0f, 2f, 0f);
+		hitBox.radius = 1.2f;
+		hitBox.height = 4f;
+		Rigidbody body = go.AddComponent<Rigidbody>();
+		body.isKinematic = true;
+		body.useGravity = false;
+		NavMeshAgent agent = go.AddComponent<NavMeshAgent>();
+		agent.speed = 3f;
+		agent.stoppingDistance = 0f;	//he patrols on when the agent drops its path at a waypoint
+
+		GameObject mesh = Obj("GoliswathMesh", go.transform, position);
+		string[] clips = { "idle", "walkForward", "runForward", "walkBackward", "runBackward", "strafeLeft", "strafeRight", "strafeLeftForward", "strafeRightForward" };
+		Animation(mesh, clips);
+		Enemy_Boss_Goliswath_Animator animator = go.AddComponent<Enemy_Boss_Goliswath_Animator>();
+		animator.enemyMeshTransform = mesh.transform;
+		animator.agent = agent;
+		animator.moveAnimations = new Enemy_Boss_Goliswath_Animator.MoveAnimation[clips.Length];
+		for(int i = 0; i < clips.Length; i++)
+		{
+			animator.moveAnimations[i] = new Enemy_Boss_Goliswath_Animator.MoveAnimation();
+			animator.moveAnimations[i].direction = (Enemy_Boss_Goliswath_Animator.AnimationState)i;
+			animator.moveAnimations[i].animClip = mesh.animation.GetClip(clips[i]);
+		}
+
+		Enemy_Health_Base health = go.AddComponent<Enemy_Health_Base>();
+		health.hitBox = hitBox;
+		health.maxHealth = 2000;
+		health.maxImpactThreshold = 10000;
+		health.ragdoll = Ragdoll<Enemy_Ragdoll>(go.transform, mesh.transform);
+
+		//his rocket launcher and its homing rockets
+		GameObject launcher = Obj("RocketLauncher", go.transform, position + new Vector3(0f, 3.5f, 0f) + facing.normalized * 1.5f);
+		Audio(launcher, 0.5f);
+		Enemy_Boss_Goliswath_Weapon weapon = launcher.AddComponent<Enemy_Boss_Goliswath_Weapon>();
+		weapon.muzzle = Obj("Muzzle", launcher.transform, launcher.transform.position + facing.normalized * 0.5f).transform;
+		weapon.minFireRatePerMinute = 30;
+		GameObject rocket = Engine.CreatePrefab("GoliswathRocket");
+		rocket.layer = enemyLayer;
+		rocket.AddComponent<Rigidbody>().useGravity = false;
+		Enemy_Boss_Goliswath_Projectile projectile = rocket.AddComponent<Enemy_Boss_Goliswath_Projectile>();
+		SphereCollider rocketBox = rocket.AddComponent<SphereCollider>();
+		rocketBox.radius = 0.3f;
+		projectile.hitBox = rocketBox;
+		projectile.collisionLayers = ~(1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+		projectile.maxHealth = 10;
+		projectile.speed = 12f;
+		projectile.distance = 40f;
+		projectile.explodeDistanceFromPlayer = 1f;
+		projectile.explosion = Explosion(Obj("RocketExplosion", rocket.transform), true);
+		projectile.explosion.damage = 15;
+		projectile.explosion.radius = 3f;
+		projectile.trailParticles = Particles("Trail", rocket.transform);
+		projectile.flameParticles = Particles("Flame", rocket.transform);
+		weapon.projectilePrefab = rocket;
+
+		Enemy_Boss_Goliswath_Controller boss = go.AddComponent<Enemy_Boss_Goliswath_Controller>();
+		boss.healthScript = health;
+		boss.bossWeapon = weapon;
+		boss.currentRoom = room;
+		boss.speechAudio = Audio(Obj("Voice", go.transform));
+		boss.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+		boss.hitVoiceClips = Clips("grunt");
+		boss.attackVoiceClips = Clips("roar");
+		boss.healthBar = Image("GoliswathHealth", level.hud.manager.transform);
+		boss.healthFrame = Image("GoliswathHealthFrame", level.hud.manager.transform);
+		boss.engineFallPosition = Obj("EngineFallPosition", null, position).transform;
+		boss.waypoints = new Transform[waypoints.Length];
+		for(int i = 0; i < waypoints.Length; i++)
+		{
+			boss.waypoints[i] = Obj("GoliswathWaypoint" + i, null, waypoints[i]).transform;
+		}
+		animator.enemyController = boss;
+
+		//the wall he smashes through, and its pieces
+		BoxCollider trigger = Box("DestructibleWall", wallPosition + Vector3.up * 2f, new Vector3(4f, 4f, 1f), true);
+		trigger.transform.rotation = Quaternion.LookRotation(waypoints[0] - position);
+		trigger.gameObject.layer = 2;
+		Enemy_Boss_Goliswath_DestructibleWallTrigger wall = trigger.gameObject.AddComponent<Enemy_Boss_Goliswath_DestructibleWallTrigger>();
+		wall.bossHitBox = hitBox;
+		wall.wallParent = Box("Wall", wallPosition + Vector3.up * 2f, new Vector3(4f, 4f, 0.5f), false, trigger.transform).gameObject;
+		wall.ragdollParent = Obj("WallPieces", trigger.transform, wallPosition);
+		for(int i = 0; i < 3; i++)
+		{
+			Box("WallPiece" + i, wallPosition + new Vector3(0f, 1f + i, 0f), Vector3.one, false, wall.ragdollParent.transform).gameObject.AddComponent<Rigidbody>();
+		}
+		wall.particles = new ParticleSystem[] { Particles("Dust", trigger.transform) };
+		wall.destroyAudio = Audio(trigger.gameObject);
+		return boss;
+	}
+
+	// ---- B5 the big boss (Skytek) ----
+
+	// A homing rocket like Goliswath's and the big boss's RPG fire: its hit box can be shot down, its explosion hurts the player.
+	static GameObject BigBossRocketPrefab()
+	{
+		GameObject rocket = Engine.CreatePrefab("BigBossRocket");
+		rocket.layer = enemyLayer;
+		rocket.AddComponent<Rigidbody>().useGravity = false;
+		Enemy_Boss_BigBoss_RPGProjectile projectile = rocket.AddComponent<Enemy_Boss_BigBoss_RPGProjectile>();
+		SphereCollider box = rocket.AddComponent<SphereCollider>();
+		box.radius = 0.3f;
+		projectile.hitBox = box;
+		projectile.collisionLayers = ~(1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+		projectile.maxHealth = 10;
+		projectile.speed = 12f;
+		projectile.distance = 40f;
+		projectile.explodeDistanceFromPlayer = 1f;
+		projectile.explosion = Explosion(Obj("RocketExplosion", rocket.transform), true);
+		projectile.explosion.damage = 15;
+		projectile.explosion.radius = 3f;
+		projectile.trailParticles = Particles("Trail", rocket.transform);
+		projectile.flameParticles = Particles("Flame", rocket.transform);
+		return rocket;
+	}
+
+	// The big boss on guard at position facing facing, his minigun and RPG, the generator he repairs beside him and two death rays
+	// behind him (the first the current one, the second current while the player stands in the arena before him), the jump
+	// from behind his post down into the arena, his entrance cutscene, and the defeat objective that starts it.
+	public static Level_Skytek_DefeatBossObjective BigBoss(LevelScene level, Level_Room room, Vector3 position, Vector3 facing)
+	{
+		Vector3 f = facing.normalized, r = Vector3.Cross(Vector3.up, f);
+		GameObject go = Obj("BigBoss", null, position);
+		go.tag = "Enemy";
+		go.layer = enemyLayer;
+		CapsuleCollider hitBox = go.AddComponent<CapsuleCollider>();
+		hitBox.center = Vector3.up;
+		hitBox.height = 2f;
+		go.AddComponent<Rigidbody>();
+		NavMeshAgent agent = go.AddComponent<NavMeshAgent>();
+		agent.speed = 4f;
+		agent.stoppingDistance = 0f;
+		GameObject mesh = Obj("BigBossMesh", go.transform, position);
+		string[] clips = { "idle", "walkForward", "runForward", "walkBackward", "runBackward", "strafeLeft", "strafeRight", "strafeLeftForward", "strafeRightForward" };
+		Animation animation = Animation(mesh, clips);
+		foreach(string clip in new[] { "fireMinigun", "repair", "jump", "fly", "land", "kick" })
+		{
+			animation.AddClip(Clip(clip), clip);
+		}
+		Enemy_Boss_BigBoss_Animator animator = go.AddComponent<Enemy_Boss_BigBoss_Animator>();
+		animator.agent = agent;
+		animator.enemyMeshTransform = mesh.transform;
+		animator.enemyMixingSpine = Part("Spine", mesh.transform, Vector3.up * 1.2f);
+		animator.wrenchMixingTransform = Part("RightArm", animator.enemyMixingSpine, Vector3.right * 0.3f);
+		animator.moveAnimations = new Enemy_Boss_BigBoss_Animator.MoveAnimation[clips.Length];
+		for(int i = 0; i < clips.Length; i++)
+		{
+			animator.moveAnimations[i] = new Enemy_Boss_BigBoss_Animator.MoveAnimation();
+			animator.moveAnimations[i].direction = (Enemy_Boss_BigBoss_Animator.AnimationState)i;
+			animator.moveAnimations[i].animClip = animation.GetClip(clips[i]);
+		}
+		animator.minigunFireAnimation = animation.GetClip("fireMinigun");
+		animator.repairAnimations = new AnimationClip[] { animation.GetClip("repair") };
+		animator.jumpAnimation = animation.GetClip("jump");
+		animator.flyAnimation = animation.GetClip("fly");
+		animator.landAnimation = animation.GetClip("land");
+		animator.kickAnimation = animation.GetClip("kick");
+
+		Enemy_Boss_BigBoss_Controller boss = go.AddComponent<Enemy_Boss_BigBoss_Controller>();
+		boss.enabled = false;	//his entrance cutscene's end starts him
+		boss.bossAnimator = animator;
+		boss.headlook = go.AddComponent<HeadLookController>();
+		boss.healthScript = go.AddComponent<Enemy_Boss_BigBoss_Health>();
+		boss.healthScript.hitBox = hitBox;
+		boss.healthScript.maxHealth = 500;
+		boss.healthScript.room = room;
+		boss.healthBar = Image("BigBossHealth", level.hud.manager.transform);
+		boss.healthFrame = Image("BigBossHealthFrame", level.hud.manager.transform);
+		boss.repairAudio = Audio(Obj("Wrench", go.transform));
+		boss.tauntController = BossTaunts(level.hud.manager.transform);
+		boss.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+		boss.guardPosition = Obj("BossGuardPosition", null, position).transform;
+		boss.guardPosition.rotation = Quaternion.LookRotation(f);
+		boss.generator = Obj("BossGenerator", null, position + r * 6f).transform;
+		boss.generatorExplosionParticles = new ParticleSystem[] { Particles("GeneratorSparks", boss.generator) };
+		boss.jumpFromPos = Obj("JumpFrom", null, position - f * 2f).transform;
+		boss.jumpPosition = Obj("JumpTo", null, position + f * 10f).transform;
+		boss.jetpackParticles = new ParticleSystem[] { Particles("Jetpack", go.transform) };
+		boss.jetpackAudio = Audio(Obj("JetpackAudio", go.transform));
+		boss.lasers = new Level_Skytek_DeathRay[2];
+		for(int i = 0; i < 2; i++)
+		{
+			Vector3 middle = position - f * (6f + 3f * i) + Vector3.up;
+			boss.lasers[i] = DeathRay("DeathRay" + i, middle - r * 8f, middle + r * 8f);
+			boss.lasers[i].maxHealth = 200;
+			BoxCollider area = Box("DeathRayArea" + i, i == 0 ? position - f * 20f : position + f * 12f, new Vector3(40f, 6f, 40f), true);
+			area.gameObject.layer = 2;
+			boss.lasers[i].activationTrigger = area;
+		}
+
+		//his minigun and RPG
+		GameObject minigun = Obj("BossMinigun", animator.enemyMixingSpine, position + Vector3.up * 1.3f + f * 0.6f);
+		boss.minigun = minigun.AddComponent<Enemy_Boss_BigBoss_WeaponMinigun>();
+		boss.minigun.muzzle = Obj("Muzzle", minigun.transform, minigun.transform.position + f * 0.5f).transform;
+		boss.minigun.damage = 2;
+		boss.minigun.fireAudio = Audio(minigun);
+		boss.minigun.mainClip = new AudioClip { name = "minigunLoop", length = 1f };
+		boss.minigun.endClip = new AudioClip { name = "minigunEnd", length = 0.5f };
+		boss.minigun.rotateMuzzleFlash = Obj("FlashRotate", boss.minigun.muzzle).transform;
+		boss.minigun.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		boss.minigun.scaleMuzzleFlash = Obj("FlashScale", boss.minigun.muzzle).transform;
+		boss.minigun.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		boss.minigun.hitParticles = new Enemy_Boss_BigBoss_WeaponMinigun.HitParticles[] { new Enemy_Boss_BigBoss_WeaponMinigun.HitParticles() };
+		boss.minigun.hitParticles[0].particles = new ParticleSystem[] { Particles("Hits", minigun.transform) };
+		boss.minigun.tracerParticles = Particles("Tracers", boss.minigun.muzzle);
+		boss.minigun.casingParticles = Particles("Casings", minigun.transform);
+		boss.minigun.layersChecked = ~(1 << enemyLayer | 1 << 2);
+		GameObject rpg = Obj("BossRPG", animator.enemyMixingSpine, position + Vector3.up * 1.6f + f * 0.6f);
+		Audio(rpg, 0.5f);
+		boss.rpg = rpg.AddComponent<Enemy_Boss_BigBoss_WeaponRPG>();
+		boss.rpg.muzzle = Obj("Muzzle", rpg.transform, rpg.transform.position + f * 0.5f).transform;
+		boss.rpg.minFireRatePerMinute = 30;
+		boss.rpg.projectilePrefab = BigBossRocketPrefab();
+
+		//his entrance: he walks up to his post while the camera watches
+		Level_Skytek_DefeatBossObjective objective = Objective<Level_Skytek_DefeatBossObjective>("Defeat the boss", position, Vector3.one);
+		boss.healthScript.bossObjective = objective;
+		Level_CutsceneCamera camera = CutsceneCamera("BossEntranceCamera", position + f * 8f + Vector3.up * 3f);
+		Level_Skytek_BossEntranceCutscene cutscene = camera.gameObject.AddComponent<Level_Skytek_BossEntranceCutscene>();
+		objective.entranceCutscene = cutscene;
+		cutscene.bossController = boss;
+		cutscene.bossAgent = agent;
+		cutscene.bossStartPos = Obj("BossStart", null, position - f * 4f).transform;
+		cutscene.bossTargetPos = boss.guardPosition;
+		cutscene.mainCamera = level.player.camera;
+		cutscene.mainCamListener = level.player.root.GetComponent<AudioListener>();
+		cutscene.cutsceneCamera = camera;
+		cutscene.cutsceneCamListener = camera.GetComponent<AudioListener>();
+		cutscene.cutsceneCameraClip = Clip("bossEntrance", 4f);
+		for(int i = 0; i < 2; i++)
+		{
+			cutscene.cutsceneCameraClip.AddEvent(new AnimationEvent { functionName = "EnableLaserParticles", time = 1f + i });	//each death ray lights up
+		}
+		cutscene.cutsceneAnimator = camera.gameObject.AddComponent<Animation>();
+		cutscene.cutsceneAnimator.AddClip(cutscene.cutsceneCameraClip, "bossEntrance");
+		cutscene.skipFillImage = Image("SkipFill", level.hud.manager.transform);
+		cutscene.skipText = Text("SkipText", level.hud.manager.transform);
+		return objective;
+	}
 }
