@@ -24,6 +24,11 @@ public class OldtownScene
 	public Level_Oldtown_CollectKeysObjective keys;
 	public Level_Oldtown_HotRide hotRide;
 	public Level_Oldtown_GhostController[] ghosts;
+	public Player_Follower_Controller follower;
+	public Level_Oldtown_DroneCutscene droneCutscene;
+	public Enemy_Boss_Chopper_Controller boss;
+	public Level_Oldtown_KillBossObjective killBoss;
+	public Level_Oldtown_KillBossCutscene killBossCutscene;
 	public Level_Oldtown_EndCutscene endCutscene;
 }
 
@@ -34,17 +39,6 @@ public static partial class Scenes
 	public static Action[] OldtownScenes()
 	{
 		return new Action[] { () => Oldtown() };
-	}
-
-	// a cutscene camera: a Level_CutsceneCamera with its camera, listener and own fade plane
-	static Level_CutsceneCamera CutsceneCamera(string name, Vector3 position, Transform canvas)
-	{
-		GameObject go = Obj(name, null, position);
-		Level_CutsceneCamera cutsceneCamera = go.AddComponent<Level_CutsceneCamera>();
-		cutsceneCamera.cam = go.AddComponent<Camera>();
-		go.AddComponent<AudioListener>();
-		cutsceneCamera.fadePlane = Image(name + "Fade", canvas);
-		return cutsceneCamera;
 	}
 
 	// a player ragdoll for the cutscenes and the fall, copying the given model
@@ -82,20 +76,39 @@ public static partial class Scenes
 	public static OldtownScene Oldtown()
 	{
 		OldtownScene s = oldtown = new OldtownScene();
-		Level_Objective[] objectives = new Level_Objective[6];
+		Level_Objective[] objectives = new Level_Objective[7];
 		Level_Room crashSite = Room("CrashSite", new Vector3(0f, 1f, 45f), new Vector3(24f, 2f, 30f),
 			EnemySpawner(new Vector3(8f, 0f, 56f), new Vector3(5f, 0f, 50f), GuardPrefab()));
 		Level_Room gasStation = Room("GasStation", new Vector3(0f, 1f, 112f), new Vector3(24f, 2f, 20f),
 			EnemySpawner(new Vector3(-8f, 0f, 120f), new Vector3(-4f, 0f, 116f), GuardPrefab()));
 		Level_Room ghostHouse = Room("GhostHouse", new Vector3(0f, 1f, 145f), new Vector3(24f, 2f, 20f),
 			EnemySpawner(new Vector3(8f, 0f, 152f), new Vector3(4f, 0f, 148f), GuardPrefab()));
-		s.level = Level(objectives, new Level_Room[] { crashSite, gasStation, ghostHouse }, Vector3.zero, new Vector3(0f, 0f, 62f), new Vector3(0f, 0f, 100f), new Vector3(0f, 0f, 132f));
+		Level_Room square = Room("Square", new Vector3(0f, 1f, 78f), new Vector3(24f, 2f, 12f));
+		//O4: the jerry cans, each picked up with the action button; built before the level manager, whose Awake shows them on a resumed save
+		s.jerryCans = Obj("Objective: Collect the jerry cans", null, new Vector3(0f, 1f, 70f)).AddComponent<Level_Oldtown_CollectJerryCans>();
+		s.jerryCans.objectiveText = "Collect the jerry cans";
+		s.jerryCans.collectAudio = Audio(Obj("CanCollectAudio", s.jerryCans.transform));
+		Vector3[] canPositions = { new Vector3(10f, 1f, 70f), new Vector3(-10f, 1f, 80f), new Vector3(0f, 1f, 92f) };
+		s.jerryCans.jerryCans = new Level_Oldtown_JerryCan[canPositions.Length];
+		for(int i = 0; i < canPositions.Length; i++)
+		{
+			s.jerryCans.jerryCans[i] = Trigger<Level_Oldtown_JerryCan>("JerryCan" + i, canPositions[i], new Vector3(2f, 2f, 2f));
+		}
+		s.jerryCans.saveOnCompleted = true;
+		objectives[2] = s.jerryCans;
+
+		s.level = Level(objectives, new Level_Room[] { crashSite, gasStation, ghostHouse, square }, Vector3.zero, new Vector3(0f, 0f, 62f), new Vector3(0f, 0f, 100f), new Vector3(0f, 0f, 132f));
 		LevelScene level = s.level;
 		Transform canvas = level.hud.fadePlane.transform.parent;
 		Image skipFill = Image("SkipFill", canvas);
 		Text skipText = Text("SkipText", canvas);
 		AudioListener playerListener = level.player.root.GetComponent<AudioListener>();
 		GUI_Ingame_ActionButton action = level.hud.actionButton;
+		foreach(Level_Oldtown_JerryCan can in s.jerryCans.jerryCans)
+		{
+			can.actionButton = action;
+		}
+		s.jerryCans.playerSpawner = level.spawners[2];
 
 		//O1: the skydive. The player falls around a pivot and steers round it to the parachute bag, past a seagull
 		Vector3 sky = new Vector3(0f, 400f, -60f);
@@ -166,7 +179,7 @@ public static partial class Scenes
 		fall.fallChopper = s.fallChopper;
 
 		//O1: the seagull crash cutscene that opens the level, its clip's event crashing the seagull into the chopper
-		Level_CutsceneCamera crashCam = CutsceneCamera("SeagullCutsceneCamera", sky + new Vector3(-15f, 5f, -10f), canvas);
+		Level_CutsceneCamera crashCam = CutsceneCamera("SeagullCutsceneCamera", sky + new Vector3(-15f, 5f, -10f));
 		s.crashCutscene = crashCam.gameObject.AddComponent<Level_Oldtown_ChopperFallCutscene>();
 		Level_Oldtown_ChopperFallCutscene crash = s.crashCutscene;
 		crash.fallController = fall;
@@ -201,7 +214,7 @@ public static partial class Scenes
 		crash.lowHealthAudio = Audio(Obj("CockpitAlarmAudio", crash.chopperObject.transform));
 
 		//O2: the landing cutscene: the parachutist glides down to where the player stands
-		Level_CutsceneCamera landCam = CutsceneCamera("LandingCutsceneCamera", new Vector3(10f, 8f, -15f), canvas);
+		Level_CutsceneCamera landCam = CutsceneCamera("LandingCutsceneCamera", new Vector3(10f, 8f, -15f));
 		s.landingCutscene = landCam.gameObject.AddComponent<Level_Oldtown_StartCutscene>();
 		Level_Oldtown_StartCutscene land = s.landingCutscene;
 		land.cutsceneCamera = landCam;
@@ -224,7 +237,7 @@ public static partial class Scenes
 		s.reachChopper = Trigger<Level_Oldtown_EnterChopper>("Objective: Reach the chopper", new Vector3(0f, 1f, 50f), new Vector3(4f, 2f, 4f));
 		s.reachChopper.objectiveText = "Reach the chopper";
 		s.reachChopper.room = crashSite;
-		Level_CutsceneCamera gasCam = CutsceneCamera("OutOfGasCutsceneCamera", new Vector3(6f, 4f, 44f), canvas);
+		Level_CutsceneCamera gasCam = CutsceneCamera("OutOfGasCutsceneCamera", new Vector3(6f, 4f, 44f));
 		s.outOfGasCutscene = gasCam.gameObject.AddComponent<Level_Oldtown_CollectJerryCansCutscene>();
 		Level_Oldtown_CollectJerryCansCutscene gas = s.outOfGasCutscene;
 		gas.cutsceneCamera = gasCam;
@@ -241,21 +254,6 @@ public static partial class Scenes
 		s.reachChopper.collectCutscene = gas;
 		objectives[1] = s.reachChopper;
 
-		//O4: the jerry cans, each picked up with the action button
-		s.jerryCans = Obj("Objective: Collect the jerry cans", null, new Vector3(0f, 1f, 70f)).AddComponent<Level_Oldtown_CollectJerryCans>();
-		s.jerryCans.objectiveText = "Collect the jerry cans";
-		s.jerryCans.collectAudio = Audio(Obj("CanCollectAudio", s.jerryCans.transform));
-		Vector3[] canPositions = { new Vector3(10f, 1f, 70f), new Vector3(-10f, 1f, 80f), new Vector3(0f, 1f, 92f) };
-		s.jerryCans.jerryCans = new Level_Oldtown_JerryCan[canPositions.Length];
-		for(int i = 0; i < canPositions.Length; i++)
-		{
-			s.jerryCans.jerryCans[i] = Trigger<Level_Oldtown_JerryCan>("JerryCan" + i, canPositions[i], new Vector3(2f, 2f, 2f));
-			s.jerryCans.jerryCans[i].actionButton = action;
-		}
-		s.jerryCans.saveOnCompleted = true;
-		s.jerryCans.playerSpawner = level.spawners[2];
-		objectives[2] = s.jerryCans;
-
 		//O5: push the cart of cans to the chopper through the gas station's guards; the keys cutscene and its clip events
 		s.cart = Trigger<Level_Oldtown_PushCart>("Objective: Push the cart", new Vector3(0f, 1f, 108f), new Vector3(3f, 2f, 3f));
 		s.cart.objectiveText = "Push the cart to the chopper";
@@ -269,7 +267,7 @@ public static partial class Scenes
 		s.cart.ghostHouseOpenAudio = Audio(ghostDoor);
 		s.cart.jerryCans = new GameObject[] { Obj("CartCan0", s.cart.transform, s.cart.transform.position), Obj("CartCan1", s.cart.transform, s.cart.transform.position) };
 		s.cart.playerTransform = level.player.root.transform;
-		Level_CutsceneCamera keysCam = CutsceneCamera("KeysCutsceneCamera", new Vector3(6f, 5f, 100f), canvas);
+		Level_CutsceneCamera keysCam = CutsceneCamera("KeysCutsceneCamera", new Vector3(6f, 5f, 100f));
 		s.keysCutscene = keysCam.gameObject.AddComponent<Level_Oldtown_CollectKeysCutscene>();
 		Level_Oldtown_CollectKeysCutscene keysCut = s.keysCutscene;
 		keysCut.cutsceneCamera = keysCam;
@@ -300,6 +298,28 @@ public static partial class Scenes
 		keysCut.containerDoorAnimator = s.keys.containerDoorAnimator;
 		keysCut.containerCloseClip = s.keys.containerCloseClip;
 		s.keys.keyObject = Obj("ChopperKeys", s.keys.transform, new Vector3(0f, 1f, 156f));
+
+		//O7: the player's follower, and the drone that carries it off when the container opens (the open clip's event)
+		s.follower = Obj("Follower", null, new Vector3(2f, 0f, -2f)).AddComponent<Player_Follower_Controller>();
+		s.follower.GetComponent<NavMeshAgent>().speed = 6f;
+		ClipEvents(s.keys.containerDoorAnimator, "containerOpen", 1f, 0.5f, "PlayCutscene");
+		s.droneCutscene = s.keys.containerDoorAnimator.gameObject.AddComponent<Level_Oldtown_DroneCutscene>();
+		Level_Oldtown_DroneCutscene drone = s.droneCutscene;
+		drone.cutsceneCamera = Obj("DroneCutsceneCamera", null, new Vector3(0f, 4f, 140f)).AddComponent<Camera>();
+		drone.cameraPosition = Obj("DroneCamEnd", null, new Vector3(6f, 6f, 146f)).transform;
+		drone.skipFillImage = skipFill;
+		drone.drone = Obj("Drone", null, new Vector3(0f, 20f, 170f));
+		drone.droneAnimator = Animation(drone.drone, "droneFlyIn", "droneFlyOut");
+		drone.droneAnimator.playAutomatically = false;
+		drone.droneFlyInClip = drone.droneAnimator.GetClip("droneFlyIn");
+		drone.droneFlyInClip.length = 3f;
+		drone.droneFlyOutClip = drone.droneAnimator.GetClip("droneFlyOut");
+		drone.droneFlyOutClip.length = 3f;
+		drone.droneArm = Obj("DroneArm", drone.drone.transform, new Vector3(0f, 19f, 170f)).transform;
+		drone.cameraLookTarget = drone.drone.transform;
+		drone.cutsceneTime = 6f;
+		drone.playerFollower = s.follower;
+		drone.playerFollowerCutscene = Obj("FollowerCutscene", null, new Vector3(0f, 0f, 152f));
 		s.keys.collectAudio = Audio(Obj("KeysCollectAudio", s.keys.transform));
 		s.keys.saveOnCompleted = true;
 		objectives[4] = s.keys;
@@ -330,11 +350,36 @@ public static partial class Scenes
 		s.hotRide.cartAudio = Audio(s.hotRide.cartAnimator.gameObject);
 		s.hotRide.accelerateTime = 2f;
 
+		//O7: the boss chopper, in the scene from the start; its fly-in is started by the objective, its clip's event
+		//shows the boss's name frozen on screen; both its gunners shot down play the kill cutscene
+		Enemy_Boss_Chopper_FlyInTrigger flyIn = ChopperBoss(level, square, new Vector3(0f, 1f, 84f), new Vector3(8f, 5f, 70f));
+		flyIn.gameObject.SetActive(false);
+		flyIn.chopperParent.SetActive(true);
+		s.boss = flyIn.chopperParent.GetComponent<Enemy_Boss_Chopper_Controller>();
+		GameObject bossChopper = s.boss.flyInCutscene.chopperObject;
+		ClipEvents(s.boss.flyInCutscene.chopperAnimation, "flyIn", 3f, 1.5f, "EnableGUI");
+		bossChopper.AddComponent<Level_Oldtown_EnableBossGUI>().flyInCutscene = s.boss.flyInCutscene;
+		bossChopper.AddComponent<Level_Oldtown_ShowBossGUI>().flyInCutscene = s.boss.flyInCutscene;
+		Level_CutsceneCamera killCam = CutsceneCamera("KillBossCutsceneCamera", new Vector3(-6f, 4f, 84f));
+		s.killBossCutscene = killCam.gameObject.AddComponent<Level_Oldtown_KillBossCutscene>();
+		s.killBossCutscene.cutsceneCamera = killCam;
+		s.killBossCutscene.cameraEndPosition = Obj("KillCamEnd", null, new Vector3(-2f, 3f, 80f)).transform;
+		s.killBossCutscene.cameraLookTarget = bossChopper.transform;
+		s.killBossCutscene.skipFillImage = skipFill;
+		s.killBossCutscene.skipText = skipText;
+		s.killBossCutscene.mainCam = level.player.camera;
+		s.killBoss = Obj("Objective: Shoot down the chopper", null, new Vector3(0f, 1f, 82f)).AddComponent<Level_Oldtown_KillBossObjective>();
+		s.killBoss.objectiveText = "Shoot down the chopper";
+		s.killBoss.chopperController = s.boss;
+		s.killBoss.chopperCutscene = s.boss.flyInCutscene;
+		s.killBoss.killBossCutscene = s.killBossCutscene;
+		objectives[5] = s.killBoss;
+
 		//O8: board the chopper: the end cutscene flies it out and loads the next level
 		s.boardChopper = Trigger<Level_Oldtown_EnterChopper>("Objective: Board the chopper", new Vector3(0f, 1f, 53f), new Vector3(4f, 2f, 4f));
 		s.boardChopper.objectiveText = "Board the chopper";
 		s.boardChopper.lastObjective = true;
-		Level_CutsceneCamera endCam = CutsceneCamera("EndCutsceneCamera", new Vector3(10f, 4f, 40f), canvas);
+		Level_CutsceneCamera endCam = CutsceneCamera("EndCutsceneCamera", new Vector3(10f, 4f, 40f));
 		s.endCutscene = endCam.gameObject.AddComponent<Level_Oldtown_EndCutscene>();
 		Level_Oldtown_EndCutscene end = s.endCutscene;
 		end.cutsceneCamera = endCam;
@@ -353,7 +398,7 @@ public static partial class Scenes
 		end.rotors = new RoatateMe_Euler[] { Obj("Rotor", end.chopper).AddComponent<RoatateMe_Euler>() };
 		end.chopperFlyAudio = Audio(end.chopper.gameObject);
 		s.boardChopper.endLevelCutscene = end;
-		objectives[5] = s.boardChopper;
+		objectives[6] = s.boardChopper;
 		return s;
 	}
 
@@ -362,7 +407,7 @@ public static partial class Scenes
 	static string g_oldtownStatus;
 
 	// During the skydive: hold a finger on the side of the screen that turns the player round the pivot toward the
-	// parachute bag. On foot: tap the objective marker when the one it shows is done (the jerry cans' nearest can).
+	// parachute bag, and print the level's own progress.
 	public static void OldtownInput(ScriptedPlayer player)
 	{
 		OldtownScene s = oldtown;
@@ -371,13 +416,13 @@ public static partial class Scenes
 		{
 			return;
 		}
-		string status = "skydiver " + (s.fall.playerObject.activeSelf ? "at height " + ((int)s.fall.playerObject.transform.position.y / 50 * 50) : "down")
+		string status = !s.landingCutscene.CutsceneFinished ? "skydiver " + (s.fall.playerObject.activeSelf ? "at height " + ((int)s.fall.playerObject.transform.position.y / 50 * 50) : "in the chopper")
 			+ ", seagull " + (s.seagull.gameObject.activeSelf ? "flying" : "hit") + ", parachute " + (s.fall.paraObject.activeSelf ? "open" : "packed")
-			+ ", cans " + Array.FindAll(s.jerryCans.jerryCans, c => c.Collected).Length + ", keys " + (s.keys.keyObject.activeSelf ? "in the container" : "away")
-			+ ", hot ride " + (s.hotRide.cartPlayerObject.activeSelf ? "riding" : "waiting") + ", cutscene: "
-			+ (s.crashCutscene.IsPlaying ? "seagull crash" : s.landingCutscene.IsPlaying ? "landing" : s.outOfGasCutscene.IsPlaying ? "out of gas"
-			: s.keysCutscene.IsPlaying ? "keys" : s.endCutscene.IsPlaying ? "end" : "none");
-		if(Time.frameCount % 90 == 0) player.print("DBG " + s.level.player.root.transform.position + " obj " + manager.CurObjective.transform.position + " state " + manager.gameState + " btn " + s.level.hud.actionButton.button.gameObject.activeSelf);
+			: "jerry cans " + Array.FindAll(s.jerryCans.jerryCans, c => c.Collected).Length + "/" + s.jerryCans.jerryCans.Length + ", keys " + (s.keys.Complete ? "taken" : "in the container")
+			+ ", hot ride " + (s.hotRide.cartPlayerObject.activeSelf ? "riding" : "waiting") + ", boss gunners " + Array.FindAll(s.boss.hoverStates, h => h.targetable.CurHealth > 0).Length;
+		status += ", cutscene: " + (s.crashCutscene.IsPlaying ? "seagull crash" : s.landingCutscene.IsPlaying ? "landing" : s.outOfGasCutscene.IsPlaying ? "out of gas"
+			: s.keysCutscene.IsPlaying ? "keys" : s.droneCutscene.IsPlaying ? "drone takes the follower" : s.boss.flyInCutscene.IsPlaying ? "boss fly-in"
+			: s.killBossCutscene.IsPlaying ? "boss killed" : s.endCutscene.IsPlaying ? "end" : "none") + (s.boss.flyInCutscene.guiObject.activeSelf ? ", boss GUI shown" : "");
 		if(status != g_oldtownStatus && Time.timeSinceLevelLoad > 0.1f)
 		{
 			player.print(g_oldtownStatus = status);
@@ -393,11 +438,6 @@ public static partial class Scenes
 				Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(Screen.width * 0.9f, Screen.height * 0.5f), phase = TouchPhase.Stationary });
 			}
 			return;
-		}
-		Level_Oldtown_CollectJerryCans cans = manager.CurObjective as Level_Oldtown_CollectJerryCans;
-		if(cans != null && manager.gameState == Level_Manager.GameState.Play && Array.Exists(cans.jerryCans, c => c.Collected && c.transform.position == cans.transform.position))
-		{
-			manager.objectiveIcon.ShowIcon();
 		}
 	}
 }
