@@ -10,6 +10,7 @@ public class ScriptedPlayer
 {
 	public float reach = 25f;
 	public Action<ScriptedPlayer> extraInput;
+	public Transform target;	//a level object that a level's input has the player face and fire at when no enemy is in reach
 	public Action<string> print = Console.WriteLine;
 
 	private bool m_stickDown, m_lookDown, m_fireDown;
@@ -145,7 +146,7 @@ public class ScriptedPlayer
 				nearest = collider.transform;
 			}
 		}
-		return nearest;
+		return nearest == null && target != null && target.gameObject.activeInHierarchy && Vector3.Distance(position, target.position) < reach ? target : nearest;
 	}
 
 	private void Fire(bool down)

@@ -78,6 +78,7 @@ public class Level_Arena_GoliswathKillCutscene : MonoBehaviour
 		m_mainCamListener = FindObjectOfType<TP_Controller>().GetComponent<AudioListener>();
 		m_cutsceneCamListener = cutsceneCamera.GetComponent<AudioListener>();
 		m_leaveCamListener = flyOutCamera.GetComponent<AudioListener>();
+		m_chopperCamListener = FindObjectOfType<Level_Arena_GoliswathEngineCutscene>().firstChopperListener;
 		m_cutsceneCamListener.enabled = false;
 		m_leaveCamListener.enabled = false;
 	}

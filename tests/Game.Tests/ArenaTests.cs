@@ -1,0 +1,150 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+public class ArenaTests : GameTest
+{
+	readonly ScriptedPlayer m_player = new ScriptedPlayer { print = line => { }, extraInput = Scenes.ArenaInput };
+	ArenaScene m_arena;
+
+	// the Arena at its build index, loaded through the menu's level select (all weapons, the icegun current)
+	int Load(bool killGoliswathEnding = false)
+	{
+		Scenes.RegisterLevels();
+		int index = Scenes.firstLevelIndex[6];
+		Engine.RegisterLevel(index, () => m_arena = Scenes.Arena(killGoliswathEnding));
+		MenuScene menu = null;
+		Engine.LoadScene(() => menu = Scenes.Menu(1));
+		Engine.Run(0.5f);
+		Engine.Click(menu.playButton);
+		Engine.Run(1f);
+		Engine.Click(menu.levelButtons[6]);
+		Engine.Step();
+		return index;
+	}
+
+	// the scripted player (with the Arena's input) plays until done
+	void PlayUntil(Func<bool> done, float seconds = 90f)
+	{
+		for(float t = 0f; t < seconds && !done(); t += 0.5f)
+		{
+			m_player.Play(Application.loadedLevel, Application.loadedLevel, 0.5f);
+		}
+		Assert.True(done());
+		Assert.Empty(Engine.exceptions);
+	}
+
+	bool State(Level_Manager.GameState state)
+	{
+		return Level_Manager.Instance.gameState == state;
+	}
+
+	[Fact]
+	public void A1_TheIntroCutscenePlaysOverThePracticeTargetsAndHandsBackControl()
+	{
+		Load();
+		Assert.True(State(Level_Manager.GameState.Cutscene));
+		PlayUntil(() => State(Level_Manager.GameState.Play), 10f);
+
+		Assert.True(m_arena.startCutscene.CutsceneFinished);
+		Assert.True(m_arena.level.player.camera.cam.enabled);
+		Assert.All(m_arena.targets, target => Assert.Equal(1, target.GetCurHealth()));
+	}
+
+	[Fact]
+	public void A2_TheFrozenGeneratorsSwitchedOffStartTheRadarCutscene()
+	{
+		Load();
+		PlayUntil(() => m_arena.generatorsObjective.Complete);
+
+		Assert.All(m_arena.generators, generator => Assert.False(generator.enabled));
+		Assert.All(m_arena.generators, generator => Assert.False(generator.cableDeathTriggers[0].gameObject.activeSelf));
+		Assert.Same(m_arena.engine, Level_Manager.Instance.CurObjective);
+		Assert.True(State(Level_Manager.GameState.Cutscene));
+	}
+
+	[Fact]
+	public void A3_TheRadarCutsceneRevealsGoliswath()
+	{
+		Load();
+		PlayUntil(() => m_arena.radarCutscene.CutsceneFinished && State(Level_Manager.GameState.Play));
+
+		Assert.True(m_arena.boss.gameObject.activeSelf);
+		Assert.True(m_arena.boss.healthScript.GetIsTargetable());
+		Assert.False(m_arena.radarCutscene.guiObject.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Same(m_arena.radarCutscene.room, Level_Manager.Instance.CurrentRoom);
+	}
+
+	[Fact]
+	public void A4_TheChoppersFlyInAndLandOnTheirPads()
+	{
+		Load();
+		PlayUntil(() => Array.TrueForAll(m_arena.choppers.chopperControllers, chopper => chopper.gameObject.activeSelf));
+
+		Assert.All(m_arena.choppers.fakeChoppers, fake => Assert.False(fake.activeSelf));
+		Assert.All(m_arena.choppers.dustParticles, dust => Assert.True(dust.isPlaying));
+	}
+
+	[Fact]
+	public void A5_TheBoardedChopperTakesOffAndItsMinigunHitsTheEngine()
+	{
+		Load();
+		PlayUntil(() => State(Level_Manager.GameState.Chopper) && m_arena.engine.CurHealth <= 300);
+
+		Assert.True(m_arena.choppers.chopperControllers[0].InChopper);
+		Assert.False(m_arena.level.player.root.activeSelf);
+		Assert.True(m_arena.engineCutscene.CutsceneFinished);
+		Assert.True(m_arena.takeOff[0].transform.position.y > 5f);
+	}
+
+	[Fact]
+	public void A6_TheShotEngineSendsGoliswathChasingAndTheChopperLands()
+	{
+		Load();
+		PlayUntil(() => m_arena.engine.CurHealth <= m_arena.engine.goliswathChaseHealthThreshold && State(Level_Manager.GameState.Play));
+
+		Assert.False(m_arena.choppers.chopperControllers[0].InChopper);
+		Assert.True(m_arena.level.player.root.activeSelf);
+		Assert.True(m_arena.takeOff[0].transform.position.y < 0.5f);
+		Assert.True(m_arena.engine.damagedParticles[0].particles.isPlaying);
+	}
+
+	[Fact]
+	public void A7_TheChopperHealsAfterAHitAndItsDeathKillsThePlayer()
+	{
+		Load();
+		PlayUntil(() => State(Level_Manager.GameState.Chopper) && m_arena.engine.CurHealth <= 300);
+		Level_Arena_PlayerChopperHealth chopper = m_arena.chopperHealth[0];
+		chopper.SetDamage(40);
+		Assert.Equal(60, chopper.CurHealth);
+		Engine.Run(chopper.healDelay + 5f);
+		Assert.True(chopper.CurHealth > 60);
+
+		chopper.SetDamage(chopper.maxHealth);
+		Engine.Run(chopper.explosionDelay + 0.5f);
+		Assert.True(chopper.Dead);
+		Assert.False(chopper.chopperBody.isKinematic);
+		Assert.True(chopper.ragdoll.activeSelf);
+		Assert.True(Player_Health.Instance.CurHealth <= 0);
+		Assert.True(State(Level_Manager.GameState.GameOver));
+	}
+
+	[Fact]
+	public void A8_GoliswathKilledTheKillCutsceneLoadsTheNextLevel()
+	{
+		int level = Load(true);
+		PlayUntil(() => m_arena.killObjective.Active && State(Level_Manager.GameState.Play));
+		m_arena.boss.healthScript.SetDamage(m_arena.boss.healthScript.maxHealth, true);
+		PlayUntil(() => Application.loadedLevel == level + 1, 20f);
+	}
+
+	[Fact]
+	public void A9_TheEngineDestroyedGoliswathsKillCutsceneLoadsTheNextLevel()
+	{
+		int level = Load();
+		PlayUntil(() => Application.loadedLevel != level, 120f);
+
+		Assert.Equal(level + 1, Application.loadedLevel);
+	}
+}
