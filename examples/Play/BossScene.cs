@@ -25,73 +25,6 @@ public static partial class Scenes
 		return clips;
 	}
 
-	// A human enemy of controller C and health H (hit box, agent, legacy animations, voice and ragdoll), as a prefab or in the scene.
-	public static C HumanEnemy<C, H>(string name, bool prefab, Vector3 position = default(Vector3)) where C : Enemy_Controller_Base where H : Enemy_Health_Base
-	{
-		GameObject enemy = prefab ? Engine.CreatePrefab(name) : Obj(name, null, position);
-		enemy.tag = "Enemy";
-		enemy.layer = enemyLayer;
-		CapsuleCollider hitBox = enemy.AddComponent<CapsuleCollider>();
-		hitBox.center = new Vector3(0f, 1f, 0f);
-		hitBox.radius = 0.4f;
-		hitBox.height = 2f;
-		Rigidbody body = enemy.AddComponent<Rigidbody>();
-		body.isKinematic = true;
-		body.useGravity = false;
-		NavMeshAgent agent = enemy.AddComponent<NavMeshAgent>();
-		agent.speed = 3.5f;
-		agent.stoppingDistance = 1f;
-
-		GameObject mesh = Obj(name + "Mesh", enemy.transform);
-		//in the order of Enemy_Animator_Human.AnimationState
-		string[] clips = { "idle", "walkForward", "runForward", "walkBackward", "runBackward", "strafeLeft", "strafeRight",
-			"strafeLeftForward", "strafeRightForward" };
-		Animation animation = Animation(mesh, clips);
-		foreach(string clip in new[] { "fireOneHand", "aimOneHand", "melee1", "hit1", "cheer1" })
-		{
-			animation.AddClip(Clip(clip), clip);
-		}
-		Enemy_Animator_Human animator = enemy.AddComponent<Enemy_Animator_Human>();
-		animator.enemyMeshTransform = mesh.transform;
-		animator.enemyMixingSpine = Obj("Spine", mesh.transform, new Vector3(0f, 1.2f, 0f)).transform;
-		animator.moveAnimations = new Enemy_Animator_Human.MoveAnimation[clips.Length];
-		for(int i = 0; i < clips.Length; i++)
-		{
-			animator.moveAnimations[i] = new Enemy_Animator_Human.MoveAnimation();
-			animator.moveAnimations[i].direction = (Enemy_Animator_Human.AnimationState)i;
-			animator.moveAnimations[i].animClip = mesh.animation.GetClip(clips[i]);
-		}
-		animator.weaponAnimations = new Enemy_Animator_Human.WeaponAnimation[1];
-		animator.weaponAnimations[0] = new Enemy_Animator_Human.WeaponAnimation();
-		animator.weaponAnimations[0].type = Enemy_Animator_Base.FireAnimationType.OneHand;
-		animator.weaponAnimations[0].fireAnimation = mesh.animation.GetClip("fireOneHand");
-		animator.weaponAnimations[0].aimAnimation = mesh.animation.GetClip("aimOneHand");
-		animator.meleeAnimations = new AnimationClip[] { mesh.animation.GetClip("melee1") };
-		animator.hitAnimations = new AnimationClip[] { mesh.animation.GetClip("hit1") };
-		animator.cheerAnimations = new AnimationClip[] { mesh.animation.GetClip("cheer1") };
-
-		GameObject ragdollObject = Obj(name + "Ragdoll", enemy.transform);
-		ragdollObject.layer = ragdollLayer;
-		Enemy_Ragdoll ragdoll = ragdollObject.AddComponent<Enemy_Ragdoll>();
-		ragdoll.ownerMesh = mesh.transform;
-		ragdoll.modelMesh = Obj(name + "Mesh", ragdollObject.transform).transform;
-		ragdoll.modelMesh.gameObject.AddComponent<Rigidbody>().useGravity = false;
-		ragdoll.dieSoundClips = Clips("die");
-		Audio(ragdollObject);
-
-		H health = enemy.AddComponent<H>();
-		health.hitBox = hitBox;
-		health.ragdoll = ragdoll;
-		C controller = enemy.AddComponent<C>();
-		controller.animationScript = animator;
-		controller.healthScript = health;
-		controller.speechAudio = Audio(Obj("Speech", enemy.transform));
-		controller.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
-		animator.enemyController = controller;
-		animator.agent = agent;
-		return controller;
-	}
-
 	// ---- B1 the turret boss (Lobby) ----
 
 	// The turret on its mount at position, its pooled explosive shells, a generator at each of generatorPositions (with its
@@ -148,16 +81,15 @@ public static partial class Scenes
 
 		Enemy_Spawner spawner = EnemySpawner(repairmanSpawn, repairmanSpawn + new Vector3(0f, 0f, 2f));
 		spawner.enemyPrefabs = new GameObject[0];
+		Enemy_Boss_Turret_RepairmanController prefab = HumanEnemy<Enemy_Boss_Turret_RepairmanController, Enemy_Boss_Turret_RepairmanHealth>("TurretRepairman", EnemyGun.None, 60);
+		prefab.meleeHitAudio = Audio(Obj("Wrench", prefab.transform));
+		prefab.hitClips = Clips("wrenchHit");
+		prefab.hitVoiceClips = Clips("ouch");
 		turret.repairmen = new Enemy_Boss_Turret_RepairmanController[2];
 		for(int i = 0; i < turret.repairmen.Length; i++)
 		{
-			Enemy_Boss_Turret_RepairmanController repairman = HumanEnemy<Enemy_Boss_Turret_RepairmanController, Enemy_Boss_Turret_RepairmanHealth>("Repairman" + i, false, repairmanSpawn);
-			repairman.spawner = spawner;
-			repairman.meleeHitAudio = Audio(Obj("Wrench", repairman.transform));
-			repairman.hitClips = Clips("wrenchHit");
-			repairman.hitVoiceClips = Clips("ouch");
-			repairman.healthScript.maxHealth = 60;
-			turret.repairmen[i] = repairman;
+			turret.repairmen[i] = (Enemy_Boss_Turret_RepairmanController)Object.Instantiate(prefab, repairmanSpawn, Quaternion.identity);
+			turret.repairmen[i].spawner = spawner;
 		}
 		return turret;
 	}
@@ -175,19 +107,6 @@ public static partial class Scenes
 		return camera;
 	}
 
-	// Its taunts: the voice and the boss portrait on the HUD.
-	public static Audio_BigBoss_TauntController BigBossTaunts(Transform parent)
-	{
-		GameObject go = Obj("BossTaunts", parent);
-		Audio_BigBoss_TauntController taunts = go.AddComponent<Audio_BigBoss_TauntController>();
-		taunts.tauntAudio = Audio(go, 2f);
-		taunts.bossGUI = Image("BossPortrait", go.transform);
-		taunts.noClips = Clips("noNo");
-		taunts.youCannotClips = Clips("youCannot");
-		taunts.storyClips = Clips("story");
-		return taunts;
-	}
-
 	// The boss on his drone above position, hovering along two clip waypoints, his burst gun, his health in room, the run
 	// controller he lands as when beaten (it walks off to runTarget), his arrival cutscene on a lift, and the defeat objective that joins them.
 	// Scenes.Level may be built first with an objective array that is filled after (the manager reads it on Awake).
@@ -200,7 +119,7 @@ public static partial class Scenes
 		boss.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << 2);
 		boss.healthBar = Image("BossHealth", level.hud.manager.transform);
 		boss.healthFrame = Image("BossHealthFrame", level.hud.manager.transform);
-		boss.tauntController = BigBossTaunts(go.transform);
+		boss.tauntController = BossTaunts(level.hud.manager.transform);
 		GameObject drone = Obj("Drone", go.transform, position);
 		boss.droneAnimator = Animation(drone, "hover0", "move0", "hover1", "move1");
 		boss.droneClips = new Enemy_Boss_FlyingBigBoss_Controller.AnimationWaypoint[2];
@@ -436,5 +355,71 @@ public static partial class Scenes
 		end.cutsceneAnimator.clip = end.cutsceneAnimator.GetClip("granzillaFalls");
 		end.granzillaObject = go;
 		return objective;
+	}
+
+	// ---- B7 Granny (Tutorial) and the ally guard ----
+
+	// Granny, a non-spawnable enemy of room at position facing facing, with her pistol (her bullets hurt the player, or the allies
+	// given) and melee; each ally guard given fights her (Scenes.TutorialGuard). Build the allies first.
+	public static Enemy_Tutorial_GrannyController Granny(Level_Room room, Vector3 position, Vector3 facing, params Player_Tutorial_GuardController[] allies)
+	{
+		Enemy_Tutorial_GrannyController prefab = HumanEnemy<Enemy_Tutorial_GrannyController, Enemy_Health_Base>("Granny", EnemyGun.None, 300);
+		prefab.headLook = prefab.gameObject.AddComponent<HeadLookController>();
+		prefab.meleeHitAudio = Audio(Obj("Slap", prefab.transform));
+		prefab.meleeHitClips = Clips("slap");
+		prefab.cheerVoiceClips = Clips("hehe");
+		prefab.hitVoiceClips = Clips("ouch");
+		prefab.enemyList = new Enemy_Health_Base[allies.Length];
+		GameObject gun = Obj("GrannyPistol", prefab.transform.Find("GrannyMesh/Spine"), new Vector3(0.3f, 1.4f, 0.5f));
+		Audio(gun, 0.2f);
+		Enemy_Tutorial_GrannyWeaponPistol pistol = gun.AddComponent<Enemy_Tutorial_GrannyWeaponPistol>();
+		pistol.animationType = Enemy_Animator_Base.FireAnimationType.OneHand;
+		pistol.fireRatePerMinute = 60;
+		pistol.muzzle = Obj("Muzzle", gun.transform, new Vector3(0.3f, 1.4f, 0.8f)).transform;
+		pistol.rotateMuzzleFlash = Obj("MuzzleFlashRotate", pistol.muzzle, pistol.muzzle.position).transform;
+		pistol.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		pistol.scaleMuzzleFlash = Obj("MuzzleFlashScale", pistol.muzzle, pistol.muzzle.position).transform;
+		pistol.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		pistol.projectilePrefab = Engine.CreatePrefab("GrannyBullet");
+		pistol.projectilePrefab.AddComponent<Rigidbody>().useGravity = false;
+		Enemy_Tutorial_GrannyPistolProjectile bullet = pistol.projectilePrefab.AddComponent<Enemy_Tutorial_GrannyPistolProjectile>();
+		bullet.collisionLayers = ~(1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+		bullet.speed = 30f;
+		bullet.damage = 5;
+		pistol.enemyHealthList = new System.Collections.Generic.List<Enemy_Health_Base>();
+		for(int i = 0; i < allies.Length; i++)
+		{
+			prefab.enemyList[i] = allies[i].healthScript;
+			pistol.enemyHealthList.Add(allies[i].healthScript);
+		}
+		prefab.weapon = pistol;
+
+		Enemy_Tutorial_GrannyController granny = (Enemy_Tutorial_GrannyController)Object.Instantiate(prefab, position, Quaternion.LookRotation(facing));
+		room.nonSpawnableEnemies = new Enemy_Controller_Base[] { granny };
+		foreach(Player_Tutorial_GuardController ally in allies)
+		{
+			ally.grannyTransform = granny.transform;
+		}
+		return granny;
+	}
+
+	// A guard on the player's side at position: he follows the player and shoots at Granny; her bullets tell him from the player by his hit box.
+	public static Player_Tutorial_GuardController TutorialGuard(PlayerRig player, Audio_BigBoss_TauntController bossSpeech, Vector3 position)
+	{
+		Player_Tutorial_GuardController prefab = HumanEnemy<Player_Tutorial_GuardController, Enemy_Health_Base>("AllyGuard", EnemyGun.Pistol);
+		prefab.tag = "Player";
+		prefab.gameObject.layer = playerLayer;
+		prefab.cheerVoiceClips = Clips("cheer");
+		prefab.panicVoiceClips = Clips("panic");
+		prefab.hitVoiceClips = Clips("hit");
+		prefab.playerSpottedClips = Clips("spotted");
+		prefab.playerTransform = player.root.transform;
+		prefab.bossSpeech = bossSpeech;
+		prefab.statusEffects = null;	//the player's shots pass him by: no ice, shocks or acid
+		prefab.healthScript.frozenStatusEffect = null;
+		prefab.healthScript.shockedStatusEffect = null;
+		prefab.healthScript.corrodedStatusEffect = null;
+		((Enemy_Weapon_Pistol)prefab.weapon).projectilePrefab.GetComponent<Enemy_Projectile_Base>().collisionLayers = ~(1 << playerLayer | 1 << ragdollLayer | 1 << 2);
+		return (Player_Tutorial_GuardController)Object.Instantiate(prefab, position, Quaternion.identity);
 	}
 }
