@@ -20,19 +20,66 @@ public class SkytekEntranceScene
 	public Level_Skytek_EntranceEndCutscene endCutscene;
 }
 
+public class SkytekBaseScene
+{
+	public LevelScene level;
+	public Level_Skytek_DefeatBossObjective bossObjective;
+	public Level_Skytek_BossEntranceCutscene entranceCutscene;
+	public Enemy_Boss_BigBoss_Controller boss;
+	public Level_Skytek_JumpDownObjective jumpObjective;
+	public Level_Skytek_JumpDownCutscene jumpCutscene;
+	public Level_Skytek_PlayerFallController fall;
+	public Level_Skytek_Parachute parachute;
+	public Level_Skytek_FallDeathTrigger fallDeath;
+	public Level_Skytek_FallExplosionTrigger fallExplosion;
+	public Level_Skytek_GranzillaSpawner granzillaSpawner;
+	public Level_Skytek_DefeatGranzillaObjective granzillaObjective;
+}
+
 public static partial class Scenes
 {
 	public static Action[] SkytekScenes()
 	{
-		return new Action[] { () => SkytekChopper(), () => SkytekEntrance() };
+		return new Action[] { () => SkytekChopper(), () => SkytekEntrance(), () => SkytekBase() };
 	}
 
 	static Level_Skytek_ChopperSceneController s_watched;
 
-	// the extra input that this level's scripts read, beside the scripted player's touches
+	// the extra input that this level's scripts read, beside the scripted player's touches: the chopper's minigun and,
+	// in the skydive, a finger on the left or right half of the screen that turns the diver about the fall toward the bag
 	public static void SkytekInput(ScriptedPlayer player)
 	{
 		ChopperInput(player);
+		Level_Skytek_PlayerFallController fall = UnityEngine.Object.FindObjectOfType<Level_Skytek_PlayerFallController>();
+		if(fall != null && fall.fallCamera.enabled && fall.paraGuiParent.activeInHierarchy && Level_Manager.Instance.gameState == Level_Manager.GameState.Cutscene)
+		{
+			Vector3 diver = fall.playerObject.transform.position - fall.pivotPoint.position, bag = fall.paraBag.position - fall.pivotPoint.position;
+			float turn = Mathf.DeltaAngle(Mathf.Atan2(diver.x, diver.z) * Mathf.Rad2Deg, Mathf.Atan2(bag.x, bag.z) * Mathf.Rad2Deg);
+			if(Mathf.Abs(turn) > 2f)
+			{
+				Input.SetTouches(new Touch { fingerId = 7, position = new Vector2(Screen.width * (turn > 0f ? 0.25f : 0.75f), Screen.height * 0.5f), phase = TouchPhase.Stationary });
+			}
+			Report(player, "skydive", "the bag is " + (int)(turn / 30f) * 30 + " degrees round");
+		}
+		Enemy_Boss_BigBoss_Controller boss = UnityEngine.Object.FindObjectOfType<Enemy_Boss_BigBoss_Controller>();
+		for(int i = 0; boss != null && i < boss.lasers.Length; i++)
+		{
+			Report(player, boss.lasers[i].name, boss.lasers[i].GetIsTargetable() ? "health " + boss.lasers[i].CurHealth / 50 * 50 + "+" : boss.lasers[i].CurHealth > 0 ? "on" : "down");
+		}
+		if(boss != null)
+		{
+			Report(player, "big boss", boss.healthScript.GetIsTargetable() ? "health " + boss.healthScript.CurHealth / 50 * 50 + "+" : "out of reach");
+		}
+		Enemy_Boss_Granzilla_Controller granzilla = UnityEngine.Object.FindObjectOfType<Enemy_Boss_Granzilla_Controller>();
+		if(granzilla != null)
+		{
+			int parts = 0;
+			foreach(Enemy_Boss_Granzilla_Controller.AttackState part in granzilla.attackStates)
+			{
+				parts += part.targetable.CurHealth > 0 ? 1 : 0;
+			}
+			Report(player, "Granzilla", parts + " body parts left");
+		}
 		Level_Skytek_ChopperSceneController chopper = Level_Skytek_ChopperSceneController.Instance;
 		if(chopper != null)
 		{
@@ -241,5 +288,348 @@ public static partial class Scenes
 		s.endCutscene.skipFillImage = Image("SkipFill", canvas);
 		s.endCutscene.skipText = Text("SkipText", canvas);
 		return s;
+	}
+
+	// ---- the base: Sk3 the big boss walks in and his death rays come on (the player shoots out each ray's emitter from
+	// inside its zone, the boss repairs between them, then jumps down and fights with rockets); Sk4 beaten, he kicks the
+	// parachute bag off the edge and jetpacks away as the player runs and jumps after it; Sk5 the skydive, steered left
+	// and right onto the bag; Sk6 Granzilla is powered up and grabs the boss; Sk7 Granzilla beaten, the end cutscene
+	// loads loadedLevel + 1: Skytek is the last level, so that is past the build order (the game's end) ----
+	public static SkytekBaseScene SkytekBase()
+	{
+		SkytekBaseScene s = new SkytekBaseScene();
+		//Sk3 the death rays (each with its zone and the trigger that tells the boss the player is in it), built before the
+		//level manager, whose Awake starts the boss's entrance cutscene (it turns them off)
+		Level_Skytek_DeathRay[] rays = { DeathRay("DeathRay0", new Vector3(-20f, 1.5f, 2f), new Vector3(-20f, 1.5f, 15f)),
+			DeathRay("DeathRay1", new Vector3(8f, 1.5f, 52f), new Vector3(16f, 1.5f, 52f)) };
+		Level_Skytek_SetDeathRayTrigger[] sets = new Level_Skytek_SetDeathRayTrigger[2];
+		for(int i = 0; i < 2; i++)
+		{
+			rays[i].maxHealth = 100;
+			rays[i].activationTrigger = Box("DeathRayZone" + i, new Vector3(0f, 1f, i == 0 ? 4.5f : 42.5f), new Vector3(60f, 4f, i == 0 ? 39f : 35f), true);
+			rays[i].activationTrigger.gameObject.layer = 2;
+			Level_Skytek_SetDeathRayTrigger set = sets[i] = Box("SetDeathRay" + i, new Vector3(0f, 1f, i == 0 ? -5f : 26f), new Vector3(60f, 4f, 2f), true).gameObject.AddComponent<Level_Skytek_SetDeathRayTrigger>();
+			set.gameObject.layer = 2;
+			set.deathRay = rays[i];
+		}
+		Level_Room hall = Room("BossHall", new Vector3(0f, 1f, 35f), new Vector3(40f, 2f, 50f));
+		Level_Room arena = Room("GranzillaArena", new Vector3(100f, 1f, 30f), new Vector3(40f, 2f, 40f));
+		s.level = Level(new Level_Objective[0], new Level_Room[] { hall, arena }, new Vector3(0f, 0f, 2f), new Vector3(100f, 0f, 15f));
+		PlayerRig player = s.level.player;
+		Hud hud = s.level.hud;
+		Transform canvas = hud.manager.transform;
+		player.weapons.weaponPrefabs = WeaponPrefabs();
+		AudioListener playerListener = player.root.GetComponent<AudioListener>();
+		Image skipFill = Image("SkipFill", canvas);
+		Text skipText = Text("SkipText", canvas);
+
+		//Sk3 the big boss and his walk in
+		s.boss = SkytekBigBoss(hall, rays, canvas);
+		foreach(Level_Skytek_SetDeathRayTrigger set in sets)
+		{
+			set.bossController = s.boss;
+		}
+		Level_CutsceneCamera entranceCam = ArenaCam("BossEntranceCamera", canvas, new Vector3(12f, 6f, 30f), 4f, "bossEntrance");
+		s.entranceCutscene = entranceCam.gameObject.AddComponent<Level_Skytek_BossEntranceCutscene>();
+		s.entranceCutscene.cutsceneAnimator = entranceCam.animation;
+		s.entranceCutscene.cutsceneCameraClip = entranceCam.animation.GetClip("bossEntrance");
+		s.entranceCutscene.cutsceneCameraClip.AddEvent(new AnimationEvent { functionName = "EnableLaserParticles", time = 2f });
+		s.entranceCutscene.cutsceneCameraClip.AddEvent(new AnimationEvent { functionName = "EnableLaserParticles", time = 3f });
+		s.entranceCutscene.cutsceneCamera = entranceCam;
+		s.entranceCutscene.cutsceneCamListener = entranceCam.GetComponent<AudioListener>();
+		s.entranceCutscene.mainCamera = player.camera;
+		s.entranceCutscene.mainCamListener = playerListener;
+		s.entranceCutscene.bossController = s.boss;
+		s.entranceCutscene.bossAgent = s.boss.GetComponent<NavMeshAgent>();
+		s.entranceCutscene.bossStartPos = Obj("BossStart", null, new Vector3(0f, 0f, 60f)).transform;
+		s.entranceCutscene.bossTargetPos = s.boss.guardPosition;
+		s.entranceCutscene.skipFillImage = skipFill;
+		s.entranceCutscene.skipText = skipText;
+		s.bossObjective = Obj("Objective: the boss").AddComponent<Level_Skytek_DefeatBossObjective>();
+		s.bossObjective.objectiveText = "Defeat the boss";
+		s.bossObjective.entranceCutscene = s.entranceCutscene;
+		s.boss.healthScript.bossObjective = s.bossObjective;
+
+		//Sk5 the skydive: the falling player turns about the pivot falling with him, the bag turns with it too
+		Transform pivot = Obj("FallPivot", null, new Vector3(0f, 300f, 200f)).transform;
+		GameObject diver = Obj("Skydiver", null, pivot.position + new Vector3(0f, 0f, -10f));
+		diver.tag = "Player";
+		CapsuleCollider diverBox = diver.AddComponent<CapsuleCollider>();
+		diverBox.center = new Vector3(0f, 1f, 0f);
+		diverBox.height = 2f;
+		diver.AddComponent<Rigidbody>().isKinematic = true;
+		GameObject fallCamObject = Obj("FallCamera", pivot, pivot.position + new Vector3(0f, 8f, -22f));
+		fallCamObject.transform.LookAt(pivot.position + new Vector3(0f, -5f, 0f));
+		Camera fallCam = fallCamObject.AddComponent<Camera>();
+		fallCamObject.AddComponent<AudioListener>();
+		Level_CutsceneCamera fallFade = fallCamObject.AddComponent<Level_CutsceneCamera>();
+		fallFade.cam = fallCam;
+		fallFade.fadePlane = Image("FallFade", canvas);
+		GameObject bag = Obj("ParachuteBag", pivot, pivot.position + new Vector3(10f, 0f, 0f));
+		bag.AddComponent<SphereCollider>().isTrigger = true;
+		s.parachute = bag.AddComponent<Level_Skytek_Parachute>();
+		s.parachute.rotationSpeed = 5f;
+		s.fall = Obj("FallController").AddComponent<Level_Skytek_PlayerFallController>();
+		s.parachute.fallController = s.fall;
+		s.fall.playerObject = diver;
+		s.fall.fallCamera = fallCam;
+		s.fall.cameraFade = fallFade;
+		s.fall.pivotPoint = pivot;
+		s.fall.fallSource = Audio(Obj("Wind", diver.transform));
+		s.fall.windClip = new AudioClip { name = "wind", length = 2f };
+		s.fall.paraOpenClip = new AudioClip { name = "paraOpen", length = 1f };
+		s.fall.deathAudio = Audio(Obj("FallDeathAudio", diver.transform));
+		s.fall.fallParticles = ArenaFx("FallParticles", diver.transform);
+		s.fall.playerAnimator = ArenaAnim(diver, 1f, "skydive", "parachute");
+		s.fall.fallAnimation = diver.animation.GetClip("skydive");
+		s.fall.paraAnimation = diver.animation.GetClip("parachute");
+		s.fall.paraObject = Obj("Parachute", diver.transform, diver.transform.position + Vector3.up * 3f);
+		s.fall.paraCamPosition = Obj("ParaCamPosition", diver.transform, diver.transform.position + new Vector3(4f, 4f, -6f)).transform;
+		s.fall.paraGuiParent = Obj("ParaGUI", canvas);
+		s.fall.followMarker = Image("BagMarker", s.fall.paraGuiParent.transform);
+		s.fall.distanceText = Text("BagDistance", s.fall.paraGuiParent.transform);
+		s.fall.paraBag = bag.transform;
+		s.fall.fallSpeed = 8f;
+		s.fall.rotationSpeed = 30f;
+		s.fall.openLerpTime = 2f;
+		s.fall.jumpObjective = null;
+		s.fall.bloom = fallCamObject.AddComponent<UnityStandardAssets.ImageEffects.BloomOptimized>();
+		GameObject diverRagdoll = Obj("SkydiverRagdoll", null, diver.transform.position);
+		s.fall.ragdoll = diverRagdoll.AddComponent<Player_Ragdoll>();
+		s.fall.ragdoll.ownerMesh = diver.transform;
+		s.fall.ragdoll.modelMesh = Obj("RagdollMesh", diverRagdoll.transform, diver.transform.position).transform;
+		s.fall.ragdoll.followBody = s.fall.ragdoll.modelMesh.gameObject.AddComponent<Rigidbody>();
+		s.fall.ragdoll.dieSoundClips = new AudioClip[] { new AudioClip { name = "die" } };
+		Audio(diverRagdoll);
+		GameObject fallDeathCam = Obj("FallDeathCamera");
+		fallDeathCam.AddComponent<AudioListener>();
+		s.fall.deathCamera = fallDeathCam.AddComponent<Player_DeathCamera>();
+		s.fall.deathCamera.deathCamera = fallDeathCam.AddComponent<Camera>();
+		s.fall.deathCamera.wastedText = hud.wastedText;
+		s.fall.deathCamera.ragdoll = s.fall.ragdoll;
+
+		//what the diver falls past: the burning tower that kills him (straight below where he jumps), the blast that throws bodies
+		GameObject tower = Obj("BurningTower", null, pivot.position + new Vector3(0f, -60f, -10f));
+		s.fallDeath = Box("TowerHitBox", tower.transform.position, new Vector3(4f, 6f, 4f), true, tower.transform).gameObject.AddComponent<Level_Skytek_FallDeathTrigger>();
+		s.fallDeath.fallController = s.fall;
+		s.fallDeath.rotationTransform = tower.transform;
+		s.fallDeath.hitParticles = ArenaFx("TowerHit", tower.transform);
+		GameObject blast = Obj("Blast", null, pivot.position + new Vector3(0f, -10f, 0f));
+		s.fallExplosion = Box("BlastTrigger", blast.transform.position, new Vector3(40f, 2f, 40f), true, blast.transform).gameObject.AddComponent<Level_Skytek_FallExplosionTrigger>();
+		s.fallExplosion.explosionParticles = new ParticleSystem[] { ArenaFx("BlastParticles", blast.transform) };
+		s.fallExplosion.explosionPosition = blast.transform;
+		s.fallExplosion.explosionSource = Audio(blast);
+		GameObject body = Obj("FallingGuard", blast.transform, blast.transform.position + new Vector3(5f, 0f, 0f));
+		body.layer = ragdollLayer;
+		Level_Skytek_FallRagdollAddForce thrown = body.AddComponent<Level_Skytek_FallRagdollAddForce>();
+		thrown.body = body.AddComponent<Rigidbody>();
+		body.AddComponent<SphereCollider>();
+		s.fallExplosion.ragdolls = new GameObject[] { body };
+		s.fall.explosionTriggers = new Level_Skytek_FallExplosionTrigger[] { s.fallExplosion };
+		s.fall.ragdolls = new Level_Skytek_FallRagdollAddForce[] { thrown };
+		s.fall.fallObjects = new GameObject[] { tower, blast };
+		s.fall.deathTriggers = new Level_Fall_DeathTrigger[] { s.fallDeath };
+
+		//Sk4 the jump down: the boss kicks the bag off the edge (clip events), jetpacks off, the player runs and jumps after it
+		Level_CutsceneCamera jumpCam = ArenaCam("JumpDownCamera", canvas, new Vector3(10f, 5f, 70f), 6f, "jumpDown");
+		s.jumpCutscene = jumpCam.gameObject.AddComponent<Level_Skytek_JumpDownCutscene>();
+		AnimationClip jumpClip = jumpCam.animation.GetClip("jumpDown");
+		string[] events = { "MoveToKick", "PlayKick", "SetPlayerMoving", "FlyOut", "StartExplosions" };
+		for(int i = 0; i < events.Length; i++)
+		{
+			jumpClip.AddEvent(new AnimationEvent { functionName = events[i], time = 0.5f + i });
+		}
+		s.jumpCutscene.cutsceneAnimator = jumpCam.animation;
+		s.jumpCutscene.cutsceneCameraClip = jumpClip;
+		s.jumpCutscene.cutsceneCamera = jumpCam;
+		s.jumpCutscene.fallCamera = fallFade;
+		s.jumpCutscene.cutsceneCamListener = jumpCam.GetComponent<AudioListener>();
+		s.jumpCutscene.mainCamera = player.camera;
+		s.jumpCutscene.mainCamListener = playerListener;
+		s.jumpCutscene.skipFillImage = skipFill;
+		s.jumpCutscene.skipText = skipText;
+		s.jumpCutscene.playerController = player.controller;
+		s.jumpCutscene.playerMotor = player.motor;
+		s.jumpCutscene.playerAnimator = player.animator;
+		s.jumpCutscene.playerStartPos = Obj("JumpRunStart", null, new Vector3(0f, 0f, 62f)).transform;
+		s.jumpCutscene.playerEndPos = Obj("JumpRunEnd", null, new Vector3(0f, 0f, 75f)).transform;
+		GameObject paraBag = Obj("ParachuteBagOnTheRoof", null, new Vector3(2f, 0.5f, 70f));
+		s.jumpCutscene.paraBagBody = paraBag.AddComponent<Rigidbody>();
+		s.jumpCutscene.paraBagBody.isKinematic = true;
+		s.jumpCutscene.paraBagBody.useGravity = false;
+		s.jumpCutscene.playerDeathTrigger = Box("RoofEdge", new Vector3(0f, -1f, 80f), new Vector3(40f, 1f, 4f), true).gameObject.AddComponent<Level_PlayerDeathTrigger>();
+		s.jumpCutscene.fallController = s.fall;
+		s.jumpCutscene.explosionParticles = new ParticleSystem[] { ArenaFx("RoofExplosion", paraBag.transform) };
+		s.jumpCutscene.explosionAudio = new AudioSource[] { Audio(Obj("RoofExplosionAudio", paraBag.transform)) };
+		s.jumpCutscene.bossAgent = s.boss.GetComponent<NavMeshAgent>();
+		s.jumpCutscene.bossController = s.boss;
+		s.jumpCutscene.bossAnimator = s.boss.bossAnimator;
+		s.jumpCutscene.kickPosition = Obj("KickPosition", null, new Vector3(0f, 0f, 69f)).transform;
+		s.jumpCutscene.flyTarget = Obj("BossFlyTarget", null, new Vector3(0f, 20f, 120f)).transform;
+		s.jumpCutscene.bloom = jumpCam.gameObject.AddComponent<UnityStandardAssets.ImageEffects.BloomOptimized>();
+		s.jumpObjective = Obj("Objective: jump").AddComponent<Level_Skytek_JumpDownObjective>();
+		s.jumpObjective.objectiveText = "Catch the parachute";
+		s.jumpObjective.jumpCutscene = s.jumpCutscene;
+		s.jumpObjective.parachute = s.parachute;
+		s.jumpObjective.playerSpawner = s.level.spawners[1];
+		s.fall.jumpObjective = s.jumpObjective;
+
+		//Sk6 Granzilla and the cutscene that powers him up: the hatch opens, he grabs the boss, cheers
+		s.granzillaObjective = Granzilla(s.level, arena, new Vector3(100f, 0f, 40f), new Vector3(0f, 0f, -1f));
+		Level_CutsceneCamera granzillaCam = ArenaCam("GranzillaCamera", canvas, new Vector3(90f, 8f, 15f));
+		GameObject spawnerObject = Obj("GranzillaSpawner");
+		Animation cutscene = ArenaAnim(spawnerObject, 8f, "granzillaPowerUp");
+		string[] steps = { "OnOpenHatch", "PlayHatchOpenParticles", "OnPowerRobot", "PlayGrabBoss", "GrabBoss", "StopGrabBoss", "PlayCheer", "EnableGUI", "StopCheer" };
+		for(int i = 0; i < steps.Length; i++)
+		{
+			cutscene.GetClip("granzillaPowerUp").AddEvent(new AnimationEvent { functionName = steps[i], time = 0.5f + 0.8f * i });
+		}
+		s.granzillaSpawner = spawnerObject.AddComponent<Level_Skytek_GranzillaSpawner>();
+		s.granzillaSpawner.granzillaController = s.granzillaObjective.granzillaTransform.GetComponent<Enemy_Boss_Granzilla_Controller>();
+		foreach(Enemy_Boss_Granzilla_Controller.AttackState part in s.granzillaSpawner.granzillaController.attackStates)
+		{
+			part.targetable.maxHealth = 80;
+		}
+		s.granzillaSpawner.cutsceneRobotObject = Obj("CutsceneGranzilla", null, new Vector3(100f, 0f, 40f));
+		StateAnimator(s.granzillaSpawner.cutsceneRobotObject, "idle", "pickup", "cheer");
+		s.granzillaSpawner.cutsceneClip = cutscene.GetClip("granzillaPowerUp");
+		GameObject hatch = Obj("Hatch", null, new Vector3(100f, 0f, 45f));
+		s.granzillaSpawner.hatchAnimator = ArenaAnim(hatch, 1f, "closed", "open");
+		s.granzillaSpawner.hatchAnimator.clip = hatch.animation.GetClip("open");
+		s.granzillaSpawner.bossTauntController = BossTaunts(canvas);
+		s.granzillaSpawner.guiObject = Obj("GranzillaNameCard", canvas);
+		s.granzillaSpawner.playerPosition = Obj("PlayerAtGranzilla", null, new Vector3(100f, 0f, 15f)).transform;
+		s.granzillaSpawner.bossGrabParent = Obj("GranzillaHand", s.granzillaSpawner.cutsceneRobotObject.transform, new Vector3(101f, 4f, 40f)).transform;
+		s.granzillaSpawner.bossGrabPosition = Obj("BossGrabPosition", null, new Vector3(101f, 0f, 38f)).transform;
+		GameObject cutsceneBoss = Obj("CutsceneBigBoss", null, new Vector3(95f, 0f, 30f));
+		s.granzillaSpawner.bossAgent = cutsceneBoss.AddComponent<NavMeshAgent>();
+		s.granzillaSpawner.bossSeatedObject = Obj("BigBossSeated", null, new Vector3(101f, 4f, 40f));
+		s.granzillaSpawner.eyeRenderers = new MeshRenderer[] { Obj("GranzillaEye", s.granzillaSpawner.cutsceneRobotObject.transform).AddComponent<MeshRenderer>() };
+		s.granzillaSpawner.hatchOpenParticles = ArenaFx("HatchSteam", hatch.transform);
+		s.granzillaSpawner.hatchAudio = Audio(hatch);
+		s.granzillaSpawner.cheerAudio = Audio(Obj("Cheer", spawnerObject.transform));
+		s.granzillaSpawner.mainCam = player.camera;
+		s.granzillaSpawner.cutsceneCamera = granzillaCam;
+		s.granzillaSpawner.cutsceneAnimator = cutscene;
+		s.granzillaSpawner.skipFillImage = skipFill;
+		s.granzillaSpawner.skipText = skipText;
+		s.granzillaSpawner.startDivePos = Obj("DiveStart", null, new Vector3(100f, 40f, 10f)).transform;
+		s.granzillaSpawner.endDivePos = Obj("DiveEnd", null, new Vector3(100f, 0f, 15f)).transform;
+		s.granzillaSpawner.skydiverObject = Obj("CutsceneSkydiver", null, new Vector3(100f, 40f, 10f));
+		s.granzillaObjective.granzillaCutscene = s.granzillaSpawner;
+
+		s.level.manager.objectiveList = s.level.objectives = new Level_Objective[] { s.bossObjective, s.jumpObjective, s.granzillaObjective };
+		return s;
+	}
+
+	// The big boss of the base (Enemy_Boss_BigBoss_Controller): hit box, agent, legacy clips (moves, minigun, repair,
+	// jump/fly/land, kick), minigun and rocket launcher, jetpack, head look, the generator he repairs the rays at,
+	// his taunts and health bar. Stands in until the bosses' own builder has him.
+	static Enemy_Boss_BigBoss_Controller SkytekBigBoss(Level_Room room, Level_Skytek_DeathRay[] rays, Transform canvas)
+	{
+		Vector3 position = new Vector3(0f, 0f, 55f);
+		GameObject go = Obj("BigBoss", null, position);
+		go.tag = "Enemy";
+		go.layer = enemyLayer;
+		CapsuleCollider hitBox = go.AddComponent<CapsuleCollider>();
+		hitBox.center = new Vector3(0f, 1f, 0f);
+		hitBox.radius = 0.6f;
+		hitBox.height = 2f;
+		Rigidbody body = go.AddComponent<Rigidbody>();
+		body.isKinematic = true;
+		body.useGravity = false;
+		NavMeshAgent agent = go.AddComponent<NavMeshAgent>();
+		agent.speed = 3.5f;
+		GameObject mesh = Obj("BigBossMesh", go.transform, position);
+		string[] states = Enum.GetNames(typeof(Enemy_Boss_BigBoss_Animator.AnimationState));
+		Animation clips = ArenaAnim(mesh, 1f, states);
+		foreach(string name in new[] { "minigunFire", "repair", "jump", "fly", "land", "kick" })
+		{
+			clips.AddClip(Clip(name), name);
+		}
+		Enemy_Boss_BigBoss_Animator animator = go.AddComponent<Enemy_Boss_BigBoss_Animator>();
+		animator.enemyMeshTransform = mesh.transform;
+		animator.enemyMixingSpine = Obj("Spine", mesh.transform, position + Vector3.up * 1.2f).transform;
+		animator.wrenchMixingTransform = Obj("Wrench", mesh.transform, position + Vector3.up).transform;
+		animator.moveAnimations = new Enemy_Boss_BigBoss_Animator.MoveAnimation[states.Length];
+		for(int i = 0; i < states.Length; i++)
+		{
+			animator.moveAnimations[i] = new Enemy_Boss_BigBoss_Animator.MoveAnimation();
+			animator.moveAnimations[i].direction = (Enemy_Boss_BigBoss_Animator.AnimationState)i;
+			animator.moveAnimations[i].animClip = clips.GetClip(states[i]);
+		}
+		animator.minigunFireAnimation = clips.GetClip("minigunFire");
+		animator.repairAnimations = new AnimationClip[] { clips.GetClip("repair") };
+		animator.jumpAnimation = clips.GetClip("jump");
+		animator.flyAnimation = clips.GetClip("fly");
+		animator.landAnimation = clips.GetClip("land");
+		animator.kickAnimation = clips.GetClip("kick");
+		animator.agent = agent;
+
+		GameObject gun = Obj("BigBossMinigun", go.transform, position + new Vector3(0.4f, 1.3f, 0.5f));
+		Enemy_Boss_BigBoss_WeaponMinigun minigun = gun.AddComponent<Enemy_Boss_BigBoss_WeaponMinigun>();
+		minigun.muzzle = Obj("Muzzle", gun.transform, gun.transform.position + Vector3.forward).transform;
+		minigun.damage = 1;
+		minigun.attackRadius = 1f;
+		minigun.attackDistance = 8f;
+		minigun.fireAudio = Audio(gun);
+		minigun.mainClip = new AudioClip { name = "bossMinigun", length = 1f };
+		minigun.endClip = new AudioClip { name = "bossMinigunEnd", length = 0.5f };
+		minigun.rotateMuzzleFlash = Obj("MuzzleFlashRotate", minigun.muzzle).transform;
+		minigun.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		minigun.scaleMuzzleFlash = Obj("MuzzleFlashScale", minigun.muzzle).transform;
+		minigun.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		minigun.hitParticles = new Enemy_Boss_BigBoss_WeaponMinigun.HitParticles[] { new Enemy_Boss_BigBoss_WeaponMinigun.HitParticles() };
+		minigun.hitParticles[0].particles = new ParticleSystem[] { ArenaFx("BulletHits", gun.transform) };
+		minigun.tracerParticles = ArenaFx("Tracer", gun.transform);
+		minigun.casingParticles = ArenaFx("Casings", gun.transform);
+		minigun.layersChecked = ~(1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+
+		GameObject rocket = Engine.CreatePrefab("BigBossRocket");
+		rocket.AddComponent<Rigidbody>().useGravity = false;
+		SphereCollider rocketBox = rocket.AddComponent<SphereCollider>();
+		rocketBox.isTrigger = true;
+		rocketBox.radius = 0.3f;
+		Enemy_Boss_BigBoss_RPGProjectile projectile = rocket.AddComponent<Enemy_Boss_BigBoss_RPGProjectile>();
+		projectile.hitBox = rocketBox;
+		projectile.collisionLayers = ~(1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+		projectile.damage = 5;
+		projectile.explosion = Explosion(Obj("RocketExplosion", rocket.transform), true);
+		projectile.explosion.radius = 3f;
+		projectile.explosion.damage = 5;
+		projectile.trailParticles = ArenaFx("Trail", rocket.transform);
+		projectile.flameParticles = ArenaFx("Flame", rocket.transform);
+		GameObject launcher = Obj("BigBossRPG", go.transform, position + new Vector3(-0.4f, 1.5f, 0.5f));
+		Audio(launcher, 0.3f);
+		Enemy_Boss_BigBoss_WeaponRPG rpg = launcher.AddComponent<Enemy_Boss_BigBoss_WeaponRPG>();
+		rpg.muzzle = Obj("Muzzle", launcher.transform, launcher.transform.position + Vector3.forward).transform;
+		rpg.projectilePrefab = rocket;
+		rpg.minFireRatePerMinute = 20;
+
+		Enemy_Boss_BigBoss_Health health = go.AddComponent<Enemy_Boss_BigBoss_Health>();
+		health.hitBox = hitBox;
+		health.maxHealth = 300;
+		health.room = room;
+		Enemy_Boss_BigBoss_Controller boss = go.AddComponent<Enemy_Boss_BigBoss_Controller>();
+		boss.bossAnimator = animator;
+		boss.healthScript = health;
+		boss.rpg = rpg;
+		boss.minigun = minigun;
+		boss.healthFrame = Image("BigBossHealthFrame", canvas);
+		boss.healthBar = Image("BigBossHealthBar", boss.healthFrame.transform);
+		boss.repairAudio = Audio(Obj("RepairAudio", go.transform));
+		boss.guardPosition = Obj("BossGuardPosition", null, new Vector3(0f, 0f, 50f)).transform;
+		boss.guardPosition.rotation = Quaternion.LookRotation(-Vector3.forward);
+		boss.jumpPosition = Obj("BossJumpPosition", null, new Vector3(0f, 0f, 40f)).transform;
+		boss.jumpFromPos = Obj("BossJumpFrom", null, new Vector3(0f, 0f, 52f)).transform;
+		boss.headlook = go.AddComponent<HeadLookController>();
+		boss.generator = Obj("RayGenerator", null, new Vector3(18f, 0f, 58f)).transform;
+		boss.generatorExplosionParticles = new ParticleSystem[] { ArenaFx("GeneratorBlast", boss.generator) };
+		boss.lasers = rays;
+		boss.jetpackParticles = new ParticleSystem[] { ArenaFx("Jetpack", go.transform) };
+		boss.jetpackAudio = Audio(Obj("JetpackAudio", go.transform));
+		boss.tauntController = BossTaunts(canvas);
+		boss.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
+		return boss;
 	}
 }

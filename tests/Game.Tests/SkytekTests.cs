@@ -1,8 +1,47 @@
+using System;
 using UnityEngine;
 using Xunit;
 
 public class SkytekTests : GameTest
 {
+	SkytekBaseScene m_base;
+	ScriptedPlayer m_player = new ScriptedPlayer { print = line => { }, extraInput = Scenes.SkytekInput };
+
+	// the base (Skytek's third scene) after the menu's level select into Skytek (all weapons), its entrance cutscene over
+	void LoadBase()
+	{
+		Scenes.RegisterLevels();
+		int index = Scenes.firstLevelIndex[7] + 2;
+		Engine.RegisterLevel(index, () => m_base = Scenes.SkytekBase());
+		MenuScene menu = null;
+		Engine.LoadScene(() => menu = Scenes.Menu(1));
+		Engine.Run(0.5f);
+		Engine.Click(menu.playButton);
+		Engine.Run(1f);
+		Engine.Click(menu.levelButtons[7]);
+		Engine.Step();
+		Application.LoadLevel(index);
+		Engine.Step();
+		Assert.Equal(Level_Manager.GameState.Cutscene, Level_Manager.Instance.gameState);
+		PlayUntil(() => m_base.boss.enabled && Level_Manager.Instance.gameState == Level_Manager.GameState.Play, 10f);
+	}
+
+	void PlayUntil(Func<bool> done, float seconds)
+	{
+		for(float t = 0f; t < seconds && !done(); t += 0.5f)
+		{
+			m_player.Play(Application.loadedLevel, Application.loadedLevel, 0.5f);
+		}
+		Assert.True(done());
+		Assert.Empty(Engine.exceptions);
+	}
+
+	// the boss beaten, as the player's shots beat him once he is in reach (Sk3 plays that part)
+	void BeatBoss()
+	{
+		m_base.boss.healthScript.Kill(true);
+		PlayUntil(() => m_base.fall.paraGuiParent.activeSelf, 20f);
+	}
 	// loads Skytek's scene k (in build order) as the level before it would, and returns its build index
 	static int Load(int k)
 	{
@@ -56,5 +95,88 @@ public class SkytekTests : GameTest
 		Assert.Equal(level + 1, Play(level, 60f));
 		Assert.True(room.cleared);
 		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void Sk3_TheBossWalksInWithHisDeathRaysOnAndIsInReachOnceBothAreShotOut()
+	{
+		LoadBase();
+		Assert.True(m_base.boss.enabled);
+		Assert.All(m_base.boss.lasers, ray => Assert.True(ray.deathTrigger.enabled));
+		Assert.True(m_base.boss.lasers[0].GetIsTargetable());
+
+		PlayUntil(() => m_base.boss.healthScript.GetIsTargetable(), 150f);
+		Assert.All(m_base.boss.lasers, ray => Assert.Equal(0, ray.CurHealth));
+		Assert.True(m_base.boss.rpg.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void Sk4_TheBeatenBossKicksTheBagOffAndThePlayerJumpsAfterIt()
+	{
+		LoadBase();
+		BeatBoss();
+
+		Assert.True(m_base.bossObjective.Complete);
+		Assert.False(m_base.boss.gameObject.activeSelf);
+		Assert.False(m_base.jumpCutscene.paraBagBody.gameObject.activeSelf);
+		Assert.False(m_base.level.player.controller.overrideMoveFromCutscene);
+		Assert.Equal(Level_Manager.GameState.Cutscene, Level_Manager.Instance.gameState);
+	}
+
+	[Fact]
+	public void Sk5_TheDiverSteeredOntoTheBagOpensTheParachute()
+	{
+		LoadBase();
+		BeatBoss();
+		PlayUntil(() => m_base.jumpObjective.Complete, 90f);
+
+		Assert.True(m_base.fall.paraObject.activeSelf);
+		Assert.False(m_base.parachute.gameObject.activeSelf);
+		Assert.False(m_base.fall.fallCamera.enabled);
+		Assert.True(m_base.fallExplosion.ragdolls[0].activeSelf);
+		Assert.Same(m_base.granzillaObjective, Level_Manager.Instance.CurObjective);
+	}
+
+	[Fact]
+	public void Sk5_TheDiverLeftUnsteeredHitsTheTowerAndFallsAgain()
+	{
+		LoadBase();
+		BeatBoss();
+		m_player.extraInput = null;
+		PlayUntil(() => Level_Manager.Instance.gameState == Level_Manager.GameState.GameOver, 30f);
+		Assert.False(m_base.fall.playerObject.activeSelf);
+		Assert.True(m_base.fall.ragdoll.gameObject.activeSelf);
+
+		PlayUntil(() => Level_Manager.Instance.gameState == Level_Manager.GameState.Cutscene, 10f);
+		Assert.True(m_base.fall.playerObject.activeSelf);
+		Assert.True(m_base.fall.fallCamera.enabled);
+		Assert.False(m_base.fall.ragdoll.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void Sk6_TheGranzillaIntroPowersHimUpAndHandsThePlayerTheFight()
+	{
+		LoadBase();
+		BeatBoss();
+		PlayUntil(() => m_base.granzillaSpawner.CutsceneCompleted, 90f);
+
+		Assert.True(m_base.granzillaSpawner.granzillaController.gameObject.activeSelf);
+		Assert.False(m_base.granzillaSpawner.cutsceneRobotObject.activeSelf);
+		Assert.True(m_base.granzillaSpawner.bossSeatedObject.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(Level_Manager.GameState.Play, Level_Manager.Instance.gameState);
+		Assert.True(Vector3.Distance(m_base.granzillaSpawner.playerPosition.position, Player_Health.Instance.transform.position) < 1f);
+	}
+
+	[Fact]
+	public void Sk7_GranzillaBeatenTheEndCutsceneLoadsPastTheLastLevel()
+	{
+		LoadBase();
+		BeatBoss();
+		int level = Application.loadedLevel;
+		PlayUntil(() => Application.loadedLevel != level, 300f);
+
+		Assert.Equal(Scenes.lastLevelIndex[7] + 1, Application.loadedLevel);
+		Assert.True(m_base == null || m_base.granzillaObjective == null);
 	}
 }
