@@ -1,6 +1,7 @@
 // The start's scripted player: one small routine shared by all levels that does what a player's fingers do, and prints
 // what the game did. It pushes the move stick toward the current objective's marker, drags the view to the nearest
-// enemy in reach and holds the fire button, presses the action button when it shows, and waits while a cutscene runs.
+// enemy in reach and holds the fire button, presses the action button when it shows, switches weapons through the weapons
+// menu when the current one is empty, and waits while a cutscene runs.
 // A level whose scripts read another input (steering, a chopper's minigun) adds it through extraInput.
 using System;
 using System.Collections.Generic;
@@ -13,7 +14,7 @@ public class ScriptedPlayer
 	public Transform target;	//a level object that a level's input has the player face and fire at when no enemy is in reach
 	public Action<string> print = Console.WriteLine;
 
-	private bool m_stickDown, m_lookDown, m_fireDown;
+	private bool m_stickDown, m_lookDown, m_fireDown, m_objectiveReached;
 	private Vector2 m_lookPos;
 	private Level_Objective m_objective;
 	private Level_Manager.GameState m_state;
@@ -49,12 +50,15 @@ public class ScriptedPlayer
 		{
 			return;
 		}
+		//the last objective's completion shows no next objective: it is printed as it happens
+		if(m_objective != null && m_objective.Complete && !m_objectiveReached)
+		{
+			m_objectiveReached = true;
+			print("objective reached: " + m_objective.objectiveText);
+		}
 		if(manager.CurObjective != m_objective)
 		{
-			if(m_objective != null && m_objective.Complete)
-			{
-				print("objective reached: " + m_objective.objectiveText);
-			}
+			m_objectiveReached = false;
 			m_objective = manager.CurObjective;
 			print("objective: " + (m_objective != null ? m_objective.objectiveText : "none"));
 		}
@@ -116,10 +120,29 @@ public class ScriptedPlayer
 			Engine.Click(objectiveButton);
 		}
 
+		SwitchEmptyWeapon();
 		GUI_Ingame_ActionButton action = UnityEngine.Object.FindObjectOfType<GUI_Ingame_ActionButton>();
 		if(action != null && action.button.gameObject.activeInHierarchy)
 		{
 			Engine.Click(action.button);
+		}
+	}
+
+	//the current weapon is empty: open the weapons menu and press the first slot whose weapon has ammo
+	private void SwitchEmptyWeapon()
+	{
+		GUI_Ingame_WeaponSelectionButton menu = UnityEngine.Object.FindObjectOfType<GUI_Ingame_WeaponSelectionButton>();
+		Player_WeaponController weapons = menu != null ? menu.weaponController : null;
+		if(weapons == null || weapons.InSwitch || weapons.currentWeapon == null || weapons.currentWeapon.CurAmmo > 0)
+		{
+			return;
+		}
+		int slot = weapons.weapons.FindIndex(w => w.CurAmmo > 0);
+		if(slot >= 0)
+		{
+			Engine.Click(menu.switchButton);
+			Engine.Click(menu.slotBackgrounds[slot].GetComponent<UnityEngine.UI.Button>());
+			print("weapon empty: weapons menu, slot " + slot + " chosen");
 		}
 	}
 
@@ -130,7 +153,7 @@ public class ScriptedPlayer
 		foreach(ITargetable<Collider> target in Level_Manager.targetables ?? new List<ITargetable<Collider>>())
 		{
 			Collider collider = target.GetCollider();
-			if(target.GetIsTargetable() && collider != null && collider.gameObject.activeInHierarchy && Vector3.Distance(position, collider.transform.position) < best)
+			if(target.GetIsTargetable() && collider != null && collider.gameObject.activeInHierarchy && !collider.CompareTag("Player") && Vector3.Distance(position, collider.transform.position) < best)
 			{
 				best = Vector3.Distance(position, collider.transform.position);
 				nearest = collider.transform;
