@@ -44,6 +44,9 @@ public static partial class Scenes
 			Report(player, objective.generators[i].name, objective.generators[i].StatusEffectActive ? "frozen" : "running");
 		}
 		ChopperInput(player);
+		//until the engine sends Goliswath chasing and the chopper lands, the player runs for the chopper rather than fight on foot
+		Level_Arena_GoliswathEngineObjective engineObjective = Level_Manager.Instance != null ? Level_Manager.Instance.CurObjective as Level_Arena_GoliswathEngineObjective : null;
+		player.reach = engineObjective != null && engineObjective.CurHealth > engineObjective.goliswathChaseHealthThreshold ? 3f : 25f;
 		foreach(Level_Arena_PlayerChopperHealth chopper in UnityEngine.Object.FindObjectsOfType<Level_Arena_PlayerChopperHealth>())
 		{
 			Report(player, chopper.name, (chopper.Dead ? "destroyed" : "health " + chopper.CurHealth / 10 * 10 + "+") + (chopper.chopperController.InChopper ? ", player aboard" : ""));
@@ -124,8 +127,12 @@ public static partial class Scenes
 		s.generatorsObjective.onClip = button.GetClip("switchOn");
 		s.generatorsObjective.offClip = button.GetClip("switchOff");
 
-		//Goliswath, waiting to be revealed
-		s.boss = ArenaGoliswath(room, new Vector3(0f, 0f, 65f), canvas);
+		//Goliswath, waiting to be revealed, and the engine on his back that falls in his kill cutscene
+		s.boss = Goliswath(s.level, room, new Vector3(0f, 0f, 65f), -Vector3.forward,
+			new Vector3[] { new Vector3(-15f, 0f, 40f), new Vector3(15f, 0f, 40f) }, new Vector3(-20f, 0f, 60f));
+		s.boss.engineFallPosition.position = new Vector3(0f, 0f, 55f);
+		s.boss.healthScript.maxHealth = 1500;
+		Obj("Engine", s.boss.transform, s.boss.transform.position + new Vector3(0f, 3f, 1f)).AddComponent<Rigidbody>();
 
 		//A3 the radar cutscene: outside, then inside the radar station; Goliswath jumps down, lands, his name shows
 		Level_CutsceneCamera radarCam = ArenaCam("RadarCutsceneCamera", canvas, new Vector3(20f, 10f, 45f), 2.5f, "radarOutside", "radarInside");
@@ -303,91 +310,6 @@ public static partial class Scenes
 		takeOff.target = Obj("TakeOffTarget" + i, null, pad + new Vector3(0f, 12f, 8f)).transform;
 		takeOff.dustParticles = dust;
 		takeOff.chopperHealth = health;
-	}
-
-	// Goliswath as the arena holds him: hit box, agent, legacy clips, rocket launcher and its homing rockets, ragdoll, the
-	// engine on his back that falls in his kill cutscene, his health bar, patrol waypoints and where the engine drops him
-	static Enemy_Boss_Goliswath_Controller ArenaGoliswath(Level_Room room, Vector3 position, Transform canvas)
-	{
-		GameObject go = Obj("Goliswath", null, position);
-		go.tag = "Enemy";
-		go.layer = enemyLayer;
-		CapsuleCollider hitBox = go.AddComponent<CapsuleCollider>();
-		hitBox.center = new Vector3(0f, 1.5f, 0f);
-		hitBox.radius = 1f;
-		hitBox.height = 3f;
-		Rigidbody body = go.AddComponent<Rigidbody>();
-		body.isKinematic = true;
-		body.useGravity = false;
-		NavMeshAgent agent = go.AddComponent<NavMeshAgent>();
-		agent.speed = 4f;
-		agent.stoppingDistance = 2f;
-		GameObject mesh = Obj("GoliswathMesh", go.transform, position);
-		string[] states = Enum.GetNames(typeof(Enemy_Boss_Goliswath_Animator.AnimationState));
-		Animation clips = ArenaAnim(mesh, 1f, states);
-		Enemy_Boss_Goliswath_Animator animator = go.AddComponent<Enemy_Boss_Goliswath_Animator>();
-		animator.enemyMeshTransform = mesh.transform;
-		animator.enemyMixingSpine = Obj("Spine", mesh.transform, position + new Vector3(0f, 2f, 0f)).transform;
-		animator.moveAnimations = new Enemy_Boss_Goliswath_Animator.MoveAnimation[states.Length];
-		for(int i = 0; i < states.Length; i++)
-		{
-			animator.moveAnimations[i] = new Enemy_Boss_Goliswath_Animator.MoveAnimation();
-			animator.moveAnimations[i].direction = (Enemy_Boss_Goliswath_Animator.AnimationState)i;
-			animator.moveAnimations[i].animClip = clips.GetClip(states[i]);
-		}
-		Rigidbody engine = Obj("Engine", go.transform, position + new Vector3(0f, 2.5f, -1f)).AddComponent<Rigidbody>();
-
-		//the homing rockets, which can be shot down
-		GameObject rocket = Engine.CreatePrefab("GoliswathRocket");
-		rocket.AddComponent<Rigidbody>().useGravity = false;
-		SphereCollider rocketBox = rocket.AddComponent<SphereCollider>();
-		rocketBox.isTrigger = true;
-		rocketBox.radius = 0.3f;
-		Enemy_Boss_Goliswath_Projectile projectile = rocket.AddComponent<Enemy_Boss_Goliswath_Projectile>();
-		projectile.hitBox = rocketBox;
-		projectile.collisionLayers = ~(1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
-		projectile.maxHealth = 10;
-		projectile.explosion = Explosion(Obj("RocketExplosion", rocket.transform), true);
-		projectile.explosion.radius = 3f;
-		projectile.explosion.damage = 10;
-		projectile.trailParticles = ArenaFx("Trail", rocket.transform);
-		projectile.flameParticles = ArenaFx("Flame", rocket.transform);
-		GameObject launcher = Obj("RocketLauncher", go.transform, position + new Vector3(1f, 2.5f, 0f));
-		Audio(launcher, 0.3f);
-		Enemy_Boss_Goliswath_Weapon weapon = launcher.AddComponent<Enemy_Boss_Goliswath_Weapon>();
-		weapon.muzzle = Obj("Muzzle", launcher.transform, position + new Vector3(1f, 2.5f, 1f)).transform;
-		weapon.projectilePrefab = rocket;
-		weapon.minFireRatePerMinute = 20;
-
-		GameObject ragdollObject = Obj("GoliswathRagdoll", go.transform, position);
-		ragdollObject.layer = ragdollLayer;
-		Enemy_Ragdoll ragdoll = ragdollObject.AddComponent<Enemy_Ragdoll>();
-		ragdoll.ownerMesh = mesh.transform;
-		ragdoll.modelMesh = Obj("GoliswathMesh", ragdollObject.transform, position).transform;
-		ragdoll.modelMesh.gameObject.AddComponent<Rigidbody>().useGravity = false;
-		ragdoll.dieSoundClips = new AudioClip[] { new AudioClip { name = "goliswathDie" } };
-		Audio(ragdollObject);
-		Enemy_Health_Base health = go.AddComponent<Enemy_Health_Base>();
-		health.hitBox = hitBox;
-		health.ragdoll = ragdoll;
-		health.maxHealth = 1500;
-		health.maxImpactThreshold = 100000;
-
-		Enemy_Boss_Goliswath_Controller boss = go.AddComponent<Enemy_Boss_Goliswath_Controller>();
-		boss.healthScript = health;
-		boss.bossWeapon = weapon;
-		boss.currentRoom = room;
-		boss.speechAudio = Audio(Obj("Speech", go.transform));
-		boss.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
-		boss.waypoints = new Transform[] { Obj("GoliswathWaypoint0", null, new Vector3(-15f, 0f, 40f)).transform, Obj("GoliswathWaypoint1", null, new Vector3(15f, 0f, 40f)).transform };
-		boss.engineFallPosition = Obj("EngineFallPosition", null, new Vector3(0f, 0f, 55f)).transform;
-		boss.healthFrame = Image("GoliswathHealthFrame", canvas);
-		boss.healthBar = Image("GoliswathHealthBar", boss.healthFrame.transform);
-		boss.hitVoiceClips = new AudioClip[] { new AudioClip { name = "goliswathHit" } };
-		boss.attackVoiceClips = new AudioClip[] { new AudioClip { name = "goliswathAttack" } };
-		animator.enemyController = boss;
-		animator.agent = agent;
-		return boss;
 	}
 
 	// ---- parts the Arena and Skytek scenes share ----
