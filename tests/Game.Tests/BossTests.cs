@@ -223,4 +223,84 @@ public class BossTests : GameTest
 		Assert.Contains(Level_Manager.explosions, e => e.gameObject.activeSelf);
 		Assert.Empty(Engine.exceptions);
 	}
+
+	[Fact]
+	public void B4_GoliswathFiresHomingRocketsThatCanBeShotDownPatrolsAndSmashesTheWall()
+	{
+		LevelScene level = null;
+		Enemy_Boss_Goliswath_Controller boss = null;
+		Engine.LoadScene(() =>
+		{
+			Level_Objective[] objectives = new Level_Objective[1];
+			Level_Room room = Scenes.Room("Arena", new Vector3(0f, 1f, 60f), new Vector3(30f, 2f, 4f));
+			level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
+			objectives[0] = Scenes.ObjectiveTrigger("Stop him", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
+			boss = Scenes.Goliswath(level, room, new Vector3(0f, 0f, 20f), Vector3.back, new[] { new Vector3(12f, 0f, 20f), new Vector3(0f, 0f, 20f) }, new Vector3(6f, 0f, 20f));
+		});
+		Enemy_Boss_Goliswath_DestructibleWallTrigger wall = Object.FindObjectOfType<Enemy_Boss_Goliswath_DestructibleWallTrigger>();
+		Engine.Run(0.5f);
+		boss.Spawn(boss.spawner);	//as the radar cutscene's end does
+
+		//on guard he fires a rocket that homes in on the player; the next one is shot down in flight
+		Engine.Run(4f);
+		Assert.InRange(level.player.health.CurHealth, 1, 99);
+		Enemy_Boss_Goliswath_Projectile rocket = null;
+		while(rocket == null)
+		{
+			Engine.Step();
+			rocket = System.Array.Find(boss.bossWeapon.projectiles, p => p.gameObject.activeSelf);
+		}
+		rocket.SetDamage(20);
+		Assert.False(rocket.gameObject.activeSelf);
+		Assert.True(rocket.explosion.gameObject.activeSelf);
+
+		//then he patrols to his next waypoint, straight through the wall
+		Engine.Run(6f);
+		Assert.False(wall.wallParent.activeSelf);
+		Assert.True(Vector3.Distance(boss.transform.position, boss.waypoints[0].position) < 0.5f);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void B5_BigBossMinigunsRepairsHisDeathRaysJumpsDownFiresRocketsAndHisDefeatCompletesTheObjective()
+	{
+		LevelScene level = null;
+		Level_Skytek_DefeatBossObjective objective = null;
+		Engine.LoadScene(() =>
+		{
+			Level_Objective[] objectives = new Level_Objective[2];
+			Level_Room room = Scenes.Room("BossRoom", new Vector3(0f, 1f, 60f), new Vector3(30f, 2f, 4f));
+			level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
+			objectives[0] = Scenes.ObjectiveTrigger("Enter", new Vector3(0f, 1f, 2f), new Vector3(4f, 2f, 2f));
+			objectives[1] = objective = Scenes.BigBoss(level, room, new Vector3(0f, 0f, 16f), Vector3.back);
+		});
+		Enemy_Boss_BigBoss_Controller boss = objective.entranceCutscene.bossController;
+		Level_Skytek_DeathRay[] lasers = boss.lasers;
+		Engine.Run(4.5f);	//his entrance cutscene
+		Assert.True(boss.enabled && lasers[0].deathTrigger.enabled);
+
+		//minigun phase: he sweeps the player's ground; shot down, the first death ray sends him to repair it
+		Engine.Run(3f);
+		int afterMinigun = level.player.health.CurHealth;
+		Assert.InRange(afterMinigun, 1, 98);
+		lasers[0].SetDamage(300);
+		Engine.Run(1f);
+		Assert.False(lasers[0].deathTrigger.enabled);
+		Assert.True(Vector3.Distance(boss.transform.position, boss.generator.position) < 3f);
+		Engine.Run(3f);
+		Assert.True(lasers[0].deathTrigger.enabled && lasers[1].GetIsTargetable());	//repaired; the player stands in the second's area
+
+		//the last death ray down: he jumps into the arena and fires rockets
+		Engine.Run(1f);
+		lasers[1].SetDamage(300);
+		Engine.Run(3f);
+		Assert.True(boss.rpg.gameObject.activeSelf && !boss.minigun.gameObject.activeSelf && boss.healthScript.GetIsTargetable());
+		int beforeRockets = level.player.health.CurHealth;
+		Engine.Run(6f);
+		Assert.True(level.player.health.CurHealth < beforeRockets);
+
+		boss.healthScript.SetDamage(600, true);
+		Assert.True(objective.Complete);
+		Assert.Empty(Engine.exceptions);
+	}
 }
