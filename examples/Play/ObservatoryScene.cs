@@ -32,7 +32,7 @@ public static partial class Scenes
 		return new Action[] { () => Observatory() };
 	}
 
-	static ParticleSystem Particles(string name, Transform parent, Vector3 position = default(Vector3))
+	static ParticleSystem Particles(string name, Transform parent, Vector3 position)
 	{
 		return Obj(name, parent, position).AddComponent<ParticleSystem>();
 	}
@@ -254,7 +254,7 @@ public static partial class Scenes
 		for(int i = 0; i < 3; i++)
 		{
 			Vector3 at = i == 0 ? new Vector3(-2.5f, 1.5f, 82.5f) : new Vector3(12f + (i == 1 ? -2f : 2f), 1.5f, 82.5f);
-			BoxCollider barrelBox = Box("Barrel" + i, at, new Vector3(1f, 4f, 1f));
+			BoxCollider barrelBox = Box("Barrel" + i, at, new Vector3(1.5f, 4f, 1.5f));
 			s.barrels[i] = barrelBox.gameObject.AddComponent<Level_Observatory_PlatformBarrel>();
 			s.barrels[i].barrelCollider = barrelBox;
 			s.barrels[i].barrelObject = Obj("BarrelMesh", barrelBox.transform, at);
@@ -287,7 +287,6 @@ public static partial class Scenes
 
 		s.level = Level(new Level_Objective[] { land, road, platform, gate, s.endCutscene }, new Level_Room[] { room },
 			new Vector3(0f, 0f, 4f), new Vector3(0f, 0f, 64f), new Vector3(0f, 0f, 104f));
-		s.level.manager.explosionPrefab.GetComponent<Level_Explosion>().damageLayers = ~(1 << 2);
 		road.playerSpawner = s.level.spawners[1];
 		gate.playerSpawner = s.level.spawners[2];
 		s.chopperController.fireButton = s.level.hud.fireButton.gameObject;
@@ -295,13 +294,11 @@ public static partial class Scenes
 		s.chopperScene.playerTransform = s.level.player.root.transform;
 
 		//the end cutscene: the player walks out of the observatory while the cutscene camera watches
-		GameObject cutCam = Obj("EndCutsceneCamera", null, new Vector3(6f, 4f, 120f));
-		Level_CutsceneCamera cutsceneCamera = cutCam.AddComponent<Level_CutsceneCamera>();
-		cutsceneCamera.cam = cutCam.AddComponent<Camera>();
-		cutsceneCamera.fadePlane = Image("CutsceneFadePlane", s.level.hud.fadePlane.transform.parent);
+		Level_CutsceneCamera cutsceneCamera = CutsceneCamera("EndCutsceneCamera", new Vector3(6f, 4f, 120f));
+		GameObject cutCam = cutsceneCamera.gameObject;
 		Level_Observatory_EndCutscene end = s.endCutscene;
 		end.cutsceneCamera = cutsceneCamera;
-		end.cutsceneCameraListener = cutCam.AddComponent<AudioListener>();
+		end.cutsceneCameraListener = cutCam.GetComponent<AudioListener>();
 		end.mainCameraListener = s.level.player.camera.gameObject.AddComponent<AudioListener>();
 		end.room = room;
 		end.playerStartPos = Obj("EndPlayerStart", null, new Vector3(0f, 0f, 125f)).transform;
@@ -326,8 +323,7 @@ public static partial class Scenes
 	static bool g_observatoryDragging;
 
 	// In the chopper: drag the chopper camera onto the nearest enemy chopper and fire the minigun in bursts short of
-	// overheating. On foot: stand on the balance platform and shoot a barrel of the heavier one, and shoot the petrol
-	// tank when a guard walks up to it.
+	// overheating. On foot: stand on the balance platform and shoot a barrel of the heavier one.
 	public static void ObservatoryInput(ScriptedPlayer player)
 	{
 		Level_Manager manager = Level_Manager.Instance;
@@ -336,6 +332,8 @@ public static partial class Scenes
 		{
 			return;
 		}
+		//the balconies are narrow: the player fights at closer range than in the open
+		player.reach = 12f;
 		string status = "chopper health " + s.chopperHealth.CurHealth / 10 * 10 + (s.chopperHealth.Dead ? " (shot down)" : "") + ", enemy choppers "
 			+ Array.FindAll(s.enemyChoppers, e => e.CurHealth > 0).Length + " flying, passing chopper " + (s.passChopper.chopperTransform.gameObject.activeSelf ? "in sight" : "away")
 			+ ", platform weights " + s.platforms[0].CurWeight + "/" + s.platforms[1].CurWeight + (s.platforms[0].PlayerInTrigger ? " (player on)" : "")
@@ -376,16 +374,6 @@ public static partial class Scenes
 			foreach(Level_Observatory_PlatformBarrel barrel in s.platforms[1].barrels)
 			{
 				shoot = shoot == null && barrel.gameObject.activeInHierarchy ? barrel.transform : shoot;
-			}
-		}
-		if(s.petrolTank.tankObject.activeSelf && Vector3.Distance(playerTransform.position, s.petrolTank.transform.position) < 25f)
-		{
-			foreach(Enemy_Controller_Base guard in manager.CurrentRoom != null ? manager.CurrentRoom.EnemyList : new System.Collections.Generic.List<Enemy_Controller_Base>())
-			{
-				if(guard.healthScript.GetIsTargetable() && Vector3.Distance(guard.transform.position, s.petrolTank.transform.position) < 5f)
-				{
-					shoot = s.petrolTank.transform;
-				}
 			}
 		}
 		if(shoot == null)
