@@ -150,10 +150,8 @@ public static partial class Scenes
 		boss.weapon.burstDelay = 1f;
 		boss.weapon.projectilePrefab = EnemyBulletPrefab();
 		boss.weapon.muzzle = Obj("Muzzle", gun.transform, gun.transform.position + Vector3.forward * 0.5f).transform;
-		boss.weapon.rotateMuzzleFlash = Obj("MuzzleFlashRotate", boss.weapon.muzzle).transform;
-		boss.weapon.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
-		boss.weapon.scaleMuzzleFlash = Obj("MuzzleFlashScale", boss.weapon.muzzle).transform;
-		boss.weapon.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		boss.weapon.rotateMuzzleFlash = MuzzleFlash("MuzzleFlashRotate", boss.weapon.muzzle);
+		boss.weapon.scaleMuzzleFlash = MuzzleFlash("MuzzleFlashScale", boss.weapon.muzzle);
 		boss.weapon.fireAudio = Audio(gun, 0.1f);
 		boss.weapon.casingParticles = Particles("Casings", gun.transform);
 
@@ -192,8 +190,7 @@ public static partial class Scenes
 		cutscene.bossMoveTarget = Obj("BossMoveTarget", null, position - new Vector3(0f, position.y, 0f)).transform;
 		cutscene.droneObject = Obj("CutsceneDrone", null, position);
 		cutscene.guiObject = Obj("CutsceneGUI", level.hud.manager.transform);
-		cutscene.skipFillImage = Image("SkipFill", level.hud.manager.transform);
-		cutscene.skipText = Text("SkipText", level.hud.manager.transform);
+		cutscene.skipFillImage = SkipImage(level.hud, out cutscene.skipText);
 		return objective;
 	}
 
@@ -377,10 +374,8 @@ public static partial class Scenes
 		pistol.animationType = Enemy_Animator_Base.FireAnimationType.OneHand;
 		pistol.fireRatePerMinute = 60;
 		pistol.muzzle = Obj("Muzzle", gun.transform, new Vector3(0.3f, 1.4f, 0.8f)).transform;
-		pistol.rotateMuzzleFlash = Obj("MuzzleFlashRotate", pistol.muzzle, pistol.muzzle.position).transform;
-		pistol.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
-		pistol.scaleMuzzleFlash = Obj("MuzzleFlashScale", pistol.muzzle, pistol.muzzle.position).transform;
-		pistol.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		pistol.rotateMuzzleFlash = MuzzleFlash("MuzzleFlashRotate", pistol.muzzle, pistol.muzzle.position);
+		pistol.scaleMuzzleFlash = MuzzleFlash("MuzzleFlashScale", pistol.muzzle, pistol.muzzle.position);
 		pistol.projectilePrefab = Engine.CreatePrefab("GrannyBullet");
 		pistol.projectilePrefab.AddComponent<Rigidbody>().useGravity = false;
 		Enemy_Tutorial_GrannyPistolProjectile bullet = pistol.projectilePrefab.AddComponent<Enemy_Tutorial_GrannyPistolProjectile>();
@@ -471,10 +466,8 @@ public static partial class Scenes
 			gun.hitParticles = new Enemy_Boss_Chopper_GunnerController.HitParticles[] { new Enemy_Boss_Chopper_GunnerController.HitParticles() };
 			gun.hitParticles[0].particles = new ParticleSystem[] { Particles("Hits", gunner.transform) };
 			gun.tracerParticles = Particles("Tracers", gun.muzzle);
-			gun.horizontalMuzzleFlash = Obj("FlashH", gun.muzzle).transform;
-			gun.horizontalMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
-			gun.verticalMuzzleFlash = Obj("FlashV", gun.muzzle).transform;
-			gun.verticalMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+			gun.horizontalMuzzleFlash = MuzzleFlash("FlashH", gun.muzzle);
+			gun.verticalMuzzleFlash = MuzzleFlash("FlashV", gun.muzzle);
 			gun.fireAudio = Audio(gunner.gameObject);
 			gun.fireMainClip = new AudioClip { name = "gunLoop", length = 1f };
 			gun.fireEndClip = new AudioClip { name = "gunEnd", length = 0.5f };
@@ -496,8 +489,7 @@ public static partial class Scenes
 		cutscene.cutsceneCamPos = Obj("CutsceneCamPos", parent.transform, triggerPosition + new Vector3(0f, 3f, -6f)).transform;
 		cutscene.cameraMoveTarget = Obj("CameraMoveTarget", parent.transform, hoverPosition + new Vector3(0f, 2f, -10f)).transform;
 		cutscene.guiObject = Obj("CutsceneGUI", level.hud.manager.transform);
-		cutscene.skipFillImage = Image("SkipFill", level.hud.manager.transform);
-		cutscene.skipText = Text("SkipText", level.hud.manager.transform);
+		cutscene.skipFillImage = SkipImage(level.hud, out cutscene.skipText);
 		parent.SetActive(false);
 
 		BoxCollider box = Box("ChopperFlyInTrigger", triggerPosition, new Vector3(6f, 2f, 2f), true);
@@ -716,10 +708,8 @@ public static partial class Scenes
 		boss.minigun.fireAudio = Audio(minigun);
 		boss.minigun.mainClip = new AudioClip { name = "minigunLoop", length = 1f };
 		boss.minigun.endClip = new AudioClip { name = "minigunEnd", length = 0.5f };
-		boss.minigun.rotateMuzzleFlash = Obj("FlashRotate", boss.minigun.muzzle).transform;
-		boss.minigun.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
-		boss.minigun.scaleMuzzleFlash = Obj("FlashScale", boss.minigun.muzzle).transform;
-		boss.minigun.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		boss.minigun.rotateMuzzleFlash = MuzzleFlash("FlashRotate", boss.minigun.muzzle);
+		boss.minigun.scaleMuzzleFlash = MuzzleFlash("FlashScale", boss.minigun.muzzle);
 		boss.minigun.hitParticles = new Enemy_Boss_BigBoss_WeaponMinigun.HitParticles[] { new Enemy_Boss_BigBoss_WeaponMinigun.HitParticles() };
 		boss.minigun.hitParticles[0].particles = new ParticleSystem[] { Particles("Hits", minigun.transform) };
 		boss.minigun.tracerParticles = Particles("Tracers", boss.minigun.muzzle);
@@ -753,8 +743,7 @@ public static partial class Scenes
 		}
 		cutscene.cutsceneAnimator = camera.gameObject.AddComponent<Animation>();
 		cutscene.cutsceneAnimator.AddClip(cutscene.cutsceneCameraClip, "bossEntrance");
-		cutscene.skipFillImage = Image("SkipFill", level.hud.manager.transform);
-		cutscene.skipText = Text("SkipText", level.hud.manager.transform);
+		cutscene.skipFillImage = SkipImage(level.hud, out cutscene.skipText);
 		return objective;
 	}
 }
