@@ -37,18 +37,28 @@ public class BossTests : GameTest
 		Assert.Empty(Engine.exceptions);
 	}
 
+	// A boss fight's level, built in the scene load: one room, player spawner 0 at z 2, and objectiveCount objectives that
+	// build puts in level.objectives with the boss (it gets the level and the room; the manager reads them on Awake).
+	LevelScene BossLevel(int objectiveCount, Vector3 roomCenter, Vector3 roomSize, System.Action<LevelScene, Level_Room> build)
+	{
+		LevelScene level = null;
+		Engine.LoadScene(() =>
+		{
+			Level_Room room = Scenes.Room("BossRoom", roomCenter, roomSize);
+			level = Scenes.Level(new Level_Objective[objectiveCount], new[] { room }, new Vector3(0f, 0f, 2f));
+			build(level, room);
+		});
+		return level;
+	}
+
 	[Fact]
 	public void B2_FlyingBigBossFiresBurstsAroundThePlayerMovesBetweenClipsAndRunsAwayAtLowHealth()
 	{
-		LevelScene level = null;
 		Level_Factory_DefeatBossObjective objective = null;
-		Engine.LoadScene(() =>
+		LevelScene level = BossLevel(2, new Vector3(0f, 1f, 4f), new Vector3(16f, 2f, 16f), (scene, room) =>
 		{
-			Level_Objective[] objectives = new Level_Objective[2];
-			Level_Room room = Scenes.Room("BossRoom", new Vector3(0f, 1f, 4f), new Vector3(16f, 2f, 16f));
-			level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
-			objectives[0] = objective = Scenes.FlyingBigBoss(level, room, new Vector3(0f, 4f, 14f), new Vector3(0f, 0f, 24f));
-			objectives[1] = Scenes.ObjectiveTrigger("Follow him", new Vector3(0f, 1f, 60f), new Vector3(4f, 2f, 2f));
+			scene.objectives[0] = objective = Scenes.FlyingBigBoss(scene, room, new Vector3(0f, 4f, 14f), new Vector3(0f, 0f, 24f));
+			scene.objectives[1] = Scenes.ObjectiveTrigger("Follow him", new Vector3(0f, 1f, 60f), new Vector3(4f, 2f, 2f));
 		});
 		Enemy_Boss_FlyingBigBoss_Controller boss = objective.bossController;
 		Engine.Run(9f);	//his arrival cutscene
@@ -76,17 +86,12 @@ public class BossTests : GameTest
 
 	Level_Skytek_DefeatGranzillaObjective LoadGranzilla(out LevelScene level)
 	{
-		LevelScene scene = null;
 		Level_Skytek_DefeatGranzillaObjective objective = null;
-		Engine.LoadScene(() =>
+		level = BossLevel(2, new Vector3(0f, 1f, 40f), new Vector3(16f, 2f, 4f), (scene, room) =>
 		{
-			Level_Objective[] objectives = new Level_Objective[2];
-			Level_Room room = Scenes.Room("BossRoom", new Vector3(0f, 1f, 40f), new Vector3(16f, 2f, 4f));
-			scene = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
-			objectives[0] = Scenes.ObjectiveTrigger("Wait", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
-			objectives[1] = objective = Scenes.Granzilla(scene, room, new Vector3(0f, 0f, 24f), Vector3.back);
+			scene.objectives[0] = Scenes.ObjectiveTrigger("Wait", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
+			scene.objectives[1] = objective = Scenes.Granzilla(scene, room, new Vector3(0f, 0f, 24f), Vector3.back);
 		});
-		level = scene;
 		return objective;
 	}
 
@@ -150,18 +155,14 @@ public class BossTests : GameTest
 	[Fact]
 	public void B7_GrannyShootsTheAllyGuardFirstThenThePlayerWhileTheAllyGuardFightsHer()
 	{
-		LevelScene level = null;
 		Enemy_Tutorial_GrannyController granny = null;
 		Player_Tutorial_GuardController ally = null;
 		Player_Tutorial_Health health = null;
-		Engine.LoadScene(() =>
+		LevelScene level = BossLevel(1, new Vector3(0f, 1f, 10f), new Vector3(20f, 2f, 20f), (scene, room) =>
 		{
-			Level_Objective[] objectives = new Level_Objective[1];
-			Level_Room room = Scenes.Room("GrannyRoom", new Vector3(0f, 1f, 10f), new Vector3(20f, 2f, 20f));
-			level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
-			objectives[0] = Scenes.ObjectiveTrigger("Defeat Granny", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
-			health = Scenes.TutorialHealth(level.player, null);	//her blows and bullets go to the tutorial's player health
-			ally = Scenes.TutorialGuard(level.player, Scenes.BossTaunts(level.hud.manager.transform), new Vector3(2f, 0f, 3f));
+			scene.objectives[0] = Scenes.ObjectiveTrigger("Defeat Granny", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
+			health = Scenes.TutorialHealth(scene.player, null);	//her blows and bullets go to the tutorial's player health
+			ally = Scenes.TutorialGuard(scene.player, Scenes.BossTaunts(scene.hud.manager.transform), new Vector3(2f, 0f, 3f));
 			granny = Scenes.Granny(room, new Vector3(0f, 0f, 14f), Vector3.back, ally);
 		});
 
@@ -189,17 +190,13 @@ public class BossTests : GameTest
 	[Fact]
 	public void B3_ChopperBossGunnersStrafeInTurnItSwoopsOnANearPlayerAndItsDeathOpensTheRoom()
 	{
-		LevelScene level = null;
 		Enemy_Boss_Chopper_FlyInTrigger trigger = null;
-		Level_Room room = null;
-		Engine.LoadScene(() =>
+		LevelScene level = BossLevel(1, new Vector3(0f, 1f, 40f), new Vector3(20f, 2f, 4f), (scene, bossRoom) =>
 		{
-			Level_Objective[] objectives = new Level_Objective[1];
-			room = Scenes.Room("ChopperRoom", new Vector3(0f, 1f, 40f), new Vector3(20f, 2f, 4f));
-			level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
-			objectives[0] = Scenes.ObjectiveTrigger("Kill the chopper", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
-			trigger = Scenes.ChopperBoss(level, room, new Vector3(0f, 1f, 6f), new Vector3(0f, 4f, 18f));
+			scene.objectives[0] = Scenes.ObjectiveTrigger("Kill the chopper", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
+			trigger = Scenes.ChopperBoss(scene, bossRoom, new Vector3(0f, 1f, 6f), new Vector3(0f, 4f, 18f));
 		});
+		Level_Room room = level.rooms[0];
 		Enemy_Boss_Chopper_Controller boss = trigger.chopperParent.GetComponent<Enemy_Boss_Chopper_Controller>();
 		Enemy_Boss_Chopper_Controller.HoverState[] gunners = boss.hoverStates;
 		CharacterController player = level.player.controller.controller;
@@ -234,15 +231,11 @@ public class BossTests : GameTest
 	[Fact]
 	public void B4_GoliswathFiresHomingRocketsThatCanBeShotDownPatrolsAndSmashesTheWall()
 	{
-		LevelScene level = null;
 		Enemy_Boss_Goliswath_Controller boss = null;
-		Engine.LoadScene(() =>
+		LevelScene level = BossLevel(1, new Vector3(0f, 1f, 60f), new Vector3(30f, 2f, 4f), (scene, room) =>
 		{
-			Level_Objective[] objectives = new Level_Objective[1];
-			Level_Room room = Scenes.Room("Arena", new Vector3(0f, 1f, 60f), new Vector3(30f, 2f, 4f));
-			level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
-			objectives[0] = Scenes.ObjectiveTrigger("Stop him", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
-			boss = Scenes.Goliswath(level, room, new Vector3(0f, 0f, 20f), Vector3.back, new[] { new Vector3(12f, 0f, 20f), new Vector3(0f, 0f, 20f) }, new Vector3(6f, 0f, 20f));
+			scene.objectives[0] = Scenes.ObjectiveTrigger("Stop him", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
+			boss = Scenes.Goliswath(scene, room, new Vector3(0f, 0f, 20f), Vector3.back, new[] { new Vector3(12f, 0f, 20f), new Vector3(0f, 0f, 20f) }, new Vector3(6f, 0f, 20f));
 		});
 		Enemy_Boss_Goliswath_DestructibleWallTrigger wall = Object.FindObjectOfType<Enemy_Boss_Goliswath_DestructibleWallTrigger>();
 		Engine.Run(0.5f);
@@ -271,15 +264,11 @@ public class BossTests : GameTest
 	[Fact]
 	public void B5_BigBossMinigunsRepairsHisDeathRaysJumpsDownFiresRocketsAndHisDefeatCompletesTheObjective()
 	{
-		LevelScene level = null;
 		Level_Skytek_DefeatBossObjective objective = null;
-		Engine.LoadScene(() =>
+		LevelScene level = BossLevel(2, new Vector3(0f, 1f, 60f), new Vector3(30f, 2f, 4f), (scene, room) =>
 		{
-			Level_Objective[] objectives = new Level_Objective[2];
-			Level_Room room = Scenes.Room("BossRoom", new Vector3(0f, 1f, 60f), new Vector3(30f, 2f, 4f));
-			level = Scenes.Level(objectives, new[] { room }, new Vector3(0f, 0f, 2f));
-			objectives[0] = Scenes.ObjectiveTrigger("Enter", new Vector3(0f, 1f, 2f), new Vector3(4f, 2f, 2f));
-			objectives[1] = objective = Scenes.BigBoss(level, room, new Vector3(0f, 0f, 16f), Vector3.back);
+			scene.objectives[0] = Scenes.ObjectiveTrigger("Enter", new Vector3(0f, 1f, 2f), new Vector3(4f, 2f, 2f));
+			scene.objectives[1] = objective = Scenes.BigBoss(scene, room, new Vector3(0f, 0f, 16f), Vector3.back);
 		});
 		Enemy_Boss_BigBoss_Controller boss = objective.entranceCutscene.bossController;
 		Level_Skytek_DeathRay[] lasers = boss.lasers;
