@@ -492,9 +492,7 @@ public static partial class Scenes
 		cutscene.skipFillImage = SkipImage(level.hud, out cutscene.skipText);
 		parent.SetActive(false);
 
-		BoxCollider box = Box("ChopperFlyInTrigger", triggerPosition, new Vector3(6f, 2f, 2f), true);
-		box.gameObject.layer = 2;
-		Enemy_Boss_Chopper_FlyInTrigger trigger = box.gameObject.AddComponent<Enemy_Boss_Chopper_FlyInTrigger>();
+		Enemy_Boss_Chopper_FlyInTrigger trigger = Trigger<Enemy_Boss_Chopper_FlyInTrigger>("ChopperFlyInTrigger", triggerPosition, new Vector3(6f, 2f, 2f));
 		trigger.chopperParent = parent;
 		trigger.flyInCutscene = cutscene;
 		return trigger;
@@ -585,19 +583,17 @@ public static partial class Scenes
 		animator.enemyController = boss;
 
 		//the wall he smashes through, and its pieces
-		BoxCollider trigger = Box("DestructibleWall", wallPosition + Vector3.up * 2f, new Vector3(4f, 4f, 1f), true);
-		trigger.transform.rotation = Quaternion.LookRotation(waypoints[0] - position);
-		trigger.gameObject.layer = 2;
-		Enemy_Boss_Goliswath_DestructibleWallTrigger wall = trigger.gameObject.AddComponent<Enemy_Boss_Goliswath_DestructibleWallTrigger>();
+		Enemy_Boss_Goliswath_DestructibleWallTrigger wall = Trigger<Enemy_Boss_Goliswath_DestructibleWallTrigger>("DestructibleWall", wallPosition + Vector3.up * 2f, new Vector3(4f, 4f, 1f));
+		wall.transform.rotation = Quaternion.LookRotation(waypoints[0] - position);
 		wall.bossHitBox = hitBox;
-		wall.wallParent = Box("Wall", wallPosition + Vector3.up * 2f, new Vector3(4f, 4f, 0.5f), false, trigger.transform).gameObject;
-		wall.ragdollParent = Obj("WallPieces", trigger.transform, wallPosition);
+		wall.wallParent = Box("Wall", wallPosition + Vector3.up * 2f, new Vector3(4f, 4f, 0.5f), false, wall.transform).gameObject;
+		wall.ragdollParent = Obj("WallPieces", wall.transform, wallPosition);
 		for(int i = 0; i < 3; i++)
 		{
 			Box("WallPiece" + i, wallPosition + new Vector3(0f, 1f + i, 0f), Vector3.one, false, wall.ragdollParent.transform).gameObject.AddComponent<Rigidbody>();
 		}
-		wall.particles = new ParticleSystem[] { Particles("Dust", trigger.transform) };
-		wall.destroyAudio = Audio(trigger.gameObject);
+		wall.particles = new ParticleSystem[] { Particles("Dust", wall.transform) };
+		wall.destroyAudio = Audio(wall.gameObject);
 		return boss;
 	}
 
