@@ -111,7 +111,7 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
-	public void A7_TheChopperHealsAfterAHitAndItsDeathKillsThePlayer()
+	public void A7_TheChopperHealsAfterAHitAndItsDeathKillsThePlayerWhoRespawnsAndBoardsAgain()
 	{
 		Load();
 		PlayUntil(() => State(Level_Manager.GameState.Chopper) && m_arena.engine.CurHealth <= 300);
@@ -128,6 +128,13 @@ public class ArenaTests : GameTest
 		Assert.True(chopper.ragdoll.activeSelf);
 		Assert.True(Player_Health.Instance.CurHealth <= 0);
 		Assert.True(State(Level_Manager.GameState.GameOver));
+
+		PlayUntil(() => State(Level_Manager.GameState.Play), 10f);
+		Assert.False(chopper.Dead);
+		Assert.False(chopper.ragdoll.activeSelf);
+		Assert.True(m_arena.takeOff[0].transform.position.y < 0.5f);
+		Assert.Equal(m_arena.engine.maxHealth, m_arena.engine.CurHealth);
+		PlayUntil(() => State(Level_Manager.GameState.Chopper) && m_arena.takeOff[0].transform.position.y > 5f, 20f);
 	}
 
 	[Fact]

@@ -144,6 +144,7 @@ public class Chopper_Controller : MonoBehaviour {
 	
 	private void HandlePlayerKilled() {
 		m_enabled = false;
+		m_isFading = false;
 		m_inChopper = false;
 		actionButton.HideButton();
 	}

@@ -201,6 +201,7 @@ public class Level_Arena_PlayerChopperHealth : MonoBehaviour, IDestructible
                 chopperController.actionButton.HideButton();
             }
 
+            Player_Health.Instance.gameObject.SetActive(true);
             Player_Health.Instance.transform.position = chopperCamera.transform.position;
             Player_Health.Instance.transform.rotation = chopperCamera.transform.rotation;
             Player_Health.Instance.SetDamage(Player_Health.Instance.maxHealth + 1);
