@@ -267,6 +267,7 @@ public static partial class Scenes
 		body.useGravity = false;
 		GameObject cameraObject = Obj("ChopperCamera", root.transform, pad + new Vector3(0f, 2f, 1f));
 		Camera camera = cameraObject.AddComponent<Camera>();
+		camera.enabled = false;
 		AudioListener listener = cameraObject.AddComponent<AudioListener>();
 		Chopper_Camera look = cameraObject.AddComponent<Chopper_Camera>();
 
@@ -335,7 +336,7 @@ public static partial class Scenes
 	public static Level_CutsceneCamera ArenaCam(string name, Transform canvas, Vector3 position, float clipLength = 1f, params string[] clips)
 	{
 		GameObject go = Obj(name, null, position);
-		go.AddComponent<Camera>();
+		go.AddComponent<Camera>().enabled = false;	//on only while its cutscene shows it
 		go.AddComponent<AudioListener>();
 		if(clips.Length > 0)
 		{
@@ -396,6 +397,13 @@ public static partial class Scenes
 
 	public static void ChopperInput(ScriptedPlayer player)
 	{
+		//which camera the player looks through: the cutscenes, the chopper, the skydive, the death cameras
+		string cameras = "";
+		foreach(Camera camera in UnityEngine.Object.FindObjectsOfType<Camera>())
+		{
+			cameras += camera.enabled ? (cameras.Length > 0 ? ", " : "") + camera.name : "";
+		}
+		Report(player, "view", cameras);
 		Level_Manager manager = Level_Manager.Instance;
 		if(manager != null && manager.CurObjective != null && manager.CurObjective.Complete)
 		{

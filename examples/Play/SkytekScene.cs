@@ -119,6 +119,7 @@ public static partial class Scenes
 		cameraObject.transform.localPosition = new Vector3(0f, 0f, 1f);
 		cameraObject.transform.localRotation = Quaternion.Euler(35f, 0f, 0f);
 		Camera camera = cameraObject.AddComponent<Camera>();
+		camera.enabled = false;
 		cameraObject.AddComponent<AudioListener>();
 		Chopper_Camera look = cameraObject.AddComponent<Chopper_Camera>();
 		Level_CutsceneCamera cameraFade = cameraObject.AddComponent<Level_CutsceneCamera>();
@@ -361,6 +362,7 @@ public static partial class Scenes
 		GameObject fallCamObject = Obj("FallCamera", pivot, pivot.position + new Vector3(0f, 8f, -22f));
 		fallCamObject.transform.LookAt(pivot.position + new Vector3(0f, -5f, 0f));
 		Camera fallCam = fallCamObject.AddComponent<Camera>();
+		fallCam.enabled = false;
 		fallCamObject.AddComponent<AudioListener>();
 		Level_CutsceneCamera fallFade = fallCamObject.AddComponent<Level_CutsceneCamera>();
 		fallFade.cam = fallCam;
@@ -476,6 +478,7 @@ public static partial class Scenes
 
 		//Sk6 Granzilla and the cutscene that powers him up: the hatch opens, he grabs the boss, cheers
 		s.granzillaObjective = Granzilla(s.level, arena, new Vector3(100f, 0f, 40f), new Vector3(0f, 0f, -1f));
+		s.granzillaObjective.endCutscene.cutsceneCamera.cam.enabled = false;
 		Level_CutsceneCamera granzillaCam = ArenaCam("GranzillaCamera", canvas, new Vector3(90f, 8f, 15f));
 		GameObject spawnerObject = Obj("GranzillaSpawner");
 		Animation cutscene = ArenaAnim(spawnerObject, 8f, "granzillaPowerUp");
