@@ -8,6 +8,7 @@ using UnityEngine.UI;
 public class SkytekChopperScene
 {
 	public LevelScene level;
+	public Level_Observatory_PetrolTank tank;
 	public Level_Skytek_ChopperSceneController controller;
 	public Chopper_Health health;
 	public Enemy_ChopperScene_Health[] enemies;
@@ -170,6 +171,25 @@ public static partial class Scenes
 			controllers[i] = ChopperSceneEnemy("Soldier" + i, spawnPoints[i], new Vector3(-6f + 6f * i, 0f, 10f), wander, chopper.transform);
 			s.enemies[i] = (Enemy_ChopperScene_Health)controllers[i].GetComponent<Enemy_ChopperScene_Health>();
 		}
+
+		//a petrol tank among them: shot, it blows up from the level's pool of blasts, which hurt the soldiers around it
+		BoxCollider tankBox = Box("PetrolTank", new Vector3(3f, 1.5f, 12f), new Vector3(2f, 3f, 2f));
+		s.tank = tankBox.gameObject.AddComponent<Level_Observatory_PetrolTank>();
+		s.tank.tankCollider = tankBox;
+		s.tank.tankObject = Obj("TankMesh", tankBox.transform, tankBox.transform.position);
+		s.tank.destroyedObject = Obj("TankDestroyed", tankBox.transform, tankBox.transform.position);
+		s.tank.damagedParticles = ArenaFx("TankSmoke", tankBox.transform);
+		s.tank.burningParticles = ArenaFx("TankFire", tankBox.transform);
+		s.tank.maxHealth = 40;
+		GameObject blast = Engine.CreatePrefab("ChopperSceneExplosion");
+		Level_Skytek_ChopperScene_Explosion explosion = blast.AddComponent<Level_Skytek_ChopperScene_Explosion>();
+		explosion.damageLayers = 1 << enemyLayer | 1 << playerLayer | 1 << 0;
+		explosion.ragdollLayers = 1 << ragdollLayer;
+		explosion.obstacleLayers = 1 << obstacleLayer;
+		explosion.explosionAudio = Audio(blast);
+		explosion.particles = new ParticleSystem[] { ArenaFx("BlastParticles", blast.transform) };
+		explosion.radius = 9f;
+		s.level.manager.explosionPrefab = blast;
 
 		//the fly-in shot, then the chopper's own view
 		Level_CutsceneCamera flyIn = ArenaCam("FlyInCamera", canvas, new Vector3(25f, 10f, -25f), 3f, "flyInCamera");

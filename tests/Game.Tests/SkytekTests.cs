@@ -73,6 +73,25 @@ public class SkytekTests : GameTest
 	}
 
 	[Fact]
+	public void Sk1_TheShotTankBlowsUpTheSoldiersAroundIt()
+	{
+		Load(0);
+		Level_Skytek_ChopperSceneController scene = Level_Skytek_ChopperSceneController.Instance;
+		int kills = 0;
+		foreach(Enemy_Health_Base enemy in scene.enemyHealthList)
+		{
+			enemy.onKilled += killed => kills++;
+		}
+		Engine.Run(20f);
+		Level_Observatory_PetrolTank tank = UnityEngine.Object.FindObjectOfType<Level_Observatory_PetrolTank>();
+		tank.SetDamage(tank.maxHealth);
+		Engine.Run(1f);
+
+		Assert.True(kills >= 2);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void Sk1_TheChopperShotDownReloadsTheScene()
 	{
 		int level = Load(0);
