@@ -319,20 +319,6 @@ public static partial class Scenes
 	public static SkytekBaseScene SkytekBase()
 	{
 		SkytekBaseScene s = new SkytekBaseScene();
-		//Sk3 the death rays (each with its zone and the trigger that tells the boss the player is in it), built before the
-		//level manager, whose Awake starts the boss's entrance cutscene (it turns them off)
-		Level_Skytek_DeathRay[] rays = { DeathRay("DeathRay0", new Vector3(-20f, 1.5f, 2f), new Vector3(-20f, 1.5f, 15f)),
-			DeathRay("DeathRay1", new Vector3(8f, 1.5f, 52f), new Vector3(16f, 1.5f, 52f)) };
-		Level_Skytek_SetDeathRayTrigger[] sets = new Level_Skytek_SetDeathRayTrigger[2];
-		for(int i = 0; i < 2; i++)
-		{
-			rays[i].maxHealth = 100;
-			rays[i].activationTrigger = Box("DeathRayZone" + i, new Vector3(0f, 1f, i == 0 ? 4.5f : 42.5f), new Vector3(60f, 4f, i == 0 ? 39f : 35f), true);
-			rays[i].activationTrigger.gameObject.layer = 2;
-			Level_Skytek_SetDeathRayTrigger set = sets[i] = Box("SetDeathRay" + i, new Vector3(0f, 1f, i == 0 ? -5f : 26f), new Vector3(60f, 4f, 2f), true).gameObject.AddComponent<Level_Skytek_SetDeathRayTrigger>();
-			set.gameObject.layer = 2;
-			set.deathRay = rays[i];
-		}
 		Level_Room hall = Room("BossHall", new Vector3(0f, 1f, 35f), new Vector3(40f, 2f, 50f));
 		Level_Room arena = Room("GranzillaArena", new Vector3(100f, 1f, 30f), new Vector3(40f, 2f, 40f));
 		s.level = Level(new Level_Objective[0], new Level_Room[] { hall, arena }, new Vector3(0f, 0f, 2f), new Vector3(100f, 0f, 15f));
@@ -344,32 +330,34 @@ public static partial class Scenes
 		Image skipFill = Image("SkipFill", canvas);
 		Text skipText = Text("SkipText", canvas);
 
-		//Sk3 the big boss and his walk in
-		s.boss = SkytekBigBoss(hall, rays, canvas);
-		foreach(Level_Skytek_SetDeathRayTrigger set in sets)
+		//Sk3 the big boss at his post, his death rays and his entrance cutscene (the bosses' builder), laid out in the hall: each
+		//ray's emitter out of the player's reach from the other ray's zone, and the triggers that tell the boss which zone he is in
+		s.bossObjective = BigBoss(s.level, hall, new Vector3(0f, 0f, 50f), -Vector3.forward);
+		s.entranceCutscene = s.bossObjective.entranceCutscene;
+		s.boss = s.entranceCutscene.bossController;
+		s.entranceCutscene.cutsceneCamera.cam.enabled = false;
+		s.entranceCutscene.bossStartPos.position = new Vector3(0f, 0f, 60f);
+		s.boss.jumpFromPos.position = new Vector3(0f, 0f, 52f);
+		s.boss.jumpPosition.position = new Vector3(0f, 0f, 40f);
+		s.boss.generator.position = new Vector3(18f, 0f, 58f);
+		s.boss.healthScript.maxHealth = 300;
+		s.boss.minigun.damage = 1;
+		s.boss.minigun.attackRadius = 1f;
+		s.boss.minigun.attackDistance = 8f;
+		Vector3[] emitters = { new Vector3(-20f, 1.5f, 2f), new Vector3(8f, 1.5f, 52f) };
+		for(int i = 0; i < 2; i++)
 		{
+			Level_Skytek_DeathRay ray = s.boss.lasers[i];
+			ray.transform.position = emitters[i];
+			ray.transform.rotation = Quaternion.LookRotation(i == 0 ? Vector3.forward : Vector3.right);
+			ray.maxHealth = 100;
+			ray.activationTrigger.transform.position = new Vector3(0f, 1f, i == 0 ? 4.5f : 42.5f);
+			((BoxCollider)ray.activationTrigger).size = new Vector3(60f, 4f, i == 0 ? 39f : 35f);
+			Level_Skytek_SetDeathRayTrigger set = Box("SetDeathRay" + i, new Vector3(0f, 1f, i == 0 ? -5f : 26f), new Vector3(60f, 4f, 2f), true).gameObject.AddComponent<Level_Skytek_SetDeathRayTrigger>();
+			set.gameObject.layer = 2;
+			set.deathRay = ray;
 			set.bossController = s.boss;
 		}
-		Level_CutsceneCamera entranceCam = ArenaCam("BossEntranceCamera", canvas, new Vector3(12f, 6f, 30f), 4f, "bossEntrance");
-		s.entranceCutscene = entranceCam.gameObject.AddComponent<Level_Skytek_BossEntranceCutscene>();
-		s.entranceCutscene.cutsceneAnimator = entranceCam.animation;
-		s.entranceCutscene.cutsceneCameraClip = entranceCam.animation.GetClip("bossEntrance");
-		s.entranceCutscene.cutsceneCameraClip.AddEvent(new AnimationEvent { functionName = "EnableLaserParticles", time = 2f });
-		s.entranceCutscene.cutsceneCameraClip.AddEvent(new AnimationEvent { functionName = "EnableLaserParticles", time = 3f });
-		s.entranceCutscene.cutsceneCamera = entranceCam;
-		s.entranceCutscene.cutsceneCamListener = entranceCam.GetComponent<AudioListener>();
-		s.entranceCutscene.mainCamera = player.camera;
-		s.entranceCutscene.mainCamListener = playerListener;
-		s.entranceCutscene.bossController = s.boss;
-		s.entranceCutscene.bossAgent = s.boss.GetComponent<NavMeshAgent>();
-		s.entranceCutscene.bossStartPos = Obj("BossStart", null, new Vector3(0f, 0f, 60f)).transform;
-		s.entranceCutscene.bossTargetPos = s.boss.guardPosition;
-		s.entranceCutscene.skipFillImage = skipFill;
-		s.entranceCutscene.skipText = skipText;
-		s.bossObjective = Obj("Objective: the boss").AddComponent<Level_Skytek_DefeatBossObjective>();
-		s.bossObjective.objectiveText = "Defeat the boss";
-		s.bossObjective.entranceCutscene = s.entranceCutscene;
-		s.boss.healthScript.bossObjective = s.bossObjective;
 
 		//Sk5 the skydive: the falling player turns about the pivot falling with him, the bag turns with it too
 		Transform pivot = Obj("FallPivot", null, new Vector3(0f, 300f, 200f)).transform;
@@ -541,118 +529,9 @@ public static partial class Scenes
 		s.granzillaSpawner.skydiverObject = Obj("CutsceneSkydiver", null, new Vector3(100f, 40f, 10f));
 		s.granzillaObjective.granzillaCutscene = s.granzillaSpawner;
 
-		s.level.manager.objectiveList = s.level.objectives = new Level_Objective[] { s.bossObjective, s.jumpObjective, s.granzillaObjective };
+		//the way into the hall first: the boss's cutscene starts as the player walks in, once the scene is up
+		Level_Objective hallway = ObjectiveTrigger("Enter the hall", new Vector3(0f, 1f, 8f), new Vector3(60f, 2f, 2f));
+		s.level.manager.objectiveList = s.level.objectives = new Level_Objective[] { hallway, s.bossObjective, s.jumpObjective, s.granzillaObjective };
 		return s;
-	}
-
-	// The big boss of the base (Enemy_Boss_BigBoss_Controller): hit box, agent, legacy clips (moves, minigun, repair,
-	// jump/fly/land, kick), minigun and rocket launcher, jetpack, head look, the generator he repairs the rays at,
-	// his taunts and health bar. Stands in until the bosses' own builder has him.
-	static Enemy_Boss_BigBoss_Controller SkytekBigBoss(Level_Room room, Level_Skytek_DeathRay[] rays, Transform canvas)
-	{
-		Vector3 position = new Vector3(0f, 0f, 55f);
-		GameObject go = Obj("BigBoss", null, position);
-		go.tag = "Enemy";
-		go.layer = enemyLayer;
-		CapsuleCollider hitBox = go.AddComponent<CapsuleCollider>();
-		hitBox.center = new Vector3(0f, 1f, 0f);
-		hitBox.radius = 0.6f;
-		hitBox.height = 2f;
-		Rigidbody body = go.AddComponent<Rigidbody>();
-		body.isKinematic = true;
-		body.useGravity = false;
-		NavMeshAgent agent = go.AddComponent<NavMeshAgent>();
-		agent.speed = 3.5f;
-		GameObject mesh = Obj("BigBossMesh", go.transform, position);
-		string[] states = Enum.GetNames(typeof(Enemy_Boss_BigBoss_Animator.AnimationState));
-		Animation clips = ArenaAnim(mesh, 1f, states);
-		foreach(string name in new[] { "minigunFire", "repair", "jump", "fly", "land", "kick" })
-		{
-			clips.AddClip(Clip(name), name);
-		}
-		Enemy_Boss_BigBoss_Animator animator = go.AddComponent<Enemy_Boss_BigBoss_Animator>();
-		animator.enemyMeshTransform = mesh.transform;
-		animator.enemyMixingSpine = Obj("Spine", mesh.transform, position + Vector3.up * 1.2f).transform;
-		animator.wrenchMixingTransform = Obj("Wrench", mesh.transform, position + Vector3.up).transform;
-		animator.moveAnimations = new Enemy_Boss_BigBoss_Animator.MoveAnimation[states.Length];
-		for(int i = 0; i < states.Length; i++)
-		{
-			animator.moveAnimations[i] = new Enemy_Boss_BigBoss_Animator.MoveAnimation();
-			animator.moveAnimations[i].direction = (Enemy_Boss_BigBoss_Animator.AnimationState)i;
-			animator.moveAnimations[i].animClip = clips.GetClip(states[i]);
-		}
-		animator.minigunFireAnimation = clips.GetClip("minigunFire");
-		animator.repairAnimations = new AnimationClip[] { clips.GetClip("repair") };
-		animator.jumpAnimation = clips.GetClip("jump");
-		animator.flyAnimation = clips.GetClip("fly");
-		animator.landAnimation = clips.GetClip("land");
-		animator.kickAnimation = clips.GetClip("kick");
-		animator.agent = agent;
-
-		GameObject gun = Obj("BigBossMinigun", go.transform, position + new Vector3(0.4f, 1.3f, 0.5f));
-		Enemy_Boss_BigBoss_WeaponMinigun minigun = gun.AddComponent<Enemy_Boss_BigBoss_WeaponMinigun>();
-		minigun.muzzle = Obj("Muzzle", gun.transform, gun.transform.position + Vector3.forward).transform;
-		minigun.damage = 1;
-		minigun.attackRadius = 1f;
-		minigun.attackDistance = 8f;
-		minigun.fireAudio = Audio(gun);
-		minigun.mainClip = new AudioClip { name = "bossMinigun", length = 1f };
-		minigun.endClip = new AudioClip { name = "bossMinigunEnd", length = 0.5f };
-		minigun.rotateMuzzleFlash = Obj("MuzzleFlashRotate", minigun.muzzle).transform;
-		minigun.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
-		minigun.scaleMuzzleFlash = Obj("MuzzleFlashScale", minigun.muzzle).transform;
-		minigun.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
-		minigun.hitParticles = new Enemy_Boss_BigBoss_WeaponMinigun.HitParticles[] { new Enemy_Boss_BigBoss_WeaponMinigun.HitParticles() };
-		minigun.hitParticles[0].particles = new ParticleSystem[] { ArenaFx("BulletHits", gun.transform) };
-		minigun.tracerParticles = ArenaFx("Tracer", gun.transform);
-		minigun.casingParticles = ArenaFx("Casings", gun.transform);
-		minigun.layersChecked = ~(1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
-
-		GameObject rocket = Engine.CreatePrefab("BigBossRocket");
-		rocket.AddComponent<Rigidbody>().useGravity = false;
-		SphereCollider rocketBox = rocket.AddComponent<SphereCollider>();
-		rocketBox.isTrigger = true;
-		rocketBox.radius = 0.3f;
-		Enemy_Boss_BigBoss_RPGProjectile projectile = rocket.AddComponent<Enemy_Boss_BigBoss_RPGProjectile>();
-		projectile.hitBox = rocketBox;
-		projectile.collisionLayers = ~(1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
-		projectile.damage = 5;
-		projectile.explosion = Explosion(Obj("RocketExplosion", rocket.transform), true);
-		projectile.explosion.radius = 3f;
-		projectile.explosion.damage = 5;
-		projectile.trailParticles = ArenaFx("Trail", rocket.transform);
-		projectile.flameParticles = ArenaFx("Flame", rocket.transform);
-		GameObject launcher = Obj("BigBossRPG", go.transform, position + new Vector3(-0.4f, 1.5f, 0.5f));
-		Audio(launcher, 0.3f);
-		Enemy_Boss_BigBoss_WeaponRPG rpg = launcher.AddComponent<Enemy_Boss_BigBoss_WeaponRPG>();
-		rpg.muzzle = Obj("Muzzle", launcher.transform, launcher.transform.position + Vector3.forward).transform;
-		rpg.projectilePrefab = rocket;
-		rpg.minFireRatePerMinute = 20;
-
-		Enemy_Boss_BigBoss_Health health = go.AddComponent<Enemy_Boss_BigBoss_Health>();
-		health.hitBox = hitBox;
-		health.maxHealth = 300;
-		health.room = room;
-		Enemy_Boss_BigBoss_Controller boss = go.AddComponent<Enemy_Boss_BigBoss_Controller>();
-		boss.bossAnimator = animator;
-		boss.healthScript = health;
-		boss.rpg = rpg;
-		boss.minigun = minigun;
-		boss.healthFrame = Image("BigBossHealthFrame", canvas);
-		boss.healthBar = Image("BigBossHealthBar", boss.healthFrame.transform);
-		boss.repairAudio = Audio(Obj("RepairAudio", go.transform));
-		boss.guardPosition = Obj("BossGuardPosition", null, new Vector3(0f, 0f, 50f)).transform;
-		boss.guardPosition.rotation = Quaternion.LookRotation(-Vector3.forward);
-		boss.jumpPosition = Obj("BossJumpPosition", null, new Vector3(0f, 0f, 40f)).transform;
-		boss.jumpFromPos = Obj("BossJumpFrom", null, new Vector3(0f, 0f, 52f)).transform;
-		boss.headlook = go.AddComponent<HeadLookController>();
-		boss.generator = Obj("RayGenerator", null, new Vector3(18f, 0f, 58f)).transform;
-		boss.generatorExplosionParticles = new ParticleSystem[] { ArenaFx("GeneratorBlast", boss.generator) };
-		boss.lasers = rays;
-		boss.jetpackParticles = new ParticleSystem[] { ArenaFx("Jetpack", go.transform) };
-		boss.jetpackAudio = Audio(Obj("JetpackAudio", go.transform));
-		boss.tauntController = BossTaunts(canvas);
-		boss.visibilityLayers = ~(1 << playerLayer | 1 << enemyLayer | 1 << ragdollLayer | 1 << 2);
-		return boss;
 	}
 }

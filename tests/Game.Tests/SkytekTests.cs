@@ -7,7 +7,7 @@ public class SkytekTests : GameTest
 	SkytekBaseScene m_base;
 	ScriptedPlayer m_player = new ScriptedPlayer { print = line => { }, extraInput = Scenes.SkytekInput };
 
-	// the base (Skytek's third scene) after the menu's level select into Skytek (all weapons), its entrance cutscene over
+	// the base (Skytek's third scene) after the menu's level select into Skytek (all weapons): the player walks into the hall and the boss's entrance cutscene plays
 	void LoadBase()
 	{
 		Scenes.RegisterLevels();
@@ -22,8 +22,7 @@ public class SkytekTests : GameTest
 		Engine.Step();
 		Application.LoadLevel(index);
 		Engine.Step();
-		Assert.Equal(Level_Manager.GameState.Cutscene, Level_Manager.Instance.gameState);
-		PlayUntil(() => m_base.boss.enabled && Level_Manager.Instance.gameState == Level_Manager.GameState.Play, 10f);
+		PlayUntil(() => m_base.bossObjective.Active && m_base.boss.enabled && Level_Manager.Instance.gameState == Level_Manager.GameState.Play, 20f);
 	}
 
 	void PlayUntil(Func<bool> done, float seconds)
