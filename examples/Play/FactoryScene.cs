@@ -44,9 +44,7 @@ public static partial class Scenes
 
 	static Level_Factory_PumpStation PumpStation(Vector3 position, Vector3 reach)
 	{
-		BoxCollider box = Box("PumpStation", position, reach, true);
-		box.gameObject.layer = 2;
-		Level_Factory_PumpStation pump = box.gameObject.AddComponent<Level_Factory_PumpStation>();
+		Level_Factory_PumpStation pump = Trigger<Level_Factory_PumpStation>("PumpStation", position, reach);
 		pump.fullJar = Obj("FullJar", null, position);
 		return pump;
 	}
@@ -142,10 +140,9 @@ public static partial class Scenes
 		}
 		lines.room = f.productionHall;
 		lines.spawnerDoorAnimator = Obj("RepairmenDoor", repairDoor.transform).AddComponent<Animator>();
-		BoxCollider trigger = Box("ProductionLineTrigger", new Vector3(0f, 1f, 63f), new Vector3(24f, 2f, 1f), true);
-		trigger.gameObject.layer = 2;
-		trigger.gameObject.AddComponent<Level_Factory_ProductionLine_ActivateTrigger>().productionLineObjective = lines;
-		lines.objectiveTrigger = trigger;
+		Level_Factory_ProductionLine_ActivateTrigger trigger = Trigger<Level_Factory_ProductionLine_ActivateTrigger>("ProductionLineTrigger", new Vector3(0f, 1f, 63f), new Vector3(24f, 2f, 1f));
+		trigger.productionLineObjective = lines;
+		lines.objectiveTrigger = trigger.collider;
 
 		//F5 the boss arrives on the lift (his prefab brings the cutscene and the objective), his cutscene drone grabs him
 		f.defeatBoss = FlyingBigBoss(level, bossArena, new Vector3(0f, 4f, 100f), new Vector3(0f, 0f, 128f));
@@ -194,9 +191,8 @@ public static partial class Scenes
 		run.skipText = start.skipText;
 
 		//the bunker's door where the boss ran: walking into it plays the end cutscene
-		f.endCutscene = f.followBoss.endCutscene = Box("EndCutscene", new Vector3(0f, 1f, 128f), new Vector3(8f, 2f, 6f), true).gameObject.AddComponent<Level_Factory_EndCutscene>();
+		f.endCutscene = f.followBoss.endCutscene = Trigger<Level_Factory_EndCutscene>("EndCutscene", new Vector3(0f, 1f, 128f), new Vector3(8f, 2f, 6f));
 		Level_Factory_EndCutscene end = f.endCutscene;
-		end.gameObject.layer = 2;
 		end.cutsceneCamera = CutsceneCamera("EndCutsceneCamera", new Vector3(5f, 3f, 124f));
 		end.cutsceneCameraListener = end.cutsceneCamera.GetComponent<AudioListener>();
 		end.mainCamera = level.player.camera;
@@ -226,7 +222,6 @@ public static partial class Scenes
 		for(int i = 0; i < order.Length; i++)
 		{
 			objectives[i] = order[i];
-			objectives[i].ID = i;
 			objectives[i].saveOnCompleted = true;
 			objectives[i].playerSpawner = level.spawners[i < 5 ? i + 1 : 5];
 		}

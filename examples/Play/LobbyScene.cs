@@ -43,10 +43,8 @@ public static partial class Scenes
 		{
 			guards[i] = ((GameObject)UnityEngine.Object.Instantiate(guard, new Vector3(-6f + 6f * i, 0f, 28f), Quaternion.Euler(0f, 180f, 0f))).GetComponent<Enemy_Controller_Base>();
 			lobby.keycards.enemies[i] = guards[i].healthScript;
-			BoxCollider card = Box("Keycard" + i, guards[i].transform.position, new Vector3(1f, 1f, 1f), true);
-			card.gameObject.layer = 2;
-			Level_Lobby_Keycard keycard = card.gameObject.AddComponent<Level_Lobby_Keycard>();
-			keycard.pickupAudio = Audio(Obj("PickupAudio", card.transform));
+			Level_Lobby_Keycard keycard = Trigger<Level_Lobby_Keycard>("Keycard" + i, guards[i].transform.position, new Vector3(1f, 1f, 1f));
+			keycard.pickupAudio = Audio(Obj("PickupAudio", keycard.transform));
 			lobby.keycards.keycards[i] = keycard;
 		}
 		hall.nonSpawnableEnemies = guards;
@@ -85,8 +83,7 @@ public static partial class Scenes
 		lobby.turretCutscene.skipText = skipText;
 
 		//the gas elevator: the droids walk up, face the player and fire a gas grenade into the elevator
-		lobby.gasCutscene = Box("GasCutscene", new Vector3(0f, 1f, 74f), new Vector3(4f, 2f, 2f), true).gameObject.AddComponent<Level_Lobby_GasCutscene>();
-		lobby.gasCutscene.gameObject.layer = 2;
+		lobby.gasCutscene = Trigger<Level_Lobby_GasCutscene>("GasCutscene", new Vector3(0f, 1f, 74f), new Vector3(4f, 2f, 2f));
 		Level_Lobby_GasCutscene gas = lobby.gasCutscene;
 		gas.cutsceneCamera = CutsceneCamera("GasCutsceneCamera", new Vector3(0f, 3f, 70f));
 		gas.cutsceneCameraListener = gas.cutsceneCamera.GetComponent<AudioListener>();

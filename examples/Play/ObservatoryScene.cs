@@ -230,9 +230,7 @@ public static partial class Scenes
 		s.passTriggers = new Level_Observatory_PassChopperTrigger[3];
 		for(int i = 0; i < 3; i++)
 		{
-			BoxCollider trigger = Box("PassChopperTrigger" + i, new Vector3(0f, 1f, 16f + 20f * i), new Vector3(10f, 2f, 1f), true);
-			trigger.gameObject.layer = 2;
-			s.passTriggers[i] = trigger.gameObject.AddComponent<Level_Observatory_PassChopperTrigger>();
+			s.passTriggers[i] = Trigger<Level_Observatory_PassChopperTrigger>("PassChopperTrigger" + i, new Vector3(0f, 1f, 16f + 20f * i), new Vector3(10f, 2f, 1f));
 			s.passTriggers[i].chopperController = s.passChopper;
 		}
 
@@ -241,13 +239,11 @@ public static partial class Scenes
 		s.barrels = new Level_Observatory_PlatformBarrel[3];
 		for(int i = 0; i < 2; i++)
 		{
-			BoxCollider trigger = Box("BalancePlatform" + i, new Vector3(12f * i, 1f, 80f), new Vector3(6f, 2f, 6f), true);
-			trigger.gameObject.layer = 2;
-			s.platforms[i] = trigger.gameObject.AddComponent<Level_Observatory_PlatformController>();
-			s.platforms[i].platformAnimator = Animation(trigger.gameObject, "platformUp", "platformDown");
+			s.platforms[i] = Trigger<Level_Observatory_PlatformController>("BalancePlatform" + i, new Vector3(12f * i, 1f, 80f), new Vector3(6f, 2f, 6f));
+			s.platforms[i].platformAnimator = Animation(s.platforms[i].gameObject, "platformUp", "platformDown");
 			s.platforms[i].upClip = s.platforms[i].platformAnimator.GetClip("platformUp");
 			s.platforms[i].downClip = s.platforms[i].platformAnimator.GetClip("platformDown");
-			s.platforms[i].gateAnimator = Animation(Obj("PlatformGate" + i, trigger.transform, new Vector3(12f * i, 0f, 84f)), "gateUp", "gateDown");
+			s.platforms[i].gateAnimator = Animation(Obj("PlatformGate" + i, s.platforms[i].transform, new Vector3(12f * i, 0f, 84f)), "gateUp", "gateDown");
 			s.platforms[i].gateUpClip = s.platforms[i].gateAnimator.GetClip("gateUp");
 			s.platforms[i].gateDownClip = s.platforms[i].gateAnimator.GetClip("gateDown");
 		}
@@ -265,9 +261,7 @@ public static partial class Scenes
 		s.platforms[1].barrels = new Level_Observatory_PlatformBarrel[] { s.barrels[1], s.barrels[2] };
 		s.platforms[0].otherPlatform = s.platforms[1];
 		s.platforms[1].otherPlatform = s.platforms[0];
-		BoxCollider gateBox = Box("PlatformGateTrigger", new Vector3(0f, 1f, 94f), new Vector3(8f, 2f, 1f), true);
-		gateBox.gameObject.layer = 2;
-		s.gateTrigger = gateBox.gameObject.AddComponent<Level_Observatory_PlatformGateTrigger>();
+		s.gateTrigger = Trigger<Level_Observatory_PlatformGateTrigger>("PlatformGateTrigger", new Vector3(0f, 1f, 94f), new Vector3(8f, 2f, 1f));
 		s.gateTrigger.gateAnimator = Animation(Obj("ExitGate", null, new Vector3(0f, 0f, 98f)), "exitGateUp", "exitGateDown");
 		s.gateTrigger.gateUpClip = s.gateTrigger.gateAnimator.GetClip("exitGateUp");
 		s.gateTrigger.gateDownClip = s.gateTrigger.gateAnimator.GetClip("exitGateDown");

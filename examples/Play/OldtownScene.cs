@@ -66,13 +66,6 @@ public static partial class Scenes
 		return animation;
 	}
 
-	static T Trigger<T>(string name, Vector3 position, Vector3 size) where T : Component
-	{
-		BoxCollider box = Box(name, position, size, true);
-		box.gameObject.layer = 2;
-		return box.gameObject.AddComponent<T>();
-	}
-
 	public static OldtownScene Oldtown()
 	{
 		OldtownScene s = oldtown = new OldtownScene();
@@ -230,12 +223,11 @@ public static partial class Scenes
 		fall.startCutscene = land;
 		Level_Oldtown_FallObjective fallObjective = Obj("Objective: Catch the parachute", null, land.endDivePos.position).AddComponent<Level_Oldtown_FallObjective>();
 		fallObjective.objectiveText = "Catch the parachute";
-		fall.fallObjective = crash.fallController.fallObjective = fallObjective;
+		fall.fallObjective = fallObjective;
 		objectives[0] = fallObjective;
 
 		//O3: reach the crashed chopper past its guards; the out-of-gas cutscene, its clip's event the pilot's line
-		s.reachChopper = Trigger<Level_Oldtown_EnterChopper>("Objective: Reach the chopper", new Vector3(0f, 1f, 50f), new Vector3(4f, 2f, 4f));
-		s.reachChopper.objectiveText = "Reach the chopper";
+		s.reachChopper = Objective<Level_Oldtown_EnterChopper>("Reach the chopper", new Vector3(0f, 1f, 50f), new Vector3(4f, 2f, 4f));
 		s.reachChopper.room = crashSite;
 		Level_CutsceneCamera gasCam = CutsceneCamera("OutOfGasCutsceneCamera", new Vector3(6f, 4f, 44f));
 		s.outOfGasCutscene = gasCam.gameObject.AddComponent<Level_Oldtown_CollectJerryCansCutscene>();
@@ -376,8 +368,7 @@ public static partial class Scenes
 		objectives[5] = s.killBoss;
 
 		//O8: board the chopper: the end cutscene flies it out and loads the next level
-		s.boardChopper = Trigger<Level_Oldtown_EnterChopper>("Objective: Board the chopper", new Vector3(0f, 1f, 53f), new Vector3(4f, 2f, 4f));
-		s.boardChopper.objectiveText = "Board the chopper";
+		s.boardChopper = Objective<Level_Oldtown_EnterChopper>("Board the chopper", new Vector3(0f, 1f, 53f), new Vector3(4f, 2f, 4f));
 		s.boardChopper.lastObjective = true;
 		Level_CutsceneCamera endCam = CutsceneCamera("EndCutsceneCamera", new Vector3(10f, 4f, 40f));
 		s.endCutscene = endCam.gameObject.AddComponent<Level_Oldtown_EndCutscene>();

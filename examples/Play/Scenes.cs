@@ -288,12 +288,18 @@ public static partial class Scenes
 		return Objective<Level_Objective_Trigger>(text, position, size);
 	}
 
+	//a component on a trigger box in the Ignore Raycast layer (2), so that shots pass through it
+	public static T Trigger<T>(string name, Vector3 position, Vector3 size) where T : Component
+	{
+		BoxCollider box = Box(name, position, size, true);
+		box.gameObject.layer = 2;
+		return box.gameObject.AddComponent<T>();
+	}
+
 	//an objective reached by walking into its trigger box
 	public static T Objective<T>(string text, Vector3 position, Vector3 size) where T : Level_Objective
 	{
-		BoxCollider box = Box("Objective: " + text, position, size, true);
-		box.gameObject.layer = 2;
-		T objective = box.gameObject.AddComponent<T>();
+		T objective = Trigger<T>("Objective: " + text, position, size);
 		objective.objectiveText = text;
 		return objective;
 	}

@@ -1,5 +1,3 @@
-using System.IO;
-using System.Xml.Serialization;
 using UnityEngine;
 using Xunit;
 
@@ -15,21 +13,11 @@ public class FactoryTests : GameTest
 		Engine.RegisterLevel(index, () => f = Scenes.Factory());
 		if(k > 0)
 		{
-			SaveData save = new SaveData { levelID = index, objectiveID = k, currentPlayerSpawnerID = k, clearedSectorIDs = new bool[3] };
-			using(FileStream stream = File.Create(Path.Combine(dataPath, "savegame.xml")))
-			{
-				new XmlSerializer(typeof(SaveData)).Serialize(stream, save);
-			}
+			WriteSave(new SaveData { levelID = index, objectiveID = k, currentPlayerSpawnerID = k, clearedSectorIDs = new bool[3] });
 		}
 		Application.LoadLevel(index);
 		Engine.Run(0.2f);
 		return f;
-	}
-
-	void Walk(Vector3 to)
-	{
-		f.level.player.root.GetComponent<CharacterController>().Move(to - f.level.player.root.transform.position);
-		Engine.Step();
 	}
 
 	void Press()
@@ -61,7 +49,7 @@ public class FactoryTests : GameTest
 		Assert.True(f.level.player.camera.cam.enabled);
 		Assert.Equal(f.startCutscene.fakePlayer.transform.position, f.level.player.root.transform.position);
 		Assert.True(f.startCutscene.doorAnimator.IsPlaying("doorOpen"));
-		Walk(new Vector3(0f, 0f, 14f));
+		Walk(f.level, new Vector3(0f, 0f, 14f));
 		Press();
 
 		Assert.True(f.jars.Complete);
@@ -75,13 +63,13 @@ public class FactoryTests : GameTest
 	{
 		Load(1);
 		Assert.Equal("Activate the pump stations 0/2", f.level.hud.objectiveText.objectiveText.text);
-		Walk(new Vector3(0f, 0f, 21.5f));
+		Walk(f.level, new Vector3(0f, 0f, 21.5f));
 		Press();
 		Assert.Equal("Activate the pump stations 1/2", f.level.hud.objectiveText.objectiveText.text);
 		Assert.True(f.pumps.pumpStations[1].fullJar.activeSelf);
 		Assert.False(f.pumps.pumpStations[1].gameObject.activeSelf);
 		Assert.False(f.pumps.Complete);
-		Walk(new Vector3(0f, 0f, 24f));
+		Walk(f.level, new Vector3(0f, 0f, 24f));
 		Press();
 
 		Assert.True(f.pumps.Complete);
@@ -102,7 +90,7 @@ public class FactoryTests : GameTest
 		Assert.True(f.botStorage.sprinklers[1].sprinklerParticles[0].isPlaying);
 		Assert.False(f.botStorage.Complete);
 
-		Walk(new Vector3(0f, 0f, 40f));
+		Walk(f.level, new Vector3(0f, 0f, 40f));
 		Engine.Run(1f);
 		Clear(f.botStorageRoom);
 
@@ -118,7 +106,7 @@ public class FactoryTests : GameTest
 		Load(3);
 		Level_Factory_ProductionLine line = f.productionLines.productionLines[0];
 		Assert.False(line.enabled);
-		Walk(new Vector3(0f, 0f, 63f));
+		Walk(f.level, new Vector3(0f, 0f, 63f));
 		Assert.True(line.enabled && line.CurHealth == line.maxHealth);
 		Assert.False(f.productionLines.platformController.PlatformDown);
 
@@ -178,7 +166,7 @@ public class FactoryTests : GameTest
 		Assert.True(f.defeatBoss.runController.Landed);
 		Assert.True(f.followBoss.platformController.PlatformDown);
 
-		Walk(new Vector3(0f, 0f, 127f));
+		Walk(f.level, new Vector3(0f, 0f, 127f));
 		Engine.Run(1f);
 		Assert.True(f.endCutscene.IsPlaying);
 		for(int i = 0; i < 300 && Application.loadedLevel == Scenes.firstLevelIndex[2]; i++)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Xml.Serialization;
 using UnityEngine;
 using Xunit;
 
@@ -45,5 +46,33 @@ public abstract class GameTest : IDisposable
 			level = Scenes.Level(objectives, buildRooms() ?? new Level_Room[0], new Vector3(0f, 0f, 2f), new Vector3(0f, 0f, 30f));
 		});
 		return level;
+	}
+
+	// Writes the save that the game writes, for the next level load to resume from.
+	protected void WriteSave(SaveData save)
+	{
+		using(FileStream stream = File.Create(Path.Combine(dataPath, "savegame.xml")))
+		{
+			new XmlSerializer(typeof(SaveData)).Serialize(stream, save);
+		}
+	}
+
+	// Loads the scene at its build index, resumed from save when there is one, and runs its first half second.
+	protected void LoadLevelAt(int index, SaveData save)
+	{
+		if(save != null)
+		{
+			WriteSave(save);
+		}
+		Application.LoadLevel(index);
+		Engine.Step();
+		Engine.Run(0.5f);
+	}
+
+	// Moves the player straight to a point, as walking there would end, and runs a frame.
+	protected static void Walk(LevelScene level, Vector3 to)
+	{
+		level.player.root.GetComponent<CharacterController>().Move(to - level.player.root.transform.position);
+		Engine.Step();
 	}
 }

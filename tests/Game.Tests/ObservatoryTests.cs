@@ -1,5 +1,3 @@
-using System.IO;
-using System.Xml.Serialization;
 using UnityEngine;
 using Xunit;
 
@@ -10,24 +8,8 @@ public class ObservatoryTests : GameTest
 	{
 		Scenes.RegisterLevels();
 		int index = Scenes.firstLevelIndex[5];
-		if(objective > 0)
-		{
-			SaveData save = new SaveData { levelID = index, objectiveID = objective, currentPlayerSpawnerID = objective > 1 ? 1 : 0, clearedSectorIDs = new bool[1] };
-			using(FileStream stream = File.Create(Path.Combine(dataPath, "savegame.xml")))
-			{
-				new XmlSerializer(typeof(SaveData)).Serialize(stream, save);
-			}
-		}
-		Application.LoadLevel(index);
-		Engine.Step();
-		Engine.Run(0.5f);
+		LoadLevelAt(index, objective > 0 ? new SaveData { levelID = index, objectiveID = objective, currentPlayerSpawnerID = objective > 1 ? 1 : 0, clearedSectorIDs = new bool[1] } : null);
 		return Scenes.observatory;
-	}
-
-	void Walk(ObservatoryScene s, Vector3 to)
-	{
-		s.level.player.root.GetComponent<CharacterController>().Move(to - s.level.player.root.transform.position);
-		Engine.Step();
 	}
 
 	[Fact]
@@ -80,11 +62,11 @@ public class ObservatoryTests : GameTest
 	public void Ob2_PassingChopperFliesInAtTheTriggerAndItsStrafeKillsThePlayer()
 	{
 		ObservatoryScene s = Load(1);
-		Walk(s, new Vector3(0f, 0f, 16f));
+		Walk(s.level, new Vector3(0f, 0f, 16f));
 		Assert.True(s.passChopper.chopperTransform.gameObject.activeSelf);
 		Assert.True(s.passChopper.chopperPathAnimator.IsPlaying("passArrive"));
 
-		Walk(s, new Vector3(20f, 0f, 30f));
+		Walk(s.level, new Vector3(20f, 0f, 30f));
 		Engine.Run(5f);
 
 		Assert.Equal(0, s.level.player.health.CurHealth);
@@ -100,7 +82,7 @@ public class ObservatoryTests : GameTest
 	public void Ob3_ShootingABarrelOffTheHeavierPlatformLowersThePlayersPlatform()
 	{
 		ObservatoryScene s = Load(2);
-		Walk(s, new Vector3(0f, 0f, 80f));
+		Walk(s.level, new Vector3(0f, 0f, 80f));
 		Assert.True(s.platforms[0].PlayerInTrigger);
 		Assert.True(s.platforms[0].platformAnimator.IsPlaying("platformUp"));
 		Assert.True(s.platforms[1].platformAnimator.IsPlaying("platformDown"));
@@ -114,7 +96,7 @@ public class ObservatoryTests : GameTest
 		Assert.True(s.platforms[1].platformAnimator.IsPlaying("platformUp"));
 		Assert.Same(s.platforms[0].transform, s.level.player.root.transform.parent);
 
-		Walk(s, new Vector3(0f, 0f, 94f));
+		Walk(s.level, new Vector3(0f, 0f, 94f));
 		Assert.True(s.gateTrigger.gateAnimator.IsPlaying("exitGateUp"));
 	}
 

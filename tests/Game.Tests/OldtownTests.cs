@@ -1,5 +1,3 @@
-using System.IO;
-using System.Xml.Serialization;
 using UnityEngine;
 using Xunit;
 
@@ -10,24 +8,8 @@ public class OldtownTests : GameTest
 	{
 		Scenes.RegisterLevels();
 		int index = Scenes.firstLevelIndex[4];
-		if(objective > 0)
-		{
-			SaveData save = new SaveData { levelID = index, objectiveID = objective, clearedSectorIDs = new bool[4] };
-			using(FileStream stream = File.Create(Path.Combine(dataPath, "savegame.xml")))
-			{
-				new XmlSerializer(typeof(SaveData)).Serialize(stream, save);
-			}
-		}
-		Application.LoadLevel(index);
-		Engine.Step();
-		Engine.Run(0.5f);
+		LoadLevelAt(index, objective > 0 ? new SaveData { levelID = index, objectiveID = objective, clearedSectorIDs = new bool[4] } : null);
 		return Scenes.oldtown;
-	}
-
-	void Walk(OldtownScene s, Vector3 to)
-	{
-		s.level.player.root.GetComponent<CharacterController>().Move(to - s.level.player.root.transform.position);
-		Engine.Step();
 	}
 
 	[Fact]
@@ -93,7 +75,7 @@ public class OldtownTests : GameTest
 	public void O3_ReachingTheChopperOnceItsGuardsAreDownPlaysTheOutOfGasCutscene()
 	{
 		OldtownScene s = Load(1);
-		Walk(s, new Vector3(0f, 0f, 50f));
+		Walk(s.level, new Vector3(0f, 0f, 50f));
 		Engine.Run(1f);
 		Assert.False(s.outOfGasCutscene.IsPlaying);
 
@@ -116,7 +98,7 @@ public class OldtownTests : GameTest
 		OldtownScene s = Load(2);
 		foreach(Level_Oldtown_JerryCan can in s.jerryCans.jerryCans)
 		{
-			Walk(s, can.transform.position - Vector3.up);
+			Walk(s.level, can.transform.position - Vector3.up);
 			Engine.Click(s.level.hud.actionButton.button);
 			Engine.Step();
 			Assert.True(can.Collected);
@@ -131,7 +113,7 @@ public class OldtownTests : GameTest
 	public void O5_PushedCartAndClearedGasStationPlayTheKeysCutscene()
 	{
 		OldtownScene s = Load(3);
-		Walk(s, new Vector3(0f, 0f, 106.5f));
+		Walk(s.level, new Vector3(0f, 0f, 106.5f));
 		Engine.Run(4f);
 		Assert.True(s.cart.jerryCans[0].activeSelf);
 		Assert.True(s.cart.cartAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime > 1f);
@@ -153,7 +135,7 @@ public class OldtownTests : GameTest
 	public void O6_GhostHouseClearedOpensTheKeysWhileADroneTakesTheFollowerThenTheHotRide()
 	{
 		OldtownScene s = Load(4);
-		Walk(s, new Vector3(0f, 0f, 154f));
+		Walk(s.level, new Vector3(0f, 0f, 154f));
 		Assert.False(s.level.hud.actionButton.button.gameObject.activeSelf);
 
 		s.level.manager.SetRoomCleared(s.level.rooms[2]);
@@ -163,15 +145,15 @@ public class OldtownTests : GameTest
 		Assert.False(s.follower.gameObject.activeSelf);
 		Assert.Same(s.droneCutscene.droneArm, s.droneCutscene.playerFollowerCutscene.transform.parent);
 		Assert.Equal(Level_Manager.GameState.Play, s.level.manager.gameState);
-		Walk(s, new Vector3(0f, 0f, 150f));
-		Walk(s, new Vector3(0f, 0f, 154f));
+		Walk(s.level, new Vector3(0f, 0f, 150f));
+		Walk(s.level, new Vector3(0f, 0f, 154f));
 		Engine.Click(s.level.hud.actionButton.button);
 		Engine.Step();
 		Assert.True(s.keys.Complete);
 		Assert.False(s.keys.keyObject.activeSelf);
 		Engine.Run(8f);	//the boss chopper's fly-in that the next objective starts
 
-		Walk(s, new Vector3(0f, 0f, 128f));
+		Walk(s.level, new Vector3(0f, 0f, 128f));
 		Engine.Click(s.level.hud.actionButton.button);
 		Engine.Step();
 		Assert.Equal(Level_Manager.GameState.Chopper, s.level.manager.gameState);
@@ -220,7 +202,7 @@ public class OldtownTests : GameTest
 	{
 		OldtownScene s = Load(6);
 		int level = Application.loadedLevel;
-		Walk(s, new Vector3(0f, 0f, 53f));
+		Walk(s.level, new Vector3(0f, 0f, 53f));
 		Engine.Run(1f);
 		Assert.True(s.endCutscene.IsPlaying);
 		Assert.False(s.level.player.root.activeSelf);
