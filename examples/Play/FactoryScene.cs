@@ -81,7 +81,7 @@ public static partial class Scenes
 			new Vector3(0f, 0f, 78f), new Vector3(0f, 0f, 110f) };
 
 		//the elevator ride in and the pump stations' objective wake before the manager, whose objective SetActive needs them awake
-		f.pumps = Obj("Objective: Activate the pump stations", null, new Vector3(0f, 0f, 24f)).AddComponent<Level_Factory_ActivatePumpStations>();
+		f.pumps = Objective<Level_Factory_ActivatePumpStations>("Activate the pump stations", new Vector3(0f, 0f, 24f));
 		Level_Factory_StartCutscene start = f.startCutscene = Obj("StartCutscene").AddComponent<Level_Factory_StartCutscene>();
 		start.cutsceneCamera = CutsceneCamera("StartCutsceneCamera", new Vector3(2f, 2.5f, 0f));
 		start.cameraPosition = start.cutsceneCamera.transform;
@@ -117,7 +117,6 @@ public static partial class Scenes
 		f.jars.collectAudio = Audio(Obj("CollectAudio", f.jars.transform));
 
 		//F2 two pump stations, the second one's reach spanning the way to the first
-		f.pumps.objectiveText = "Activate the pump stations";
 		f.pumps.pumpStations = new Level_Factory_PumpStation[] { PumpStation(new Vector3(0f, 1f, 24f), new Vector3(1.5f, 2f, 1.5f)),
 			PumpStation(new Vector3(3f, 1f, 26f), new Vector3(8f, 2f, 10f)) };
 		foreach(Level_Factory_PumpStation pump in f.pumps.pumpStations)
@@ -126,9 +125,8 @@ public static partial class Scenes
 		}
 
 		//F4's production lines, their repairmen (scene enemies, sent out through the hall's side door) and the trigger that starts them
-		f.productionLines = Obj("Objective: Destroy the production lines", null, new Vector3(0f, 0f, 70f)).AddComponent<Level_Factory_ProductionLineObjective>();
+		f.productionLines = Objective<Level_Factory_ProductionLineObjective>("Destroy the production lines", new Vector3(0f, 0f, 70f));
 		Level_Factory_ProductionLineObjective lines = f.productionLines;
-		lines.objectiveText = "Destroy the production lines";
 		lines.productionLines = new Level_Factory_ProductionLine[] { ProductionLine(new Vector3(-4f, 0f, 70f)), ProductionLine(new Vector3(4f, 0f, 70f)) };
 		Enemy_Spawner repairDoor = EnemySpawner(new Vector3(10f, 0f, 76f), new Vector3(8f, 0f, 73f));
 		GameObject repairmanPrefab = RepairmanPrefab();
@@ -160,8 +158,7 @@ public static partial class Scenes
 		grab.bossCutsceneAnimator = arriveBoss;
 
 		//F6 the boss runs: his drone drops him and he runs for the bunker, followed to its door
-		f.followBoss = Obj("Objective: Follow the boss", null, new Vector3(0f, 0f, 110f)).AddComponent<Level_Factory_FollowBossObjective>();
-		f.followBoss.objectiveText = "Follow the boss";
+		f.followBoss = Objective<Level_Factory_FollowBossObjective>("Follow the boss", new Vector3(0f, 0f, 110f));
 		f.followBoss.bossController = f.defeatBoss.bossController;
 		f.followBoss.runController = f.defeatBoss.runController;
 		f.followBoss.platformController = arrive.movingPlatformController;
@@ -210,8 +207,7 @@ public static partial class Scenes
 		end.skipText = start.skipText;
 
 		//F3 the bot storage: its sprinklers set off and its room cleared raise the lift
-		f.botStorage = Obj("Objective: Clear the bot storage", null, new Vector3(0f, 0f, 46f)).AddComponent<Level_Factory_BotStorageObjective>();
-		f.botStorage.objectiveText = "Clear the bot storage";
+		f.botStorage = Objective<Level_Factory_BotStorageObjective>("Clear the bot storage", new Vector3(0f, 0f, 46f));
 		f.botStorage.sprinklers = new Level_Factory_AcidSprinkler[] { Sprinkler(new Vector3(0f, 3f, 46f), new Vector3(-1.5f, 0.75f, 42f)),
 			Sprinkler(new Vector3(5f, 3f, 47f), new Vector3(4f, 0.75f, 43f)) };
 		f.botStorage.rooms = new Level_Room[] { f.botStorageRoom };

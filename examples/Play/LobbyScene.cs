@@ -34,8 +34,7 @@ public static partial class Scenes
 		Level_Room hall = Room("Lobby", new Vector3(0f, 1f, 24f), new Vector3(24f, 2f, 16f));
 		Level_Room turretHall = Room("TurretHall", new Vector3(0f, 1f, 52f), new Vector3(30f, 2f, 14f));
 		Enemy_Controller_Base[] guards = new Enemy_Controller_Base[3];
-		lobby.keycards = Obj("Objective: Collect the keycards", null, new Vector3(0f, 1f, 24f)).AddComponent<Level_Lobby_CollectKeycardsObjective>();
-		lobby.keycards.objectiveText = "Collect the keycards";
+		lobby.keycards = Objective<Level_Lobby_CollectKeycardsObjective>("Collect the keycards", new Vector3(0f, 1f, 24f));
 		lobby.keycards.saveOnCompleted = true;
 		lobby.keycards.keycards = new Level_Lobby_Keycard[guards.Length];
 		lobby.keycards.enemies = new Enemy_Health_Base[guards.Length];
@@ -55,8 +54,7 @@ public static partial class Scenes
 		{
 			generator.maxHealth = 50;
 		}
-		lobby.turretObjective = Obj("Objective: Destroy the generators", null, new Vector3(0f, 1f, 48f)).AddComponent<Level_Lobby_TurretObjective>();
-		lobby.turretObjective.objectiveText = "Destroy the generators";
+		lobby.turretObjective = Objective<Level_Lobby_TurretObjective>("Destroy the generators", new Vector3(0f, 1f, 48f));
 		lobby.turretObjective.turretController = turret;
 		lobby.turretObjective.elevatorDoorAnimator = Obj("ElevatorDoor", null, new Vector3(0f, 0f, 76f)).AddComponent<Animator>();
 		Level_Objective elevator = ObjectiveTrigger("Take the elevator", new Vector3(0f, 1f, 74f), new Vector3(4f, 2f, 2f));

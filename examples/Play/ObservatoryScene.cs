@@ -198,8 +198,7 @@ public static partial class Scenes
 		Level_Objective_Trigger road = ObjectiveTrigger("Follow the road", new Vector3(0f, 1f, 62f), new Vector3(8f, 2f, 2f));
 		Level_Objective_Trigger platform = ObjectiveTrigger("Ride the balance platform", new Vector3(0f, 1f, 80f), new Vector3(2f, 2f, 2f));
 		Level_Objective_Trigger gate = ObjectiveTrigger("Go through the gate", new Vector3(0f, 1f, 102f), new Vector3(8f, 2f, 2f));
-		s.endCutscene = Obj("Objective: Clear the observatory", null, new Vector3(0f, 1f, 128f)).AddComponent<Level_Observatory_EndCutscene>();
-		s.endCutscene.objectiveText = "Clear the observatory";
+		s.endCutscene = Objective<Level_Observatory_EndCutscene>("Clear the observatory", new Vector3(0f, 1f, 128f));
 		road.saveOnCompleted = gate.saveOnCompleted = true;
 
 		//the chopper that passes over the road and strafes the street beside it

@@ -78,8 +78,7 @@ public static partial class Scenes
 			EnemySpawner(new Vector3(8f, 0f, 152f), new Vector3(4f, 0f, 148f), GuardPrefab()));
 		Level_Room square = Room("Square", new Vector3(0f, 1f, 78f), new Vector3(24f, 2f, 12f));
 		//O4: the jerry cans, each picked up with the action button; built before the level manager, whose Awake shows them on a resumed save
-		s.jerryCans = Obj("Objective: Collect the jerry cans", null, new Vector3(0f, 1f, 70f)).AddComponent<Level_Oldtown_CollectJerryCans>();
-		s.jerryCans.objectiveText = "Collect the jerry cans";
+		s.jerryCans = Objective<Level_Oldtown_CollectJerryCans>("Collect the jerry cans", new Vector3(0f, 1f, 70f));
 		s.jerryCans.collectAudio = Audio(Obj("CanCollectAudio", s.jerryCans.transform));
 		Vector3[] canPositions = { new Vector3(10f, 1f, 70f), new Vector3(-10f, 1f, 80f), new Vector3(0f, 1f, 92f) };
 		s.jerryCans.jerryCans = new Level_Oldtown_JerryCan[canPositions.Length];
@@ -221,8 +220,7 @@ public static partial class Scenes
 		land.skipText = skipText;
 		land.mainCam = level.player.camera;
 		fall.startCutscene = land;
-		Level_Oldtown_FallObjective fallObjective = Obj("Objective: Catch the parachute", null, land.endDivePos.position).AddComponent<Level_Oldtown_FallObjective>();
-		fallObjective.objectiveText = "Catch the parachute";
+		Level_Oldtown_FallObjective fallObjective = Objective<Level_Oldtown_FallObjective>("Catch the parachute", land.endDivePos.position);
 		fall.fallObjective = fallObjective;
 		objectives[0] = fallObjective;
 
@@ -360,8 +358,7 @@ public static partial class Scenes
 		s.killBossCutscene.skipFillImage = skipFill;
 		s.killBossCutscene.skipText = skipText;
 		s.killBossCutscene.mainCam = level.player.camera;
-		s.killBoss = Obj("Objective: Shoot down the chopper", null, new Vector3(0f, 1f, 82f)).AddComponent<Level_Oldtown_KillBossObjective>();
-		s.killBoss.objectiveText = "Shoot down the chopper";
+		s.killBoss = Objective<Level_Oldtown_KillBossObjective>("Shoot down the chopper", new Vector3(0f, 1f, 82f));
 		s.killBoss.chopperController = s.boss;
 		s.killBoss.chopperCutscene = s.boss.flyInCutscene;
 		s.killBoss.killBossCutscene = s.killBossCutscene;

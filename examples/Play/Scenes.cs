@@ -296,6 +296,14 @@ public static partial class Scenes
 		return box.gameObject.AddComponent<T>();
 	}
 
+	//an objective with no trigger box of its own, its marker at position
+	public static T Objective<T>(string text, Vector3 position) where T : Level_Objective
+	{
+		T objective = Obj("Objective: " + text, null, position).AddComponent<T>();
+		objective.objectiveText = text;
+		return objective;
+	}
+
 	//an objective reached by walking into its trigger box
 	public static T Objective<T>(string text, Vector3 position, Vector3 size) where T : Level_Objective
 	{

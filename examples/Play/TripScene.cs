@@ -26,8 +26,7 @@ public static partial class Scenes
 		trip.room = Room("Room", new Vector3(0f, 1f, 24f), new Vector3(16f, 2f, 24f),
 			EnemySpawner(new Vector3(-5f, 0f, 34f), new Vector3(-3f, 0f, 28f), GuardPrefab()),
 			EnemySpawner(new Vector3(5f, 0f, 34f), new Vector3(3f, 0f, 28f), GuardPrefab(), GuardPrefab()));
-		trip.endCutscene = Obj("Objective: Clear the room and get to the exit", null, new Vector3(0f, 0f, 44f)).AddComponent<Level_Trip_EndCutscene>();
-		trip.endCutscene.objectiveText = "Clear the room and get to the exit";
+		trip.endCutscene = Objective<Level_Trip_EndCutscene>("Clear the room and get to the exit", new Vector3(0f, 0f, 44f));
 		trip.level = Level(new Level_Objective[] { trip.endCutscene }, new Level_Room[] { trip.room }, new Vector3(0f, 0f, 2f));
 
 		Level_Trip_EndCutscene end = trip.endCutscene;

@@ -25,8 +25,7 @@ public static partial class Scenes
 	public static TutorialScene Tutorial()
 	{
 		TutorialScene tutorial = new TutorialScene();
-		tutorial.grannyObjective = Obj("Objective: Defeat Granny", null, new Vector3(0f, 1f, 24f)).AddComponent<Level_Tutorial_DefeatGrannyObjective>();
-		tutorial.grannyObjective.objectiveText = "Defeat Granny";
+		tutorial.grannyObjective = Objective<Level_Tutorial_DefeatGrannyObjective>("Defeat Granny", new Vector3(0f, 1f, 24f));
 		Level_Objective[] objectives = { ObjectiveTrigger("Meet the guards", new Vector3(0f, 1f, 10f), new Vector3(6f, 2f, 2f)), tutorial.grannyObjective };
 		tutorial.level = Level(objectives, new Level_Room[0], new Vector3(0f, 0f, 2f));
 		LevelScene level = tutorial.level;

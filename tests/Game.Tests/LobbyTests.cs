@@ -18,21 +18,14 @@ public class LobbyTests : GameTest
 		return lobby;
 	}
 
-	static void MoveTo(LobbyScene lobby, Vector3 position)
-	{
-		CharacterController player = lobby.level.player.controller.controller;
-		player.Move(position - player.transform.position);
-		Engine.Step();
-	}
-
 	[Fact]
 	public void Lo1_GuardsDropTheKeycardsAndPickingThemAllUpCompletesTheObjective()
 	{
 		LobbyScene lobby = Load(0);
-		MoveTo(lobby, new Vector3(0f, 0f, 12f));
+		Walk(lobby.level, new Vector3(0f, 0f, 12f));
 		Assert.Same(lobby.keycards, Level_Manager.Instance.CurObjective);
 		Assert.Equal("Collect the keycards 0/3", lobby.level.hud.objectiveText.objectiveText.text);
-		MoveTo(lobby, new Vector3(0f, 0f, 17f));
+		Walk(lobby.level, new Vector3(0f, 0f, 17f));
 		foreach(Enemy_Health_Base guard in lobby.keycards.enemies)
 		{
 			Assert.True(guard.gameObject.activeSelf);
@@ -43,7 +36,7 @@ public class LobbyTests : GameTest
 		{
 			Level_Lobby_Keycard card = lobby.keycards.keycards[i];
 			Assert.True(card.gameObject.activeSelf && card.Spawned);
-			MoveTo(lobby, card.transform.position);
+			Walk(lobby.level, card.transform.position);
 			Assert.False(card.gameObject.activeSelf);
 		}
 		Assert.True(lobby.keycards.Complete);
@@ -80,7 +73,7 @@ public class LobbyTests : GameTest
 	public void Lo3_TheGasElevatorCutsceneGassesThePlayerAndLoadsTheNextLevel()
 	{
 		LobbyScene lobby = Load(3);
-		MoveTo(lobby, new Vector3(0f, 0f, 73.5f));
+		Walk(lobby.level, new Vector3(0f, 0f, 73.5f));
 		Assert.Equal(Level_Manager.GameState.Cutscene, Level_Manager.Instance.gameState);
 		bool fired = false, gassed = false;
 		for(float t = 0f; t < 15f && Application.loadedLevel == 0; t += Engine.frameTime)

@@ -9,9 +9,7 @@ public class TutorialTests : GameTest
 		Engine.RegisterLevel(1, () => Scenes.LoadingScene());
 		Engine.LoadScene(() => tutorial = Scenes.Tutorial());
 		Engine.Step();
-		CharacterController player = tutorial.level.player.controller.controller;
-		player.Move(new Vector3(0f, 0f, 10f) - player.transform.position);
-		Engine.Step();
+		Walk(tutorial.level, new Vector3(0f, 0f, 10f));
 		return tutorial;
 	}
 
