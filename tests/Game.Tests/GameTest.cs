@@ -57,11 +57,15 @@ public abstract class GameTest : IDisposable
 		}
 	}
 
-	// Loads the scene at its build index, resumed from save when there is one, and runs its first half second.
-	protected void LoadLevelAt(int index, SaveData save)
+	// Loads the first scene of Scenes.levelNames[level] at its build index, resumed from save (of that scene) when there is one,
+	// and runs its first half second.
+	protected void LoadLevelAt(int level, SaveData save)
 	{
+		Scenes.RegisterLevels();
+		int index = Scenes.firstLevelIndex[level];
 		if(save != null)
 		{
+			save.levelID = index;
 			WriteSave(save);
 		}
 		Application.LoadLevel(index);

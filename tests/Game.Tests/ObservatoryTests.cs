@@ -6,9 +6,7 @@ public class ObservatoryTests : GameTest
 	// Loads the Observatory at its build index, resumed at the given objective through a save as the game writes it.
 	ObservatoryScene Load(int objective = 0)
 	{
-		Scenes.RegisterLevels();
-		int index = Scenes.firstLevelIndex[5];
-		LoadLevelAt(index, objective > 0 ? new SaveData { levelID = index, objectiveID = objective, currentPlayerSpawnerID = objective > 1 ? 1 : 0, clearedSectorIDs = new bool[1] } : null);
+		LoadLevelAt(5, objective > 0 ? new SaveData { objectiveID = objective, currentPlayerSpawnerID = objective > 1 ? 1 : 0, clearedSectorIDs = new bool[1] } : null);
 		return Scenes.observatory;
 	}
 

@@ -6,9 +6,7 @@ public class OldtownTests : GameTest
 	// Loads Oldtown at its build index, resumed at the given objective through a save as the game writes it.
 	OldtownScene Load(int objective = 0)
 	{
-		Scenes.RegisterLevels();
-		int index = Scenes.firstLevelIndex[4];
-		LoadLevelAt(index, objective > 0 ? new SaveData { levelID = index, objectiveID = objective, clearedSectorIDs = new bool[4] } : null);
+		LoadLevelAt(4, objective > 0 ? new SaveData { objectiveID = objective, clearedSectorIDs = new bool[4] } : null);
 		return Scenes.oldtown;
 	}
 
