@@ -150,10 +150,8 @@ public static partial class Scenes
 		boss.weapon.burstDelay = 1f;
 		boss.weapon.projectilePrefab = EnemyBulletPrefab();
 		boss.weapon.muzzle = Obj("Muzzle", gun.transform, gun.transform.position + Vector3.forward * 0.5f).transform;
-		boss.weapon.rotateMuzzleFlash = Obj("MuzzleFlashRotate", boss.weapon.muzzle).transform;
-		boss.weapon.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
-		boss.weapon.scaleMuzzleFlash = Obj("MuzzleFlashScale", boss.weapon.muzzle).transform;
-		boss.weapon.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		boss.weapon.rotateMuzzleFlash = MuzzleFlash("MuzzleFlashRotate", boss.weapon.muzzle);
+		boss.weapon.scaleMuzzleFlash = MuzzleFlash("MuzzleFlashScale", boss.weapon.muzzle);
 		boss.weapon.fireAudio = Audio(gun, 0.1f);
 		boss.weapon.casingParticles = Particles("Casings", gun.transform);
 
@@ -192,8 +190,7 @@ public static partial class Scenes
 		cutscene.bossMoveTarget = Obj("BossMoveTarget", null, position - new Vector3(0f, position.y, 0f)).transform;
 		cutscene.droneObject = Obj("CutsceneDrone", null, position);
 		cutscene.guiObject = Obj("CutsceneGUI", level.hud.manager.transform);
-		cutscene.skipFillImage = Image("SkipFill", level.hud.manager.transform);
-		cutscene.skipText = Text("SkipText", level.hud.manager.transform);
+		cutscene.skipFillImage = SkipImage(level.hud, out cutscene.skipText);
 		return objective;
 	}
 
@@ -377,10 +374,8 @@ public static partial class Scenes
 		pistol.animationType = Enemy_Animator_Base.FireAnimationType.OneHand;
 		pistol.fireRatePerMinute = 60;
 		pistol.muzzle = Obj("Muzzle", gun.transform, new Vector3(0.3f, 1.4f, 0.8f)).transform;
-		pistol.rotateMuzzleFlash = Obj("MuzzleFlashRotate", pistol.muzzle, pistol.muzzle.position).transform;
-		pistol.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
-		pistol.scaleMuzzleFlash = Obj("MuzzleFlashScale", pistol.muzzle, pistol.muzzle.position).transform;
-		pistol.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		pistol.rotateMuzzleFlash = MuzzleFlash("MuzzleFlashRotate", pistol.muzzle, pistol.muzzle.position);
+		pistol.scaleMuzzleFlash = MuzzleFlash("MuzzleFlashScale", pistol.muzzle, pistol.muzzle.position);
 		pistol.projectilePrefab = Engine.CreatePrefab("GrannyBullet");
 		pistol.projectilePrefab.AddComponent<Rigidbody>().useGravity = false;
 		Enemy_Tutorial_GrannyPistolProjectile bullet = pistol.projectilePrefab.AddComponent<Enemy_Tutorial_GrannyPistolProjectile>();
@@ -471,10 +466,8 @@ public static partial class Scenes
 			gun.hitParticles = new Enemy_Boss_Chopper_GunnerController.HitParticles[] { new Enemy_Boss_Chopper_GunnerController.HitParticles() };
 			gun.hitParticles[0].particles = new ParticleSystem[] { Particles("Hits", gunner.transform) };
 			gun.tracerParticles = Particles("Tracers", gun.muzzle);
-			gun.horizontalMuzzleFlash = Obj("FlashH", gun.muzzle).transform;
-			gun.horizontalMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
-			gun.verticalMuzzleFlash = Obj("FlashV", gun.muzzle).transform;
-			gun.verticalMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+			gun.horizontalMuzzleFlash = MuzzleFlash("FlashH", gun.muzzle);
+			gun.verticalMuzzleFlash = MuzzleFlash("FlashV", gun.muzzle);
 			gun.fireAudio = Audio(gunner.gameObject);
 			gun.fireMainClip = new AudioClip { name = "gunLoop", length = 1f };
 			gun.fireEndClip = new AudioClip { name = "gunEnd", length = 0.5f };
@@ -496,13 +489,10 @@ public static partial class Scenes
 		cutscene.cutsceneCamPos = Obj("CutsceneCamPos", parent.transform, triggerPosition + new Vector3(0f, 3f, -6f)).transform;
 		cutscene.cameraMoveTarget = Obj("CameraMoveTarget", parent.transform, hoverPosition + new Vector3(0f, 2f, -10f)).transform;
 		cutscene.guiObject = Obj("CutsceneGUI", level.hud.manager.transform);
-		cutscene.skipFillImage = Image("SkipFill", level.hud.manager.transform);
-		cutscene.skipText = Text("SkipText", level.hud.manager.transform);
+		cutscene.skipFillImage = SkipImage(level.hud, out cutscene.skipText);
 		parent.SetActive(false);
 
-		BoxCollider box = Box("ChopperFlyInTrigger", triggerPosition, new Vector3(6f, 2f, 2f), true);
-		box.gameObject.layer = 2;
-		Enemy_Boss_Chopper_FlyInTrigger trigger = box.gameObject.AddComponent<Enemy_Boss_Chopper_FlyInTrigger>();
+		Enemy_Boss_Chopper_FlyInTrigger trigger = Trigger<Enemy_Boss_Chopper_FlyInTrigger>("ChopperFlyInTrigger", triggerPosition, new Vector3(6f, 2f, 2f));
 		trigger.chopperParent = parent;
 		trigger.flyInCutscene = cutscene;
 		return trigger;
@@ -593,19 +583,17 @@ public static partial class Scenes
 		animator.enemyController = boss;
 
 		//the wall he smashes through, and its pieces
-		BoxCollider trigger = Box("DestructibleWall", wallPosition + Vector3.up * 2f, new Vector3(4f, 4f, 1f), true);
-		trigger.transform.rotation = Quaternion.LookRotation(waypoints[0] - position);
-		trigger.gameObject.layer = 2;
-		Enemy_Boss_Goliswath_DestructibleWallTrigger wall = trigger.gameObject.AddComponent<Enemy_Boss_Goliswath_DestructibleWallTrigger>();
+		Enemy_Boss_Goliswath_DestructibleWallTrigger wall = Trigger<Enemy_Boss_Goliswath_DestructibleWallTrigger>("DestructibleWall", wallPosition + Vector3.up * 2f, new Vector3(4f, 4f, 1f));
+		wall.transform.rotation = Quaternion.LookRotation(waypoints[0] - position);
 		wall.bossHitBox = hitBox;
-		wall.wallParent = Box("Wall", wallPosition + Vector3.up * 2f, new Vector3(4f, 4f, 0.5f), false, trigger.transform).gameObject;
-		wall.ragdollParent = Obj("WallPieces", trigger.transform, wallPosition);
+		wall.wallParent = Box("Wall", wallPosition + Vector3.up * 2f, new Vector3(4f, 4f, 0.5f), false, wall.transform).gameObject;
+		wall.ragdollParent = Obj("WallPieces", wall.transform, wallPosition);
 		for(int i = 0; i < 3; i++)
 		{
 			Box("WallPiece" + i, wallPosition + new Vector3(0f, 1f + i, 0f), Vector3.one, false, wall.ragdollParent.transform).gameObject.AddComponent<Rigidbody>();
 		}
-		wall.particles = new ParticleSystem[] { Particles("Dust", trigger.transform) };
-		wall.destroyAudio = Audio(trigger.gameObject);
+		wall.particles = new ParticleSystem[] { Particles("Dust", wall.transform) };
+		wall.destroyAudio = Audio(wall.gameObject);
 		return boss;
 	}
 
@@ -716,10 +704,8 @@ public static partial class Scenes
 		boss.minigun.fireAudio = Audio(minigun);
 		boss.minigun.mainClip = new AudioClip { name = "minigunLoop", length = 1f };
 		boss.minigun.endClip = new AudioClip { name = "minigunEnd", length = 0.5f };
-		boss.minigun.rotateMuzzleFlash = Obj("FlashRotate", boss.minigun.muzzle).transform;
-		boss.minigun.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
-		boss.minigun.scaleMuzzleFlash = Obj("FlashScale", boss.minigun.muzzle).transform;
-		boss.minigun.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
+		boss.minigun.rotateMuzzleFlash = MuzzleFlash("FlashRotate", boss.minigun.muzzle);
+		boss.minigun.scaleMuzzleFlash = MuzzleFlash("FlashScale", boss.minigun.muzzle);
 		boss.minigun.hitParticles = new Enemy_Boss_BigBoss_WeaponMinigun.HitParticles[] { new Enemy_Boss_BigBoss_WeaponMinigun.HitParticles() };
 		boss.minigun.hitParticles[0].particles = new ParticleSystem[] { Particles("Hits", minigun.transform) };
 		boss.minigun.tracerParticles = Particles("Tracers", boss.minigun.muzzle);
@@ -753,8 +739,7 @@ public static partial class Scenes
 		}
 		cutscene.cutsceneAnimator = camera.gameObject.AddComponent<Animation>();
 		cutscene.cutsceneAnimator.AddClip(cutscene.cutsceneCameraClip, "bossEntrance");
-		cutscene.skipFillImage = Image("SkipFill", level.hud.manager.transform);
-		cutscene.skipText = Text("SkipText", level.hud.manager.transform);
+		cutscene.skipFillImage = SkipImage(level.hud, out cutscene.skipText);
 		return objective;
 	}
 }

@@ -8,6 +8,7 @@ using UnityEngine.UI;
 public class SkytekChopperScene
 {
 	public LevelScene level;
+	public Level_Observatory_PetrolTank tank;
 	public Level_Skytek_ChopperSceneController controller;
 	public Chopper_Health health;
 	public Enemy_ChopperScene_Health[] enemies;
@@ -119,6 +120,7 @@ public static partial class Scenes
 		cameraObject.transform.localPosition = new Vector3(0f, 0f, 1f);
 		cameraObject.transform.localRotation = Quaternion.Euler(35f, 0f, 0f);
 		Camera camera = cameraObject.AddComponent<Camera>();
+		camera.enabled = false;
 		cameraObject.AddComponent<AudioListener>();
 		Chopper_Camera look = cameraObject.AddComponent<Chopper_Camera>();
 		Level_CutsceneCamera cameraFade = cameraObject.AddComponent<Level_CutsceneCamera>();
@@ -169,6 +171,25 @@ public static partial class Scenes
 			controllers[i] = ChopperSceneEnemy("Soldier" + i, spawnPoints[i], new Vector3(-6f + 6f * i, 0f, 10f), wander, chopper.transform);
 			s.enemies[i] = (Enemy_ChopperScene_Health)controllers[i].GetComponent<Enemy_ChopperScene_Health>();
 		}
+
+		//a petrol tank among them: shot, it blows up from the level's pool of blasts, which hurt the soldiers around it
+		BoxCollider tankBox = Box("PetrolTank", new Vector3(3f, 1.5f, 12f), new Vector3(2f, 3f, 2f));
+		s.tank = tankBox.gameObject.AddComponent<Level_Observatory_PetrolTank>();
+		s.tank.tankCollider = tankBox;
+		s.tank.tankObject = Obj("TankMesh", tankBox.transform, tankBox.transform.position);
+		s.tank.destroyedObject = Obj("TankDestroyed", tankBox.transform, tankBox.transform.position);
+		s.tank.damagedParticles = ArenaFx("TankSmoke", tankBox.transform);
+		s.tank.burningParticles = ArenaFx("TankFire", tankBox.transform);
+		s.tank.maxHealth = 40;
+		GameObject blast = Engine.CreatePrefab("ChopperSceneExplosion");
+		Level_Skytek_ChopperScene_Explosion explosion = blast.AddComponent<Level_Skytek_ChopperScene_Explosion>();
+		explosion.damageLayers = 1 << enemyLayer | 1 << playerLayer | 1 << 0;
+		explosion.ragdollLayers = 1 << ragdollLayer;
+		explosion.obstacleLayers = 1 << obstacleLayer;
+		explosion.explosionAudio = Audio(blast);
+		explosion.particles = new ParticleSystem[] { ArenaFx("BlastParticles", blast.transform) };
+		explosion.radius = 9f;
+		s.level.manager.explosionPrefab = blast;
 
 		//the fly-in shot, then the chopper's own view
 		Level_CutsceneCamera flyIn = ArenaCam("FlyInCamera", canvas, new Vector3(25f, 10f, -25f), 3f, "flyInCamera");
@@ -361,6 +382,7 @@ public static partial class Scenes
 		GameObject fallCamObject = Obj("FallCamera", pivot, pivot.position + new Vector3(0f, 8f, -22f));
 		fallCamObject.transform.LookAt(pivot.position + new Vector3(0f, -5f, 0f));
 		Camera fallCam = fallCamObject.AddComponent<Camera>();
+		fallCam.enabled = false;
 		fallCamObject.AddComponent<AudioListener>();
 		Level_CutsceneCamera fallFade = fallCamObject.AddComponent<Level_CutsceneCamera>();
 		fallFade.cam = fallCam;
@@ -476,6 +498,7 @@ public static partial class Scenes
 
 		//Sk6 Granzilla and the cutscene that powers him up: the hatch opens, he grabs the boss, cheers
 		s.granzillaObjective = Granzilla(s.level, arena, new Vector3(100f, 0f, 40f), new Vector3(0f, 0f, -1f));
+		s.granzillaObjective.endCutscene.cutsceneCamera.cam.enabled = false;
 		Level_CutsceneCamera granzillaCam = ArenaCam("GranzillaCamera", canvas, new Vector3(90f, 8f, 15f));
 		GameObject spawnerObject = Obj("GranzillaSpawner");
 		Animation cutscene = ArenaAnim(spawnerObject, 8f, "granzillaPowerUp");
