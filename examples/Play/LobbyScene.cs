@@ -34,8 +34,7 @@ public static partial class Scenes
 		Level_Room hall = Room("Lobby", new Vector3(0f, 1f, 24f), new Vector3(24f, 2f, 16f));
 		Level_Room turretHall = Room("TurretHall", new Vector3(0f, 1f, 52f), new Vector3(30f, 2f, 14f));
 		Enemy_Controller_Base[] guards = new Enemy_Controller_Base[3];
-		lobby.keycards = Obj("Objective: Collect the keycards", null, new Vector3(0f, 1f, 24f)).AddComponent<Level_Lobby_CollectKeycardsObjective>();
-		lobby.keycards.objectiveText = "Collect the keycards";
+		lobby.keycards = Objective<Level_Lobby_CollectKeycardsObjective>("Collect the keycards", new Vector3(0f, 1f, 24f));
 		lobby.keycards.saveOnCompleted = true;
 		lobby.keycards.keycards = new Level_Lobby_Keycard[guards.Length];
 		lobby.keycards.enemies = new Enemy_Health_Base[guards.Length];
@@ -43,10 +42,8 @@ public static partial class Scenes
 		{
 			guards[i] = ((GameObject)UnityEngine.Object.Instantiate(guard, new Vector3(-6f + 6f * i, 0f, 28f), Quaternion.Euler(0f, 180f, 0f))).GetComponent<Enemy_Controller_Base>();
 			lobby.keycards.enemies[i] = guards[i].healthScript;
-			BoxCollider card = Box("Keycard" + i, guards[i].transform.position, new Vector3(1f, 1f, 1f), true);
-			card.gameObject.layer = 2;
-			Level_Lobby_Keycard keycard = card.gameObject.AddComponent<Level_Lobby_Keycard>();
-			keycard.pickupAudio = Audio(Obj("PickupAudio", card.transform));
+			Level_Lobby_Keycard keycard = Trigger<Level_Lobby_Keycard>("Keycard" + i, guards[i].transform.position, new Vector3(1f, 1f, 1f));
+			keycard.pickupAudio = Audio(Obj("PickupAudio", keycard.transform));
 			lobby.keycards.keycards[i] = keycard;
 		}
 		hall.nonSpawnableEnemies = guards;
@@ -57,8 +54,7 @@ public static partial class Scenes
 		{
 			generator.maxHealth = 50;
 		}
-		lobby.turretObjective = Obj("Objective: Destroy the generators", null, new Vector3(0f, 1f, 48f)).AddComponent<Level_Lobby_TurretObjective>();
-		lobby.turretObjective.objectiveText = "Destroy the generators";
+		lobby.turretObjective = Objective<Level_Lobby_TurretObjective>("Destroy the generators", new Vector3(0f, 1f, 48f));
 		lobby.turretObjective.turretController = turret;
 		lobby.turretObjective.elevatorDoorAnimator = Obj("ElevatorDoor", null, new Vector3(0f, 0f, 76f)).AddComponent<Animator>();
 		Level_Objective elevator = ObjectiveTrigger("Take the elevator", new Vector3(0f, 1f, 74f), new Vector3(4f, 2f, 2f));
@@ -85,8 +81,7 @@ public static partial class Scenes
 		lobby.turretCutscene.skipText = skipText;
 
 		//the gas elevator: the droids walk up, face the player and fire a gas grenade into the elevator
-		lobby.gasCutscene = Box("GasCutscene", new Vector3(0f, 1f, 74f), new Vector3(4f, 2f, 2f), true).gameObject.AddComponent<Level_Lobby_GasCutscene>();
-		lobby.gasCutscene.gameObject.layer = 2;
+		lobby.gasCutscene = Trigger<Level_Lobby_GasCutscene>("GasCutscene", new Vector3(0f, 1f, 74f), new Vector3(4f, 2f, 2f));
 		Level_Lobby_GasCutscene gas = lobby.gasCutscene;
 		gas.cutsceneCamera = CutsceneCamera("GasCutsceneCamera", new Vector3(0f, 3f, 70f));
 		gas.cutsceneCameraListener = gas.cutsceneCamera.GetComponent<AudioListener>();
