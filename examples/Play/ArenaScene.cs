@@ -77,8 +77,8 @@ public static partial class Scenes
 		Transform canvas = hud.manager.transform;
 		player.weapons.weaponPrefabs = new GameObject[] { PistolPrefab(), SMGPrefab(), ExplosiveShotgunPrefab(), MinigunPrefab(), AcidgunPrefab(), IcegunPrefab() };
 		AudioListener playerListener = player.root.GetComponent<AudioListener>();
-		Image skipFill = Image("SkipFill", canvas);
-		Text skipText = Text("SkipText", canvas);
+		Text skipText;
+		Image skipFill = SkipImage(hud, out skipText);
 
 		//A1 the intro over the practice targets
 		s.targets = new Level_Arena_PracticeTarget[] { ArenaPracticeTarget(new Vector3(-8f, 0f, -26f)), ArenaPracticeTarget(new Vector3(8f, 0f, -26f)) };
@@ -104,13 +104,13 @@ public static partial class Scenes
 			generator.meshRenderer = go.AddComponent<MeshRenderer>();
 			generator.frozenColor = Color.cyan;
 			generator.frozenMaterial = new Material(Shader.Find("Ice")) { name = "Frozen" };
-			generator.electroParticles = ArenaFx("Electro", go.transform);
+			generator.electroParticles = Particles("Electro", go.transform);
 			generator.iceCubeParent = Obj("IceCubes", go.transform).transform;
 			for(int j = 0; j < 3; j++)
 			{
 				Obj("IceCube" + j, generator.iceCubeParent, position);
 			}
-			generator.cableParicles = new ParticleSystem[] { ArenaFx("CableSparks", go.transform) };
+			generator.cableParicles = new ParticleSystem[] { Particles("CableSparks", go.transform) };
 			BoxCollider cable = Box("Cable", position + new Vector3(i == 0 ? -4f : 4f, 0.5f, 4f), new Vector3(1f, 1f, 6f), true, go.transform);
 			cable.gameObject.layer = 2;
 			cable.gameObject.AddComponent<Level_PlayerDeathTrigger>();
@@ -144,7 +144,7 @@ public static partial class Scenes
 		Level_Arena_GoliswathPlayLandedAnimation landed = fakeBoss.AddComponent<Level_Arena_GoliswathPlayLandedAnimation>();
 		landed.fakeBossAnimator = fakeAnim;
 		landed.landedClip = fakeAnim.GetClip("goliswathLanded");
-		landed.landedParticles = ArenaFx("LandedDust", fakeBoss.transform);
+		landed.landedParticles = Particles("LandedDust", fakeBoss.transform);
 		landed.landedAudio = Audio(Obj("LandedAudio", fakeBoss.transform));
 		s.radarCutscene = radarCam.gameObject.AddComponent<Level_Arena_DisableRadarCutscene>();
 		fakeBoss.AddComponent<Level_Arena_Goliswath_PlayGUIAnimation>().disableRadarCutscene = s.radarCutscene;
@@ -202,7 +202,7 @@ public static partial class Scenes
 		s.engine.goliswathController = s.boss;
 		s.engine.chopperTakeOff = s.takeOff[0];
 		s.engine.damagedParticles = new Level_Arena_GoliswathEngineObjective.DamagedParticles[] {
-			new Level_Arena_GoliswathEngineObjective.DamagedParticles { particles = ArenaFx("EngineSmoke", s.boss.transform), health = 200 } };
+			new Level_Arena_GoliswathEngineObjective.DamagedParticles { particles = Particles("EngineSmoke", s.boss.transform), health = 200 } };
 
 		Level_CutsceneCamera engineKillCam = ArenaCam("GoliswathKillCamera", canvas, new Vector3(12f, 6f, 45f));
 		Level_CutsceneCamera engineFlyOutCam = ArenaCam("GoliswathFlyOutCamera", canvas, new Vector3(0f, 10f, 10f));
@@ -253,7 +253,7 @@ public static partial class Scenes
 		s.choppers.fakeChoppers[i] = fake;
 		s.choppers.flyInAnimators[i] = ArenaAnim(fake, 1f, "chopperFlyIn");
 		s.choppers.flyInAnimators[i].clip = fake.animation.GetClip("chopperFlyIn");
-		ParticleSystem dust = s.choppers.dustParticles[i] = ArenaFx("ChopperDust" + i, null);
+		ParticleSystem dust = s.choppers.dustParticles[i] = Particles("ChopperDust" + i, null);
 		dust.transform.position = pad;
 
 		GameObject root = Obj("PlayerChopper" + i, null, pad);
@@ -279,7 +279,8 @@ public static partial class Scenes
 		controller.chopperCameraControllers = new Chopper_Camera[] { look };
 		controller.playerObject = player.root;
 		controller.exitPosition = Obj("ChopperExit", root.transform, pad + new Vector3(i == 0 ? 5f : -5f, 0f, 0f)).transform;
-		controller.minigun = ArenaMinigun<Chopper_Minigun>(cameraObject.transform, camera, hud);
+		controller.minigun = ChopperMinigun<Chopper_Minigun>(Part("Minigun", cameraObject.transform, new Vector3(0.6f, -0.6f, 1.5f)).gameObject, camera,
+			Image("MinigunFade", canvas), hud.crosshair, hud.enemyHealthBar);
 		controller.fireButton = hud.fireButton.gameObject;
 		controller.actionButton = hud.actionButton;
 		controller.canExitChopper = false;
@@ -301,8 +302,8 @@ public static partial class Scenes
 		health.healthBar = Image("ChopperHealthBar", health.healthBarObjects[0].transform);
 		health.damageBar = Image("ChopperDamageBar", health.healthBarObjects[0].transform);
 		health.curHealthText = Text("ChopperHealthText", health.healthBarObjects[0].transform);
-		health.smokeParticles = new ParticleSystem[] { ArenaFx("Smoke", root.transform) };
-		health.explosionParticles = new ParticleSystem[] { ArenaFx("Explosion", root.transform) };
+		health.smokeParticles = new ParticleSystem[] { Particles("Smoke", root.transform) };
+		health.explosionParticles = new ParticleSystem[] { Particles("Explosion", root.transform) };
 		health.explosionAudio = Audio(Obj("ExplosionAudio", root.transform));
 		health.dustParticles = dust;
 		health.wastedText = hud.wastedText;
@@ -327,11 +328,6 @@ public static partial class Scenes
 		return animation;
 	}
 
-	public static ParticleSystem ArenaFx(string name, Transform parent)
-	{
-		return Obj(name, parent).AddComponent<ParticleSystem>();
-	}
-
 	// a cutscene camera (with its listener and fade plane), optionally with the camera clips that move it
 	public static Level_CutsceneCamera ArenaCam(string name, Transform canvas, Vector3 position, float clipLength = 1f, params string[] clips)
 	{
@@ -348,32 +344,28 @@ public static partial class Scenes
 		return cam;
 	}
 
-	// a chopper's minigun under parent, aiming through the chopper camera
-	public static T ArenaMinigun<T>(Transform parent, Camera camera, Hud hud) where T : Chopper_Minigun
+	// a chopper's minigun on gun (with its fire audio), aiming through the chopper camera, with its fade plane, crosshair and enemy health bar
+	public static T ChopperMinigun<T>(GameObject gun, Camera camera, Image fadePlane, Image crosshair, Image enemyHealthBar) where T : Chopper_Minigun
 	{
-		GameObject go = Obj("Minigun", parent);
-		go.transform.localPosition = new Vector3(0.6f, -0.6f, 1.5f);
-		Audio(go);
-		T minigun = go.AddComponent<T>();
+		Audio(gun);
+		T minigun = gun.AddComponent<T>();
 		minigun.chopperCamera = camera;
-		minigun.fadePlane = Image("MinigunFade", hud.manager.transform);
-		minigun.crosshair = hud.crosshair;
-		minigun.enemyHealthBar = hud.enemyHealthBar;
+		minigun.fadePlane = fadePlane;
+		minigun.crosshair = crosshair;
+		minigun.enemyHealthBar = enemyHealthBar;
 		minigun.visibilityLayers = ~(1 << playerLayer | 1 << 2);
 		minigun.hitLayers = ~(1 << playerLayer | 1 << 2);
-		minigun.muzzle = Obj("Muzzle", go.transform).transform;
-		minigun.muzzleFlashStatic = Obj("MuzzleFlashStatic", minigun.muzzle).transform;
-		minigun.muzzleFlashStatic.gameObject.AddComponent<MeshRenderer>();
-		minigun.muzzleFlashRotate = Obj("MuzzleFlashRotate", minigun.muzzle).transform;
-		minigun.muzzleFlashRotate.gameObject.AddComponent<MeshRenderer>();
-		minigun.barrels = Obj("Barrels", go.transform).transform;
+		minigun.muzzle = Obj("Muzzle", gun.transform, gun.transform.position + Vector3.forward).transform;
+		minigun.muzzleFlashStatic = MuzzleFlash("MuzzleFlashStatic", minigun.muzzle);
+		minigun.muzzleFlashRotate = MuzzleFlash("MuzzleFlashRotate", minigun.muzzle);
+		minigun.barrels = Obj("Barrels", gun.transform).transform;
 		minigun.barrelRenderer = minigun.barrels.gameObject.AddComponent<MeshRenderer>();
-		minigun.overheatParticles = ArenaFx("OverheatParticles", go.transform);
+		minigun.overheatParticles = Particles("OverheatSmoke", gun.transform);
 		minigun.overheatColor = Color.red;
 		minigun.hitParticles = new Chopper_Minigun.HitParticles[0];
-		minigun.mainClip = new AudioClip { name = "minigunLoop", length = 1f };
-		minigun.endClip = new AudioClip { name = "minigunEnd", length = 0.5f };
-		minigun.overheatClip = new AudioClip { name = "minigunOverheat", length = 0.5f };
+		minigun.mainClip = Sound("minigunLoop");
+		minigun.endClip = Sound("minigunEnd");
+		minigun.overheatClip = Sound("minigunOverheat");
 		return minigun;
 	}
 

@@ -121,18 +121,8 @@ public static partial class Scenes
 	public static T HumanEnemy<T, THealth>(string name, EnemyGun gun, int maxHealth = 100) where T : Enemy_Controller_Base where THealth : Enemy_Health_Base
 	{
 		GameObject enemy = Engine.CreatePrefab(name);
-		enemy.tag = "Enemy";
-		enemy.layer = enemyLayer;
-		CapsuleCollider hitBox = enemy.AddComponent<CapsuleCollider>();
-		hitBox.center = new Vector3(0f, 1f, 0f);
-		hitBox.radius = 0.4f;
-		hitBox.height = 2f;
-		Rigidbody body = enemy.AddComponent<Rigidbody>();
-		body.isKinematic = true;
-		body.useGravity = false;
-		NavMeshAgent agent = enemy.AddComponent<NavMeshAgent>();
-		agent.speed = 3.5f;
-		agent.stoppingDistance = 1f;
+		CapsuleCollider hitBox;
+		NavMeshAgent agent = EnemyBody(enemy, out hitBox);
 
 		//the model with its legacy animations
 		GameObject mesh = Obj(name + "Mesh", enemy.transform);
@@ -186,6 +176,24 @@ public static partial class Scenes
 		animator.enemyController = controller;
 		StatusEffects(controller, skin);
 		return controller;
+	}
+
+	// A human enemy's body on the Enemy layer: his capsule hit box, kinematic rigidbody and agent.
+	public static NavMeshAgent EnemyBody(GameObject enemy, out CapsuleCollider hitBox)
+	{
+		enemy.tag = "Enemy";
+		enemy.layer = enemyLayer;
+		hitBox = enemy.AddComponent<CapsuleCollider>();
+		hitBox.center = new Vector3(0f, 1f, 0f);
+		hitBox.radius = 0.4f;
+		hitBox.height = 2f;
+		Rigidbody body = enemy.AddComponent<Rigidbody>();
+		body.isKinematic = true;
+		body.useGravity = false;
+		NavMeshAgent agent = enemy.AddComponent<NavMeshAgent>();
+		agent.speed = 3.5f;
+		agent.stoppingDistance = 1f;
+		return agent;
 	}
 
 	// The ragdoll (or wreck) left behind when an enemy dies: a copy of its model with a body on the Ragdoll layer.

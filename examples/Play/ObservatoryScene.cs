@@ -42,6 +42,20 @@ public static partial class Scenes
 		return Obj(name, parent, position).AddComponent<MeshRenderer>();
 	}
 
+	// a petrol tank (its box, mesh, wreck, smoke and fire) that blows up once shot
+	public static Level_Observatory_PetrolTank PetrolTank(Vector3 position, Vector3 size, int maxHealth)
+	{
+		BoxCollider tankBox = Box("PetrolTank", position, size);
+		Level_Observatory_PetrolTank tank = tankBox.gameObject.AddComponent<Level_Observatory_PetrolTank>();
+		tank.tankCollider = tankBox;
+		tank.tankObject = Obj("TankMesh", tankBox.transform, position);
+		tank.destroyedObject = Obj("TankDestroyed", tankBox.transform, position);
+		tank.damagedParticles = Particles("TankSmoke", tankBox.transform);
+		tank.burningParticles = Particles("TankFire", tankBox.transform);
+		tank.maxHealth = maxHealth;
+		return tank;
+	}
+
 	public static ObservatoryScene Observatory()
 	{
 		ObservatoryScene s = observatory = new ObservatoryScene();
@@ -91,26 +105,9 @@ public static partial class Scenes
 		health.wastedText = Text("ChopperWasted", fadeCanvas);
 
 		GameObject gun = Obj("ChopperMinigun", body.transform, body.transform.position + new Vector3(1.5f, -1f, 2f));
-		Audio(gun);
-		s.minigun = gun.AddComponent<Level_Observatory_ChopperMinigun>();
+		s.minigun = ChopperMinigun<Level_Observatory_ChopperMinigun>(gun, chopperCamera, Image("ChopperFadePlane", fadeCanvas),
+			Image("ChopperCrosshair", fadeCanvas), Image("ChopperEnemyHealthBar", fadeCanvas));
 		Level_Observatory_ChopperMinigun minigun = s.minigun;
-		minigun.chopperCamera = chopperCamera;
-		minigun.fadePlane = Image("ChopperFadePlane", fadeCanvas);
-		minigun.crosshair = Image("ChopperCrosshair", fadeCanvas);
-		minigun.enemyHealthBar = Image("ChopperEnemyHealthBar", fadeCanvas);
-		minigun.visibilityLayers = ~(1 << playerLayer | 1 << 2);
-		minigun.hitLayers = ~(1 << playerLayer | 1 << 2);
-		minigun.muzzle = Obj("Muzzle", gun.transform, gun.transform.position + Vector3.forward).transform;
-		minigun.muzzleFlashStatic = Renderer("MuzzleFlashStatic", minigun.muzzle).transform;
-		minigun.muzzleFlashRotate = Renderer("MuzzleFlashRotate", minigun.muzzle).transform;
-		minigun.barrels = Obj("Barrels", gun.transform).transform;
-		minigun.barrelRenderer = minigun.barrels.gameObject.AddComponent<MeshRenderer>();
-		minigun.overheatParticles = Particles("OverheatSmoke", gun.transform);
-		minigun.overheatColor = Color.red;
-		minigun.hitParticles = new Chopper_Minigun.HitParticles[0];
-		minigun.mainClip = new AudioClip { name = "minigunLoop", length = 1f };
-		minigun.endClip = new AudioClip { name = "minigunEnd", length = 1f };
-		minigun.overheatClip = new AudioClip { name = "minigunOverheat", length = 1f };
 
 		s.chopperController = chopper.AddComponent<Level_Observatory_ChopperController>();
 		s.chopperController.minigun = minigun;
@@ -269,14 +266,7 @@ public static partial class Scenes
 		Level_Room room = Room("Observatory", new Vector3(0f, 1f, 125f), new Vector3(30f, 2f, 30f),
 			EnemySpawner(new Vector3(8f, 0f, 136f), new Vector3(7f, 0f, 128f), GuardPrefab()),
 			EnemySpawner(new Vector3(-8f, 0f, 136f), new Vector3(5f, 0f, 132f), GuardPrefab()));
-		BoxCollider tankBox = Box("PetrolTank", new Vector3(8f, 1.5f, 130f), new Vector3(2f, 4f, 2f));
-		s.petrolTank = tankBox.gameObject.AddComponent<Level_Observatory_PetrolTank>();
-		s.petrolTank.tankCollider = tankBox;
-		s.petrolTank.tankObject = Obj("TankMesh", tankBox.transform, tankBox.transform.position);
-		s.petrolTank.destroyedObject = Obj("TankDestroyed", tankBox.transform, tankBox.transform.position);
-		s.petrolTank.damagedParticles = Particles("TankSmoke", tankBox.transform);
-		s.petrolTank.burningParticles = Particles("TankFire", tankBox.transform);
-		s.petrolTank.maxHealth = 30;
+		s.petrolTank = PetrolTank(new Vector3(8f, 1.5f, 130f), new Vector3(2f, 4f, 2f), 30);
 
 		s.level = Level(new Level_Objective[] { land, road, platform, gate, s.endCutscene }, new Level_Room[] { room },
 			new Vector3(0f, 0f, 4f), new Vector3(0f, 0f, 64f), new Vector3(0f, 0f, 104f));

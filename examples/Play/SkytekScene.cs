@@ -125,7 +125,8 @@ public static partial class Scenes
 		Chopper_Camera look = cameraObject.AddComponent<Chopper_Camera>();
 		Level_CutsceneCamera cameraFade = cameraObject.AddComponent<Level_CutsceneCamera>();
 		cameraFade.fadePlane = Image("ChopperFade", canvas);
-		Level_Skytek_ChopperMinigun minigun = ArenaMinigun<Level_Skytek_ChopperMinigun>(chopper.transform, camera, hud);
+		Level_Skytek_ChopperMinigun minigun = ChopperMinigun<Level_Skytek_ChopperMinigun>(Part("Minigun", chopper.transform, new Vector3(0.6f, -0.6f, 1.5f)).gameObject,
+			camera, Image("MinigunFade", canvas), hud.crosshair, hud.enemyHealthBar);
 
 		s.health = chopper.AddComponent<Chopper_Health>();
 		s.health.chopperBody = body;
@@ -141,14 +142,14 @@ public static partial class Scenes
 		s.health.deathCamTarget = Obj("DeathCamTarget", chopper.transform, chopper.transform.position + new Vector3(10f, 5f, -10f)).transform;
 		s.health.lowHealthLight = Obj("LowHealthLight", chopper.transform).AddComponent<Light>();
 		s.health.lowHealthAudio = Audio(Obj("LowHealthAudio", chopper.transform));
-		s.health.hitParticles = new ParticleSystem[] { ArenaFx("HitParticles", chopper.transform) };
+		s.health.hitParticles = new ParticleSystem[] { Particles("HitParticles", chopper.transform) };
 		s.health.hitClips = new AudioClip[] { new AudioClip { name = "chopperHit" } };
 		s.health.hitAudio = Audio(Obj("HitAudio", chopper.transform));
 		s.health.healthBarObjects = new GameObject[] { Obj("ChopperHealthFrame", canvas) };
 		s.health.healthBar = Image("ChopperHealthBar", s.health.healthBarObjects[0].transform);
 		s.health.curHealthText = Text("ChopperHealthText", s.health.healthBarObjects[0].transform);
-		s.health.smokeParticles = new ParticleSystem[] { ArenaFx("Smoke", chopper.transform) };
-		s.health.explosionParticles = new ParticleSystem[] { ArenaFx("Explosion", chopper.transform) };
+		s.health.smokeParticles = new ParticleSystem[] { Particles("Smoke", chopper.transform) };
+		s.health.explosionParticles = new ParticleSystem[] { Particles("Explosion", chopper.transform) };
 		s.health.wastedText = hud.wastedText;
 
 		Level_Skytek_ChopperController chopperController = chopper.AddComponent<Level_Skytek_ChopperController>();
@@ -173,21 +174,14 @@ public static partial class Scenes
 		}
 
 		//a petrol tank among them: shot, it blows up from the level's pool of blasts, which hurt the soldiers around it
-		BoxCollider tankBox = Box("PetrolTank", new Vector3(3f, 1.5f, 12f), new Vector3(2f, 3f, 2f));
-		s.tank = tankBox.gameObject.AddComponent<Level_Observatory_PetrolTank>();
-		s.tank.tankCollider = tankBox;
-		s.tank.tankObject = Obj("TankMesh", tankBox.transform, tankBox.transform.position);
-		s.tank.destroyedObject = Obj("TankDestroyed", tankBox.transform, tankBox.transform.position);
-		s.tank.damagedParticles = ArenaFx("TankSmoke", tankBox.transform);
-		s.tank.burningParticles = ArenaFx("TankFire", tankBox.transform);
-		s.tank.maxHealth = 40;
+		s.tank = PetrolTank(new Vector3(3f, 1.5f, 12f), new Vector3(2f, 3f, 2f), 40);
 		GameObject blast = Engine.CreatePrefab("ChopperSceneExplosion");
 		Level_Skytek_ChopperScene_Explosion explosion = blast.AddComponent<Level_Skytek_ChopperScene_Explosion>();
 		explosion.damageLayers = 1 << enemyLayer | 1 << playerLayer | 1 << 0;
 		explosion.ragdollLayers = 1 << ragdollLayer;
 		explosion.obstacleLayers = 1 << obstacleLayer;
 		explosion.explosionAudio = Audio(blast);
-		explosion.particles = new ParticleSystem[] { ArenaFx("BlastParticles", blast.transform) };
+		explosion.particles = new ParticleSystem[] { Particles("BlastParticles", blast.transform) };
 		explosion.radius = 9f;
 		s.level.manager.explosionPrefab = blast;
 
@@ -216,18 +210,8 @@ public static partial class Scenes
 	static Enemy_ChopperScene_Controller ChopperSceneEnemy(string name, Vector3 position, Vector3 moveTarget, Transform wander, Transform chopper)
 	{
 		GameObject enemy = Obj(name, null, position);
-		enemy.tag = "Enemy";
-		enemy.layer = enemyLayer;
-		CapsuleCollider hitBox = enemy.AddComponent<CapsuleCollider>();
-		hitBox.center = new Vector3(0f, 1f, 0f);
-		hitBox.radius = 0.4f;
-		hitBox.height = 2f;
-		Rigidbody body = enemy.AddComponent<Rigidbody>();
-		body.isKinematic = true;
-		body.useGravity = false;
-		NavMeshAgent agent = enemy.AddComponent<NavMeshAgent>();
-		agent.speed = 3.5f;
-		agent.stoppingDistance = 1f;
+		CapsuleCollider hitBox;
+		NavMeshAgent agent = EnemyBody(enemy, out hitBox);
 		GameObject mesh = Obj(name + "Mesh", enemy.transform);
 		string[] states = Enum.GetNames(typeof(Enemy_ChopperScene_Controller.AnimationState));
 		Animation animation = ArenaAnim(mesh, 1f, states);
@@ -235,26 +219,15 @@ public static partial class Scenes
 		animation.AddClip(Clip("aim"), "aim");
 
 		Enemy_ChopperScene_WeaponBase weapon = Obj("Rifle", enemy.transform, position + new Vector3(0.3f, 1.4f, 0.4f)).AddComponent<Enemy_ChopperScene_WeaponBase>();
-		weapon.rotateMuzzleFlash = Obj("MuzzleFlashRotate", weapon.transform).transform;
-		weapon.rotateMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
-		weapon.scaleMuzzleFlash = Obj("MuzzleFlashScale", weapon.transform).transform;
-		weapon.scaleMuzzleFlash.gameObject.AddComponent<MeshRenderer>();
-		weapon.tracerParticles = ArenaFx("Tracer", weapon.transform);
+		weapon.rotateMuzzleFlash = MuzzleFlash("MuzzleFlashRotate", weapon.transform);
+		weapon.scaleMuzzleFlash = MuzzleFlash("MuzzleFlashScale", weapon.transform);
+		weapon.tracerParticles = Particles("Tracer", weapon.transform);
 		weapon.fireAudio = Audio(weapon.gameObject, 0.2f);
 		weapon.fireRatePerMinute = 60;
 
-		GameObject ragdollObject = Obj(name + "Ragdoll", enemy.transform);
-		ragdollObject.layer = ragdollLayer;
-		Enemy_Ragdoll ragdoll = ragdollObject.AddComponent<Enemy_Ragdoll>();
-		ragdoll.ownerMesh = mesh.transform;
-		ragdoll.modelMesh = Obj(name + "Mesh", ragdollObject.transform).transform;
-		ragdoll.modelMesh.gameObject.AddComponent<Rigidbody>().useGravity = false;
-		ragdoll.dieSoundClips = new AudioClip[] { new AudioClip { name = "die" } };
-		Audio(ragdollObject);
-
 		Enemy_ChopperScene_Health health = enemy.AddComponent<Enemy_ChopperScene_Health>();
 		health.hitBox = hitBox;
-		health.ragdoll = ragdoll;
+		health.ragdoll = Ragdoll<Enemy_Ragdoll>(enemy.transform, mesh.transform);
 		Enemy_ChopperScene_Controller controller = enemy.AddComponent<Enemy_ChopperScene_Controller>();
 		controller.agent = agent;
 		controller.moveTarget = Obj(name + "MoveTarget", null, moveTarget).transform;
@@ -306,8 +279,7 @@ public static partial class Scenes
 		s.endCutscene.playerController = player.controller;
 		s.endCutscene.cutsceneCameraListener = cam.GetComponent<AudioListener>();
 		s.endCutscene.mainCamListener = player.root.GetComponent<AudioListener>();
-		s.endCutscene.skipFillImage = Image("SkipFill", canvas);
-		s.endCutscene.skipText = Text("SkipText", canvas);
+		s.endCutscene.skipFillImage = SkipImage(s.level.hud, out s.endCutscene.skipText);
 		return s;
 	}
 
@@ -325,10 +297,9 @@ public static partial class Scenes
 		PlayerRig player = s.level.player;
 		Hud hud = s.level.hud;
 		Transform canvas = hud.manager.transform;
-		player.weapons.weaponPrefabs = WeaponPrefabs();
 		AudioListener playerListener = player.root.GetComponent<AudioListener>();
-		Image skipFill = Image("SkipFill", canvas);
-		Text skipText = Text("SkipText", canvas);
+		Text skipText;
+		Image skipFill = SkipImage(hud, out skipText);
 
 		//Sk3 the big boss at his post, his death rays and his entrance cutscene (the bosses' builder), laid out in the hall: each
 		//ray's emitter out of the player's reach from the other ray's zone, and the triggers that tell the boss which zone he is in
@@ -367,14 +338,9 @@ public static partial class Scenes
 		diverBox.center = new Vector3(0f, 1f, 0f);
 		diverBox.height = 2f;
 		diver.AddComponent<Rigidbody>().isKinematic = true;
-		GameObject fallCamObject = Obj("FallCamera", pivot, pivot.position + new Vector3(0f, 8f, -22f));
-		fallCamObject.transform.LookAt(pivot.position + new Vector3(0f, -5f, 0f));
-		Camera fallCam = fallCamObject.AddComponent<Camera>();
-		fallCam.enabled = false;
-		fallCamObject.AddComponent<AudioListener>();
-		Level_CutsceneCamera fallFade = fallCamObject.AddComponent<Level_CutsceneCamera>();
-		fallFade.cam = fallCam;
-		fallFade.fadePlane = Image("FallFade", canvas);
+		Level_CutsceneCamera fallFade = ArenaCam("FallCamera", canvas, pivot.position + new Vector3(0f, 8f, -22f));
+		fallFade.transform.parent = pivot;
+		fallFade.transform.LookAt(pivot.position + new Vector3(0f, -5f, 0f));
 		GameObject bag = Obj("ParachuteBag", pivot, pivot.position + new Vector3(10f, 0f, 0f));
 		bag.AddComponent<SphereCollider>().isTrigger = true;
 		s.parachute = bag.AddComponent<Level_Skytek_Parachute>();
@@ -382,14 +348,14 @@ public static partial class Scenes
 		s.fall = Obj("FallController").AddComponent<Level_Skytek_PlayerFallController>();
 		s.parachute.fallController = s.fall;
 		s.fall.playerObject = diver;
-		s.fall.fallCamera = fallCam;
+		s.fall.fallCamera = fallFade.cam;
 		s.fall.cameraFade = fallFade;
 		s.fall.pivotPoint = pivot;
 		s.fall.fallSource = Audio(Obj("Wind", diver.transform));
 		s.fall.windClip = new AudioClip { name = "wind", length = 2f };
 		s.fall.paraOpenClip = new AudioClip { name = "paraOpen", length = 1f };
 		s.fall.deathAudio = Audio(Obj("FallDeathAudio", diver.transform));
-		s.fall.fallParticles = ArenaFx("FallParticles", diver.transform);
+		s.fall.fallParticles = Particles("FallParticles", diver.transform);
 		s.fall.playerAnimator = ArenaAnim(diver, 1f, "skydive", "parachute");
 		s.fall.fallAnimation = diver.animation.GetClip("skydive");
 		s.fall.paraAnimation = diver.animation.GetClip("parachute");
@@ -402,8 +368,7 @@ public static partial class Scenes
 		s.fall.fallSpeed = 8f;
 		s.fall.rotationSpeed = 30f;
 		s.fall.openLerpTime = 2f;
-		s.fall.jumpObjective = null;
-		s.fall.bloom = fallCamObject.AddComponent<UnityStandardAssets.ImageEffects.BloomOptimized>();
+		s.fall.bloom = fallFade.gameObject.AddComponent<UnityStandardAssets.ImageEffects.BloomOptimized>();
 		GameObject diverRagdoll = Obj("SkydiverRagdoll", null, diver.transform.position);
 		s.fall.ragdoll = diverRagdoll.AddComponent<Player_Ragdoll>();
 		s.fall.ragdoll.ownerMesh = diver.transform;
@@ -423,10 +388,10 @@ public static partial class Scenes
 		s.fallDeath = Box("TowerHitBox", tower.transform.position, new Vector3(4f, 6f, 4f), true, tower.transform).gameObject.AddComponent<Level_Skytek_FallDeathTrigger>();
 		s.fallDeath.fallController = s.fall;
 		s.fallDeath.rotationTransform = tower.transform;
-		s.fallDeath.hitParticles = ArenaFx("TowerHit", tower.transform);
+		s.fallDeath.hitParticles = Particles("TowerHit", tower.transform);
 		GameObject blast = Obj("Blast", null, pivot.position + new Vector3(0f, -10f, 0f));
 		s.fallExplosion = Box("BlastTrigger", blast.transform.position, new Vector3(40f, 2f, 40f), true, blast.transform).gameObject.AddComponent<Level_Skytek_FallExplosionTrigger>();
-		s.fallExplosion.explosionParticles = new ParticleSystem[] { ArenaFx("BlastParticles", blast.transform) };
+		s.fallExplosion.explosionParticles = new ParticleSystem[] { Particles("BlastParticles", blast.transform) };
 		s.fallExplosion.explosionPosition = blast.transform;
 		s.fallExplosion.explosionSource = Audio(blast);
 		GameObject body = Obj("FallingGuard", blast.transform, blast.transform.position + new Vector3(5f, 0f, 0f));
@@ -469,7 +434,7 @@ public static partial class Scenes
 		s.jumpCutscene.paraBagBody.useGravity = false;
 		s.jumpCutscene.playerDeathTrigger = Box("RoofEdge", new Vector3(0f, -1f, 80f), new Vector3(40f, 1f, 4f), true).gameObject.AddComponent<Level_PlayerDeathTrigger>();
 		s.jumpCutscene.fallController = s.fall;
-		s.jumpCutscene.explosionParticles = new ParticleSystem[] { ArenaFx("RoofExplosion", paraBag.transform) };
+		s.jumpCutscene.explosionParticles = new ParticleSystem[] { Particles("RoofExplosion", paraBag.transform) };
 		s.jumpCutscene.explosionAudio = new AudioSource[] { Audio(Obj("RoofExplosionAudio", paraBag.transform)) };
 		s.jumpCutscene.bossAgent = s.boss.GetComponent<NavMeshAgent>();
 		s.jumpCutscene.bossController = s.boss;
@@ -516,7 +481,7 @@ public static partial class Scenes
 		s.granzillaSpawner.bossAgent = cutsceneBoss.AddComponent<NavMeshAgent>();
 		s.granzillaSpawner.bossSeatedObject = Obj("BigBossSeated", null, new Vector3(101f, 4f, 40f));
 		s.granzillaSpawner.eyeRenderers = new MeshRenderer[] { Obj("GranzillaEye", s.granzillaSpawner.cutsceneRobotObject.transform).AddComponent<MeshRenderer>() };
-		s.granzillaSpawner.hatchOpenParticles = ArenaFx("HatchSteam", hatch.transform);
+		s.granzillaSpawner.hatchOpenParticles = Particles("HatchSteam", hatch.transform);
 		s.granzillaSpawner.hatchAudio = Audio(hatch);
 		s.granzillaSpawner.cheerAudio = Audio(Obj("Cheer", spawnerObject.transform));
 		s.granzillaSpawner.mainCam = player.camera;
