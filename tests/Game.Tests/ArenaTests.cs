@@ -13,25 +13,14 @@ public class ArenaTests : GameTest
 		Scenes.RegisterLevels();
 		int index = Scenes.firstLevelIndex[6];
 		Engine.RegisterLevel(index, () => m_arena = Scenes.Arena(killGoliswathEnding));
-		MenuScene menu = null;
-		Engine.LoadScene(() => menu = Scenes.Menu(1));
-		Engine.Run(0.5f);
-		Engine.Click(menu.playButton);
-		Engine.Run(1f);
-		Engine.Click(menu.levelButtons[6]);
-		Engine.Step();
+		SelectLevel(6);
 		return index;
 	}
 
 	// the scripted player (with the Arena's input) plays until done
 	void PlayUntil(Func<bool> done, float seconds = 90f)
 	{
-		for(float t = 0f; t < seconds && !done(); t += 0.5f)
-		{
-			m_player.Play(Application.loadedLevel, Application.loadedLevel, 0.5f);
-		}
-		Assert.True(done());
-		Assert.Empty(Engine.exceptions);
+		PlayUntil(m_player, done, seconds);
 	}
 
 	bool State(Level_Manager.GameState state)

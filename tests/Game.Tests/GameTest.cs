@@ -79,4 +79,27 @@ public abstract class GameTest : IDisposable
 		level.player.root.GetComponent<CharacterController>().Move(to - level.player.root.transform.position);
 		Engine.Step();
 	}
+
+	// The menu's level select into level (Scenes.levelNames), as its button would: all weapons, the last one current.
+	protected static void SelectLevel(int level)
+	{
+		MenuScene menu = null;
+		Engine.LoadScene(() => menu = Scenes.Menu(1));
+		Engine.Run(0.5f);
+		Engine.Click(menu.playButton);
+		Engine.Run(1f);
+		Engine.Click(menu.levelButtons[level]);
+		Engine.Step();
+	}
+
+	// The scripted player plays the loaded level until done (within seconds), and nothing threw.
+	protected static void PlayUntil(ScriptedPlayer player, Func<bool> done, float seconds)
+	{
+		for(float t = 0f; t < seconds && !done(); t += 0.5f)
+		{
+			player.Play(Application.loadedLevel, Application.loadedLevel, 0.5f);
+		}
+		Assert.True(done());
+		Assert.Empty(Engine.exceptions);
+	}
 }

@@ -13,13 +13,7 @@ public class SkytekTests : GameTest
 		Scenes.RegisterLevels();
 		int index = Scenes.firstLevelIndex[7] + 2;
 		Engine.RegisterLevel(index, () => m_base = Scenes.SkytekBase());
-		MenuScene menu = null;
-		Engine.LoadScene(() => menu = Scenes.Menu(1));
-		Engine.Run(0.5f);
-		Engine.Click(menu.playButton);
-		Engine.Run(1f);
-		Engine.Click(menu.levelButtons[7]);
-		Engine.Step();
+		SelectLevel(7);
 		Application.LoadLevel(index);
 		Engine.Step();
 		PlayUntil(() => m_base.bossObjective.Active && m_base.boss.enabled && Level_Manager.Instance.gameState == Level_Manager.GameState.Play, 20f);
@@ -27,12 +21,7 @@ public class SkytekTests : GameTest
 
 	void PlayUntil(Func<bool> done, float seconds)
 	{
-		for(float t = 0f; t < seconds && !done(); t += 0.5f)
-		{
-			m_player.Play(Application.loadedLevel, Application.loadedLevel, 0.5f);
-		}
-		Assert.True(done());
-		Assert.Empty(Engine.exceptions);
+		PlayUntil(m_player, done, seconds);
 	}
 
 	// the boss beaten, as the player's shots beat him once he is in reach (Sk3 plays that part)
@@ -50,9 +39,9 @@ public class SkytekTests : GameTest
 		return Application.loadedLevel;
 	}
 
-	static int Play(int level, float seconds)
+	int Play(int level, float seconds)
 	{
-		return new ScriptedPlayer { print = line => { }, extraInput = Scenes.SkytekInput }.Play(level, level, seconds);
+		return m_player.Play(level, level, seconds);
 	}
 
 	[Fact]
