@@ -191,8 +191,7 @@ public static partial class Scenes
 		s.engineCutscene.firstChopperListener = s.chopperHealth[0].chopperCamera.GetComponent<AudioListener>();
 		s.choppers.engineCutscene = s.engineCutscene;
 
-		s.engine = Obj("Objective: engine", null, s.takeOff[0].transform.position).AddComponent<Level_Arena_GoliswathEngineObjective>();
-		s.engine.objectiveText = "Shoot Goliswath's engine";
+		s.engine = Objective<Level_Arena_GoliswathEngineObjective>("Shoot Goliswath's engine", s.takeOff[0].transform.position);
 		s.engine.hitBox = s.boss.healthScript.hitBox;
 		s.engine.maxHealth = 400;
 		s.engine.goliswathChaseHealthThreshold = 200;
@@ -236,8 +235,7 @@ public static partial class Scenes
 		s.killCutscene.bossController = s.boss;
 		s.killCutscene.flyOutChopperObject = Obj("KillFlyOutChopper", null, new Vector3(0f, 15f, 32f));
 		s.killCutscene.mainCam = player.camera;
-		s.killObjective = Obj("Objective: kill Goliswath", null, new Vector3(0f, 0f, 50f)).AddComponent<Level_Arena_KillGoliswathObjective>();
-		s.killObjective.objectiveText = "Kill Goliswath";
+		s.killObjective = Objective<Level_Arena_KillGoliswathObjective>("Kill Goliswath", new Vector3(0f, 0f, 50f));
 		s.killObjective.bossHealth = s.boss.healthScript;
 		s.killObjective.killCutscene = s.killCutscene;
 

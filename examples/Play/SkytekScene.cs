@@ -324,8 +324,7 @@ public static partial class Scenes
 			ray.maxHealth = 100;
 			ray.activationTrigger.transform.position = new Vector3(0f, 1f, i == 0 ? 4.5f : 42.5f);
 			((BoxCollider)ray.activationTrigger).size = new Vector3(60f, 4f, i == 0 ? 39f : 35f);
-			Level_Skytek_SetDeathRayTrigger set = Box("SetDeathRay" + i, new Vector3(0f, 1f, i == 0 ? -5f : 26f), new Vector3(60f, 4f, 2f), true).gameObject.AddComponent<Level_Skytek_SetDeathRayTrigger>();
-			set.gameObject.layer = 2;
+			Level_Skytek_SetDeathRayTrigger set = Trigger<Level_Skytek_SetDeathRayTrigger>("SetDeathRay" + i, new Vector3(0f, 1f, i == 0 ? -5f : 26f), new Vector3(60f, 4f, 2f));
 			set.deathRay = ray;
 			set.bossController = s.boss;
 		}
@@ -442,8 +441,7 @@ public static partial class Scenes
 		s.jumpCutscene.kickPosition = Obj("KickPosition", null, new Vector3(0f, 0f, 69f)).transform;
 		s.jumpCutscene.flyTarget = Obj("BossFlyTarget", null, new Vector3(0f, 20f, 120f)).transform;
 		s.jumpCutscene.bloom = jumpCam.gameObject.AddComponent<UnityStandardAssets.ImageEffects.BloomOptimized>();
-		s.jumpObjective = Obj("Objective: jump").AddComponent<Level_Skytek_JumpDownObjective>();
-		s.jumpObjective.objectiveText = "Catch the parachute";
+		s.jumpObjective = Objective<Level_Skytek_JumpDownObjective>("Catch the parachute", Vector3.zero);
 		s.jumpObjective.jumpCutscene = s.jumpCutscene;
 		s.jumpObjective.parachute = s.parachute;
 		s.jumpObjective.playerSpawner = s.level.spawners[1];
