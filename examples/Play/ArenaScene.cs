@@ -342,7 +342,7 @@ public static partial class Scenes
 		return cam;
 	}
 
-	// a chopper's minigun on gun (with its fire audio), aiming through the chopper camera, with its fade plane, crosshair and enemy health bar
+	// a chopper's minigun (the Arena's, Skytek's and the Observatory's) on gun (with its fire audio), aiming through the chopper camera, with its fade plane, crosshair and enemy health bar
 	public static T ChopperMinigun<T>(GameObject gun, Camera camera, Image fadePlane, Image crosshair, Image enemyHealthBar) where T : Chopper_Minigun
 	{
 		Audio(gun);
