@@ -56,6 +56,37 @@ public static partial class Scenes
 		return tank;
 	}
 
+	// a chopper's health (Skytek's and the Observatory's) on its rigidbody: hull, flight path, mesh, its camera and the death camera
+	// that looks at it from deathCamOffset, low-health light and sound, hit and smoke effects, and its health bar on canvas
+	public static T ChopperHealth<T>(Rigidbody body, Collider hull, Animation path, Camera camera, Vector3 deathCamOffset, Transform canvas, Text wastedText) where T : Chopper_Health
+	{
+		Transform chopper = body.transform;
+		T health = body.gameObject.AddComponent<T>();
+		health.chopperBody = body;
+		health.chopperbodyCollider = hull;
+		health.chopperPath = path;
+		health.chopperRenderer = Renderer("ChopperMesh", chopper);
+		health.destroyedChopperMat = new Material(Shader.Find("Diffuse")) { name = "ChopperDestroyed" };
+		health.chopperCamera = camera;
+		GameObject deathCam = Obj("ChopperDeathCamera", null, chopper.position);
+		health.chopperDeathCam = deathCam.AddComponent<Camera>();
+		deathCam.AddComponent<AudioListener>();
+		deathCam.AddComponent<FX_Saturation>();
+		health.deathCamTarget = Obj("DeathCamTarget", chopper, chopper.position + deathCamOffset).transform;
+		health.lowHealthLight = Obj("LowHealthLight", chopper).AddComponent<Light>();
+		health.lowHealthAudio = Audio(Obj("LowHealthAudio", chopper));
+		health.hitParticles = new ParticleSystem[] { Particles("HitParticles", chopper) };
+		health.hitClips = new AudioClip[] { new AudioClip { name = "chopperHit" } };
+		health.hitAudio = Audio(Obj("HitAudio", chopper));
+		health.healthBarObjects = new GameObject[] { Obj("ChopperHealthFrame", canvas) };
+		health.healthBar = Image("ChopperHealthBar", health.healthBarObjects[0].transform);
+		health.curHealthText = Text("ChopperHealthText", health.healthBarObjects[0].transform);
+		health.smokeParticles = new ParticleSystem[] { Particles("Smoke", chopper) };
+		health.explosionParticles = new ParticleSystem[] { Particles("Explosion", chopper) };
+		health.wastedText = wastedText;
+		return health;
+	}
+
 	public static ObservatoryScene Observatory()
 	{
 		ObservatoryScene s = observatory = new ObservatoryScene();
@@ -77,32 +108,10 @@ public static partial class Scenes
 		Camera chopperCamera = camObj.AddComponent<Camera>();
 		camObj.AddComponent<AudioListener>();
 		Chopper_Camera chopperLook = camObj.AddComponent<Chopper_Camera>();
-		GameObject deathCamObj = Obj("ChopperDeathCamera", null, chopper.transform.position);
-		Camera deathCam = deathCamObj.AddComponent<Camera>();
-		deathCamObj.AddComponent<AudioListener>();
-		deathCamObj.AddComponent<FX_Saturation>();
 
-		s.chopperHealth = body.AddComponent<Level_Observatory_ChopperHealth>();
+		s.chopperHealth = ChopperHealth<Level_Observatory_ChopperHealth>(chopperBody, bodyCollider, path, chopperCamera, new Vector3(-10f, 5f, -10f),
+			fadeCanvas, Text("ChopperWasted", fadeCanvas));
 		Level_Observatory_ChopperHealth health = s.chopperHealth;
-		health.chopperBody = chopperBody;
-		health.chopperbodyCollider = bodyCollider;
-		health.chopperPath = path;
-		health.chopperRenderer = Renderer("ChopperMesh", body.transform);
-		health.destroyedChopperMat = new Material(Shader.Find("Diffuse")) { name = "ChopperDestroyed" };
-		health.chopperCamera = chopperCamera;
-		health.chopperDeathCam = deathCam;
-		health.deathCamTarget = Obj("DeathCamTarget", body.transform, body.transform.position + new Vector3(-10f, 5f, -10f)).transform;
-		health.lowHealthLight = Obj("LowHealthLight", body.transform).AddComponent<Light>();
-		health.lowHealthAudio = Audio(Obj("LowHealthAudio", body.transform));
-		health.hitParticles = new ParticleSystem[] { Particles("HitSparks", body.transform) };
-		health.hitClips = new AudioClip[] { new AudioClip { name = "chopperHit" } };
-		health.hitAudio = Audio(Obj("HitAudio", body.transform));
-		health.healthBarObjects = new GameObject[] { Obj("ChopperHealthBar", fadeCanvas) };
-		health.healthBar = Image("Fill", health.healthBarObjects[0].transform);
-		health.curHealthText = Text("ChopperHealthText", health.healthBarObjects[0].transform);
-		health.smokeParticles = new ParticleSystem[] { Particles("Smoke", body.transform) };
-		health.explosionParticles = new ParticleSystem[] { Particles("Explosion", body.transform) };
-		health.wastedText = Text("ChopperWasted", fadeCanvas);
 
 		GameObject gun = Obj("ChopperMinigun", body.transform, body.transform.position + new Vector3(1.5f, -1f, 2f));
 		s.minigun = ChopperMinigun<Level_Observatory_ChopperMinigun>(gun, chopperCamera, Image("ChopperFadePlane", fadeCanvas),

@@ -128,29 +128,8 @@ public static partial class Scenes
 		Level_Skytek_ChopperMinigun minigun = ChopperMinigun<Level_Skytek_ChopperMinigun>(Part("Minigun", chopper.transform, new Vector3(0.6f, -0.6f, 1.5f)).gameObject,
 			camera, Image("MinigunFade", canvas), hud.crosshair, hud.enemyHealthBar);
 
-		s.health = chopper.AddComponent<Chopper_Health>();
-		s.health.chopperBody = body;
-		s.health.chopperbodyCollider = Box("ChopperBody", chopper.transform.position, new Vector3(3f, 2f, 6f), false, chopper.transform);
-		s.health.chopperPath = path;
-		s.health.chopperRenderer = Obj("ChopperMesh", chopper.transform).AddComponent<MeshRenderer>();
-		s.health.destroyedChopperMat = new Material(Shader.Find("Diffuse")) { name = "ChopperDestroyed" };
-		s.health.chopperCamera = camera;
-		GameObject deathCam = Obj("ChopperDeathCamera", null, chopper.transform.position);
-		s.health.chopperDeathCam = deathCam.AddComponent<Camera>();
-		deathCam.AddComponent<AudioListener>();
-		deathCam.AddComponent<FX_Saturation>();
-		s.health.deathCamTarget = Obj("DeathCamTarget", chopper.transform, chopper.transform.position + new Vector3(10f, 5f, -10f)).transform;
-		s.health.lowHealthLight = Obj("LowHealthLight", chopper.transform).AddComponent<Light>();
-		s.health.lowHealthAudio = Audio(Obj("LowHealthAudio", chopper.transform));
-		s.health.hitParticles = new ParticleSystem[] { Particles("HitParticles", chopper.transform) };
-		s.health.hitClips = new AudioClip[] { new AudioClip { name = "chopperHit" } };
-		s.health.hitAudio = Audio(Obj("HitAudio", chopper.transform));
-		s.health.healthBarObjects = new GameObject[] { Obj("ChopperHealthFrame", canvas) };
-		s.health.healthBar = Image("ChopperHealthBar", s.health.healthBarObjects[0].transform);
-		s.health.curHealthText = Text("ChopperHealthText", s.health.healthBarObjects[0].transform);
-		s.health.smokeParticles = new ParticleSystem[] { Particles("Smoke", chopper.transform) };
-		s.health.explosionParticles = new ParticleSystem[] { Particles("Explosion", chopper.transform) };
-		s.health.wastedText = hud.wastedText;
+		s.health = ChopperHealth<Chopper_Health>(body, Box("ChopperBody", chopper.transform.position, new Vector3(3f, 2f, 6f), false, chopper.transform), path, camera,
+			new Vector3(10f, 5f, -10f), canvas, hud.wastedText);
 
 		Level_Skytek_ChopperController chopperController = chopper.AddComponent<Level_Skytek_ChopperController>();
 		chopperController.minigun = minigun;
