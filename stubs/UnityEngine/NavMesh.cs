@@ -180,7 +180,8 @@ namespace UnityEngine
                 if (!m_Stopped && distance <= 1e-4f) m_Arrived = true;
                 return;
             }
-            float travel = Mathf.Min(speed * dt, stoppingDistance > 0f ? distance - stoppingDistance : distance);
+            // it ends a hair inside stoppingDistance, so that rounding leaves it arrived, as Unity's agent is
+            float travel = Mathf.Min(speed * dt, stoppingDistance > 0f ? distance - stoppingDistance + 1e-4f : distance);
             Vector3 step = toGoal / distance * travel;
             if (updatePosition) transform.position = pos + step;
             m_Velocity = step / dt;
