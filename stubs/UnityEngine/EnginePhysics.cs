@@ -383,7 +383,7 @@ namespace UnityEngine
             float best = float.PositiveInfinity;
             if (IsBox)
             {
-                float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
+                float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity, across = 0f;
                 Vector3 d = origin - Center;
                 for (int i = 0; i < 3; i++)
                 {
@@ -397,12 +397,14 @@ namespace UnityEngine
                     float t1 = (-h - o) / v, t2 = (h - o) / v;
                     Vector3 n = v > 0f ? -ax : ax;
                     if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
-                    if (t1 > tmin) { tmin = t1; normal = n; }
+                    if (t1 > tmin) { tmin = t1; normal = n; across = Mathf.Abs(v); }
                     if (t2 < tmax) tmax = t2;
                     if (tmin > tmax) return false;
                 }
                 // from inside or on the surface: no hit; nor a ray that only ends on it (a controller's feet, which Unity keeps a skin above the ground)
                 if (tmin <= 1e-5f || tmin > maxDistance - 1e-4f) return false;
+                // nor a line that lies along its surface, within the contact offset from it up to where it ends inside
+                if (across * Mathf.Min(tmax, maxDistance) < 0.01f) return false;
                 distance = tmin;
                 return true;
             }

@@ -184,7 +184,8 @@ public class EnemyTests : GameTest
 	[Fact]
 	public void E6_DroidLobsGasGrenadesRaisesItsShieldWhenHitAndTheShieldBreaks()
 	{
-		Fight(() => Spawner(Scenes.DroidPrefab(), 18f));
+		//released aslant onto the floor, as a level's spawner does: it settles a hair above the floor and still sees the player
+		Fight(() => new[] { Scenes.EnemySpawner(new Vector3(3f, 0f, 18f), new Vector3(0f, 0f, 14f), Scenes.DroidPrefab()) });
 		Enemy_Controller_Droid droid = (Enemy_Controller_Droid)room.EnemyList[0];
 		Enemy_Health_Droid health = (Enemy_Health_Droid)droid.healthScript;
 		RunUntil(() => level.player.health.CurHealth < level.player.health.maxHealth, 12f);
