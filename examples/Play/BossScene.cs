@@ -323,6 +323,7 @@ public static partial class Scenes
 			Enemy_Boss_Granzilla_Controller.AttackState state = new Enemy_Boss_Granzilla_Controller.AttackState();
 			BoxCollider hitBox = Box(partNames[i], position + new Vector3(0f, 1.5f + i, 0f), new Vector3(1.5f, 1f, 1.5f), false, boss.bossObject.transform);
 			hitBox.gameObject.layer = enemyLayer;
+			hitBox.gameObject.tag = "Enemy";
 			state.targetable = hitBox.gameObject.AddComponent<Enemy_Boss_Granzilla_Health>();
 			state.targetable.hitBox = hitBox;
 			state.targetable.maxHealth = 200;

@@ -87,10 +87,11 @@ public class BossTests : GameTest
 	Level_Skytek_DefeatGranzillaObjective LoadGranzilla(out LevelScene level)
 	{
 		Level_Skytek_DefeatGranzillaObjective objective = null;
-		level = BossLevel(2, new Vector3(0f, 1f, 40f), new Vector3(16f, 2f, 4f), (scene, room) =>
+		level = BossLevel(2, new Vector3(0f, 1f, 12f), new Vector3(30f, 2f, 30f), (scene, room) =>
 		{
 			scene.objectives[0] = Scenes.ObjectiveTrigger("Wait", new Vector3(0f, 1f, 80f), new Vector3(4f, 2f, 2f));
-			scene.objectives[1] = objective = Scenes.Granzilla(scene, room, new Vector3(0f, 0f, 24f), Vector3.back);
+			//a little aslant: his walks end off the grid lines, as in a level
+			scene.objectives[1] = objective = Scenes.Granzilla(scene, room, new Vector3(0f, 0f, 24f), new Vector3(-0.08f, 0f, -1f));
 		});
 		return objective;
 	}
@@ -114,6 +115,12 @@ public class BossTests : GameTest
 		Assert.InRange(level.player.health.CurHealth, 1, 95);
 		Assert.True(parts[0].targetable.GetIsTargetable() && !parts[1].targetable.GetIsTargetable());
 
+		//the player holds the fire button at him: his bullets hurt the part that is open to them
+		level.hud.fireButton.OnPointerDown();
+		Engine.Run(1f);
+		level.hud.fireButton.OnPointerUp();
+		Assert.InRange(parts[0].targetable.CurHealth, 1, parts[0].targetable.maxHealth - 1);
+
 		//shot down mid-throw with the next part too, he takes his guard post and fires his laser
 		while(!boss.animationScript.HasStone)
 		{
@@ -125,7 +132,13 @@ public class BossTests : GameTest
 		Assert.True(parts[2].targetable.GetIsTargetable() && !parts[1].targetable.GetIsTargetable());
 		Assert.True(parts[0].hand.activeSelf);	//the first part's arm blown off
 		Engine.Run(6f);
-		Assert.True(boss.GetComponent<Enemy_Boss_Granzilla_RangedLaser>().laser.deathTrigger.enabled);
+		Level_PlayerDeathTrigger laser = boss.GetComponent<Enemy_Boss_Granzilla_RangedLaser>().laser.deathTrigger;
+		Assert.True(laser.enabled);
+		//the burst ends, and from his guard post he fires again
+		Engine.Run(4f);
+		Assert.False(laser.enabled);
+		Engine.Run(3f);
+		Assert.True(laser.enabled);
 
 		//the one-handed phase: he picks his left arm back up first
 		parts[2].targetable.SetDamage(500, true);
