@@ -308,7 +308,8 @@ public static partial class Scenes
 			set.bossController = s.boss;
 		}
 
-		//Sk5 the skydive: the falling player turns about the pivot falling with him, the bag turns with it too
+		//Sk5 the skydive: the falling player turns about the pivot falling with him; the bag waits lower down, fixed in the
+		//world as Oldtown's is (a retry starts at the top again), and turns about the pivot's vertical axis
 		Transform pivot = Obj("FallPivot", null, new Vector3(0f, 300f, 200f)).transform;
 		GameObject diver = Obj("Skydiver", null, pivot.position + new Vector3(0f, 0f, -10f));
 		diver.tag = "Player";
@@ -319,7 +320,7 @@ public static partial class Scenes
 		Level_CutsceneCamera fallFade = ArenaCam("FallCamera", canvas, pivot.position + new Vector3(0f, 8f, -22f));
 		fallFade.transform.parent = pivot;
 		fallFade.transform.LookAt(pivot.position + new Vector3(0f, -5f, 0f));
-		GameObject bag = Obj("ParachuteBag", pivot, pivot.position + new Vector3(10f, 0f, 0f));
+		GameObject bag = Obj("ParachuteBag", null, pivot.position + new Vector3(10f, -100f, 0f));
 		bag.AddComponent<SphereCollider>().isTrigger = true;
 		s.parachute = bag.AddComponent<Level_Skytek_Parachute>();
 		s.parachute.rotationSpeed = 5f;

@@ -145,7 +145,7 @@ public class SkytekTests : GameTest
 	}
 
 	[Fact]
-	public void Sk5_TheDiverLeftUnsteeredHitsTheTowerAndFallsAgain()
+	public void Sk5_TheDiverLeftUnsteeredHitsTheTowerFallsAgainAndCatchesTheBag()
 	{
 		LoadBase();
 		BeatBoss();
@@ -158,6 +158,11 @@ public class SkytekTests : GameTest
 		Assert.True(m_base.fall.playerObject.activeSelf);
 		Assert.True(m_base.fall.fallCamera.enabled);
 		Assert.False(m_base.fall.ragdoll.gameObject.activeSelf);
+
+		//steered this time, he catches the bag and the parachute opens
+		m_player.extraInput = Scenes.SkytekInput;
+		PlayUntil(() => m_base.jumpObjective.Complete, 60f);
+		Assert.True(m_base.fall.paraObject.activeSelf);
 	}
 
 	[Fact]
