@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
     public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 
     public class AnimationEvent
@@ -75,7 +74,6 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; }
         public int layer { get; set; }
         public float weight { get; set; }
-        public AnimationBlendMode blendMode { get; set; }
         public float length { get { return clip.length; } }
 
         public float normalizedTime
@@ -221,7 +219,6 @@ namespace UnityEngine
         [SerializeField] List<AnimationClip> m_Animations = new List<AnimationClip>();
         [SerializeField] WrapMode m_WrapMode;
         public bool playAutomatically = true;
-        public bool animatePhysics;
 
         List<AnimationState> m_states;
 
@@ -310,8 +307,6 @@ namespace UnityEngine
             return s != null ? s.clip : null;
         }
 
-        public int GetClipCount() { return States.Count; }
-
         public bool Play() { return Play(PlayMode.StopSameLayer); }
         public bool Play(PlayMode mode) { return m_Animation != null && Play(m_Animation.name, mode); }
         public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
@@ -356,8 +351,6 @@ namespace UnityEngine
             var s = GetState(name);
             if (s != null) s.Rewind();
         }
-
-        public void Sample() { }
 
         void OnEnable()
         {

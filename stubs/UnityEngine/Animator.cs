@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AvatarIKGoal { LeftFoot = 0, RightFoot = 1, LeftHand = 2, RightHand = 3 }
-
     // A placeholder controller asset; its clips (if the scene gives any) are the states' motions: a state plays the clip
     // of its name, the default state (and a state without a clip of its name) the first clip.
     public class RuntimeAnimatorController : Object
@@ -21,8 +19,6 @@ namespace UnityEngine
         public int nameHash { get; internal set; }
         public int tagHash { get; internal set; }
         public bool loop { get; internal set; }
-        public bool IsName(string name) { return Animator.StringToHash(name) == nameHash; }
-        public bool IsTag(string tag) { return Animator.StringToHash(tag) == tagHash; }
     }
 
     public struct AnimatorTransitionInfo
@@ -30,8 +26,6 @@ namespace UnityEngine
         public float normalizedTime { get; internal set; }
         public int nameHash { get; internal set; }
         public int userNameHash { get; internal set; }
-        public bool IsName(string name) { return Animator.StringToHash(name) == nameHash; }
-        public bool IsUserName(string name) { return Animator.StringToHash(name) == userNameHash; }
     }
 
     // Bool, int and trigger changes start a transition of transitionDuration seconds (float parameters feed
@@ -42,7 +36,6 @@ namespace UnityEngine
 
         [field: SerializeField] public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed = 1f;
-        public bool applyRootMotion = true;
 
         readonly Dictionary<int, float> m_floats = new Dictionary<int, float>();
         readonly Dictionary<int, int> m_ints = new Dictionary<int, int>();
@@ -142,7 +135,6 @@ namespace UnityEngine
         public void CrossFade(string stateName, float transitionDuration) { Changed(StringToHash(stateName), true); }
 
         public bool IsInTransition(int layerIndex) { return m_inTransition; }
-        public int layerCount { get { return 1; } }
 
         AnimationClip StateClip(int hash)
         {
@@ -166,11 +158,6 @@ namespace UnityEngine
             return new AnimatorStateInfo { normalizedTime = m_stateTime, length = StateLength, nameHash = m_stateHash, loop = true };
         }
 
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
-        {
-            return m_inTransition ? new AnimatorStateInfo { normalizedTime = 0f, length = LengthOf(m_nextHash), nameHash = m_nextHash, loop = true } : new AnimatorStateInfo();
-        }
-
         public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex)
         {
             return m_inTransition ? new AnimatorTransitionInfo { normalizedTime = m_transitionTime / transitionDuration, nameHash = m_nextHash } : new AnimatorTransitionInfo();
@@ -184,24 +171,11 @@ namespace UnityEngine
             return new[] { new AnimationInfo { clip = c, weight = w } };
         }
 
-        public AnimationInfo[] GetNextAnimationClipState(int layerIndex)
-        {
-            var c = StateClip(m_nextHash);
-            if (c == null || !m_inTransition) return new AnimationInfo[0];
-            return new[] { new AnimationInfo { clip = c, weight = m_transitionTime / transitionDuration } };
-        }
-
         public Vector3 deltaPosition { get { return Vector3.zero; } }
-        public Quaternion deltaRotation { get { return Quaternion.identity; } }
         public Vector3 velocity { get { return Vector3.zero; } }
         public Vector3 angularVelocity { get { return Vector3.zero; } }
-        public Vector3 rootPosition { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rootRotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
-        readonly Dictionary<AvatarIKGoal, Vector3> m_ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
-        readonly Dictionary<AvatarIKGoal, Quaternion> m_ikRotations = new Dictionary<AvatarIKGoal, Quaternion>();
-        readonly Dictionary<AvatarIKGoal, float> m_ikPositionWeights = new Dictionary<AvatarIKGoal, float>();
-        readonly Dictionary<AvatarIKGoal, float> m_ikRotationWeights = new Dictionary<AvatarIKGoal, float>();
         Vector3 m_lookAtPosition;
         float m_lookAtWeight;
 
@@ -211,15 +185,6 @@ namespace UnityEngine
         public void SetLookAtWeight(float weight, float bodyWeight, float headWeight) { m_lookAtWeight = weight; }
         public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight) { m_lookAtWeight = weight; }
         public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight, float clampWeight) { m_lookAtWeight = weight; }
-
-        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { m_ikPositions[goal] = goalPosition; }
-        public Vector3 GetIKPosition(AvatarIKGoal goal) { Vector3 v; return m_ikPositions.TryGetValue(goal, out v) ? v : transform.position; }
-        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { m_ikRotations[goal] = goalRotation; }
-        public Quaternion GetIKRotation(AvatarIKGoal goal) { Quaternion q; return m_ikRotations.TryGetValue(goal, out q) ? q : transform.rotation; }
-        public void SetIKPositionWeight(AvatarIKGoal goal, float value) { m_ikPositionWeights[goal] = value; }
-        public float GetIKPositionWeight(AvatarIKGoal goal) { float w; return m_ikPositionWeights.TryGetValue(goal, out w) ? w : 0f; }
-        public void SetIKRotationWeight(AvatarIKGoal goal, float value) { m_ikRotationWeights[goal] = value; }
-        public float GetIKRotationWeight(AvatarIKGoal goal) { float w; return m_ikRotationWeights.TryGetValue(goal, out w) ? w : 0f; }
 
         internal void Step(float dt)
         {

@@ -15,7 +15,6 @@ namespace UnityEngine
         public static string loadedLevelName { get; internal set; }
         public static int levelCount { get { return Engine.levelCount; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static int targetFrameRate { get; set; }
 
         public static string persistentDataPath

@@ -9,7 +9,6 @@ namespace UnityEngine
         [SerializeField] float m_NearClipPlane = 0.3f;
         [SerializeField] float m_FarClipPlane = 1000f;
         [SerializeField] float m_Depth;
-        [SerializeField] int m_CullingMask = -1;
         [SerializeField] bool m_Orthographic;
         [SerializeField] float m_OrthographicSize = 5f;
         [SerializeField] Rect m_NormalizedViewPortRect = new Rect(0f, 0f, 1f, 1f);
@@ -19,10 +18,7 @@ namespace UnityEngine
         public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
         public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
         public float depth { get { return m_Depth; } set { m_Depth = value; } }
-        public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
         public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-        public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-        public Rect rect { get { return m_NormalizedViewPortRect; } set { m_NormalizedViewPortRect = value; } }
 
         public Rect pixelRect
         {
@@ -40,7 +36,6 @@ namespace UnityEngine
             get { return m_Aspect > 0f ? m_Aspect : pixelWidth / pixelHeight; }
             set { m_Aspect = value; }
         }
-        public void ResetAspect() { m_Aspect = -1f; }
 
         public static Camera main
         {
@@ -61,7 +56,6 @@ namespace UnityEngine
                 return list.ToArray();
             }
         }
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         // Half extents of the view at one unit in front of the camera (perspective) or of the box (orthographic).
         Vector2 HalfExtents()
@@ -85,7 +79,6 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
         public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
         public Vector3 ViewportToScreenPoint(Vector3 position)
         {
             Rect r = pixelRect;

@@ -100,17 +100,14 @@ namespace UnityEngine
         public Vector3 center = Vector3.zero;
         public float radius = 0.5f;
         public float height = 2f;
-        public float slopeLimit = 45f;
         public float stepOffset = 0.3f;
         public bool detectCollisions = true;
 
         Vector3 m_Velocity;
         CollisionFlags m_Flags;
-        float m_FallSpeed;
 
         public Vector3 velocity { get { return m_Velocity; } }
         public bool isGrounded { get { return (m_Flags & CollisionFlags.Below) != 0; } }
-        public CollisionFlags collisionFlags { get { return m_Flags; } }
 
         float WorldRadius { get { Vector3 s = AbsScale(transform); return radius * Mathf.Max(s.x, s.z); } }
         float WorldHeight { get { return Mathf.Max(height * AbsScale(transform).y, 2f * WorldRadius); } }
@@ -206,16 +203,6 @@ namespace UnityEngine
             float dt = Time.deltaTime;
             m_Velocity = dt > 0f ? (pos - start) / dt : Vector3.zero;
             return flags;
-        }
-
-        public bool SimpleMove(Vector3 speed)
-        {
-            float dt = Time.deltaTime;
-            m_FallSpeed = isGrounded ? 0f : m_FallSpeed;
-            m_FallSpeed += Physics.gravity.y * dt;
-            Move(new Vector3(speed.x * dt, m_FallSpeed * dt, speed.z * dt));
-            if (isGrounded) m_FallSpeed = 0f;
-            return isGrounded;
         }
 
         bool CastSolid(Vector3 from, Vector3 dir, float distance, out RaycastHit hit)

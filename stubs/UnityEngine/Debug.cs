@@ -6,21 +6,13 @@ namespace UnityEngine
     public static class Debug
     {
         public static bool logToConsole = true;
-        public static bool isDebugBuild { get { return true; } }
 
         public static void Log(object message) { Write(message, LogType.Log); }
         public static void Log(object message, Object context) { Write(message, LogType.Log); }
-        public static void LogWarning(object message) { Write(message, LogType.Warning); }
-        public static void LogWarning(object message, Object context) { Write(message, LogType.Warning); }
         public static void LogError(object message) { Write(message, LogType.Error); }
         public static void LogError(object message, Object context) { Write(message, LogType.Error); }
         public static void LogException(Exception exception) { Write(exception, LogType.Exception); }
         public static void LogException(Exception exception, Object context) { Write(exception, LogType.Exception); }
-
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
 
         static void Write(object message, LogType type)
         {

@@ -293,7 +293,7 @@ namespace UnityEngine
         static bool Message(Component c, string name, object arg = null, bool lenient = false)
         {
             object result = Call(c, name, arg, lenient, out bool found);
-            if (result is IEnumerator routine && c is MonoBehaviour mb) StartCoroutine(mb, routine, null);
+            if (result is IEnumerator routine && c is MonoBehaviour mb) StartCoroutine(mb, routine);
             return found;
         }
 
@@ -307,7 +307,7 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (!owner.gameObject.activeInHierarchy || owner.destroyed)
@@ -315,7 +315,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine { owner = owner, root = routine, methodName = methodName };
+            Coroutine co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             coroutines.Add(co);
             Advance(co);

@@ -191,8 +191,8 @@ namespace UnityEngine
                 normal = normal.sqrMagnitude > 1e-10f ? normal.normalized : Vector3.up;
                 Vector3 va = a.attachedRigidbody != null ? a.attachedRigidbody.velocity : Vector3.zero;
                 Vector3 vb = b.attachedRigidbody != null ? b.attachedRigidbody.velocity : Vector3.zero;
-                SendBoth(a, "OnCollisionEnter", NewCollision(b, a, point, normal, va - vb));
-                if (b != null && a != null) SendBoth(b, "OnCollisionEnter", NewCollision(a, b, point, -normal, vb - va));
+                SendBoth(a, "OnCollisionEnter", NewCollision(b, point, normal, va - vb));
+                if (b != null && a != null) SendBoth(b, "OnCollisionEnter", NewCollision(a, point, -normal, vb - va));
             }
         }
 
@@ -224,9 +224,9 @@ namespace UnityEngine
             if (v.y < 0f) rb.velocity = new Vector3(v.x, 0f, v.z);
         }
 
-        static Collision NewCollision(Collider other, Collider self, Vector3 point, Vector3 normal, Vector3 relativeVelocity)
+        static Collision NewCollision(Collider other, Vector3 point, Vector3 normal, Vector3 relativeVelocity)
         {
-            ContactPoint cp = new ContactPoint { m_Point = point, m_Normal = normal, m_This = self, m_Other = other };
+            ContactPoint cp = new ContactPoint { m_Point = point, m_Normal = normal };
             return new Collision { m_Collider = other, m_RelativeVelocity = relativeVelocity, m_Contacts = new[] { cp } };
         }
 

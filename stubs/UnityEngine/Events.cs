@@ -14,9 +14,7 @@ namespace UnityEngine.Events
         List<Delegate> listeners;
 
         internal List<Delegate> Listeners { get { return listeners ?? (listeners = new List<Delegate>()); } }
-        public void RemoveAllListeners() { Listeners.Clear(); }
         internal void Add(Delegate d) { Listeners.Add(d); }
-        internal void Remove(Delegate d) { Listeners.Remove(d); }
         internal Delegate[] Snapshot() { return Listeners.ToArray(); }
     }
 
@@ -24,7 +22,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { foreach (Delegate d in Snapshot()) ((UnityAction)d)(); }
     }
 
@@ -32,7 +29,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0); }
     }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -19,7 +18,6 @@ namespace UnityEngine
     {
         static Touch[] touchList = new Touch[0];
         static HashSet<KeyCode> pendingDown = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
 
         public static int touchCount { get { return touchList.Length; } }
         public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
@@ -27,11 +25,9 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
 
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return held.Contains(key) || down.Contains(key); }
 
         public static void SetTouches(params Touch[] touches) { touchList = (Touch[])touches.Clone(); }
         public static void SetKeyDown(KeyCode key) { pendingDown.Add(key); }
-        public static void SetKey(KeyCode key, bool pressed) { if (pressed) held.Add(key); else held.Remove(key); }
 
         internal static void BeginFrame()
         {
@@ -44,7 +40,6 @@ namespace UnityEngine
             touchList = new Touch[0];
             pendingDown.Clear();
             down.Clear();
-            held.Clear();
             mousePosition = Vector3.zero;
         }
     }

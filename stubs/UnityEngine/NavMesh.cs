@@ -147,13 +147,6 @@ namespace UnityEngine
             if (m_HasPath) m_Remaining = Flat(m_Destination - transform.position).magnitude;
         }
 
-        public bool Warp(Vector3 newPosition)
-        {
-            transform.position = newPosition;
-            ResetPath();
-            return true;
-        }
-
         void OnDisable() { ResetPath(); }
 
         static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0f, v.z); }

@@ -21,7 +21,6 @@ namespace UnityEngine
         readonly List<float> m_ages = new List<float>();
 
         public bool isPlaying { get { return m_playing; } }
-        public int particleCount { get { return m_ages.Count; } }
 
         public void Play() { Play(true); }
 

@@ -11,9 +11,6 @@ namespace UnityEngine
 
     public class PhysicMaterial : Object
     {
-        public float dynamicFriction = 0.6f;
-        public float staticFriction = 0.6f;
-        public float bounciness;
         public PhysicMaterial() { }
         public PhysicMaterial(string name) { this.name = name; }
     }
@@ -32,11 +29,8 @@ namespace UnityEngine
     public struct ContactPoint
     {
         internal Vector3 m_Point, m_Normal;
-        internal Collider m_This, m_Other;
         public Vector3 point { get { return m_Point; } }
         public Vector3 normal { get { return m_Normal; } }
-        public Collider thisCollider { get { return m_This; } }
-        public Collider otherCollider { get { return m_Other; } }
     }
 
     public class Collision
@@ -78,22 +72,6 @@ namespace UnityEngine
             for (int i = 8; i < 32; i++)
                 if (s_Names[i] == null) { s_Names[i] = layerName; return i; }
             return -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < 32 ? (s_Names[layer] ?? "") : "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int l = NameToLayer(n);
-                if (l >= 0) mask |= 1 << l;
-            }
-            return mask;
         }
     }
 

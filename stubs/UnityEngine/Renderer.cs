@@ -29,7 +29,6 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
-        public bool HasProperty(string propertyName) { return colors.ContainsKey(propertyName) || floats.ContainsKey(propertyName); }
         public Color GetColor(string propertyName)
         {
             Color c;
@@ -61,7 +60,6 @@ namespace UnityEngine
                 m_Materials[0] = value;
             }
         }
-        public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); } }
 
         // Like Unity, reading material gives this renderer its own copy of the shared material(s) on first use;
         // a renderer with no material gets a fresh default one.
@@ -74,11 +72,6 @@ namespace UnityEngine
                 return m_Materials[0];
             }
             set { sharedMaterial = value; instanced = false; }
-        }
-        public Material[] materials
-        {
-            get { MakeInstances(); return (Material[])m_Materials.Clone(); }
-            set { m_Materials = (Material[])value.Clone(); instanced = false; }
         }
 
         void MakeInstances()
@@ -97,14 +90,6 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         [SerializeField] List<Vector3> m_Positions = new List<Vector3> { Vector3.zero, new Vector3(0f, 0f, 1f) };
-        [SerializeField] bool m_UseWorldSpace = true;
-        [SerializeField] float m_StartWidth = 1f;
-        [SerializeField] float m_EndWidth = 1f;
-        [SerializeField] Color m_StartColor = Color.white;
-        [SerializeField] Color m_EndColor = Color.white;
-
-        public bool useWorldSpace { get { return m_UseWorldSpace; } set { m_UseWorldSpace = value; } }
-        public int positionCount { get { return m_Positions.Count; } }
 
         public void SetVertexCount(int count)
         {
@@ -112,8 +97,5 @@ namespace UnityEngine
             if (m_Positions.Count > count) m_Positions.RemoveRange(count, m_Positions.Count - count);
         }
         public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-        public Vector3 GetPosition(int index) { return m_Positions[index]; }
-        public void SetWidth(float start, float end) { m_StartWidth = start; m_EndWidth = end; }
-        public void SetColors(Color start, Color end) { m_StartColor = start; m_EndColor = end; }
     }
 }

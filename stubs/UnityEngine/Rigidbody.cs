@@ -49,12 +49,6 @@ namespace UnityEngine
             m_PendingAngular += VelocityChange(torque, mode) / (0.4f * r * r);
         }
 
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            if (isKinematic) return;
-            m_PendingAngular += VelocityChange(torque, mode);
-        }
-
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
         {
             Vector3 towards = worldCenterOfMass - explosionPosition;

@@ -11,7 +11,6 @@ namespace UnityEngine
         public static float unscaledTime { get { return (float)unscaledTimeD; } }
         public static float unscaledDeltaTime { get; private set; }
         public static float timeSinceLevelLoad { get { return (float)timeSinceLevelLoadD; } }
-        public static float realtimeSinceStartup { get { return (float)unscaledTimeD; } }
         public static int frameCount { get; private set; }
         public static float fixedDeltaTime { get; set; }
         public static float timeScale

@@ -83,8 +83,6 @@ namespace UnityEngine
             old.children.Clear();
         }
 
-        public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null, true); }
-
         public Transform Find(string name)
         {
             Transform t = this;

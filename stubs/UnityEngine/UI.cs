@@ -3,17 +3,7 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-    public sealed class RectTransform : Transform
-    {
-        [SerializeField] Vector2 m_SizeDelta = new Vector2(100f, 100f);
-
-        public Vector2 anchoredPosition
-        {
-            get { return new Vector2(localPosition.x, localPosition.y); }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
-        public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
-    }
+    public sealed class RectTransform : Transform { }
 
     public sealed class Sprite : Object { }
 
@@ -41,7 +31,6 @@ namespace UnityEngine.UI
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
-        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { m_Color = targetColor; }
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -75,7 +64,6 @@ namespace UnityEngine.UI
             set { m_TargetGraphic = value; }
         }
         public Image image { get { return targetGraphic as Image; } set { m_TargetGraphic = value; } }
-        public bool IsInteractable() { return m_Interactable; }
     }
 
     public class Button : Selectable
