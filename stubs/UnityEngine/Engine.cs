@@ -26,7 +26,7 @@ namespace UnityEngine
         static bool anyDestroyed;
         const double Epsilon = 1e-5;
 
-        class InvokeEntry { public MonoBehaviour target; public string method; public double time; public float repeat; public bool cancelled; }
+        class InvokeEntry { public MonoBehaviour target; public string method; public double time; public bool cancelled; }
         class PendingDestroy { public Object obj; public double time; }
 
         static partial void StepPhysics(float dt);
@@ -370,9 +370,9 @@ namespace UnityEngine
 
         // ---- Invoke ----
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float time)
         {
-            invokes.Add(new InvokeEntry { target = target, method = method, time = Time.timeD + time, repeat = repeat });
+            invokes.Add(new InvokeEntry { target = target, method = method, time = Time.timeD + time });
         }
 
         internal static void CancelInvokes(MonoBehaviour target, string method)
@@ -396,8 +396,7 @@ namespace UnityEngine
                 if (e.cancelled) continue;
                 if (e.target.destroyed) { e.cancelled = true; continue; }
                 if (Time.timeD + Epsilon < e.time) continue;
-                if (e.repeat > 0f) e.time += e.repeat;
-                else e.cancelled = true;
+                e.cancelled = true;
                 if (!Message(e.target, e.method))
                     Debug.LogError("Trying to Invoke method: " + e.target.GetType().Name + "." + e.method + " couldn't be called.");
             }
