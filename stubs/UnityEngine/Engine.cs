@@ -26,7 +26,7 @@ namespace UnityEngine
         static bool anyDestroyed;
         const double Epsilon = 1e-5;
 
-        class InvokeEntry { public MonoBehaviour target; public string method; public double time; public float repeat; public bool cancelled; }
+        class InvokeEntry { public MonoBehaviour target; public string method; public double time; public bool cancelled; }
         class PendingDestroy { public Object obj; public double time; }
 
         static partial void StepPhysics(float dt);
@@ -293,7 +293,7 @@ namespace UnityEngine
         static bool Message(Component c, string name, object arg = null, bool lenient = false)
         {
             object result = Call(c, name, arg, lenient, out bool found);
-            if (result is IEnumerator routine && c is MonoBehaviour mb) StartCoroutine(mb, routine, null);
+            if (result is IEnumerator routine && c is MonoBehaviour mb) StartCoroutine(mb, routine);
             return found;
         }
 
@@ -307,7 +307,7 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (!owner.gameObject.activeInHierarchy || owner.destroyed)
@@ -315,7 +315,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine { owner = owner, root = routine, methodName = methodName };
+            Coroutine co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -370,9 +370,9 @@ namespace UnityEngine
 
         // ---- Invoke ----
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float time)
         {
-            invokes.Add(new InvokeEntry { target = target, method = method, time = Time.timeD + time, repeat = repeat });
+            invokes.Add(new InvokeEntry { target = target, method = method, time = Time.timeD + time });
         }
 
         internal static void CancelInvokes(MonoBehaviour target, string method)
@@ -396,8 +396,7 @@ namespace UnityEngine
                 if (e.cancelled) continue;
                 if (e.target.destroyed) { e.cancelled = true; continue; }
                 if (Time.timeD + Epsilon < e.time) continue;
-                if (e.repeat > 0f) e.time += e.repeat;
-                else e.cancelled = true;
+                e.cancelled = true;
                 if (!Message(e.target, e.method))
                     Debug.LogError("Trying to Invoke method: " + e.target.GetType().Name + "." + e.method + " couldn't be called.");
             }
