@@ -507,16 +507,11 @@ public static partial class Scenes
 	{
 		GameObject go = Obj("Goliswath", null, position);
 		go.transform.rotation = Quaternion.LookRotation(facing);
-		go.tag = "Enemy";
-		go.layer = enemyLayer;
-		CapsuleCollider hitBox = go.AddComponent<CapsuleCollider>();
+		CapsuleCollider hitBox;
+		NavMeshAgent agent = EnemyBody(go, out hitBox);
 		hitBox.center = new Vector3(0f, 2f, 0f);
 		hitBox.radius = 1.2f;
 		hitBox.height = 4f;
-		Rigidbody body = go.AddComponent<Rigidbody>();
-		body.isKinematic = true;
-		body.useGravity = false;
-		NavMeshAgent agent = go.AddComponent<NavMeshAgent>();
 		agent.speed = 3f;
 		agent.stoppingDistance = 0f;	//he patrols on when the agent drops its path at a waypoint
 

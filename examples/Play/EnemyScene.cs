@@ -178,7 +178,7 @@ public static partial class Scenes
 		return controller;
 	}
 
-	// A human enemy's body on the Enemy layer: his capsule hit box, kinematic rigidbody and agent.
+	// An enemy's body on the Enemy layer, sized for a man: its capsule hit box, kinematic rigidbody and agent.
 	public static NavMeshAgent EnemyBody(GameObject enemy, out CapsuleCollider hitBox)
 	{
 		enemy.tag = "Enemy";
@@ -346,16 +346,9 @@ public static partial class Scenes
 	public static GameObject DroidPrefab()
 	{
 		GameObject droid = Engine.CreatePrefab("Droid");
-		droid.tag = "Enemy";
-		droid.layer = enemyLayer;
-		CapsuleCollider hitBox = droid.AddComponent<CapsuleCollider>();
-		hitBox.center = new Vector3(0f, 1f, 0f);
+		CapsuleCollider hitBox;
+		NavMeshAgent agent = EnemyBody(droid, out hitBox);
 		hitBox.radius = 0.5f;
-		hitBox.height = 2f;
-		Rigidbody body = droid.AddComponent<Rigidbody>();
-		body.isKinematic = true;
-		body.useGravity = false;
-		NavMeshAgent agent = droid.AddComponent<NavMeshAgent>();
 		agent.speed = 2f;
 		agent.stoppingDistance = 0.5f;
 
