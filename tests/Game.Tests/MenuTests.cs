@@ -15,9 +15,25 @@ public class MenuTests : GameTest
 	[Fact]
 	public void M1_MainMenuFadesInChangesStateAndQuitsThroughItsDialog()
 	{
-		LoadMenu();
+		Engine.LoadScene(() => menu = Scenes.Menu());
+		Engine.Step();
+		Input.SetKeyDown(KeyCode.Escape);
+		Engine.Run(0.5f);
+		Assert.Empty(Engine.exceptions);
 		Assert.True(menu.mainPanel.activeSelf);
 		Assert.Equal(60f, menu.camera.fieldOfView);
+
+		//the quit dialog on the main screen closes without the back button, by Cancel or by Escape
+		Input.SetKeyDown(KeyCode.Escape);
+		Engine.Step();
+		Engine.Click(menu.quitCancelButton);
+		Assert.False(menu.backButtonParent.activeSelf);
+		Input.SetKeyDown(KeyCode.Escape);
+		Engine.Step();
+		Input.SetKeyDown(KeyCode.Escape);
+		Engine.Step();
+		Assert.True(menu.mainPanel.activeSelf);
+		Assert.False(menu.backButtonParent.activeSelf || menu.quitGameParent.activeSelf);
 
 		Engine.Click(menu.optionsButton);
 		Engine.Run(0.1f);
@@ -175,6 +191,17 @@ public class MenuTests : GameTest
 		//the weapons preview and back: resume still returns to play
 		Engine.Click(menus.showWeaponsButton);
 		Assert.True(menus.showWeaponsMenu.MenuEnabled);
+		//a slow drag released where it began: the previews still settle on their points
+		GUI_Ingame_ShowWeaponsMenu.SelectableWeapon preview = menus.showWeaponsMenu.weapons[0];
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(300f, 200f), phase = TouchPhase.Began });
+		Engine.Step();
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(360f, 200f), phase = TouchPhase.Moved });
+		Engine.Step();
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(300f, 200f), phase = TouchPhase.Ended });
+		Engine.Step();
+		Input.SetTouches();
+		Engine.Run(2f);
+		Assert.Equal(menus.showWeaponsMenu.previewPoints[preview.curPreviewPoint].position, preview.weapon.transform.position);
 		Engine.Click(menus.showWeaponsExitButton);
 		Engine.Click(menus.resumeButton);
 		Engine.Step();

@@ -95,13 +95,13 @@ public class MainMenu_Controller : MonoBehaviour
 			}
 		}
 
-		if (Input.GetKeyDown(KeyCode.Escape))
+		if (Input.GetKeyDown(KeyCode.Escape) && m_curState != null)
 		{
 			if (m_quitEnabled)
 			{
 				quitGameParent.SetActive(false);
 				m_curState.guiAnchor.SetActive(true);
-				backButtonParent.SetActive(true);
+				backButtonParent.SetActive(m_curState.state != State.Main);
 				m_quitEnabled = false;
 			}
 			else
@@ -144,7 +144,7 @@ public class MainMenu_Controller : MonoBehaviour
 	{
 		quitGameParent.SetActive(false);
 		m_curState.guiAnchor.SetActive(true);
-		backButtonParent.SetActive(true);
+		backButtonParent.SetActive(m_curState.state != State.Main);
 		m_quitEnabled = false;
 	}
 }

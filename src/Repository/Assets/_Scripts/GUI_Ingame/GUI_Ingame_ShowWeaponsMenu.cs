@@ -92,7 +92,7 @@ public class GUI_Ingame_ShowWeaponsMenu : MonoBehaviour {
                                             weapons[j].curPreviewPoint = previewPoints.Length - 1;
                                         }
                                     }
-                                    m_scrollVelocity = ((Input.mousePosition.x - m_previousTouchPos.x) / Screen.width) / Time.unscaledDeltaTime;
+                                    m_scrollVelocity = ((t.position.x - m_previousTouchPos.x) / Screen.width) / Time.unscaledDeltaTime;
                                     weapons[j].weapon.transform.position -= weapons[j].weapon.transform.right * m_scrollVelocity * Time.unscaledDeltaTime * 2.0f;
                                 }
                             }
@@ -147,7 +147,7 @@ public class GUI_Ingame_ShowWeaponsMenu : MonoBehaviour {
                             }
                         }
                     }
-                    weapons[i].weapon.transform.position = Vector3.Lerp(weapons[i].weapon.transform.position, previewPoints[weapons[i].curPreviewPoint].position, scrollSpeed * Mathf.Abs(m_scrollVelocity) * Time.unscaledDeltaTime);
+                    weapons[i].weapon.transform.position = Vector3.Lerp(weapons[i].weapon.transform.position, previewPoints[weapons[i].curPreviewPoint].position, scrollSpeed * Mathf.Max(Mathf.Abs(m_scrollVelocity), 0.5f) * Time.unscaledDeltaTime);
                 }
 
                 if (Mathf.Abs(m_scrollVelocity) > 0.5f) {
