@@ -115,7 +115,7 @@ public class ScriptedPlayer
 
 		//at the marker of an objective not yet done, a tap on the objective text shows where it is now
 		UnityEngine.UI.Button objectiveButton = manager.objectiveGUI.GetComponent<UnityEngine.UI.Button>();
-		if(toObjective.magnitude <= 0.5f && enemy == null && objectiveButton != null)
+		if(toObjective.magnitude <= 0.5f && enemy == null && objectiveButton != null && manager.CurObjective != null && !manager.CurObjective.Complete)
 		{
 			Engine.Click(objectiveButton);
 		}
