@@ -80,6 +80,7 @@ namespace UnityEngine
             object result = Engine.Call(this, methodName, value, true, out bool found);
             return result is IEnumerator e ? Engine.StartCoroutine(this, e) : null;
         }
+        public void StopAllCoroutines() { Engine.StopCoroutines(this, co => true); }
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
         public void CancelInvoke() { Engine.CancelInvokes(this, null); }
         public void CancelInvoke(string methodName) { Engine.CancelInvokes(this, methodName); }

@@ -6,11 +6,11 @@ public class FactoryTests : GameTest
 	FactoryScene f;
 
 	// Loads the factory as its build index would, resumed at objective k from a save of this level (as a reload does).
-	FactoryScene Load(int k)
+	FactoryScene Load(int k, System.Action<FactoryScene> build = null)
 	{
 		Scenes.RegisterLevels();
 		int index = Scenes.firstLevelIndex[2];
-		Engine.RegisterLevel(index, () => f = Scenes.Factory());
+		Engine.RegisterLevel(index, () => { f = Scenes.Factory(); if(build != null) build(f); });
 		if(k > 0)
 		{
 			WriteSave(new SaveData { levelID = index, objectiveID = k, currentPlayerSpawnerID = k, clearedSectorIDs = new bool[3] });
@@ -34,6 +34,39 @@ public class FactoryTests : GameTest
 			foreach(Enemy_Health_Base enemy in room.HealthList.ToArray()) enemy.SetDamage(1000, true);
 			Engine.Run(0.5f);
 		}
+	}
+
+	// The hall with two repairmen a line (line 0's, then line 1's), each line with a second repair position.
+	static void TwoRepairmenALine(FactoryScene f)
+	{
+		Level_Factory_ProductionLineObjective lines = f.productionLines;
+		GameObject prefab = Scenes.RepairmanPrefab();
+		Enemy_Repairman_Controller[] men = new Enemy_Repairman_Controller[4];
+		for(int i = 0; i < 4; i++)
+		{
+			men[i] = i % 2 == 0 ? lines.repairmen[i / 2] : ((GameObject)Object.Instantiate(prefab, men[i - 1].transform.position, Quaternion.identity)).GetComponent<Enemy_Repairman_Controller>();
+			men[i].spawner = lines.repairmen[0].spawner;
+		}
+		lines.repairmen = men;
+		foreach(Level_Factory_ProductionLine line in lines.productionLines)
+		{
+			line.repairPositions = new Transform[] { line.repairPositions[0], Scenes.Obj("RepairPosition2", line.transform, line.repairPositions[0].position + Vector3.right).transform };
+		}
+	}
+
+	// Runs for seconds and fails if the repairman, once out of the side door, is sent out through it again.
+	static void AssertSentOutOnce(Enemy_Repairman_Controller repairman, float seconds)
+	{
+		Vector3 door = repairman.spawner.spawnPosition.position;
+		bool left = false;
+		for(float t = 0f; t < seconds; t += Time.unscaledDeltaTime)
+		{
+			Engine.Step();
+			float distance = Vector3.Distance(repairman.transform.position, door);
+			Assert.False(left && distance < 0.5f);
+			left |= distance > 2f;
+		}
+		Assert.True(left);
 	}
 
 	[Fact]
@@ -127,6 +160,50 @@ public class FactoryTests : GameTest
 		Assert.True(f.defeatBoss.Active);
 		Engine.Run(4f);	//a repairman killed before the lines went down is not sent again
 		Assert.False(repairman.Spawned || repairman.gameObject.activeSelf);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void F4_EachLineCallsItsOwnRepairmenOnceAndTheDoorClosesBehindThem()
+	{
+		Load(3, TwoRepairmenALine);
+		Level_Factory_ProductionLineObjective lines = f.productionLines;
+		Enemy_Repairman_Controller[] men = lines.repairmen;
+		Level_Factory_ProductionLine line = lines.productionLines[1];
+		Walk(f.level, new Vector3(0f, 0f, 63f));
+
+		//below half health both of line 1's men are called, the second 2 s after the first; a hit meanwhile sends him once
+		line.SetDamage(60);
+		Assert.True(men[2].Spawned && line == men[2].repairTarget && line == men[3].repairTarget);
+		Engine.Run(1f);
+		line.SetDamage(5);
+		AssertSentOutOnce(men[3], 4f);
+		Assert.False(lines.spawnerDoorAnimator.GetBool("open"));
+		line.SetDamage(5);
+		Assert.False(lines.spawnerDoorAnimator.GetBool("open"));
+
+		//line 0 calls its own man
+		lines.productionLines[0].SetDamage(30);
+		Assert.True(men[0].Spawned && lines.productionLines[0] == men[0].repairTarget);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void F4_ARepairmanKilledBeforeThePlayerDiesIsNotSentAgainAfterTheRespawn()
+	{
+		Load(3);
+		Level_Factory_ProductionLine line = f.productionLines.productionLines[0];
+		Enemy_Repairman_Controller repairman = f.productionLines.repairmen[0];
+		Walk(f.level, new Vector3(0f, 0f, 63f));
+		line.SetDamage(30);
+		Engine.Run(1f);
+		repairman.healthScript.SetDamage(1000, true);
+		f.level.player.health.SetDamage(1000);
+		Engine.Run(6f);
+		Assert.True(f.level.player.root.activeSelf);
+
+		line.SetDamage(30);
+		AssertSentOutOnce(repairman, 4f);
 		Assert.Empty(Engine.exceptions);
 	}
 

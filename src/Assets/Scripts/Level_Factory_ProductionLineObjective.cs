@@ -196,19 +196,23 @@ public class Level_Factory_ProductionLineObjective : Level_Objective
         m_enemiesToSpawn = 0;
 
         int healthPerMen = line.maxHealth / m_repairmenPerLine;
+        int firstMan = System.Array.IndexOf(productionLines, line) * m_repairmenPerLine;
         for (int i = 0; i < m_repairmenPerLine; ++i)
         {            
-            if (line.CurHealth <= line.maxHealth - (i * healthPerMen) && !repairmen[i + m_destroyedProductionLines].Spawned)
+            if (line.CurHealth <= line.maxHealth - (i * healthPerMen) && !repairmen[i + firstMan].Spawned && !m_spawnQueue.Contains(repairmen[i + firstMan]))
             {
-                repairmen[i + m_destroyedProductionLines].repairTarget = line;
-                repairmen[i + m_destroyedProductionLines].repairPos = line.repairPositions[i].position;
+                repairmen[i + firstMan].repairTarget = line;
+                repairmen[i + firstMan].repairPos = line.repairPositions[i].position;
 
-                m_spawnQueue.Enqueue(repairmen[i + m_destroyedProductionLines]);
+                m_spawnQueue.Enqueue(repairmen[i + firstMan]);
                 m_enemiesToSpawn++;
             }
         }
 
-        StartCoroutine(SpawnRepairmenQueue());
+        if (m_enemiesToSpawn > 0)
+        {
+            StartCoroutine(SpawnRepairmenQueue());
+        }
     }
 
     void HandleLineRepaired()
@@ -290,6 +294,7 @@ public class Level_Factory_ProductionLineObjective : Level_Objective
     {
         if (m_active)
         {
+            StopAllCoroutines();
             objectiveTrigger.enabled = true;
             m_destroyedProductionLines = 0;
             m_spawnQueue = new Queue<Enemy_Repairman_Controller>();
