@@ -52,6 +52,7 @@ public class Level_Factory_ProductionLineObjective : Level_Objective
         }
 
         Player_Health.onPlayerRespawn -= HandlePlayerRespawn;
+        GUI_Ingame_ObjectiveIcon.onPreShowPath -= HandlePreShowPath;
     }
 
     protected override void OnDestroy()
