@@ -25,6 +25,19 @@ public class LevelFlowTests : GameTest
 	}
 
 	[Fact]
+	public void L1_ALevelWithoutObjectivesStartsOnAnotherLevelsSave()
+	{
+		WriteSave(new SaveData { levelID = 7, objectiveID = 2, clearedSectorIDs = new bool[0] });
+		LevelScene level = null;
+		Engine.LoadScene(() => level = Scenes.Level(new Level_Objective[0], new Level_Room[0], new Vector3(0f, 0f, 2f)));
+		Engine.Run(0.3f);
+
+		Assert.Empty(Engine.exceptions);
+		Assert.Equal(level.spawners[0].transform.position, level.player.root.transform.position);
+		Assert.Equal(Application.loadedLevel, level.serializer.Load().levelID);
+	}
+
+	[Fact]
 	public void L2_ObjectiveTriggerAdvancesTheObjectiveAndTheLastLoadsTheNextLevel()
 	{
 		LevelScene level = null, next = null;

@@ -146,9 +146,12 @@ public class Level_Manager : MonoBehaviour
 			}
 			else
 			{
-				m_curObjective = objectiveList[m_curObjectiveID];
-				objectiveGUI.SetText(m_curObjective.objectiveText);
-				objectiveList[m_curObjectiveID].SetActive();
+				if(objectiveList != null && objectiveList.Length > 0)
+				{
+					m_curObjective = objectiveList[m_curObjectiveID];
+					objectiveGUI.SetText(m_curObjective.objectiveText);
+					objectiveList[m_curObjectiveID].SetActive();
+				}
 				if(playerSpawnPoints != null && playerSpawnPoints.Length > 0)
 					playerSpawnPoints[m_curPlayerSpawnerID].SpawnPlayer();
 				
