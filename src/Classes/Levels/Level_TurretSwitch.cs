@@ -28,6 +28,7 @@ public class Level_TurretSwitch : MonoBehaviour, IDestructible {
 
         m_hitBox = GetComponent<Collider> ();
         m_enabled = true;
+        m_curHealth = maxHealth;
 
     }
 
