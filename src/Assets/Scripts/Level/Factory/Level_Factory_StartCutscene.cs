@@ -91,6 +91,7 @@ public class Level_Factory_StartCutscene : MonoBehaviour
 					{
 						EndCutscene();
 					}
+					break;
 				}
 				if(touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
 				{
