@@ -81,7 +81,7 @@ public class Level_Factory_AcidSprinkler : MonoBehaviour
                 {
                     bots[i].SetActive(false);
                 }
-                m_disabled = false;
+                m_disabled = true;
             }
 
             for (int i = 0; i < m_botRenderers.Length; i++)
