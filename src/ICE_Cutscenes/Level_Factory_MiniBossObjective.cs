@@ -122,7 +122,7 @@ public class Level_Factory_BotStorageObjective : Level_Objective
 
         for (int i = 0; i < paths.Length; i++)
         {
-            pathDistances[i] = 0;
+            pathDistances[i] = float.MaxValue;
 
             if (sprinklers[i].Activated)
                 continue;

@@ -104,7 +104,7 @@ public class Level_Factory_ActivatePumpStations : Level_Objective
 
         for (int i = 0; i < paths.Length; i++)
         {
-            pathDistances[i] = 0;
+            pathDistances[i] = float.MaxValue;
 
             if (!pumpStations[i].gameObject.activeInHierarchy)
                 continue;                                

@@ -349,7 +349,7 @@ public class Level_Factory_ProductionLineObjective : Level_Objective
         // get required distance for each path
         for (int i = 0; i < paths.Length; ++i)
         {
-            distances[i] = 0.0f;
+            distances[i] = float.MaxValue;
 
             // reject the path if production line is destroyed
             if (productionLines[i].Destroyed && m_destroyedProductionLines < productionLines.Length)

@@ -111,7 +111,7 @@ public class Level_Lobby_CollectKeycardsObjective : Level_Objective
 
 		for(int i=0; i<paths.Length; ++i)
         {
-            pathLength[i] = 0f;
+            pathLength[i] = float.MaxValue;
 			if(keycards[i].Spawned && !keycards[i].gameObject.activeInHierarchy)
 			{
 				continue;
