@@ -33,7 +33,7 @@ public class Level_Observatory_ChopperHealth : Chopper_Health {
 	}
 	
 	protected override void Update () {
-		if(m_healDelayTimer <= 0){
+		if(m_healDelayTimer <= 0 && !m_dead){
 			if(m_healRateTimer > 0){
 				m_curHealth = (int)Mathf.Lerp(m_curHealth, maxHealth, 1 - (m_healRateTimer / m_healTime));
 				healthBar.fillAmount = (float)m_curHealth / (float)maxHealth;

@@ -95,7 +95,7 @@ public class Chopper_Health : MonoBehaviour {
 	
 	// Update is called once per frame
 	protected virtual void Update () {
-		if(m_healDelayTimer <= 0) {
+		if(m_healDelayTimer <= 0 && !m_dead) {
 			if(m_healRateTimer > 0f) {
 				m_curHealth = (int)Mathf.Lerp(m_curHealth, maxHealth, 1 - (m_healRateTimer / m_healTime));
 				healthBar.fillAmount = (float)m_curHealth / maxHealth;

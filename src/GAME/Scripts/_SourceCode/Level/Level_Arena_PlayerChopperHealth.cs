@@ -100,7 +100,7 @@ public class Level_Arena_PlayerChopperHealth : MonoBehaviour, IDestructible
 
     private void Update()
     {
-        if (m_healDelayTimer <= 0.0f)
+        if (m_healDelayTimer <= 0.0f && !m_dead)
         {
             if (m_healRateTimer > 0.0f)
             {
