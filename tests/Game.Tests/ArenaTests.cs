@@ -62,6 +62,7 @@ public class ArenaTests : GameTest
 		Assert.True(m_arena.boss.healthScript.GetIsTargetable());
 		Assert.False(m_arena.radarCutscene.guiObject.activeSelf);
 		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(0.0, m_arena.radarCutscene.radarRotation.speed, 3);
 		Assert.Same(m_arena.radarCutscene.room, Level_Manager.Instance.CurrentRoom);
 	}
 

@@ -122,6 +122,7 @@ public class Level_Arena_DisableRadarCutscene : MonoBehaviour {
 
 			}
 			if (m_stopRotationTimer <= stopRotationTime) radarRotation.speed = Mathf.Lerp (m_defaultRotationSpeed, 0f, m_stopRotationTimer / stopRotationTime);
+			m_stopRotationTimer += Time.deltaTime;
 
 			if (m_outsidePlayed && !cutsceneCameraAnimator.IsPlaying (insideCameraClip.name)) {
                         EndCutscene ();
