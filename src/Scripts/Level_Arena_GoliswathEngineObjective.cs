@@ -162,7 +162,7 @@ public class Level_Arena_GoliswathEngineObjective : Level_Objective, IDestructib
 		{
 		}
 		
-		if (m_curHealth < 0)
+		if (m_curHealth <= 0)
 		{
 			if (!m_killed)
 				killCutscene.PlayCutscene();
