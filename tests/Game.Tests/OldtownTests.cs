@@ -166,6 +166,26 @@ public class OldtownTests : GameTest
 	}
 
 	[Fact]
+	public void O6_TheDroneCutsceneSkippedByAHeldTouchTakesTheDroneAndTheFollowerAway()
+	{
+		OldtownScene s = Load(4);
+		Walk(s.level, new Vector3(0f, 0f, 154f));
+		s.level.manager.SetRoomCleared(s.level.rooms[2]);
+		Engine.Run(1f);
+		Assert.True(s.droneCutscene.IsPlaying);
+
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(300f, 200f), phase = TouchPhase.Began });
+		Engine.Step();
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(300f, 200f), phase = TouchPhase.Stationary });
+		Engine.Run(1.1f);
+
+		Assert.True(s.droneCutscene.CutsceneFinished);
+		Assert.False(s.droneCutscene.drone.activeSelf);
+		Assert.False(s.droneCutscene.playerFollowerCutscene.activeSelf);
+		Assert.Equal(Level_Manager.GameState.Play, s.level.manager.gameState);
+	}
+
+	[Fact]
 	public void O7_BossChopperFliesInWithItsGUIAndShootingItsGunnersPlaysTheKillCutscene()
 	{
 		OldtownScene s = Load(5);

@@ -79,6 +79,8 @@ public class Level_Oldtown_DroneCutscene : MonoBehaviour
 
 					if(m_cancelCutsceneTimer <= 0)
 					{
+						drone.SetActive(false);
+						playerFollowerCutscene.SetActive(false);
 						TP_Camera.Instance.cam.enabled = true;
 						cutsceneCamera.enabled = false;
 						m_isPlaying = false;
