@@ -254,6 +254,7 @@ public class Level_Oldtown_PushCart : Level_Objective
 			cartAnimator.speed = 0f;
 
 			m_enemiesReset = false;
+			StartCoroutine(CheckCartInTrigger());
 			m_playerInTrigger = false;
 		}
 	}
