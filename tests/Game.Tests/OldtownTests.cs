@@ -166,6 +166,23 @@ public class OldtownTests : GameTest
 	}
 
 	[Fact]
+	public void O6_GhostHouseClearedBeforeTheKeysObjectiveHoldsTheKeysUntilItIsClearedAgain()
+	{
+		OldtownScene s = Load(3);
+		s.level.manager.SetRoomCleared(s.level.rooms[2]);
+		Walk(s.level, new Vector3(0f, 0f, 106.5f));
+		Engine.Run(4f);
+		s.level.manager.SetRoomCleared(s.level.rooms[1]);
+		Engine.Run(8f);
+		Assert.Same(s.keys, s.level.manager.CurObjective);
+
+		Walk(s.level, new Vector3(0f, 0f, 154f));
+
+		Assert.False(s.level.hud.actionButton.button.gameObject.activeSelf);
+		Assert.False(s.droneCutscene.CutsceneFinished);
+	}
+
+	[Fact]
 	public void O6_TheDroneCutsceneSkippedByAHeldTouchTakesTheDroneAndTheFollowerAway()
 	{
 		OldtownScene s = Load(4);

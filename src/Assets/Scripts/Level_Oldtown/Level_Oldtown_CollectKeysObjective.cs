@@ -112,7 +112,7 @@ public class Level_Oldtown_CollectKeysObjective : Level_Objective
 
     void HandleRoomCleared(Level_Room room)
 	{	
-       	if(this.room == room)
+       	if(this.room == room && m_active)
 		{	
 			m_enabled = true;	
 			containerDoorAnimator.Play(containerOpenClip.name);
