@@ -48,6 +48,7 @@ public class OldtownTests : GameTest
 		Assert.True(s.fall.playerObject.activeSelf);
 		Assert.True(s.fall.fallCamera.enabled);
 		Assert.True(s.fall.playerObject.transform.position.y > 300f);
+		Assert.Equal(((int)Vector3.Distance(s.fall.playerObject.transform.position, s.fall.paraBag.position)).ToString(), s.fall.distanceText.text);
 	}
 
 	[Fact]

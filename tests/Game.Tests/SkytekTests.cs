@@ -150,6 +150,8 @@ public class SkytekTests : GameTest
 		LoadBase();
 		BeatBoss();
 		m_player.extraInput = null;
+		Play(Application.loadedLevel, 1f);
+		Assert.Equal(((int)Vector3.Distance(m_base.fall.playerObject.transform.position, m_base.fall.paraBag.position)).ToString(), m_base.fall.distanceText.text);
 		PlayUntil(() => Level_Manager.Instance.gameState == Level_Manager.GameState.GameOver, 30f);
 		Assert.False(m_base.fall.playerObject.activeSelf);
 		Assert.True(m_base.fall.ragdoll.gameObject.activeSelf);

@@ -71,7 +71,7 @@ public class Level_Oldtown_FallController : Level_Fall_PlayerController
 				playerObject.transform.Translate(-Vector3.up * fallSpeed * Time.deltaTime);
 				pivotPoint.transform.Translate(-Vector3.up * fallSpeed * Time.deltaTime);
 				followMarker.rectTransform.position = fallCamera.WorldToScreenPoint(paraBag.position);
-				distanceText.text = ((int)Vector3.Distance(transform.position, paraBag.position)).ToString();
+				distanceText.text = ((int)Vector3.Distance(playerObject.transform.position, paraBag.position)).ToString();
 				HandleInput();
 			}
 			else

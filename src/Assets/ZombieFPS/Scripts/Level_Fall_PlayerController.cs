@@ -89,7 +89,7 @@ public class Level_Fall_PlayerController : MonoBehaviour {
 			pivotPoint.transform.Translate(-Vector3.up * fallSpeed * Time.deltaTime);
 			//update GUI
 			followMarker.rectTransform.position = fallCamera.WorldToScreenPoint(paraBag.position);
-			distanceText.text = ((int)Vector3.Distance(transform.position, paraBag.position)).ToString();
+			distanceText.text = ((int)Vector3.Distance(playerObject.transform.position, paraBag.position)).ToString();
 			//handle input
 			HandleInput();
 		}
