@@ -82,7 +82,7 @@ public class Level_Oldtown_CollectJerryCans : Level_Objective {
         }
 
         for(int i = 0; i < paths.Length; i++) { 
-            pathDistances[i] = 0f;
+            pathDistances[i] = float.MaxValue;
             if (jerryCans[i].Collected)
                 continue;
             paths[i] = new NavMeshPath();
