@@ -135,6 +135,7 @@ public class Level_Observatory_EnemyChopper_Health : Enemy_Health_Base {
 
 	public override void Spawn() {	
     	base.Spawn();
+    	CancelInvoke("Destroy");
     	m_rigidbody.isKinematic = true;
     	m_rigidbody.useGravity = false;
 		m_transform.localPosition = m_relativePosToParent;
