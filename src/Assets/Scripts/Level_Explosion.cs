@@ -98,8 +98,8 @@ public class Level_Explosion : MonoBehaviour
 						if(m_hitColliders[i].collider == enemy.healthScript.GetCollider())
 						{
 							m_hitEnemies.Enqueue(enemy.healthScript);
-							enemy.healthScript.hitPoint = m_currentHit.point;
-							enemy.healthScript.hitDirection = m_currentHit.point - transform.position;
+							enemy.healthScript.hitPoint = m_hitColliders[i].transform.position;
+							enemy.healthScript.hitDirection = m_hitColliders[i].transform.position - transform.position;
 						}
 					}
 					while(m_hitEnemies.Count > 0)

@@ -61,8 +61,8 @@ public class Level_Skytek_ChopperScene_Explosion : Level_Explosion {
 							m_hitEnemies.Enqueue(enemy);
 
 							// Pass along information about the hit point and direction
-							enemy.hitPoint = m_currentHit.point;
-							enemy.hitDirection = (m_currentHit.point - transform.position);
+							enemy.hitPoint = hit.transform.position;
+							enemy.hitDirection = (hit.transform.position - transform.position);
 						}
 					}
 
