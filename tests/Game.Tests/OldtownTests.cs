@@ -48,6 +48,7 @@ public class OldtownTests : GameTest
 		Assert.True(s.fall.playerObject.activeSelf);
 		Assert.True(s.fall.fallCamera.enabled);
 		Assert.True(s.fall.playerObject.transform.position.y > 300f);
+		Assert.Equal(((int)Vector3.Distance(s.fall.playerObject.transform.position, s.fall.paraBag.position)).ToString(), s.fall.distanceText.text);
 	}
 
 	[Fact]
@@ -163,6 +164,43 @@ public class OldtownTests : GameTest
 		Assert.Equal(Level_Manager.GameState.Play, s.level.manager.gameState);
 		Assert.False(s.hotRide.cartCam.enabled);
 		Assert.True(TP_Camera.Instance.enabled && TP_Camera.Instance.cam.enabled);
+	}
+
+	[Fact]
+	public void O6_GhostHouseClearedBeforeTheKeysObjectiveHoldsTheKeysUntilItIsClearedAgain()
+	{
+		OldtownScene s = Load(3);
+		s.level.manager.SetRoomCleared(s.level.rooms[2]);
+		Walk(s.level, new Vector3(0f, 0f, 106.5f));
+		Engine.Run(4f);
+		s.level.manager.SetRoomCleared(s.level.rooms[1]);
+		Engine.Run(8f);
+		Assert.Same(s.keys, s.level.manager.CurObjective);
+
+		Walk(s.level, new Vector3(0f, 0f, 154f));
+
+		Assert.False(s.level.hud.actionButton.button.gameObject.activeSelf);
+		Assert.False(s.droneCutscene.CutsceneFinished);
+	}
+
+	[Fact]
+	public void O6_TheDroneCutsceneSkippedByAHeldTouchTakesTheDroneAndTheFollowerAway()
+	{
+		OldtownScene s = Load(4);
+		Walk(s.level, new Vector3(0f, 0f, 154f));
+		s.level.manager.SetRoomCleared(s.level.rooms[2]);
+		Engine.Run(1f);
+		Assert.True(s.droneCutscene.IsPlaying);
+
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(300f, 200f), phase = TouchPhase.Began });
+		Engine.Step();
+		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(300f, 200f), phase = TouchPhase.Stationary });
+		Engine.Run(1.1f);
+
+		Assert.True(s.droneCutscene.CutsceneFinished);
+		Assert.False(s.droneCutscene.drone.activeSelf);
+		Assert.False(s.droneCutscene.playerFollowerCutscene.activeSelf);
+		Assert.Equal(Level_Manager.GameState.Play, s.level.manager.gameState);
 	}
 
 	[Fact]
