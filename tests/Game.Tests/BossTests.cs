@@ -151,6 +151,12 @@ public class BossTests : GameTest
 		Assert.True(boss.bossRagdoll.activeSelf && !boss.bossObject.activeSelf);
 		Assert.True(objective.Complete);
 		Assert.Empty(Engine.exceptions);
+
+		//the player dies after that (a stone still burning): he respawns
+		level.player.health.SetDamage(100);
+		Engine.Run(6f);
+		Assert.True(level.player.root.activeSelf);
+		Assert.Empty(Engine.exceptions);
 	}
 
 	[Fact]

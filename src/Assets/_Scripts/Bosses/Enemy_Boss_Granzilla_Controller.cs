@@ -907,7 +907,8 @@ public class Enemy_Boss_Granzilla_Controller: MonoBehaviour
 	private void HandlePlayerRespawn()
 	{
 		//unregister action
-		attackStates[m_curAttackStateID].targetable.onHitByPlayer -= HandleHitByPlayer;
+		if(m_curAttackStateID < attackStates.Length)
+			attackStates[m_curAttackStateID].targetable.onHitByPlayer -= HandleHitByPlayer;
 
 		for(int i=0;i<attackStates.Length;i++)
 		{
