@@ -280,15 +280,22 @@ public class BossTests : GameTest
 		Assert.Empty(Engine.exceptions);
 	}
 
-	[Fact]
-	public void B5_BigBossMinigunsRepairsHisDeathRaysJumpsDownFiresRocketsAndHisDefeatCompletesTheObjective()
+	Level_Skytek_DefeatBossObjective LoadBigBoss(out LevelScene level)
 	{
 		Level_Skytek_DefeatBossObjective objective = null;
-		LevelScene level = BossLevel(2, new Vector3(0f, 1f, 60f), new Vector3(30f, 2f, 4f), (scene, room) =>
+		level = BossLevel(2, new Vector3(0f, 1f, 60f), new Vector3(30f, 2f, 4f), (scene, room) =>
 		{
 			scene.objectives[0] = Scenes.ObjectiveTrigger("Enter", new Vector3(0f, 1f, 2f), new Vector3(4f, 2f, 2f));
 			scene.objectives[1] = objective = Scenes.BigBoss(scene, room, new Vector3(0f, 0f, 16f), Vector3.back);
 		});
+		return objective;
+	}
+
+	[Fact]
+	public void B5_BigBossMinigunsRepairsHisDeathRaysJumpsDownFiresRocketsAndHisDefeatCompletesTheObjective()
+	{
+		LevelScene level;
+		Level_Skytek_DefeatBossObjective objective = LoadBigBoss(out level);
 		Enemy_Boss_BigBoss_Controller boss = objective.entranceCutscene.bossController;
 		Level_Skytek_DeathRay[] lasers = boss.lasers;
 		Engine.Run(4.5f);	//his entrance cutscene
@@ -317,5 +324,22 @@ public class BossTests : GameTest
 		boss.healthScript.SetDamage(600, true);
 		Assert.True(objective.Complete);
 		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void BigBossRepairingWhenThePlayerDiesFiresHisMinigunAgainAfterTheRespawn()
+	{
+		LevelScene level;
+		Enemy_Boss_BigBoss_Controller boss = LoadBigBoss(out level).entranceCutscene.bossController;
+		Animation clips = boss.bossAnimator.enemyMeshTransform.GetComponent<Animation>();
+		Engine.Run(4.5f);
+		boss.repairTime = 10f;
+		boss.lasers[0].SetDamage(300);
+		Engine.Run(2f);
+		Assert.True(clips.IsPlaying("repair"));
+		level.player.health.SetDamage(100);
+		Engine.Run(6f);
+		Assert.True(level.player.root.activeSelf);
+		Assert.True(clips.IsPlaying("fireMinigun") && !clips.IsPlaying("repair"));
 	}
 }

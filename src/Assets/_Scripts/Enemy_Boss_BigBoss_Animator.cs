@@ -486,12 +486,13 @@ public class Enemy_Boss_BigBoss_Animator : Enemy_Animator_Base
         
         if(m_currentActionState != ActionAnimationState.Repair)
         {
-            ExitState_Repair(m_actionStateHendlers[m_previousActionState]);
+            ExitState_Repair(m_actionStateHendlers[m_currentActionState]);
         }
     }
 
     private void ExitState_Repair(ActionAnimationHandler targetState)
     {
+        m_animation[m_curActionName].layer          = 0;
         m_handleActionState         = targetState;
     }
 
