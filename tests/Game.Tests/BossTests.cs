@@ -73,6 +73,15 @@ public class BossTests : GameTest
 		Assert.True(moved);
 		Assert.InRange(level.player.health.CurHealth, 1, 95);
 
+		//the player dies: respawned, he has the boss's activation delay before the next burst
+		level.player.health.SetDamage(100);
+		while(!level.player.root.activeSelf)
+		{
+			Engine.Step();
+		}
+		Engine.Run(boss.activateDelay - 0.5f);
+		Assert.Equal(100, level.player.health.CurHealth);
+
 		//shot down to his run-away health he lands and runs off; the objective is done
 		boss.healthScript.SetDamage(295, true);
 		Assert.True(objective.Complete && level.objectives[1].Active);

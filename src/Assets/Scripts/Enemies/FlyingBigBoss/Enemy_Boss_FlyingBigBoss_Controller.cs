@@ -262,6 +262,6 @@ public class Enemy_Boss_FlyingBigBoss_Controller : MonoBehaviour
 		healthScript.Spawn();
 		healthBar.fillAmount = (float)healthScript.CurHealth / (float)healthScript.maxHealth;
 		weapon.StopFire();
-		m_handleState = EnterState_Attack;
+		m_handleState = EnterState_Idle;
 	}
 }
