@@ -34,6 +34,12 @@ public class BossTests : GameTest
 		Engine.Run(1f);
 		Assert.False(turret.turretPoweredParticles.isPlaying);
 		Assert.False(turret.repairmen[0].gameObject.activeSelf || turret.repairmen[1].gameObject.activeSelf);
+
+		//the player dies after the fight: respawned, the generators stay down
+		level.player.health.SetDamage(100);
+		Engine.Run(6f);
+		Assert.True(level.player.root.activeSelf);
+		Assert.False(turret.generators[0].deathTrigger.enabled || turret.generators[0].generatorAudio.isPlaying);
 		Assert.Empty(Engine.exceptions);
 	}
 

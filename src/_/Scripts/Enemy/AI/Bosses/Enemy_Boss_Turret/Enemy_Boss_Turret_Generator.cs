@@ -163,6 +163,9 @@ public class Enemy_Boss_Turret_Generator : MonoBehaviour, IDestructible {
 	}
 
 	private void HandlePlayerRespawn() {
-		Init();
+		// only while the fight is on: the turret and its objective listen for a generator's kill from its start to its end
+		if (onKilled != null) {
+			Init();
+		}
 	}
 }
