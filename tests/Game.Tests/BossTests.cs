@@ -278,6 +278,8 @@ public class BossTests : GameTest
 		//on guard he fires a rocket that homes in on the player; the next one is shot down in flight
 		Engine.Run(4f);
 		Assert.InRange(level.player.health.CurHealth, 1, 99);
+		Enemy_Boss_Goliswath_Projectile first = boss.bossWeapon.projectiles[0];
+		Assert.False(first.gameObject.activeSelf || first.trailParticles.isPlaying);	//the first burst at him, and its trail stopped
 		Enemy_Boss_Goliswath_Projectile rocket = null;
 		while(rocket == null)
 		{
@@ -335,6 +337,15 @@ public class BossTests : GameTest
 		int beforeRockets = level.player.health.CurHealth;
 		Engine.Run(6f);
 		Assert.True(level.player.health.CurHealth < beforeRockets);
+		//a rocket in flight holds out against a hit below its health
+		Enemy_Boss_BigBoss_RPGProjectile rocket = null;
+		while(rocket == null)
+		{
+			Engine.Step();
+			rocket = System.Array.Find(boss.rpg.projectiles, p => p.gameObject.activeSelf);
+		}
+		rocket.SetDamage(rocket.maxHealth / 2);
+		Assert.True(rocket.gameObject.activeSelf);
 
 		boss.healthScript.SetDamage(600, true);
 		Assert.True(objective.Complete);

@@ -103,10 +103,12 @@ public class Enemy_Boss_Goliswath_Projectile : MonoBehaviour, ITargetable<Collid
 			if (d > distance)
 			{
 				DestroyProjectile ();
+				return;
 			}
 			if (Vector3.Distance (target.position, m_transform.position) <= explodeDistanceFromPlayer)
 			{
 				DestroyProjectile ();
+				return;
 			}
 
 			if (!trailParticles.isPlaying)

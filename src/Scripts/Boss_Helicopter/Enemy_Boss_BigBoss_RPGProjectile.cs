@@ -104,11 +104,13 @@ public class Enemy_Boss_BigBoss_RPGProjectile : MonoBehaviour, IDestructible
             if (m_curDist > distance)
             {
                 DestroyProjectile();
+                return;
             }
 
             if (Vector3.Distance(target.position, m_transform.position) <= explodeDistanceFromPlayer)
             {
                 DestroyProjectile();
+                return;
             }
 
             if (!trailParticles.isPlaying)
@@ -193,6 +195,7 @@ public class Enemy_Boss_BigBoss_RPGProjectile : MonoBehaviour, IDestructible
         this.target = target;
 
         m_curDist = 0.0f;
+        m_curHealth = maxHealth;
         m_curSeekSpeed = minSeekSpeed;
         m_sinTimingOffset = Random.value * (Mathf.PI / 2);
 
