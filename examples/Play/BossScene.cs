@@ -461,6 +461,7 @@ public static partial class Scenes
 			state.targetable = gunner.gameObject.AddComponent<Enemy_Boss_Chopper_GunnerHealth>();
 			state.targetable.hitBox = gunner;
 			state.targetable.maxHealth = 100;
+			state.targetable.ragdoll = Ragdoll<Enemy_Ragdoll>(gunner.transform, gunner.transform);
 			Enemy_Boss_Chopper_GunnerController gun = new Enemy_Boss_Chopper_GunnerController();
 			gun.muzzle = Part("Muzzle", gunner.transform, new Vector3(0f, 0.5f, 0.8f));
 			gun.playerHealth = level.player.health;

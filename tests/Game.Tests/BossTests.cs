@@ -251,8 +251,9 @@ public class BossTests : GameTest
 		player.Move(new Vector3(0f, 0f, -10f));
 		Engine.Run(6f);	//it flies back to its hover point
 
-		//each gunner shot down in turn; the last one's fall blows the chopper up and opens the room
+		//each gunner shot down in turn (his body thrown off at 10 m/s along his facing); the last one's fall blows the chopper up and opens the room
 		gunners[0].targetable.SetDamage(100, true);
+		Assert.Equal(10f, gunners[0].targetable.ragdoll.modelMesh.rigidbody.velocity.magnitude, 3);
 		Engine.Run(3f);
 		Assert.True(gunners[1].targetable.GetIsTargetable());
 		gunners[1].targetable.SetDamage(100, true);

@@ -66,7 +66,7 @@ public class Enemy_Boss_Chopper_GunnerHealth : Enemy_Health_Base, ITargetable<Co
 		if (ragdoll != null && spawnRagdoll)
 		{
 			ragdoll.SetForceAtPos(m_transform.position - m_transform.forward + m_transform.up * 0.3f, m_transform.forward);
-			ragdoll.EnableRagdoll(m_transform.position + m_transform.forward * 10f);
+			ragdoll.EnableRagdoll(m_transform.forward * 10f);
 		}
 		m_isTargetable = false;
 		m_killed = true;
