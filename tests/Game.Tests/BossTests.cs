@@ -96,6 +96,10 @@ public class BossTests : GameTest
 		Assert.True(objective.runController.Landed);
 		Engine.Run(4f);
 		Assert.False(objective.runController.gameObject.activeSelf);
+		//spawned there again, he lands again
+		objective.runController.Spawn(boss.transform.position, boss.transform.rotation);
+		Engine.Run(3f);
+		Assert.True(objective.runController.Landed);
 		Assert.Empty(Engine.exceptions);
 	}
 

@@ -51,6 +51,10 @@ public class Enemy_Boss_FlyingBigBoss_RunController : MonoBehaviour {
         transform.position = pos;
         transform.rotation = rot;
         gameObject.SetActive(true);
+        // falling again, as Start leaves him the first time
+        m_rigidbody.isKinematic = false;
+        m_rigidbody.useGravity = true;
+        m_agent.enabled = false;
     }
    
     void StartMove() {
