@@ -58,7 +58,7 @@ public class Audio_BigBoss_TauntController : MonoBehaviour
 	// Update is called once per frame
 	private void Update () 
 	{
-		if(!audio.isPlaying && m_state != BossTauntState.None)
+		if(!tauntAudio.isPlaying && m_state != BossTauntState.None)
 		{
 			m_state 			= BossTauntState.None;
 			bossGUI.enabled 	= false;
