@@ -122,6 +122,7 @@ public class Enemy_Boss_Goliswath_Controller : Enemy_Controller_Base {
                 // Return to waypoints.
                 ExitState_FollowPlayer(EnterState_Patrol);
             }
+            m_followPlayerTimer -= Time.deltaTime;
         }
     }
 

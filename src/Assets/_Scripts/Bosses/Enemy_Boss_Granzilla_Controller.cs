@@ -169,14 +169,14 @@ public class Enemy_Boss_Granzilla_Controller: MonoBehaviour
 	{
 		if(!healthBar.gameObject.activeInHierarchy)
 		{
-			healthBar.fillAmount = attackStates[m_curAttackStateID].targetable.CurHealth;
+			healthBar.fillAmount = (float)m_curHealth / (float)m_maxHealth;
 			healthBar.gameObject.SetActive(true);
 			healthFrame.gameObject.SetActive(true);
 		}
 
 		if(!healthBar.enabled)
 		{
-			healthBar.fillAmount = attackStates[m_curAttackStateID].targetable.CurHealth;
+			healthBar.fillAmount = (float)m_curHealth / (float)m_maxHealth;
 			healthBar.enabled = true;
 			healthFrame.enabled = true;
 		}

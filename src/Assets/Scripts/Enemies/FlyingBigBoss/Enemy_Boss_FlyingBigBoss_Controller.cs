@@ -210,13 +210,13 @@ public class Enemy_Boss_FlyingBigBoss_Controller : MonoBehaviour
 		tauntController.PlayTaunt(Audio_BigBoss_TauntController.BossTauntState.Story);
 		if (!healthBar.gameObject.activeInHierarchy)
 		{
-			healthBar.fillAmount = healthScript.CurHealth;
+			healthBar.fillAmount = (float)healthScript.CurHealth / (float)healthScript.maxHealth;
 			healthBar.gameObject.SetActive(true);
 			healthFrame.gameObject.SetActive(true);
 		}
 		if (!healthBar.enabled)
 		{
-			healthBar.fillAmount = healthScript.CurHealth;
+			healthBar.fillAmount = (float)healthScript.CurHealth / (float)healthScript.maxHealth;
 			healthBar.enabled = true;
 			healthFrame.enabled = true;
 		}

@@ -345,6 +345,7 @@ public class Enemy_Boss_Chopper_Controller : MonoBehaviour {
         else
         {
             StopDustParticles();
+            return;
         }
 
         if (!dustParticles.isPlaying)

@@ -108,6 +108,7 @@ public class Enemy_Boss_Turret_Controller : MonoBehaviour {
 		verticalRotationTransform.localRotation = Quaternion.Slerp(verticalRotationTransform.localRotation, targetVerticalRotation, verticalSpeed * Time.deltaTime);
 		if (!m_enabled) {
 			ExitState_Seek(EnterState_Idle);
+			return;
 		}
 		if (m_fireRateTimer <= 0f) {
 			projectiles[m_currentProjectileID].FireProjectile(muzzle.position, muzzle.forward, muzzle.rotation);
