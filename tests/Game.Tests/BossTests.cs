@@ -34,6 +34,12 @@ public class BossTests : GameTest
 		Engine.Run(1f);
 		Assert.False(turret.turretPoweredParticles.isPlaying);
 		Assert.False(turret.repairmen[0].gameObject.activeSelf || turret.repairmen[1].gameObject.activeSelf);
+
+		//the player dies after the fight: respawned, the generators stay down
+		level.player.health.SetDamage(100);
+		Engine.Run(6f);
+		Assert.True(level.player.root.activeSelf);
+		Assert.False(turret.generators[0].deathTrigger.enabled || turret.generators[0].generatorAudio.isPlaying);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -73,6 +79,15 @@ public class BossTests : GameTest
 		Assert.True(moved);
 		Assert.InRange(level.player.health.CurHealth, 1, 95);
 
+		//the player dies: respawned, he has the boss's activation delay before the next burst
+		level.player.health.SetDamage(100);
+		while(!level.player.root.activeSelf)
+		{
+			Engine.Step();
+		}
+		Engine.Run(boss.activateDelay - 0.5f);
+		Assert.Equal(100, level.player.health.CurHealth);
+
 		//shot down to his run-away health he lands and runs off; the objective is done
 		boss.healthScript.SetDamage(295, true);
 		Assert.True(objective.Complete && level.objectives[1].Active);
@@ -81,6 +96,10 @@ public class BossTests : GameTest
 		Assert.True(objective.runController.Landed);
 		Engine.Run(4f);
 		Assert.False(objective.runController.gameObject.activeSelf);
+		//spawned there again, he lands again
+		objective.runController.Spawn(boss.transform.position, boss.transform.rotation);
+		Engine.Run(3f);
+		Assert.True(objective.runController.Landed);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -150,6 +169,12 @@ public class BossTests : GameTest
 		Engine.Run(4f);
 		Assert.True(boss.bossRagdoll.activeSelf && !boss.bossObject.activeSelf);
 		Assert.True(objective.Complete);
+		Assert.Empty(Engine.exceptions);
+
+		//the player dies after that (a stone still burning): he respawns
+		level.player.health.SetDamage(100);
+		Engine.Run(6f);
+		Assert.True(level.player.root.activeSelf);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -230,8 +255,9 @@ public class BossTests : GameTest
 		player.Move(new Vector3(0f, 0f, -10f));
 		Engine.Run(6f);	//it flies back to its hover point
 
-		//each gunner shot down in turn; the last one's fall blows the chopper up and opens the room
+		//each gunner shot down in turn (his body thrown off at 10 m/s along his facing); the last one's fall blows the chopper up and opens the room
 		gunners[0].targetable.SetDamage(100, true);
+		Assert.Equal(10f, gunners[0].targetable.ragdoll.modelMesh.rigidbody.velocity.magnitude, 3);
 		Engine.Run(3f);
 		Assert.True(gunners[1].targetable.GetIsTargetable());
 		gunners[1].targetable.SetDamage(100, true);
@@ -257,6 +283,8 @@ public class BossTests : GameTest
 		//on guard he fires a rocket that homes in on the player; the next one is shot down in flight
 		Engine.Run(4f);
 		Assert.InRange(level.player.health.CurHealth, 1, 99);
+		Enemy_Boss_Goliswath_Projectile first = boss.bossWeapon.projectiles[0];
+		Assert.False(first.gameObject.activeSelf || first.trailParticles.isPlaying);	//the first burst at him, and its trail stopped
 		Enemy_Boss_Goliswath_Projectile rocket = null;
 		while(rocket == null)
 		{
@@ -274,15 +302,22 @@ public class BossTests : GameTest
 		Assert.Empty(Engine.exceptions);
 	}
 
-	[Fact]
-	public void B5_BigBossMinigunsRepairsHisDeathRaysJumpsDownFiresRocketsAndHisDefeatCompletesTheObjective()
+	Level_Skytek_DefeatBossObjective LoadBigBoss(out LevelScene level)
 	{
 		Level_Skytek_DefeatBossObjective objective = null;
-		LevelScene level = BossLevel(2, new Vector3(0f, 1f, 60f), new Vector3(30f, 2f, 4f), (scene, room) =>
+		level = BossLevel(2, new Vector3(0f, 1f, 60f), new Vector3(30f, 2f, 4f), (scene, room) =>
 		{
 			scene.objectives[0] = Scenes.ObjectiveTrigger("Enter", new Vector3(0f, 1f, 2f), new Vector3(4f, 2f, 2f));
 			scene.objectives[1] = objective = Scenes.BigBoss(scene, room, new Vector3(0f, 0f, 16f), Vector3.back);
 		});
+		return objective;
+	}
+
+	[Fact]
+	public void B5_BigBossMinigunsRepairsHisDeathRaysJumpsDownFiresRocketsAndHisDefeatCompletesTheObjective()
+	{
+		LevelScene level;
+		Level_Skytek_DefeatBossObjective objective = LoadBigBoss(out level);
 		Enemy_Boss_BigBoss_Controller boss = objective.entranceCutscene.bossController;
 		Level_Skytek_DeathRay[] lasers = boss.lasers;
 		Engine.Run(4.5f);	//his entrance cutscene
@@ -307,9 +342,35 @@ public class BossTests : GameTest
 		int beforeRockets = level.player.health.CurHealth;
 		Engine.Run(6f);
 		Assert.True(level.player.health.CurHealth < beforeRockets);
+		//a rocket in flight holds out against a hit below its health
+		Enemy_Boss_BigBoss_RPGProjectile rocket = null;
+		while(rocket == null)
+		{
+			Engine.Step();
+			rocket = System.Array.Find(boss.rpg.projectiles, p => p.gameObject.activeSelf);
+		}
+		rocket.SetDamage(rocket.maxHealth / 2);
+		Assert.True(rocket.gameObject.activeSelf);
 
 		boss.healthScript.SetDamage(600, true);
 		Assert.True(objective.Complete);
 		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void BigBossRepairingWhenThePlayerDiesFiresHisMinigunAgainAfterTheRespawn()
+	{
+		LevelScene level;
+		Enemy_Boss_BigBoss_Controller boss = LoadBigBoss(out level).entranceCutscene.bossController;
+		Animation clips = boss.bossAnimator.enemyMeshTransform.GetComponent<Animation>();
+		Engine.Run(4.5f);
+		boss.repairTime = 10f;
+		boss.lasers[0].SetDamage(300);
+		Engine.Run(2f);
+		Assert.True(clips.IsPlaying("repair"));
+		level.player.health.SetDamage(100);
+		Engine.Run(6f);
+		Assert.True(level.player.root.activeSelf);
+		Assert.True(clips.IsPlaying("fireMinigun") && !clips.IsPlaying("repair"));
 	}
 }

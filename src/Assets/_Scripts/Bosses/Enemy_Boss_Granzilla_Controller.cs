@@ -169,14 +169,14 @@ public class Enemy_Boss_Granzilla_Controller: MonoBehaviour
 	{
 		if(!healthBar.gameObject.activeInHierarchy)
 		{
-			healthBar.fillAmount = attackStates[m_curAttackStateID].targetable.CurHealth;
+			healthBar.fillAmount = (float)m_curHealth / (float)m_maxHealth;
 			healthBar.gameObject.SetActive(true);
 			healthFrame.gameObject.SetActive(true);
 		}
 
 		if(!healthBar.enabled)
 		{
-			healthBar.fillAmount = attackStates[m_curAttackStateID].targetable.CurHealth;
+			healthBar.fillAmount = (float)m_curHealth / (float)m_maxHealth;
 			healthBar.enabled = true;
 			healthFrame.enabled = true;
 		}
@@ -907,7 +907,8 @@ public class Enemy_Boss_Granzilla_Controller: MonoBehaviour
 	private void HandlePlayerRespawn()
 	{
 		//unregister action
-		attackStates[m_curAttackStateID].targetable.onHitByPlayer -= HandleHitByPlayer;
+		if(m_curAttackStateID < attackStates.Length)
+			attackStates[m_curAttackStateID].targetable.onHitByPlayer -= HandleHitByPlayer;
 
 		for(int i=0;i<attackStates.Length;i++)
 		{
