@@ -109,12 +109,11 @@ public class Enemy_Controller_Swat : Enemy_Controller_Base
     {
         m_agent.updatePosition = true;
         m_agent.updateRotation = true;
-        m_transform.LookAt(m_currentSpawner.moveTaget);
-
         healthScript.SetIsTargetable(false);
 
         if (m_currentSpawner != null)
         {
+            m_transform.LookAt(m_currentSpawner.moveTaget);
             m_agent.enabled = false;
             rigidbody.isKinematic = false;
             rigidbody.useGravity = true;
@@ -151,6 +150,12 @@ public class Enemy_Controller_Swat : Enemy_Controller_Base
 
     private void State_Spawn()
     {
+        if (m_currentSpawner == null)
+        {
+            ExitState_Spawn(EnterState_FollowPlayer);
+            return;
+        }
+
         Vector3 lookAtDir = m_currentSpawner.moveTaget.position - m_transform.position;
         lookAtDir.y = 0.0f;
         m_transform.rotation = Quaternion.LookRotation(lookAtDir);
@@ -168,7 +173,8 @@ public class Enemy_Controller_Swat : Enemy_Controller_Base
 
     private void ExitState_Spawn(HandleState targetState)
     {
-        m_currentSpawner.OnSpawnComplete();
+        if (m_currentSpawner != null)
+            m_currentSpawner.OnSpawnComplete();
 
         healthScript.SetIsTargetable(true);
         rigidbody.isKinematic = true;

@@ -98,6 +98,22 @@ public class EnemyTests : GameTest
 		Assert.Empty(Engine.exceptions);
 	}
 
+	[Theory]
+	[InlineData("Guard")]
+	[InlineData("Swat")]
+	public void E1_AnEnemySpawnedWithoutASpawnerTakesOnThePlayerWhereHeStands(string kind)
+	{
+		Fight(() => new Enemy_Spawner[0], () =>
+		{
+			room.nonSpawnableEnemies = new[] { Scenes.PlaceEnemy(kind == "Guard" ? Scenes.GuardPrefab() : Scenes.SwatPrefab(), new Vector3(0f, 0f, 18f), Quaternion.LookRotation(Vector3.back)) };
+		});
+		Enemy_Controller_Base enemy = room.EnemyList[0];
+		enemy.Spawn(null);
+		Assert.Contains("State_Guard", Watch(enemy, 2f));
+		Assert.True(enemy.healthScript.GetIsTargetable());
+		Assert.Empty(Engine.exceptions);
+	}
+
 	[Fact]
 	public void E2_MeleeGuardFollowsAndHitsOnceASwingWithCameraShake()
 	{

@@ -141,6 +141,11 @@ public class Enemy_Controller_Guard : Enemy_Controller_Base {
 	}
 	
 	private void State_Spawn() {
+		if (m_currentSpawner == null) {
+			ExitState_Spawn(EnterState_FollowPlayer);
+			return;
+		}
+		
 		Vector3 direction = m_currentSpawner.moveTaget.position - m_transform.position;
 		direction.y = 0.0f;
 		m_transform.rotation = Quaternion.LookRotation(direction);
@@ -155,7 +160,8 @@ public class Enemy_Controller_Guard : Enemy_Controller_Base {
 	}
 	
 	private void ExitState_Spawn(HandleState targetState) {
-		m_currentSpawner.OnSpawnComplete();
+		if (m_currentSpawner != null)
+			m_currentSpawner.OnSpawnComplete();
 		healthScript.SetIsTargetable(true);
 		rigidbody.isKinematic = true;
 		rigidbody.useGravity = false;

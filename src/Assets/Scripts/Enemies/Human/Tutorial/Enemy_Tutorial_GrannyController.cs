@@ -154,12 +154,11 @@ public class Enemy_Tutorial_GrannyController : Enemy_Controller_Base
 		m_agent.updatePosition =
 	    m_agent.updateRotation = true;
 
-		transform.LookAt(m_currentSpawner.moveTaget);
-
 		healthScript.SetIsTargetable(false);
 
 		if(m_currentSpawner != null)
         {
+		    transform.LookAt(m_currentSpawner.moveTaget);
 		    m_agent.enabled = false;
 
 	        rigidbody.isKinematic = false;
@@ -200,6 +199,12 @@ public class Enemy_Tutorial_GrannyController : Enemy_Controller_Base
 
     private void State_Spawn()
     {
+        if(m_currentSpawner == null)
+        {
+            ExitState_Spawn(EnterState_FollowPlayer);
+            return;
+        }
+
         Vector3 targetOffset = m_currentSpawner.moveTaget.position - transform.position;
 		targetOffset.y = 0;
 
@@ -218,7 +223,8 @@ public class Enemy_Tutorial_GrannyController : Enemy_Controller_Base
 
     private void ExitState_Spawn(HandleState targetState)
     {
-		m_currentSpawner.OnSpawnComplete();
+		if(m_currentSpawner != null)
+			m_currentSpawner.OnSpawnComplete();
 
 		healthScript.SetIsTargetable(true);
 

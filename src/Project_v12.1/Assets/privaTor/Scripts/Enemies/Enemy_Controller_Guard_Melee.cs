@@ -111,12 +111,11 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
         m_agent.updatePosition = true;
         m_agent.updateRotation = true;
 
-        m_transform.LookAt(m_currentSpawner.moveTaget);
-
         healthScript.SetIsTargetable(false);
 
         if (m_currentSpawner != null)
         {
+            m_transform.LookAt(m_currentSpawner.moveTaget);
             m_agent.enabled = false;
 
             rigidbody.isKinematic = false;
@@ -148,6 +147,12 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
 
     private void State_Spawn()
     {
+        if (m_currentSpawner == null)
+        {
+            ExitState_Spawn(EnterState_FollowPlayer);
+            return;
+        }
+
         Vector3 targetDir = m_currentSpawner.moveTaget.position - m_transform.position;
         targetDir.y = 0;
         m_transform.rotation = Quaternion.LookRotation(targetDir);
@@ -166,7 +171,8 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
 
     private void ExitState_Spawn(HandleState targetState)
     {
-        m_currentSpawner.OnSpawnComplete();
+        if (m_currentSpawner != null)
+            m_currentSpawner.OnSpawnComplete();
         healthScript.SetIsTargetable(true);
 
         rigidbody.isKinematic = true;
