@@ -381,7 +381,7 @@ public class Enemy_Controller_Swat : Enemy_Controller_Base
         m_agent.Stop();
         float distaceToMaxAttackDist = maxAttackDistance - Vector3.Distance(m_transform.position, m_playerTransform.position);
 
-        Vector3 oppositeDirection = m_transform.position - m_playerTransform.InverseTransformDirection(m_playerTransform.forward) * distaceToMaxAttackDist;
+        Vector3 oppositeDirection = m_transform.position - (m_playerTransform.position - m_transform.position).normalized * distaceToMaxAttackDist;
         NavMeshHit hit;
         if (NavMesh.SamplePosition(oppositeDirection, out hit, distaceToMaxAttackDist, m_defaultNavMeshLayer))
         {
@@ -390,6 +390,7 @@ public class Enemy_Controller_Swat : Enemy_Controller_Base
         else
         {
             m_stateHandler = EnterState_Wander; // no flee zone was found? Just start wandering
+            return;
         }
 
         m_agent.updateRotation = false;
@@ -407,11 +408,11 @@ public class Enemy_Controller_Swat : Enemy_Controller_Base
         {
             if (CanSeePlayer())
             {
-                ExitState_Wander(EnterState_Guard);
+                ExitState_Flee(EnterState_Guard);
             }
             else
             {
-                ExitState_Wander(EnterState_Wander);
+                ExitState_Flee(EnterState_Wander);
             }
         }
 
@@ -422,7 +423,7 @@ public class Enemy_Controller_Swat : Enemy_Controller_Base
         }
         if (m_playerHit)
         {
-            ExitState_Guard(EnterState_Cheer);
+            ExitState_Flee(EnterState_Cheer);
         }
     }
 

@@ -173,6 +173,28 @@ public class EnemyTests : GameTest
 		Assert.Empty(Engine.exceptions);
 	}
 
+	[Theory]
+	[InlineData("Guard")]
+	[InlineData("Officer")]
+	[InlineData("Swat")]
+	public void E4_UpCloseAGuardOfficerOrSwatBacksAwayFromThePlayerThenTurnsAsHeWalks(string kind)
+	{
+		//the player walks up to where he comes out of his spawner
+		Fight(() => Spawner(kind == "Guard" ? Scenes.GuardPrefab() : kind == "Officer" ? Scenes.OfficerPrefab() : Scenes.SwatPrefab()));
+		Enemy_Controller_Base enemy = room.EnemyList[0];
+		NavMeshAgent agent = enemy.GetComponent<NavMeshAgent>();
+		level.player.controller.controller.Move(new Vector3(0f, 0f, 7f));
+		RunUntil(() => State(enemy) == "State_Panic" || State(enemy) == "State_Flee", 6f);
+		string fleeing = State(enemy);
+		Vector3 player = level.player.root.transform.position;
+		Assert.True(Vector3.Dot(agent.destination - enemy.transform.position, enemy.transform.position - player) > 0f);
+
+		//there he walks on turning to his path again
+		RunUntil(() => State(enemy) != fleeing, 6f);
+		Assert.True(agent.updateRotation);
+		Assert.Empty(Engine.exceptions);
+	}
+
 	[Fact]
 	public void E5_ShieldSwatTurnsOnlyBetweenBursts()
 	{

@@ -299,7 +299,7 @@ public class Enemy_Controller_Guard : Enemy_Controller_Base {
 		
 		m_panicCooldownTimer = 10.0f;
 		float panicDistance = maxAttackDistance - Vector3.Distance(m_transform.position, m_playerTransform.position);
-		Vector3 panicPosition = m_playerTransform.position - (m_playerTransform.InverseTransformDirection(m_playerTransform.forward) * panicDistance);
+		Vector3 panicPosition = m_playerTransform.position - ((m_playerTransform.position - m_transform.position).normalized * panicDistance);
 		if (!speechAudio.isPlaying) {
 			if (!m_panicAudioPlaying) {
 				speechAudio.clip = panicVoiceClips[Random.Range(0, panicVoiceClips.Length)];
@@ -319,6 +319,7 @@ public class Enemy_Controller_Guard : Enemy_Controller_Base {
 			m_animationScript.SetPanicAnimation(true);
 		} else {
 			ExitState_Panic(EnterState_Guard);
+			return;
 		}
 		
 		m_stateHandler = State_Panic;
@@ -361,7 +362,7 @@ public class Enemy_Controller_Guard : Enemy_Controller_Base {
 	private void EnterState_Flee() {
 		m_agent.Stop();
 		float fleeDistance = 3.0f;
-		Vector3 panicPosition = m_transform.position - (m_playerTransform.InverseTransformDirection((m_playerTransform.forward + (m_playerTransform.right * Random.Range(-1.0f, 1.0f))).normalized) * fleeDistance);
+		Vector3 panicPosition = m_transform.position - (((m_playerTransform.position - m_transform.position).normalized + (m_playerTransform.right * Random.Range(-1.0f, 1.0f))).normalized * fleeDistance);
 		
 		NavMeshHit hit;
 		if (NavMesh.SamplePosition(panicPosition, out hit, fleeDistance, m_defaultNavMeshLayer)) {
@@ -370,6 +371,7 @@ public class Enemy_Controller_Guard : Enemy_Controller_Base {
 			m_agent.SetDestination(hit.position);
 		} else {
 			ExitState_Flee(EnterState_Guard);
+			return;
 		}
 		
 		m_stateHandler = State_Flee;

@@ -387,7 +387,7 @@ public class Enemy_Tutorial_GrannyController : Enemy_Controller_Base
 	    m_agent.Stop();
 
         float fleeDistance = maxAttackDistance - Vector3.Distance(transform.position, m_playerTransform.position);
-            Vector3 fleeOffset = transform.position - (target.InverseTransformDirection(target.forward) * fleeDistance);
+            Vector3 fleeOffset = transform.position - ((target.position - transform.position).normalized * fleeDistance);
 
             NavMeshHit navHit;
 
@@ -398,6 +398,7 @@ public class Enemy_Tutorial_GrannyController : Enemy_Controller_Base
             else
             {
                 m_stateHandler = EnterState_Guard;
+                return;
             }
 
         m_stateHandler = State_Flee;

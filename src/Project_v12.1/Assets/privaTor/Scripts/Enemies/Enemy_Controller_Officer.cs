@@ -373,7 +373,7 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
         m_agent.Stop();
 
         float fleeDistance = maxAttackDistance - Vector3.Distance(m_transform.position, m_playerTransform.position);
-        Vector3 randomDirection = m_transform.position - m_playerTransform.InverseTransformDirection(m_playerTransform.forward) * fleeDistance;
+        Vector3 randomDirection = m_transform.position - (m_playerTransform.position - m_transform.position).normalized * fleeDistance;
         UnityEngine.NavMeshHit navHit;
 
         if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, fleeDistance, m_defaultNavMeshLayer))
