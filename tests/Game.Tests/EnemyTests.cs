@@ -82,6 +82,18 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
+	public void E1_TheGuardsFireAnimationKeepsTimeWithHisGun()
+	{
+		Fight(() => Spawner(Scenes.GuardPrefab(EnemyGun.AR)));
+		Enemy_Controller_Base guard = room.EnemyList[0];
+		AnimationState fire = ((Enemy_Animator_Human)guard.animationScript).enemyMeshTransform.animation["fire" + guard.weapon.animationType];
+		RunUntil(() => fire.layer == 10, 6f);
+		Engine.Step();
+		Assert.Equal(fire.length * guard.weapon.fireRatePerMinute / 60f, fire.speed, 3);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void E1_AnIdleGuardWaitsUntilTheWallBetweenThemIsGone()
 	{
 		GameObject wall = null;

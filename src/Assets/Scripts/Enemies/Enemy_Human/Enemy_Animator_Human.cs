@@ -38,6 +38,7 @@ public class Enemy_Animator_Human : Enemy_Animator_Base
 	private Dictionary<ActionAnimationState, ActionAnimationHandler> m_actionStateHendlers;
 
 	private float m_moveAnimSpeed;
+	private float m_actionAnimSpeed = 1.0f;
 	private bool m_updateMoveAnimation;
 
 	public float hitTime = 0.2f;
@@ -169,7 +170,7 @@ public class Enemy_Animator_Human : Enemy_Animator_Base
 			
 			if (m_curActionName != null)
 			{
-				this.m_animation[m_curActionName].speed = m_moveAnimSpeedModifier;
+				this.m_animation[m_curActionName].speed = m_actionAnimSpeed * m_moveAnimSpeedModifier;
 			}
 		}
 
@@ -637,7 +638,7 @@ public class Enemy_Animator_Human : Enemy_Animator_Base
 		m_animation[m_curActionName].layer = 10;
 
 		//Calculate fire rate
-		m_animation[m_curActionName].speed = m_animation[m_curActionName].length / (60f / m_weapon.fireRatePerMinute);
+		m_actionAnimSpeed = m_animation[m_curActionName].length / (60f / m_weapon.fireRatePerMinute);
 
 		m_handleActionState = new ActionAnimationHandler(State_Fire);
 	}
@@ -654,6 +655,7 @@ public class Enemy_Animator_Human : Enemy_Animator_Base
 	private void ExitState_Fire(ActionAnimationHandler targetState)
 	{
 		m_animation[m_curActionName].layer = 0;
+		m_actionAnimSpeed = 1.0f;
 
 		m_handleActionState = targetState;
 	}
@@ -744,7 +746,7 @@ public class Enemy_Animator_Human : Enemy_Animator_Base
 		m_curActionName = cheerAnimations[Random.Range(0, cheerAnimations.Length)].name;
 		m_animation[m_curActionName].AddMixingTransform(this.enemyMixingSpine);
 		m_animation[m_curActionName].wrapMode = WrapMode.Loop;
-		m_animation[m_curActionName].speed = 2.0f;
+		m_actionAnimSpeed = 2.0f;
 		m_animation[m_curActionName].layer = 10;
 
 		m_handleActionState = new ActionAnimationHandler(State_Panic);
@@ -763,6 +765,7 @@ public class Enemy_Animator_Human : Enemy_Animator_Base
 	{
 		m_animation[m_curActionName].RemoveMixingTransform(this.enemyMixingSpine);
 		m_animation[m_curActionName].layer = 0;
+		m_actionAnimSpeed = 1.0f;
 
 		m_handleActionState = targetState;
 	}
@@ -771,7 +774,7 @@ public class Enemy_Animator_Human : Enemy_Animator_Base
 	{
 		m_curActionName = cheerAnimations[Random.Range(0, cheerAnimations.Length)].name;
 		m_animation[m_curActionName].wrapMode = WrapMode.Loop;
-		m_animation[m_curActionName].speed = 2.0f;
+		m_actionAnimSpeed = 2.0f;
 		m_animation[m_curActionName].layer = 10;
 
 		m_handleActionState = new ActionAnimationHandler(State_Cheer);
@@ -789,6 +792,7 @@ public class Enemy_Animator_Human : Enemy_Animator_Base
 	private void ExitState_Cheer(ActionAnimationHandler targetState)
 	{
 		m_animation[m_curActionName].layer = 0;
+		m_actionAnimSpeed = 1.0f;
 
 		m_handleActionState = targetState;
 	}
