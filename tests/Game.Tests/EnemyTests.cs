@@ -263,16 +263,20 @@ public class EnemyTests : GameTest
 	[Fact]
 	public void E7_DronePatrolsItsWaypointsAndDropsBombsOnAttackRuns()
 	{
-		Vector3[] path = { new Vector3(-8f, 6f, 4f), new Vector3(-8f, 6f, 16f), new Vector3(8f, 6f, 16f), new Vector3(8f, 6f, 4f) };
+		Vector3[] path = { new Vector3(-6f, 6f, 14f), new Vector3(-6f, 6f, 26f), new Vector3(6f, 6f, 26f), new Vector3(6f, 6f, 14f) };
 		Fight(() => new[] { Scenes.DroneSpawner(new Vector3(0f, 6f, 30f), new Vector3(0f, 6f, 20f), path, Scenes.DronePrefab()) });
 		Enemy_Controller_Base drone = room.EnemyList[0];
+		level.player.controller.controller.Move(new Vector3(0f, 0f, 28f));	//north of its path: the runs north end with him ahead
 		HashSet<string> states = new HashSet<string>();
 		float closest = float.MaxValue;
-		bool bombed = false;
+		bool bombed = false, bombedLeaving = false;
 		for(float t = 0f; t < 15f; t += Engine.frameTime)
 		{
+			string before = State(drone);
+			object bomb = Field(drone.weapon, "m_currentProjectileID");
 			Engine.Step();
 			states.Add(State(drone));
+			bombedLeaving |= before == "State_Attack" && State(drone) != before && !bomb.Equals(Field(drone.weapon, "m_currentProjectileID"));
 			closest = Mathf.Min(closest, Vector3.Distance(drone.transform.position, path[1]));
 			bombed |= UnityEngine.Object.FindObjectOfType<Level_GasExplosion>() != null;
 		}
@@ -281,6 +285,7 @@ public class EnemyTests : GameTest
 		Assert.Contains("State_Attack", states);
 		Assert.True(closest < 2.5f);
 		Assert.True(bombed);
+		Assert.False(bombedLeaving);	//the run ends with the bomb bay closed
 		Assert.Empty(Engine.exceptions);
 	}
 

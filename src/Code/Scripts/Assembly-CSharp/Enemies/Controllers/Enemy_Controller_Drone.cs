@@ -149,6 +149,7 @@ public class Enemy_Controller_Drone : Enemy_Controller_Base {
         // Transition back to patrol once the target waypoint is reached
         if (Vector3.Distance(m_transform.position, m_waypoints[m_curWaypointID].waypoint.position) < 2.5f) {
             ExitState_Attack(EnterState_Patrol);
+            return;
         }
 
         Quaternion lookAtRotation = Quaternion.LookRotation(m_waypoints[m_curWaypointID].waypoint.position - m_transform.position);
