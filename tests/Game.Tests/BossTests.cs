@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -182,13 +183,21 @@ public class BossTests : GameTest
 		//the player walks into her room and on; his guard follows and takes her on
 		bool allyFired = false;
 		Vector3 grannyStart = granny.transform.position;
+		NavMeshAgent allyAgent = ally.GetComponent<NavMeshAgent>();
+		float sidestep = 0f;	//how far the ally moves off when he shifts his stand between shots
 		for(float t = 0f; t < 10f; t += Engine.frameTime)
 		{
 			level.player.controller.controller.Move(new Vector3(0f, 0f, t < 4f ? 2f * Engine.frameTime : 0f));
+			Vector3 allyTarget = allyAgent.destination;
 			Engine.Step();
 			allyFired |= System.Array.Exists(((Enemy_Weapon_Pistol)ally.weapon).projectiles, p => p.gameObject.activeSelf);
+			if(((System.Delegate)typeof(Enemy_Controller_Base).GetField("m_stateHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ally)).Method.Name == "State_Guard" && allyAgent.destination != allyTarget)
+			{
+				sidestep = Mathf.Max(sidestep, Vector3.Distance(allyAgent.destination, ally.transform.position));
+			}
 		}
 		Assert.True(allyFired);
+		Assert.InRange(sidestep, 0.1f, 5.1f);
 		Assert.InRange(ally.healthScript.CurHealth, 1, 90);	//she shoots the ally first
 		Assert.Equal(100, health.CurHealth);
 		Assert.True(Vector3.Distance(granny.transform.position, grannyStart) > 1f);

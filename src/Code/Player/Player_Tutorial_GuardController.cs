@@ -195,7 +195,7 @@ public class Player_Tutorial_GuardController : Enemy_Controller_Base {
         	{
         		m_attackStateTimer = attackStateTime;
 				NavMeshHit hit;
-				Vector3 targetPos = m_transform.position + (grannyTransform.position*Random.Range(-5, 5));
+				Vector3 targetPos = m_transform.position + ((grannyTransform.position - m_transform.position).normalized*Random.Range(-5, 5));
 				if (NavMesh.SamplePosition(targetPos, out hit, 10, m_defaultNavMeshLayer))
 				m_agent.SetDestination(hit.position);
         	}
