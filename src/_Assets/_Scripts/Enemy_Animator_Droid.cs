@@ -159,6 +159,7 @@ public class Enemy_Animator_Droid : Enemy_Animator_Base {
         } else {
             if(m_currentActionState == ActionAnimationState.Hit) {
                 m_currentActionState = m_previousActionState;
+                m_previousActionState = ActionAnimationState.Idle;
             }
         }
     }
@@ -172,6 +173,7 @@ public class Enemy_Animator_Droid : Enemy_Animator_Base {
         } else {
             if(m_currentActionState == ActionAnimationState.HitShield) {
                 m_currentActionState = m_previousActionState;
+                m_previousActionState = ActionAnimationState.Idle;
             }
         }
     }
