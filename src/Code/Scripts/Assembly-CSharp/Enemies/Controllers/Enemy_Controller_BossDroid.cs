@@ -265,9 +265,9 @@ public class Enemy_Controller_Droid : Enemy_Controller_Base {
         if (m_hit) {
             if (!shield.Destroyed) {
                 m_shieldCooldownTimer = 0.0f;
-                ExitState_Guard(EnterState_Hit);
+                ExitState_Wander(EnterState_Hit);
             } else {
-                EnterState_Guard();
+                ExitState_Wander(EnterState_Guard);
             }
         }
     }
