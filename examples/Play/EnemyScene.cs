@@ -381,7 +381,7 @@ public static partial class Scenes
 		weapon.fireRatePerMinute = 30;
 		weapon.projectilePrefab = GasGrenadePrefab();
 		weapon.fireAudio = Audio(launcher);
-		weapon.muzzle = Obj("Muzzle", launcher.transform, new Vector3(0.4f, 1.6f, 0.6f)).transform;
+		weapon.muzzle = Obj("Muzzle", launcher.transform, new Vector3(0.4f, 1.6f, 0.9f)).transform;	//ahead of the shield: its grenades clear it
 
 		//the shield in its other hand: three meshes from whole to broken
 		BoxCollider shieldBox = Box("Shield", shieldHand.position, new Vector3(1.2f, 1.6f, 0.1f), false, droid.transform);

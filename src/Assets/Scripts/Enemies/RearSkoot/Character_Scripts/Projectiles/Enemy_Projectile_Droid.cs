@@ -72,7 +72,8 @@ public class Enemy_Projectile_Droid : Enemy_Projectile_Base
 
 	private void OnCollisionEnter(Collision hit)
 	{
-		DestroyProjectile();
+		if(m_fired)
+			DestroyProjectile();
 	}
 	
 	public override void FireProjectile(Vector3 muzzlePosition, Vector3 muzzleDirection, Quaternion rotation)
