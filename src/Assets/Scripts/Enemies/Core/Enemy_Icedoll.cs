@@ -71,7 +71,7 @@ public class Enemy_Icedoll : MonoBehaviour {
 			m_curChildTimer -= Time.deltaTime;
 			m_scaleTimer -= Time.deltaTime;
 			
-			if(m_curChild < m_cubeChildCount - 1 && m_curChildTimer < 0f) {
+			if(m_curChild < m_cubeChildCount && m_curChildTimer < 0f) {
 				
 				m_curChild++;
 				m_curChildTimer = 0.01f;
