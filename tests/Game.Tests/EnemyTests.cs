@@ -189,10 +189,11 @@ public class EnemyTests : GameTest
 	[InlineData("Guard")]
 	[InlineData("Officer")]
 	[InlineData("Swat")]
+	[InlineData("SwatShield")]
 	public void E4_UpCloseAGuardOfficerOrSwatBacksAwayFromThePlayerThenTurnsAsHeWalks(string kind)
 	{
 		//the player walks up to where he comes out of his spawner
-		Fight(() => Spawner(kind == "Guard" ? Scenes.GuardPrefab() : kind == "Officer" ? Scenes.OfficerPrefab() : Scenes.SwatPrefab()));
+		Fight(() => Spawner(kind == "Guard" ? Scenes.GuardPrefab() : kind == "Officer" ? Scenes.OfficerPrefab() : kind == "Swat" ? Scenes.SwatPrefab() : Scenes.SwatShieldPrefab()));
 		Enemy_Controller_Base enemy = room.EnemyList[0];
 		NavMeshAgent agent = enemy.GetComponent<NavMeshAgent>();
 		level.player.controller.controller.Move(new Vector3(0f, 0f, 7f));
