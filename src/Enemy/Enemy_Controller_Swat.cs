@@ -109,12 +109,11 @@ public class Enemy_Controller_Swat : Enemy_Controller_Base
     {
         m_agent.updatePosition = true;
         m_agent.updateRotation = true;
-        m_transform.LookAt(m_currentSpawner.moveTaget);
-
         healthScript.SetIsTargetable(false);
 
         if (m_currentSpawner != null)
         {
+            m_transform.LookAt(m_currentSpawner.moveTaget);
             m_agent.enabled = false;
             rigidbody.isKinematic = false;
             rigidbody.useGravity = true;
@@ -151,6 +150,12 @@ public class Enemy_Controller_Swat : Enemy_Controller_Base
 
     private void State_Spawn()
     {
+        if (m_currentSpawner == null)
+        {
+            ExitState_Spawn(EnterState_FollowPlayer);
+            return;
+        }
+
         Vector3 lookAtDir = m_currentSpawner.moveTaget.position - m_transform.position;
         lookAtDir.y = 0.0f;
         m_transform.rotation = Quaternion.LookRotation(lookAtDir);
@@ -168,7 +173,8 @@ public class Enemy_Controller_Swat : Enemy_Controller_Base
 
     private void ExitState_Spawn(HandleState targetState)
     {
-        m_currentSpawner.OnSpawnComplete();
+        if (m_currentSpawner != null)
+            m_currentSpawner.OnSpawnComplete();
 
         healthScript.SetIsTargetable(true);
         rigidbody.isKinematic = true;
@@ -375,7 +381,7 @@ public class Enemy_Controller_Swat : Enemy_Controller_Base
         m_agent.Stop();
         float distaceToMaxAttackDist = maxAttackDistance - Vector3.Distance(m_transform.position, m_playerTransform.position);
 
-        Vector3 oppositeDirection = m_transform.position - m_playerTransform.InverseTransformDirection(m_playerTransform.forward) * distaceToMaxAttackDist;
+        Vector3 oppositeDirection = m_transform.position - (m_playerTransform.position - m_transform.position).normalized * distaceToMaxAttackDist;
         NavMeshHit hit;
         if (NavMesh.SamplePosition(oppositeDirection, out hit, distaceToMaxAttackDist, m_defaultNavMeshLayer))
         {
@@ -384,6 +390,7 @@ public class Enemy_Controller_Swat : Enemy_Controller_Base
         else
         {
             m_stateHandler = EnterState_Wander; // no flee zone was found? Just start wandering
+            return;
         }
 
         m_agent.updateRotation = false;
@@ -401,11 +408,11 @@ public class Enemy_Controller_Swat : Enemy_Controller_Base
         {
             if (CanSeePlayer())
             {
-                ExitState_Wander(EnterState_Guard);
+                ExitState_Flee(EnterState_Guard);
             }
             else
             {
-                ExitState_Wander(EnterState_Wander);
+                ExitState_Flee(EnterState_Wander);
             }
         }
 
@@ -416,7 +423,7 @@ public class Enemy_Controller_Swat : Enemy_Controller_Base
         }
         if (m_playerHit)
         {
-            ExitState_Guard(EnterState_Cheer);
+            ExitState_Flee(EnterState_Cheer);
         }
     }
 

@@ -82,6 +82,18 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
+	public void E1_TheGuardsFireAnimationKeepsTimeWithHisGun()
+	{
+		Fight(() => Spawner(Scenes.GuardPrefab(EnemyGun.AR)));
+		Enemy_Controller_Base guard = room.EnemyList[0];
+		AnimationState fire = ((Enemy_Animator_Human)guard.animationScript).enemyMeshTransform.animation["fire" + guard.weapon.animationType];
+		RunUntil(() => fire.layer == 10, 6f);
+		Engine.Step();
+		Assert.Equal(fire.length * guard.weapon.fireRatePerMinute / 60f, fire.speed, 3);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void E1_AnIdleGuardWaitsUntilTheWallBetweenThemIsGone()
 	{
 		GameObject wall = null;
@@ -95,6 +107,22 @@ public class EnemyTests : GameTest
 		Assert.Equal("State_Idle", State(guard));
 		wall.SetActive(false);
 		Assert.Contains("State_Guard", Watch(guard, 0.5f));
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Theory]
+	[InlineData("Guard")]
+	[InlineData("Swat")]
+	public void E1_AnEnemySpawnedWithoutASpawnerTakesOnThePlayerWhereHeStands(string kind)
+	{
+		Fight(() => new Enemy_Spawner[0], () =>
+		{
+			room.nonSpawnableEnemies = new[] { Scenes.PlaceEnemy(kind == "Guard" ? Scenes.GuardPrefab() : Scenes.SwatPrefab(), new Vector3(0f, 0f, 18f), Quaternion.LookRotation(Vector3.back)) };
+		});
+		Enemy_Controller_Base enemy = room.EnemyList[0];
+		enemy.Spawn(null);
+		Assert.Contains("State_Guard", Watch(enemy, 2f));
+		Assert.True(enemy.healthScript.GetIsTargetable());
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -157,6 +185,29 @@ public class EnemyTests : GameTest
 		Assert.Empty(Engine.exceptions);
 	}
 
+	[Theory]
+	[InlineData("Guard")]
+	[InlineData("Officer")]
+	[InlineData("Swat")]
+	[InlineData("SwatShield")]
+	public void E4_UpCloseAGuardOfficerOrSwatBacksAwayFromThePlayerThenTurnsAsHeWalks(string kind)
+	{
+		//the player walks up to where he comes out of his spawner
+		Fight(() => Spawner(kind == "Guard" ? Scenes.GuardPrefab() : kind == "Officer" ? Scenes.OfficerPrefab() : kind == "Swat" ? Scenes.SwatPrefab() : Scenes.SwatShieldPrefab()));
+		Enemy_Controller_Base enemy = room.EnemyList[0];
+		NavMeshAgent agent = enemy.GetComponent<NavMeshAgent>();
+		level.player.controller.controller.Move(new Vector3(0f, 0f, 7f));
+		RunUntil(() => State(enemy) == "State_Panic" || State(enemy) == "State_Flee", 6f);
+		string fleeing = State(enemy);
+		Vector3 player = level.player.root.transform.position;
+		Assert.True(Vector3.Dot(agent.destination - enemy.transform.position, enemy.transform.position - player) > 0f);
+
+		//there he walks on turning to his path again
+		RunUntil(() => State(enemy) != fleeing, 6f);
+		Assert.True(agent.updateRotation);
+		Assert.Empty(Engine.exceptions);
+	}
+
 	[Fact]
 	public void E5_ShieldSwatTurnsOnlyBetweenBursts()
 	{
@@ -213,16 +264,20 @@ public class EnemyTests : GameTest
 	[Fact]
 	public void E7_DronePatrolsItsWaypointsAndDropsBombsOnAttackRuns()
 	{
-		Vector3[] path = { new Vector3(-8f, 6f, 4f), new Vector3(-8f, 6f, 16f), new Vector3(8f, 6f, 16f), new Vector3(8f, 6f, 4f) };
+		Vector3[] path = { new Vector3(-6f, 6f, 14f), new Vector3(-6f, 6f, 26f), new Vector3(6f, 6f, 26f), new Vector3(6f, 6f, 14f) };
 		Fight(() => new[] { Scenes.DroneSpawner(new Vector3(0f, 6f, 30f), new Vector3(0f, 6f, 20f), path, Scenes.DronePrefab()) });
 		Enemy_Controller_Base drone = room.EnemyList[0];
+		level.player.controller.controller.Move(new Vector3(0f, 0f, 28f));	//north of its path: the runs north end with him ahead
 		HashSet<string> states = new HashSet<string>();
 		float closest = float.MaxValue;
-		bool bombed = false;
+		bool bombed = false, bombedLeaving = false;
 		for(float t = 0f; t < 15f; t += Engine.frameTime)
 		{
+			string before = State(drone);
+			object bomb = Field(drone.weapon, "m_currentProjectileID");
 			Engine.Step();
 			states.Add(State(drone));
+			bombedLeaving |= before == "State_Attack" && State(drone) != before && !bomb.Equals(Field(drone.weapon, "m_currentProjectileID"));
 			closest = Mathf.Min(closest, Vector3.Distance(drone.transform.position, path[1]));
 			bombed |= UnityEngine.Object.FindObjectOfType<Level_GasExplosion>() != null;
 		}
@@ -231,6 +286,7 @@ public class EnemyTests : GameTest
 		Assert.Contains("State_Attack", states);
 		Assert.True(closest < 2.5f);
 		Assert.True(bombed);
+		Assert.False(bombedLeaving);	//the run ends with the bomb bay closed
 		Assert.Empty(Engine.exceptions);
 	}
 

@@ -154,12 +154,11 @@ public class Enemy_Tutorial_GrannyController : Enemy_Controller_Base
 		m_agent.updatePosition =
 	    m_agent.updateRotation = true;
 
-		transform.LookAt(m_currentSpawner.moveTaget);
-
 		healthScript.SetIsTargetable(false);
 
 		if(m_currentSpawner != null)
         {
+		    transform.LookAt(m_currentSpawner.moveTaget);
 		    m_agent.enabled = false;
 
 	        rigidbody.isKinematic = false;
@@ -200,6 +199,12 @@ public class Enemy_Tutorial_GrannyController : Enemy_Controller_Base
 
     private void State_Spawn()
     {
+        if(m_currentSpawner == null)
+        {
+            ExitState_Spawn(EnterState_FollowPlayer);
+            return;
+        }
+
         Vector3 targetOffset = m_currentSpawner.moveTaget.position - transform.position;
 		targetOffset.y = 0;
 
@@ -218,7 +223,8 @@ public class Enemy_Tutorial_GrannyController : Enemy_Controller_Base
 
     private void ExitState_Spawn(HandleState targetState)
     {
-		m_currentSpawner.OnSpawnComplete();
+		if(m_currentSpawner != null)
+			m_currentSpawner.OnSpawnComplete();
 
 		healthScript.SetIsTargetable(true);
 
@@ -381,7 +387,7 @@ public class Enemy_Tutorial_GrannyController : Enemy_Controller_Base
 	    m_agent.Stop();
 
         float fleeDistance = maxAttackDistance - Vector3.Distance(transform.position, m_playerTransform.position);
-            Vector3 fleeOffset = transform.position - (target.InverseTransformDirection(target.forward) * fleeDistance);
+            Vector3 fleeOffset = transform.position - ((target.position - transform.position).normalized * fleeDistance);
 
             NavMeshHit navHit;
 
@@ -392,6 +398,7 @@ public class Enemy_Tutorial_GrannyController : Enemy_Controller_Base
             else
             {
                 m_stateHandler = EnterState_Guard;
+                return;
             }
 
         m_stateHandler = State_Flee;
