@@ -51,10 +51,10 @@ public class Player_Weapon_Melee : MonoBehaviour {
 							enemy.hitPoint = m_transform.position;
 							enemy.hitDirection = (enemy.transform.position - m_transform.position) * forceMultiplier;
 							m_hitEnemies.Enqueue(enemy);
-							m_attackDone = true;
 						}
 					}
 				}
+				m_attackDone = m_attackTimer <= attackTime / 2f;
 			}
 			else {
 				m_isAttacking = false;

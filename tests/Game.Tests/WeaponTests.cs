@@ -207,17 +207,23 @@ public class WeaponTests : GameTest
 		Assert.Equal(2, Object.FindObjectsOfType<FX_LightningBolt>().Count(b => b.GetComponent<LineRenderer>().enabled));
 	}
 
+	// A guard that holds his ground when the player comes close.
+	static GameObject HoldingGuard()
+	{
+		GameObject prefab = Scenes.GuardPrefab();
+		prefab.GetComponent<Enemy_Controller_Guard>().minAttackDistance = 0f;
+		return prefab;
+	}
+
+	static Touch Finger(float x, float y, TouchPhase phase)
+	{
+		return new Touch { fingerId = 0, position = new Vector2(x, y), phase = phase };
+	}
+
 	[Fact]
 	public void W8_MeleeHitsTheGuardInReachAndInFrontOnceASwing()
 	{
-		//guards that hold their ground when the player comes close
-		System.Func<GameObject> guard = () =>
-		{
-			GameObject prefab = Scenes.GuardPrefab();
-			prefab.GetComponent<Enemy_Controller_Guard>().minAttackDistance = 0f;
-			return prefab;
-		};
-		LevelScene level = Arm(Scenes.PistolPrefab(), guard, new Vector3(0f, 0f, 1.5f), new Vector3(0f, 0f, -1.5f));
+		LevelScene level = Arm(Scenes.PistolPrefab(), HoldingGuard, new Vector3(0f, 0f, 1.5f), new Vector3(0f, 0f, -1.5f));
 		Player_Weapon_Base pistol = level.player.weapons.currentWeapon;
 		level.hud.fireButton.OnPointerDown();
 		Engine.Run(0.9f);
@@ -231,6 +237,25 @@ public class WeaponTests : GameTest
 		Engine.Run(0.3f);
 		Assert.False(level.player.animator.InMelee);
 		Assert.Equal(Guard(0).maxHealth - 50, Guard(0).CurHealth);
+	}
+
+	[Fact]
+	public void W8_ASwingThatMissesEndsAndNoBlowLandsWhenHeWalksBackUpToTheGuard()
+	{
+		LevelScene level = Arm(Scenes.PistolPrefab(), HoldingGuard, new Vector3(0f, 0f, 1.5f));
+		//the swing starts with the stick pulled back: he is out of reach when the blow would land
+		Input.SetTouches(Finger(300f, 300f, TouchPhase.Began));
+		level.hud.fireButton.OnPointerDown();
+		Engine.Step();
+		Input.SetTouches(Finger(300f, 100f, TouchPhase.Moved));
+		Engine.Run(0.1f);
+		level.hud.fireButton.OnPointerUp();
+		Engine.Run(0.9f);
+
+		Input.SetTouches(Finger(300f, 500f, TouchPhase.Moved));
+		Engine.Run(1f);
+		Assert.True(Vector3.Distance(level.player.root.transform.position, Guard(0).transform.position) < 1.5f);
+		Assert.Equal(Guard(0).maxHealth, Guard(0).CurHealth);
 	}
 
 	[Fact]
