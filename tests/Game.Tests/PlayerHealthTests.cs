@@ -139,4 +139,24 @@ public class PlayerHealthTests : GameTest
 		Assert.Empty(Engine.exceptions);
 		Assert.Equal(80, health.CurHealth);
 	}
+
+	[Fact]
+	public void L7_AHitTakenWhileAPickupHealsIsKept()
+	{
+		LevelScene level = LoadLevel(() =>
+		{
+			Scenes.HealthPickup(new Vector3(0f, 0.5f, 6f), 30, 2f);
+			return null;
+		});
+		Player_Health health = level.player.health;
+		Engine.Run(0.3f);
+		health.SetDamage(50);
+		Engine.Run(0.6f);
+		level.player.controller.controller.Move(new Vector3(0f, 0f, 4f));
+		Engine.Run(1f);
+		Hit(health, new Vector3(5f, 1f, 2f), 20);
+		Engine.Run(1.5f);
+		Assert.Equal(60, health.CurHealth);
+		Assert.Equal("60", level.hud.healthText.text);
+	}
 }

@@ -129,6 +129,7 @@ public class Player_Tutorial_Health : MonoBehaviour
 		if(godMode || m_damaged)
 			return;
 		m_curHealth -= damage;
+		m_curHealthOnPickup -= damage;
 		curHealthText.text = m_curHealth.ToString();
 		
 		if(attackerPos != Vector3.zero)

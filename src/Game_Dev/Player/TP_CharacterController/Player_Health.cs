@@ -188,6 +188,7 @@ public class Player_Health : MonoBehaviour
 		}
 		
 		m_curHealth -= damage;
+		m_curHealthOnPickup -= damage;
 		curHealthText.text = m_curHealth.ToString();
 		
 		if(attackerPos != Vector3.zero)
