@@ -159,4 +159,17 @@ public class PlayerHealthTests : GameTest
 		Assert.Equal(60, health.CurHealth);
 		Assert.Equal("60", level.hud.healthText.text);
 	}
+
+	[Fact]
+	public void L6_ADeathCameraWithNoWastedTextStillBringsThePlayerBack()
+	{
+		LevelScene level = LoadLevel();
+		level.player.deathCamera.wastedText = null;
+		Engine.Run(0.3f);
+		level.player.health.SetDamage(100);
+		Engine.Run(6f);
+		Assert.Empty(Engine.exceptions);
+		Assert.Equal(Level_Manager.GameState.Play, level.manager.gameState);
+		Assert.Equal(100, level.player.health.CurHealth);
+	}
 }

@@ -116,7 +116,10 @@ public class Player_DeathCamera : MonoBehaviour
 			{
 				m_transform.position = Vector3.Lerp(m_transform.position, m_ragdoll.DeathCamFollowTransform.position + followCameraDist, 5.0f * Time.deltaTime);	
 			}
-			wastedText.enabled = true;
+			if(wastedText != null)
+			{
+				wastedText.enabled = true;
+			}
 			
 			
 			if(m_saturation)
