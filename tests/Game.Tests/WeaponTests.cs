@@ -301,6 +301,43 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
+	public void W9_ASecondChoiceFromTheWeaponsMenuAfterTheSwapIsTheWeaponHeEndsWith()
+	{
+		LevelScene level = LoadLevel();
+		HudMenus menus = level.hud.menus;
+		Player_WeaponController weapons = level.player.weapons;
+		Engine.Run(0.3f);
+		weapons.UnlockWeapon(1);
+		weapons.UnlockWeapon(2);
+		Engine.Click(menus.switchButton);
+		Engine.Click(menus.weaponSlots[1]);
+		Engine.Run(0.6f);
+		Assert.Same(weapons.weapons[1], weapons.currentWeapon);
+
+		Engine.Click(menus.switchButton);
+		Engine.Click(menus.weaponSlots[2]);
+		Engine.Run(1.2f);
+		Assert.Same(weapons.weapons[2], weapons.currentWeapon);
+		Assert.Equal(2, weapons.CurWeaponID);
+		Assert.True(weapons.weapons[2].gameObject.activeSelf && !weapons.weapons[1].gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void W9_AWeaponUnlockedByItsTriggerStaysHolsteredUntilTheSwap()
+	{
+		LevelScene level = LoadLevel();
+		Player_WeaponController weapons = level.player.weapons;
+		Engine.LoadScene(() => Scenes.UnlockWeaponTrigger(level, 1, new Vector3(0f, 1f, 10f), new Vector3(4f, 2f, 2f)));
+		Engine.Run(0.3f);
+		level.player.controller.controller.Move(new Vector3(0f, 0f, 8f));
+		Engine.Step();
+		Assert.Equal(2, weapons.weapons.Count);
+		Assert.True(weapons.weapons[0].gameObject.activeSelf && !weapons.weapons[1].gameObject.activeSelf);
+		Engine.Run(1f);
+		Assert.True(weapons.weapons[1].gameObject.activeSelf && !weapons.weapons[0].gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void W10_PracticeTargetsRiseFallWhenHitAndRiseAgain()
 	{
 		LevelScene level = null;

@@ -152,8 +152,13 @@ public class Player_WeaponController : MonoBehaviour
                     weapons[i + 1].onOutOfAmmo += HandleOutOfAmmo;
                 }
             }
+            if (weapons.Count > m_curWeaponID)
+            {
+                return;
+            }
             weapons.Add(SpawnWeapon(weaponPrefabs[m_curWeaponID]));
             weapons[m_curWeaponID].PlayerAnimator = playerAnimator;
+            weapons[m_curWeaponID].gameObject.SetActive(false);
             weapons[m_curWeaponID].onOutOfAmmo += HandleOutOfAmmo;
         }
     }
@@ -165,6 +170,7 @@ public class Player_WeaponController : MonoBehaviour
         playerAnimator.SetSwitchWeaponAnimation(true);
         m_inSwitch = true;
         m_switchTimer = m_switchAnimLength;
+        m_newWeaponEquiped = false;
     }
 
     public void SwitchNextWeapon()
@@ -180,6 +186,7 @@ public class Player_WeaponController : MonoBehaviour
         playerAnimator.SetSwitchWeaponAnimation(true);
         m_inSwitch = true;
         m_switchTimer = m_switchAnimLength;
+        m_newWeaponEquiped = false;
     }
 
     public void SwitchPreviousWeapon()
@@ -195,6 +202,7 @@ public class Player_WeaponController : MonoBehaviour
         playerAnimator.SetSwitchWeaponAnimation(true);
         m_inSwitch = true;
         m_switchTimer = m_switchAnimLength;
+        m_newWeaponEquiped = false;
     }
 
     private Player_Weapon_Base SpawnWeapon(GameObject prefab)
