@@ -195,14 +195,14 @@ public class Player_Weapon_Electrogun : Player_Weapon_Base {
 						}
 						if (Level_Manager.Instance.CurrentRoom.HealthList[j].GetIsTargetable()) {
 							if (Level_Manager.Instance.CurrentRoom.HealthList[j].shockedStatusEffect != null) {
-								Level_Manager.Instance.CurrentRoom.HealthList[j].shockedStatusEffect.AddEffectAmount(effectAmount * i * 2);
+								Level_Manager.Instance.CurrentRoom.HealthList[j].shockedStatusEffect.AddEffectAmount(effectAmount * 2);
 								m_tracers[i + 1].transform.position = nextFrom;
 								m_tracers[i + 1].SetTarget(m_chainedEnemyColliders[i].transform.position);
 								nextFrom = m_chainedEnemyColliders[i].transform.position;
 								m_tracers[i+1].EnableParticles();
 							}
 							else {
-								Level_Manager.Instance.CurrentRoom.HealthList[j].SetDamage(damageAmount * i * 2, false);
+								Level_Manager.Instance.CurrentRoom.HealthList[j].SetDamage(damageAmount * 2, false);
 								m_tracers[i + 1].transform.position = nextFrom;
 								m_tracers[i + 1].SetTarget(m_chainedEnemyColliders[i].transform.position);
 								nextFrom = m_chainedEnemyColliders[i].transform.position;

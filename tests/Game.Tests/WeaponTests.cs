@@ -207,6 +207,17 @@ public class WeaponTests : GameTest
 		Assert.Equal(2, Object.FindObjectsOfType<FX_LightningBolt>().Count(b => b.GetComponent<LineRenderer>().enabled));
 	}
 
+	[Fact]
+	public void W7_AGuardListedBeforeTheTargetTakesTheChainsDoubleShock()
+	{
+		LevelScene level = Arm(Scenes.ElectrogunPrefab(), new Vector3(2.5f, 0f, 10f), new Vector3(0f, 0f, 8f));
+		Assert.Same(room.EnemyList[1].transform, level.player.targeting.TargetTransform);
+		level.hud.fireButton.OnPointerDown();
+		Engine.Run(0.5f);
+		//he takes twice the target's shock, as the next in a chain does
+		Assert.Equal(2 * Guard(1).shockedStatusEffect.CurEffectAmount, Guard(0).shockedStatusEffect.CurEffectAmount);
+	}
+
 	// A guard that holds his ground when the player comes close.
 	static GameObject HoldingGuard()
 	{
