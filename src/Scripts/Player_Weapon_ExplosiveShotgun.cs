@@ -67,7 +67,7 @@ public class Player_Weapon_ExplosiveShotgun : Player_Weapon_Base {
 	
 	protected override void Update() {
 		base.Update();
-		if (m_fireRateTimer > 0f) {
+		if (m_fireRateTimer > 0f || !m_shotComplete) {
 			m_fireRateTimer -= Time.deltaTime;
 			if (!m_shotComplete) {
 				if (m_bucksLeft > 0) {
@@ -102,11 +102,12 @@ public class Player_Weapon_ExplosiveShotgun : Player_Weapon_Base {
 			return;
 		}
 
-		if (m_fireRateTimer <= 0f) {
+		if (m_fireRateTimer <= 0f && m_shotComplete) {
 			if (m_shotComplete) {
 				m_playerAnimator.RewindFireAnimation();
 				m_playerAnimator.FireWeapon(true);
 				m_shotComplete = false;
+				m_bucksLeft = bucksPerShot;
 				RaycastHit hit;
 				if (Physics.Raycast(muzzle.position, muzzle.forward, out hit, maxProjectileDistance, projectiles[0].collisionLayers)) {
 					hitAudioSource.transform.position = hit.point;

@@ -115,6 +115,33 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
+	public void W3_HeldFireLaunchesEightPelletsForEveryShellItUses()
+	{
+		GameObject prefab = Scenes.ExplosiveShotgunPrefab();
+		prefab.GetComponent<Player_Weapon_ExplosiveShotgun>().fireRatePerMinute = 120;
+		LevelScene level = Arm(prefab, new Vector3(0f, 0f, 8f));
+		Scenes.Box("Wall", new Vector3(0f, 1f, 11f), new Vector3(20f, 4f, 1f));
+		Player_Weapon_ExplosiveShotgun shotgun = (Player_Weapon_ExplosiveShotgun)level.player.weapons.currentWeapon;
+		//a pellet is launched each time it goes from the pool into the air
+		int launched = 0;
+		bool[] flying = new bool[shotgun.projectiles.Length];
+		level.hud.fireButton.OnPointerDown();
+		for(float t = 0f; t < 5f; t += Engine.frameTime)
+		{
+			Engine.Step();
+			if(t > 3f)
+				level.hud.fireButton.OnPointerUp();
+			for(int i = 0; i < flying.Length; i++)
+			{
+				launched += shotgun.projectiles[i].gameObject.activeSelf && !flying[i] ? 1 : 0;
+				flying[i] = shotgun.projectiles[i].gameObject.activeSelf;
+			}
+		}
+		Assert.True(shotgun.CurAmmo < shotgun.startAmmo - 2);
+		Assert.Equal(8 * (shotgun.startAmmo - shotgun.CurAmmo), launched);
+	}
+
+	[Fact]
 	public void W4_MinigunHitsSpinsUpThenOverheatsAndStaysLockedUntilItCools()
 	{
 		LevelScene level = Arm(Scenes.MinigunPrefab(), new Vector3(0f, 0f, 8f));
