@@ -186,6 +186,18 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
+	public void W5_ABlobThatStrikesAGuardCorrodesHimOnceNotAgainByItsSplash()
+	{
+		LevelScene level = Arm(Scenes.AcidgunPrefab(), new Vector3(0f, 0f, 8f));
+		level.hud.fireButton.OnPointerDown();
+		Engine.Step();
+		level.hud.fireButton.OnPointerUp();
+		for(int i = 0; i < 30 && Guard(0).CurHealth == Guard(0).maxHealth; i++)
+			Engine.Step();
+		Assert.Equal(Guard(0).maxHealth - 20, Guard(0).CurHealth);
+	}
+
+	[Fact]
 	public void W6_IcegunSlowsAndFreezesTheGuardThenAFrozenGenerator()
 	{
 		Level_Arena_GeneratorFrozenEffect generator = null;

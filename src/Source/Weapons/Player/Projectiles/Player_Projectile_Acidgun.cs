@@ -120,7 +120,7 @@ public class Player_Projectile_Acidgun : Player_Projectile_Base {
 					m_radiusHitColliders = Physics.OverlapSphere(m_hit.point, radius, (1 << LayerMask.NameToLayer("Enemy")));
 					for (int i = 0; i < m_radiusHitColliders.Length; i++) {
 						for (int j = 0; j < Level_Manager.Instance.CurrentRoom.HealthList.Count; j++) {
-							if (m_radiusHitColliders[i] == Level_Manager.Instance.CurrentRoom.HealthList[j].hitBox) {
+							if (m_radiusHitColliders[i] == Level_Manager.Instance.CurrentRoom.HealthList[j].hitBox && m_radiusHitColliders[i] != m_hit.collider) {
 								Level_Manager.Instance.CurrentRoom.HealthList[j].hitPoint = m_hit.point;
 								Level_Manager.Instance.CurrentRoom.HealthList[j].hitDirection = (m_transform.position - m_previousPosition).normalized;
 								m_hitEnemies.Enqueue(Level_Manager.Instance.CurrentRoom.HealthList[j]);
