@@ -146,15 +146,21 @@ public class WeaponTests : GameTest
 	{
 		LevelScene level = Arm(Scenes.MinigunPrefab(), new Vector3(0f, 0f, 8f));
 		Player_Weapon_Minigun minigun = (Player_Weapon_Minigun)level.player.weapons.currentWeapon;
+		Assert.Equal(Color.white, minigun.barrelRenderer.material.GetColor("_Color"));
 		level.hud.fireButton.OnPointerDown();
 		Engine.Run(0.5f);
 		Assert.True(Guard(0).CurHealth < Guard(0).maxHealth);
 
-		//past overheatDelay the barrel spins up from minFireRate as it heats
-		Engine.Run(1.7f);
+		//past overheatDelay the barrel spins up from minFireRate as it heats, no slower than before it
+		Engine.Run(1f);
 		int ammo = minigun.CurAmmo;
 		Engine.Run(0.5f);
+		int before = ammo - minigun.CurAmmo;
+		Engine.Run(0.2f);
+		ammo = minigun.CurAmmo;
+		Engine.Run(0.5f);
 		int slow = ammo - minigun.CurAmmo;
+		Assert.True(before <= slow);
 		Engine.Run(1.7f);
 		ammo = minigun.CurAmmo;
 		Engine.Run(0.5f);

@@ -69,7 +69,7 @@ public class Player_Weapon_Minigun : Player_Weapon_Base {
 		m_hitEnemies = new Queue<Enemy_Health_Base>();
 		m_minFireRate = 60f / minFireRate;
 		m_maxFireRate = 60f / fireRatePerMinute;
-		m_curFireRate = m_maxFireRate;
+		m_curFireRate = m_minFireRate;
 		m_fireRateTimer = 0f;
 		m_fireRay = new Ray(muzzle.position, muzzle.forward);
 
@@ -98,6 +98,7 @@ public class Player_Weapon_Minigun : Player_Weapon_Base {
 		m_muzzleFlashScale = scaleMuzzleFlash.localScale.x;
 		m_muzzleFlashEuler = rotateMuzzleFlash.localEulerAngles;
 		m_defaultAudioPitch = fireAudio.pitch;
+		m_defaultBarrelColor = barrelRenderer.material.GetColor("_Color");
 
 		for (int i = 0; i < hitParticles.Length; i++) {
 			for (int j = 0; j < hitParticles[i].particles.Length; j++) {
@@ -132,7 +133,7 @@ public class Player_Weapon_Minigun : Player_Weapon_Base {
 				if (m_overheatTimer <= 0f) {
 					barrelRenderer.material.SetColor("_Color", m_defaultBarrelColor);
 					overheatParticles.emissionRate = 0f;
-					m_curFireRate = m_maxFireRate;
+					m_curFireRate = m_minFireRate;
 					m_overheatDelayTimer = 0f;
 					m_isOverheated = false;
 				}
@@ -148,7 +149,7 @@ public class Player_Weapon_Minigun : Player_Weapon_Base {
 				} else {
 					barrelRenderer.material.SetColor("_Color", m_defaultBarrelColor);
 					overheatParticles.emissionRate = 0f;
-					m_curFireRate = m_maxFireRate;
+					m_curFireRate = m_minFireRate;
 					m_overheatDelayTimer = 0f;
 				}
 			}
