@@ -66,15 +66,17 @@ public class WeaponTests : GameTest
 	public void W2_SMGSpreadGrowsWhileFiringAndSettlesAfter()
 	{
 		LevelScene level = Arm(Scenes.SMGPrefab(), new Vector3(0f, 0f, 10f));
-		Transform muzzle = level.player.weapons.currentWeapon.muzzle;
-		//the largest angle between the muzzle and the aim at the guard, over a stretch of firing
+		Player_Weapon_SMG smg = (Player_Weapon_SMG)level.player.weapons.currentWeapon;
+		Transform muzzle = smg.muzzle;
+		//the largest angle between a bullet's flight and the aim at the guard, over a stretch of firing
 		System.Func<float, float> spread = seconds =>
 		{
 			float max = 0f;
 			for(float t = 0f; t < seconds; t += Engine.frameTime)
 			{
 				Engine.Step();
-				max = Mathf.Max(max, Vector3.Angle(muzzle.forward, Guard(0).hitBox.bounds.center - muzzle.position));
+				foreach(Player_Projectile_Base bullet in smg.projectiles.Where(b => b.gameObject.activeSelf))
+					max = Mathf.Max(max, Vector3.Angle(bullet.GetComponent<Rigidbody>().velocity, Guard(0).hitBox.bounds.center - muzzle.position));
 			}
 			return max;
 		};
@@ -90,6 +92,16 @@ public class WeaponTests : GameTest
 
 		Assert.True(later > 2f * first && again < later / 2f);
 		Assert.True(Guard(0).CurHealth < Guard(0).maxHealth);
+	}
+
+	[Fact]
+	public void W2_SMGFiredWithNoTargetKeepsItsAim()
+	{
+		LevelScene level = Arm(Scenes.SMGPrefab());
+		Transform muzzle = level.player.weapons.currentWeapon.muzzle;
+		Vector3 aim = muzzle.forward;
+		Fire(level, 2f);
+		Assert.True(Vector3.Angle(aim, muzzle.forward) < 0.01f);
 	}
 
 	[Fact]

@@ -126,8 +126,8 @@ public class Player_Weapon_SMG : Player_Weapon_Base {
 		base.FireWeapon();
 
 		if (m_fireRateTimer <= 0f) {
-			muzzle.localEulerAngles += (muzzle.right * UnityEngine.Random.Range(-m_curSpread, m_curSpread)) + (muzzle.up * UnityEngine.Random.Range(-m_curSpread, m_curSpread));
-			projectiles[m_currentProjectileID].FireProjectile(muzzle.position, muzzle.forward, muzzle.rotation);
+			Quaternion spreadRotation = muzzle.rotation * Quaternion.Euler(UnityEngine.Random.Range(-m_curSpread, m_curSpread), UnityEngine.Random.Range(-m_curSpread, m_curSpread), 0f);
+			projectiles[m_currentProjectileID].FireProjectile(muzzle.position, spreadRotation * Vector3.forward, spreadRotation);
 			m_currentProjectileID++;
 			casingParticles.Emit(1);
 			if (m_currentProjectileID >= projectiles.Length) {
