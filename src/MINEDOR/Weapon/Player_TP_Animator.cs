@@ -684,7 +684,7 @@ public class TP_Animator : MonoBehaviour
     {
         m_weapon = controllerScript.weaponController.currentWeapon;
 
-        m_actionAnimationName = m_fireAnimations[m_weapon.animationType];
+        m_actionAnimationName = m_aimAnimations[m_weapon.animationType];
 
         m_animation[m_actionAnimationName].wrapMode = WrapMode.PingPong;
 
