@@ -66,15 +66,17 @@ public class WeaponTests : GameTest
 	public void W2_SMGSpreadGrowsWhileFiringAndSettlesAfter()
 	{
 		LevelScene level = Arm(Scenes.SMGPrefab(), new Vector3(0f, 0f, 10f));
-		Transform muzzle = level.player.weapons.currentWeapon.muzzle;
-		//the largest angle between the muzzle and the aim at the guard, over a stretch of firing
+		Player_Weapon_SMG smg = (Player_Weapon_SMG)level.player.weapons.currentWeapon;
+		Transform muzzle = smg.muzzle;
+		//the largest angle between a bullet's flight and the aim at the guard, over a stretch of firing
 		System.Func<float, float> spread = seconds =>
 		{
 			float max = 0f;
 			for(float t = 0f; t < seconds; t += Engine.frameTime)
 			{
 				Engine.Step();
-				max = Mathf.Max(max, Vector3.Angle(muzzle.forward, Guard(0).hitBox.bounds.center - muzzle.position));
+				foreach(Player_Projectile_Base bullet in smg.projectiles.Where(b => b.gameObject.activeSelf))
+					max = Mathf.Max(max, Vector3.Angle(bullet.GetComponent<Rigidbody>().velocity, Guard(0).hitBox.bounds.center - muzzle.position));
 			}
 			return max;
 		};
@@ -90,6 +92,16 @@ public class WeaponTests : GameTest
 
 		Assert.True(later > 2f * first && again < later / 2f);
 		Assert.True(Guard(0).CurHealth < Guard(0).maxHealth);
+	}
+
+	[Fact]
+	public void W2_SMGFiredWithNoTargetKeepsItsAim()
+	{
+		LevelScene level = Arm(Scenes.SMGPrefab());
+		Transform muzzle = level.player.weapons.currentWeapon.muzzle;
+		Vector3 aim = muzzle.forward;
+		Fire(level, 2f);
+		Assert.True(Vector3.Angle(aim, muzzle.forward) < 0.01f);
 	}
 
 	[Fact]
@@ -115,19 +127,52 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
+	public void W3_HeldFireLaunchesEightPelletsForEveryShellItUses()
+	{
+		GameObject prefab = Scenes.ExplosiveShotgunPrefab();
+		prefab.GetComponent<Player_Weapon_ExplosiveShotgun>().fireRatePerMinute = 120;
+		LevelScene level = Arm(prefab, new Vector3(0f, 0f, 8f));
+		Scenes.Box("Wall", new Vector3(0f, 1f, 11f), new Vector3(20f, 4f, 1f));
+		Player_Weapon_ExplosiveShotgun shotgun = (Player_Weapon_ExplosiveShotgun)level.player.weapons.currentWeapon;
+		//a pellet is launched each time it goes from the pool into the air
+		int launched = 0;
+		bool[] flying = new bool[shotgun.projectiles.Length];
+		level.hud.fireButton.OnPointerDown();
+		for(float t = 0f; t < 5f; t += Engine.frameTime)
+		{
+			Engine.Step();
+			if(t > 3f)
+				level.hud.fireButton.OnPointerUp();
+			for(int i = 0; i < flying.Length; i++)
+			{
+				launched += shotgun.projectiles[i].gameObject.activeSelf && !flying[i] ? 1 : 0;
+				flying[i] = shotgun.projectiles[i].gameObject.activeSelf;
+			}
+		}
+		Assert.True(shotgun.CurAmmo < shotgun.startAmmo - 2);
+		Assert.Equal(8 * (shotgun.startAmmo - shotgun.CurAmmo), launched);
+	}
+
+	[Fact]
 	public void W4_MinigunHitsSpinsUpThenOverheatsAndStaysLockedUntilItCools()
 	{
 		LevelScene level = Arm(Scenes.MinigunPrefab(), new Vector3(0f, 0f, 8f));
 		Player_Weapon_Minigun minigun = (Player_Weapon_Minigun)level.player.weapons.currentWeapon;
+		Assert.Equal(Color.white, minigun.barrelRenderer.material.GetColor("_Color"));
 		level.hud.fireButton.OnPointerDown();
 		Engine.Run(0.5f);
 		Assert.True(Guard(0).CurHealth < Guard(0).maxHealth);
 
-		//past overheatDelay the barrel spins up from minFireRate as it heats
-		Engine.Run(1.7f);
+		//past overheatDelay the barrel spins up from minFireRate as it heats, no slower than before it
+		Engine.Run(1f);
 		int ammo = minigun.CurAmmo;
 		Engine.Run(0.5f);
+		int before = ammo - minigun.CurAmmo;
+		Engine.Run(0.2f);
+		ammo = minigun.CurAmmo;
+		Engine.Run(0.5f);
 		int slow = ammo - minigun.CurAmmo;
+		Assert.True(before <= slow);
 		Engine.Run(1.7f);
 		ammo = minigun.CurAmmo;
 		Engine.Run(0.5f);
@@ -156,6 +201,18 @@ public class WeaponTests : GameTest
 		Engine.Run(0.5f);
 		Assert.True(Guard(0).CurHealth < health);
 		Assert.Equal(level.player.weapons.currentWeapon.startAmmo - 1, level.player.weapons.currentWeapon.CurAmmo);
+	}
+
+	[Fact]
+	public void W5_ABlobThatStrikesAGuardCorrodesHimOnceNotAgainByItsSplash()
+	{
+		LevelScene level = Arm(Scenes.AcidgunPrefab(), new Vector3(0f, 0f, 8f));
+		level.hud.fireButton.OnPointerDown();
+		Engine.Step();
+		level.hud.fireButton.OnPointerUp();
+		for(int i = 0; i < 30 && Guard(0).CurHealth == Guard(0).maxHealth; i++)
+			Engine.Step();
+		Assert.Equal(Guard(0).maxHealth - 20, Guard(0).CurHealth);
 	}
 
 	[Fact]
@@ -208,16 +265,33 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
+	public void W7_AGuardListedBeforeTheTargetTakesTheChainsDoubleShock()
+	{
+		LevelScene level = Arm(Scenes.ElectrogunPrefab(), new Vector3(2.5f, 0f, 10f), new Vector3(0f, 0f, 8f));
+		Assert.Same(room.EnemyList[1].transform, level.player.targeting.TargetTransform);
+		level.hud.fireButton.OnPointerDown();
+		Engine.Run(0.5f);
+		//he takes twice the target's shock, as the next in a chain does
+		Assert.Equal(2 * Guard(1).shockedStatusEffect.CurEffectAmount, Guard(0).shockedStatusEffect.CurEffectAmount);
+	}
+
+	// A guard that holds his ground when the player comes close.
+	static GameObject HoldingGuard()
+	{
+		GameObject prefab = Scenes.GuardPrefab();
+		prefab.GetComponent<Enemy_Controller_Guard>().minAttackDistance = 0f;
+		return prefab;
+	}
+
+	static Touch Finger(float x, float y, TouchPhase phase)
+	{
+		return new Touch { fingerId = 0, position = new Vector2(x, y), phase = phase };
+	}
+
+	[Fact]
 	public void W8_MeleeHitsTheGuardInReachAndInFrontOnceASwing()
 	{
-		//guards that hold their ground when the player comes close
-		System.Func<GameObject> guard = () =>
-		{
-			GameObject prefab = Scenes.GuardPrefab();
-			prefab.GetComponent<Enemy_Controller_Guard>().minAttackDistance = 0f;
-			return prefab;
-		};
-		LevelScene level = Arm(Scenes.PistolPrefab(), guard, new Vector3(0f, 0f, 1.5f), new Vector3(0f, 0f, -1.5f));
+		LevelScene level = Arm(Scenes.PistolPrefab(), HoldingGuard, new Vector3(0f, 0f, 1.5f), new Vector3(0f, 0f, -1.5f));
 		Player_Weapon_Base pistol = level.player.weapons.currentWeapon;
 		level.hud.fireButton.OnPointerDown();
 		Engine.Run(0.9f);
@@ -231,6 +305,25 @@ public class WeaponTests : GameTest
 		Engine.Run(0.3f);
 		Assert.False(level.player.animator.InMelee);
 		Assert.Equal(Guard(0).maxHealth - 50, Guard(0).CurHealth);
+	}
+
+	[Fact]
+	public void W8_ASwingThatMissesEndsAndNoBlowLandsWhenHeWalksBackUpToTheGuard()
+	{
+		LevelScene level = Arm(Scenes.PistolPrefab(), HoldingGuard, new Vector3(0f, 0f, 1.5f));
+		//the swing starts with the stick pulled back: he is out of reach when the blow would land
+		Input.SetTouches(Finger(300f, 300f, TouchPhase.Began));
+		level.hud.fireButton.OnPointerDown();
+		Engine.Step();
+		Input.SetTouches(Finger(300f, 100f, TouchPhase.Moved));
+		Engine.Run(0.1f);
+		level.hud.fireButton.OnPointerUp();
+		Engine.Run(0.9f);
+
+		Input.SetTouches(Finger(300f, 500f, TouchPhase.Moved));
+		Engine.Run(1f);
+		Assert.True(Vector3.Distance(level.player.root.transform.position, Guard(0).transform.position) < 1.5f);
+		Assert.Equal(Guard(0).maxHealth, Guard(0).CurHealth);
 	}
 
 	[Fact]
@@ -273,6 +366,43 @@ public class WeaponTests : GameTest
 		Engine.Run(8f);
 		Assert.Equal(Level_Manager.GameState.Play, level.manager.gameState);
 		Assert.Equal(weapons.weapons[0].startAmmo, weapons.weapons[0].CurAmmo);
+	}
+
+	[Fact]
+	public void W9_ASecondChoiceFromTheWeaponsMenuAfterTheSwapIsTheWeaponHeEndsWith()
+	{
+		LevelScene level = LoadLevel();
+		HudMenus menus = level.hud.menus;
+		Player_WeaponController weapons = level.player.weapons;
+		Engine.Run(0.3f);
+		weapons.UnlockWeapon(1);
+		weapons.UnlockWeapon(2);
+		Engine.Click(menus.switchButton);
+		Engine.Click(menus.weaponSlots[1]);
+		Engine.Run(0.6f);
+		Assert.Same(weapons.weapons[1], weapons.currentWeapon);
+
+		Engine.Click(menus.switchButton);
+		Engine.Click(menus.weaponSlots[2]);
+		Engine.Run(1.2f);
+		Assert.Same(weapons.weapons[2], weapons.currentWeapon);
+		Assert.Equal(2, weapons.CurWeaponID);
+		Assert.True(weapons.weapons[2].gameObject.activeSelf && !weapons.weapons[1].gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void W9_AWeaponUnlockedByItsTriggerStaysHolsteredUntilTheSwap()
+	{
+		LevelScene level = LoadLevel();
+		Player_WeaponController weapons = level.player.weapons;
+		Engine.LoadScene(() => Scenes.UnlockWeaponTrigger(level, 1, new Vector3(0f, 1f, 10f), new Vector3(4f, 2f, 2f)));
+		Engine.Run(0.3f);
+		level.player.controller.controller.Move(new Vector3(0f, 0f, 8f));
+		Engine.Step();
+		Assert.Equal(2, weapons.weapons.Count);
+		Assert.True(weapons.weapons[0].gameObject.activeSelf && !weapons.weapons[1].gameObject.activeSelf);
+		Engine.Run(1f);
+		Assert.True(weapons.weapons[1].gameObject.activeSelf && !weapons.weapons[0].gameObject.activeSelf);
 	}
 
 	[Fact]
