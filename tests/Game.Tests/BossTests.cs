@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -216,7 +215,7 @@ public class BossTests : GameTest
 			Vector3 allyTarget = allyAgent.destination;
 			Engine.Step();
 			allyFired |= System.Array.Exists(((Enemy_Weapon_Pistol)ally.weapon).projectiles, p => p.gameObject.activeSelf);
-			if(((System.Delegate)typeof(Enemy_Controller_Base).GetField("m_stateHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ally)).Method.Name == "State_Guard" && allyAgent.destination != allyTarget)
+			if(EnemyTests.State(ally) == "State_Guard" && allyAgent.destination != allyTarget)
 			{
 				sidestep = Mathf.Max(sidestep, Vector3.Distance(allyAgent.destination, ally.transform.position));
 			}

@@ -37,7 +37,7 @@ public class EnemyTests : GameTest
 	}
 
 	// The name of the state method an enemy's state machine runs.
-	static string State(Enemy_Controller_Base enemy)
+	internal static string State(Enemy_Controller_Base enemy)
 	{
 		Delegate handler = (Delegate)typeof(Enemy_Controller_Base).GetField("m_stateHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(enemy);
 		return handler == null ? null : handler.Method.Name;
