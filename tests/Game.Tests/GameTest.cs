@@ -27,6 +27,12 @@ public abstract class GameTest : IDisposable
 		Directory.Delete(dataPath, true);
 	}
 
+	// A finger on the screen, as Input.SetTouches takes it.
+	protected static Touch Finger(int id, float x, float y, TouchPhase phase)
+	{
+		return new Touch { fingerId = id, position = new Vector2(x, y), phase = phase };
+	}
+
 	// The level with two objectives that most tests play: the first a trigger ahead of spawner 0.
 	protected LevelScene LoadLevel(Level_Room[] rooms = null)
 	{

@@ -193,11 +193,11 @@ public class MenuTests : GameTest
 		Assert.True(menus.showWeaponsMenu.MenuEnabled);
 		//a slow drag released where it began: the previews still settle on their points
 		GUI_Ingame_ShowWeaponsMenu.SelectableWeapon preview = menus.showWeaponsMenu.weapons[0];
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(300f, 200f), phase = TouchPhase.Began });
+		Input.SetTouches(Finger(0, 300f, 200f, TouchPhase.Began));
 		Engine.Step();
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(360f, 200f), phase = TouchPhase.Moved });
+		Input.SetTouches(Finger(0, 360f, 200f, TouchPhase.Moved));
 		Engine.Step();
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(300f, 200f), phase = TouchPhase.Ended });
+		Input.SetTouches(Finger(0, 300f, 200f, TouchPhase.Ended));
 		Engine.Step();
 		Input.SetTouches();
 		Engine.Run(2f);

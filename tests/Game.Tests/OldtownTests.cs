@@ -192,9 +192,9 @@ public class OldtownTests : GameTest
 		Engine.Run(1f);
 		Assert.True(s.droneCutscene.IsPlaying);
 
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(300f, 200f), phase = TouchPhase.Began });
+		Input.SetTouches(Finger(0, 300f, 200f, TouchPhase.Began));
 		Engine.Step();
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(300f, 200f), phase = TouchPhase.Stationary });
+		Input.SetTouches(Finger(0, 300f, 200f, TouchPhase.Stationary));
 		Engine.Run(1.1f);
 
 		Assert.True(s.droneCutscene.CutsceneFinished);

@@ -3,11 +3,6 @@ using Xunit;
 
 public class PlayerMoveTests : GameTest
 {
-	static Touch Finger(int id, float x, float y, TouchPhase phase)
-	{
-		return new Touch { fingerId = id, position = new Vector2(x, y), phase = phase };
-	}
-
 	[Fact]
 	public void L4_MoveTouchesWalkThePlayerRelativeToTheCameraAndADragOrbitsIt()
 	{

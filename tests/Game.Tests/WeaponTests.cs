@@ -283,11 +283,6 @@ public class WeaponTests : GameTest
 		return prefab;
 	}
 
-	static Touch Finger(float x, float y, TouchPhase phase)
-	{
-		return new Touch { fingerId = 0, position = new Vector2(x, y), phase = phase };
-	}
-
 	[Fact]
 	public void W8_MeleeHitsTheGuardInReachAndInFrontOnceASwing()
 	{
@@ -312,15 +307,15 @@ public class WeaponTests : GameTest
 	{
 		LevelScene level = Arm(Scenes.PistolPrefab(), HoldingGuard, new Vector3(0f, 0f, 1.5f));
 		//the swing starts with the stick pulled back: he is out of reach when the blow would land
-		Input.SetTouches(Finger(300f, 300f, TouchPhase.Began));
+		Input.SetTouches(Finger(0, 300f, 300f, TouchPhase.Began));
 		level.hud.fireButton.OnPointerDown();
 		Engine.Step();
-		Input.SetTouches(Finger(300f, 100f, TouchPhase.Moved));
+		Input.SetTouches(Finger(0, 300f, 100f, TouchPhase.Moved));
 		Engine.Run(0.1f);
 		level.hud.fireButton.OnPointerUp();
 		Engine.Run(0.9f);
 
-		Input.SetTouches(Finger(300f, 500f, TouchPhase.Moved));
+		Input.SetTouches(Finger(0, 300f, 500f, TouchPhase.Moved));
 		Engine.Run(1f);
 		Assert.True(Vector3.Distance(level.player.root.transform.position, Guard(0).transform.position) < 1.5f);
 		Assert.Equal(Guard(0).maxHealth, Guard(0).CurHealth);
