@@ -98,7 +98,7 @@ public class Level_Room : MonoBehaviour
 		if(m_spawnedEnemies <= m_totalEnemies)
 		{
 			newEnemy.transform.position = spawner.spawnPosition.position;
-			newEnemy.transform.rotation = Quaternion.LookRotation(newEnemy.transform.position - spawner.spawnPosition.position);
+			newEnemy.transform.rotation = Quaternion.LookRotation(spawner.moveTaget.position - newEnemy.transform.position);
 			newEnemy.gameObject.SetActive(true);
 			newEnemy.Spawn(spawner);
 			m_spawnedEnemies++;

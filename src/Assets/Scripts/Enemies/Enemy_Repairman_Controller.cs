@@ -185,12 +185,14 @@ public class Enemy_Repairman_Controller : Enemy_Controller_Base
 		if (m_hit && healthScript.CurImpactThreshold <= 0)
 		{
 			ExitState_MoveToRepair (EnterState_Hit);
+			return;
 		}
 
 		if (repairTarget.Destroyed)
 		{
 			m_agent.Stop ();
 			ExitState_MoveToRepair (EnterState_MoveToSpawner);
+			return;
 		}
 
 		if (m_agent.hasPath && m_agent.remainingDistance <= m_agent.stoppingDistance)

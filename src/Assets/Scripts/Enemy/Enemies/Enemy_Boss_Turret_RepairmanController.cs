@@ -168,6 +168,7 @@ public class Enemy_Boss_Turret_RepairmanController : Enemy_Controller_Base
         if(m_hit && healthScript.CurImpactThreshold <= 0)
         {
             ExitState_MoveToRepair(EnterState_Hit);
+            return;
         }
 
         if(m_agent.hasPath && m_agent.remainingDistance <= m_agent.stoppingDistance)

@@ -89,6 +89,7 @@ public class Player_Projectile_Acidgun : Player_Projectile_Base {
 
 			if (Vector3.Distance(m_firedFromPosition, m_transform.position) > distance) {
 				DestroyProjectile();
+				return;
 			}
 
 			// Check for impact

@@ -63,6 +63,7 @@ public class Enemy_Tutorial_GrannyPistolProjectile : Enemy_Projectile_Base
 			if(Vector3.Distance(m_firedFromPosition, m_transform.position) > distance)
 			{
 				DestroyProjectile();
+				return;
 			}
 
 			if(Physics.Linecast(m_previousPosition, m_transform.position, out m_hit, collisionLayers))

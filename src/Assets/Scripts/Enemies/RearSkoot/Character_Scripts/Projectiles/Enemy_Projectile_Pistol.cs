@@ -47,6 +47,7 @@ public class Enemy_Projectile_Pistol : Enemy_Projectile_Base
 			if (Vector3.Distance(m_firedFromPosition, m_transform.position) > distance)
 			{
 				DestroyProjectile();
+				return;
 			}
 
 			if (Physics.Linecast(m_previousPosition, m_transform.position, out m_hit, collisionLayers))

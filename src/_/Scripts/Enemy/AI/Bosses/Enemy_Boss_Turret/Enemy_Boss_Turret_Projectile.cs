@@ -41,6 +41,7 @@ public class Enemy_Boss_Turret_Projectile : Enemy_Projectile_Base {
 			base.Update();
 			if (Vector3.Distance(m_firedFromPosition, m_transform.position) > distance) {
 				DestroyProjectile();
+				return;
 			}
 			if (Physics.Linecast(m_previousPosition, m_transform.position, out m_hit, collisionLayers)) {
 				if (m_hit.collider.CompareTag("Player")) {
