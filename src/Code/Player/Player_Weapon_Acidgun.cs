@@ -30,8 +30,8 @@ public class Player_Weapon_Acidgun : Player_Weapon_Base {
 			}
 		}
 		m_muzzleFlashes = new MeshRenderer[2];
-		m_muzzleFlashes[0] = rotateMuzzleFlash.GetComponent<MeshRenderer>() as MeshRenderer;
-		m_muzzleFlashes[1] = scaleMuzzleFlash.GetComponent<MeshRenderer>() as MeshRenderer;
+		m_muzzleFlashes[0] = rotateMuzzleFlash.GetComponent<MeshRenderer>();
+		m_muzzleFlashes[1] = scaleMuzzleFlash.GetComponent<MeshRenderer>();
 		foreach (Player_Projectile_Base item in projectiles) {
 			item.transform.parent = null;
 			item.gameObject.SetActive(false);

@@ -295,7 +295,7 @@ public class Player_Health : MonoBehaviour
 			damageFill = maxHealth;	
 		}
 		
-		damageBar.fillAmount = (float)damageFill / (float)maxHealth;
+		damageBar.fillAmount = damageFill / maxHealth;
 	}
 	
 	void HandlePlayerRespawn()
