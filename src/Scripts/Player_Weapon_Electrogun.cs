@@ -185,7 +185,7 @@ public class Player_Weapon_Electrogun : Player_Weapon_Base {
 		}
 		for (int i = 0; i < m_chainedEnemyColliders.Length; i++) {
 			if (i < maxChainedEnemies - 1) {
-				if (Physics.Linecast(nextFrom, m_chainedEnemyColliders[i].transform.position, layersChecked & ~(1 << (m_enemyLayer & 31)))) {
+				if (Physics.Linecast(nextFrom, m_chainedEnemyColliders[i].transform.position, layersChecked & ~(1 << m_enemyLayer))) {
 					continue;
 				}
 				for (int j = 0; j < Level_Manager.Instance.CurrentRoom.HealthList.Count; j++) {
