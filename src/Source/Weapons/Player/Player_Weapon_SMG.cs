@@ -35,9 +35,9 @@ public class Player_Weapon_SMG : Player_Weapon_Base {
 
 		if (projectiles == null || projectiles.Length == 0) {
 			int amount = 30;
-			this.projectiles = new Player_Projectile_Base[amount];
+			projectiles = new Player_Projectile_Base[amount];
 			for (int i = 0; i < amount; i++) {
-				GameObject weaponGO = Instantiate(projectilePrefab, base.transform.position, base.transform.rotation) as GameObject;
+				GameObject weaponGO = Instantiate(projectilePrefab, transform.position, transform.rotation) as GameObject;
 				weaponGO.name = "SMG bullet " + i.ToString();
 				projectiles[i] = weaponGO.GetComponent<Player_Projectile_SMG>();
 			}

@@ -36,7 +36,7 @@ public class Player_Projectile_Acidgun : Player_Projectile_Base {
 	protected override void Awake() {
 		base.Awake();
 
-		this.m_rigidbody = GetComponent<Rigidbody>();
+		m_rigidbody = GetComponent<Rigidbody>();
 		m_transform = transform;
 		m_previousPosition = m_transform.position;
 
