@@ -31,9 +31,9 @@ public class Player_Weapon_Pistol : Player_Weapon_Base {
 			int amount = 10;
 			projectiles = new Player_Projectile_Base[amount];
 			for (int i = 0; i < amount; i++) {
-				GameObject weaponGO = Instantiate(projectilePrefab, transform.position, transform.rotation) as GameObject;
-				weaponGO.name = "Pistol bullet " + i.ToString();
-				projectiles[i] = weaponGO.GetComponent<Player_Projectile_Pistol>();
+				GameObject projectileGO = Instantiate(projectilePrefab, transform.position, transform.rotation) as GameObject;
+				projectileGO.name = "Pistol bullet " + i.ToString();
+				projectiles[i] = projectileGO.GetComponent<Player_Projectile_Pistol>();
 			}
 		}
 

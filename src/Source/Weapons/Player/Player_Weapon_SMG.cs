@@ -37,9 +37,9 @@ public class Player_Weapon_SMG : Player_Weapon_Base {
 			int amount = 30;
 			projectiles = new Player_Projectile_Base[amount];
 			for (int i = 0; i < amount; i++) {
-				GameObject weaponGO = Instantiate(projectilePrefab, transform.position, transform.rotation) as GameObject;
-				weaponGO.name = "SMG bullet " + i.ToString();
-				projectiles[i] = weaponGO.GetComponent<Player_Projectile_SMG>();
+				GameObject projectileGO = Instantiate(projectilePrefab, transform.position, transform.rotation) as GameObject;
+				projectileGO.name = "SMG bullet " + i.ToString();
+				projectiles[i] = projectileGO.GetComponent<Player_Projectile_SMG>();
 			}
 		}
 
