@@ -46,7 +46,7 @@ public class Enemy_Weapon_AR : Enemy_Weapon_Base
 		}
 		m_currentProjectileID = 0;
 
-		m_fireRate = 60f / (float)fireRatePerMinute;
+		m_fireRate = 60f / fireRatePerMinute;
 		m_fireRateTimer = 0f;
 	}
 

@@ -46,7 +46,7 @@ public class Enemy_Weapon_Pistol : Enemy_Weapon_Base
 		m_muzzleFlashes[0] = rotateMuzzleFlash.GetComponent<MeshRenderer>();
 		m_muzzleFlashes[1] = scaleMuzzleFlash.GetComponent<MeshRenderer>();
 
-		m_fireRate = 60f / (float)fireRatePerMinute;
+		m_fireRate = 60f / fireRatePerMinute;
 		m_fireRateTimer = 0f;
 	}
 

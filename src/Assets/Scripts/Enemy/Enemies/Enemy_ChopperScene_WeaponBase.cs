@@ -61,7 +61,7 @@ public class Enemy_ChopperScene_WeaponBase : MonoBehaviour
         if (m_lastFrameShot == Time.frameCount)
         {
             scaleMuzzleFlash.localScale = Vector3.one * (m_muzzleFlashScale * UnityEngine.Random.Range(0.7f, 1.3f));
-            rotateMuzzleFlash.localEulerAngles = m_muzzleFlashEuler + Vector3.forward * (float)UnityEngine.Random.Range(0, 359);
+            rotateMuzzleFlash.localEulerAngles = m_muzzleFlashEuler + Vector3.forward * UnityEngine.Random.Range(0, 359);
 
             for (int i = 0; i < m_muzzleFlashes.Length; i++)
             {

@@ -593,7 +593,7 @@ public class Enemy_Tutorial_GrannyController : Enemy_Controller_Base
 	    Transform target = GetCurrentTarget();
 
 	    //Calculate if can see player
-		if (!Physics.Linecast(transform.position, target.position, (int)visibilityLayers))
+		if (!Physics.Linecast(transform.position, target.position, visibilityLayers))
 		{
 			if (Vector3.Angle(transform.forward, target.transform.position - transform.position) < 120f && target.gameObject.activeInHierarchy)
 			{
