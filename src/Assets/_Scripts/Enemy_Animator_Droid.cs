@@ -13,7 +13,7 @@ public class Enemy_Animator_Droid : Enemy_Animator_Base {
     public delegate void ActionAnimationHandler();
 
     public Enemy_Controller_Base enemyController;
-    public UnityEngine.NavMeshAgent agent;
+    public NavMeshAgent agent;
     public Transform enemyMeshTransform;
     public Transform enemyMixingSpine;
     public Transform enemyShieldHand;
@@ -48,7 +48,7 @@ public class Enemy_Animator_Droid : Enemy_Animator_Base {
             enemyController = GetComponent<Enemy_Controller_Base>();
         }
         if(agent == null) {
-            agent = GetComponent<UnityEngine.NavMeshAgent>();
+            agent = GetComponent<NavMeshAgent>();
         }
 
         if(m_animation == null) {

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
 {
-    public UnityEngine.AudioSource meleeHitAudio;
+    public AudioSource meleeHitAudio;
     public AudioClip[] hitClips;
     public AudioClip[] hitVoiceClips;
     public AudioClip[] playerSpottedClips;
@@ -32,7 +32,7 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
             m_animationScript = animationScript as Enemy_Animator_Human;
         }
 
-        m_defaultNavMeshLayer = (1 << UnityEngine.NavMesh.GetNavMeshLayerFromName("Default"));
+        m_defaultNavMeshLayer = (1 << NavMesh.GetNavMeshLayerFromName("Default"));
     }
 
     protected override void OnEnable()
@@ -233,9 +233,9 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
     {
         m_agent.Stop();
         Vector3 randomDirection = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
-        UnityEngine.NavMeshHit navHit;
+        NavMeshHit navHit;
 
-        if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+        if (NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
         {
             m_agent.SetDestination(navHit.position);
         }
@@ -248,9 +248,9 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
         if (m_agent.remainingDistance <= m_agent.stoppingDistance)
         {
             Vector3 randomDirection = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
-            UnityEngine.NavMeshHit navHit;
+            NavMeshHit navHit;
 
-            if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+            if (NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
             {
                 m_agent.SetDestination(navHit.position);
             }
@@ -336,9 +336,9 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
         m_agent.Stop();
         // Current position + 10 m behind enemy
         Vector3 randomDirection = m_transform.position - m_transform.forward * 10f;
-        UnityEngine.NavMeshHit navHit;
+        NavMeshHit navHit;
 
-        if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+        if (NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
         {
             m_agent.SetDestination(navHit.position);
             m_animationScript.SetPanicAnimation(true);

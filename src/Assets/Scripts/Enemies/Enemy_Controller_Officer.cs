@@ -30,7 +30,7 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
             m_animationScript = animationScript as Enemy_Animator_Human;
         }
 
-        m_defaultNavMeshLayer = (1 << UnityEngine.NavMesh.GetNavMeshLayerFromName("Default"));
+        m_defaultNavMeshLayer = (1 << NavMesh.GetNavMeshLayerFromName("Default"));
     }
 
     protected override void OnEnable()
@@ -195,9 +195,9 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
         headLook.enabled = true;
 
         Vector3 randomDirection = m_transform.position + m_playerTransform.right * UnityEngine.Random.Range(-5, 5);
-        UnityEngine.NavMeshHit navHit;
+        NavMeshHit navHit;
 
-        if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+        if (NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
         {
             m_agent.SetDestination(navHit.position);
         }
@@ -224,8 +224,8 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
             m_attackStateTimer = attackStateTime;
 
             Vector3 randomDirection = m_transform.position + m_playerTransform.right * UnityEngine.Random.Range(-5, 5);
-            UnityEngine.NavMeshHit navHit;
-            if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+            NavMeshHit navHit;
+            if (NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
             {
                 m_agent.SetDestination(navHit.position);
             }
@@ -269,9 +269,9 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
     {
         m_agent.Stop();
         Vector3 randomDirection = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
-        UnityEngine.NavMeshHit navHit;
+        NavMeshHit navHit;
 
-        if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+        if (NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
         {
             m_agent.SetDestination(navHit.position);
         }
@@ -284,9 +284,9 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
         if (m_agent.remainingDistance <= m_agent.stoppingDistance)
         {
             Vector3 randomDirection = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
-            UnityEngine.NavMeshHit navHit;
+            NavMeshHit navHit;
 
-            if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+            if (NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
             {
                 m_agent.SetDestination(navHit.position);
             }
@@ -374,9 +374,9 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
 
         float fleeDistance = maxAttackDistance - Vector3.Distance(m_transform.position, m_playerTransform.position);
         Vector3 randomDirection = m_transform.position - (m_playerTransform.position - m_transform.position).normalized * fleeDistance;
-        UnityEngine.NavMeshHit navHit;
+        NavMeshHit navHit;
 
-        if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, fleeDistance, m_defaultNavMeshLayer))
+        if (NavMesh.SamplePosition(randomDirection, out navHit, fleeDistance, m_defaultNavMeshLayer))
         {
             m_agent.SetDestination(navHit.position);
         }

@@ -61,7 +61,7 @@ public class Enemy_ChopperScene_Health : Enemy_Health_Base
 		base.SetIsTargetable(isTargetable);
 	}
 
-	public override UnityEngine.Collider GetCollider()
+	public override Collider GetCollider()
 	{
 		return base.GetCollider();
 	}
