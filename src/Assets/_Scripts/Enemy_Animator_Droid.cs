@@ -57,9 +57,9 @@ public class Enemy_Animator_Droid : Enemy_Animator_Base {
 
         m_aimAnimations = new Dictionary<FireAnimationType, string>();
         m_fireAnimations = new Dictionary<FireAnimationType, string>();
-        foreach(WeaponAnimation fireAnimation in weaponAnimations) {
-            m_aimAnimations.Add(fireAnimation.type, fireAnimation.aimAnimation.name);
-            m_fireAnimations.Add(fireAnimation.type, fireAnimation.fireAnimation.name);
+        foreach(WeaponAnimation weaponAnimation in weaponAnimations) {
+            m_aimAnimations.Add(weaponAnimation.type, weaponAnimation.aimAnimation.name);
+            m_fireAnimations.Add(weaponAnimation.type, weaponAnimation.fireAnimation.name);
         }
 
         m_transform = transform;

@@ -362,10 +362,10 @@ public class Enemy_Controller_Guard : Enemy_Controller_Base {
 	private void EnterState_Flee() {
 		m_agent.Stop();
 		float fleeDistance = 3.0f;
-		Vector3 panicPosition = m_transform.position - (((m_playerTransform.position - m_transform.position).normalized + (m_playerTransform.right * Random.Range(-1.0f, 1.0f))).normalized * fleeDistance);
+		Vector3 fleePosition = m_transform.position - (((m_playerTransform.position - m_transform.position).normalized + (m_playerTransform.right * Random.Range(-1.0f, 1.0f))).normalized * fleeDistance);
 		
 		NavMeshHit hit;
-		if (NavMesh.SamplePosition(panicPosition, out hit, fleeDistance, m_defaultNavMeshLayer)) {
+		if (NavMesh.SamplePosition(fleePosition, out hit, fleeDistance, m_defaultNavMeshLayer)) {
 			m_agent.speed = panicMoveSpeed;
 			m_agent.angularSpeed = m_panicAngularSpeed;
 			m_agent.SetDestination(hit.position);

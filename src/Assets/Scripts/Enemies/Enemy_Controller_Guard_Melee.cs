@@ -232,10 +232,10 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
     private void EnterState_Wander()
     {
         m_agent.Stop();
-        Vector3 randomDirection = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
+        Vector3 randomPoint = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
         NavMeshHit navHit;
 
-        if (NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+        if (NavMesh.SamplePosition(randomPoint, out navHit, 10, m_defaultNavMeshLayer))
         {
             m_agent.SetDestination(navHit.position);
         }
@@ -247,10 +247,10 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
     {
         if (m_agent.remainingDistance <= m_agent.stoppingDistance)
         {
-            Vector3 randomDirection = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
+            Vector3 randomPoint = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
             NavMeshHit navHit;
 
-            if (NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+            if (NavMesh.SamplePosition(randomPoint, out navHit, 10, m_defaultNavMeshLayer))
             {
                 m_agent.SetDestination(navHit.position);
             }
@@ -335,10 +335,10 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
     {
         m_agent.Stop();
         // Current position + 10 m behind enemy
-        Vector3 randomDirection = m_transform.position - m_transform.forward * 10f;
+        Vector3 panicPosition = m_transform.position - m_transform.forward * 10f;
         NavMeshHit navHit;
 
-        if (NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+        if (NavMesh.SamplePosition(panicPosition, out navHit, 10, m_defaultNavMeshLayer))
         {
             m_agent.SetDestination(navHit.position);
             m_animationScript.SetPanicAnimation(true);

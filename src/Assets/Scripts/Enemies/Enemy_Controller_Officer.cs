@@ -194,10 +194,10 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
 
         headLook.enabled = true;
 
-        Vector3 randomDirection = m_transform.position + m_playerTransform.right * UnityEngine.Random.Range(-5, 5);
+        Vector3 randomPoint = m_transform.position + m_playerTransform.right * UnityEngine.Random.Range(-5, 5);
         NavMeshHit navHit;
 
-        if (NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+        if (NavMesh.SamplePosition(randomPoint, out navHit, 10, m_defaultNavMeshLayer))
         {
             m_agent.SetDestination(navHit.position);
         }
@@ -223,9 +223,9 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
         {
             m_attackStateTimer = attackStateTime;
 
-            Vector3 randomDirection = m_transform.position + m_playerTransform.right * UnityEngine.Random.Range(-5, 5);
+            Vector3 randomPoint = m_transform.position + m_playerTransform.right * UnityEngine.Random.Range(-5, 5);
             NavMeshHit navHit;
-            if (NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+            if (NavMesh.SamplePosition(randomPoint, out navHit, 10, m_defaultNavMeshLayer))
             {
                 m_agent.SetDestination(navHit.position);
             }
@@ -268,10 +268,10 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
     private void EnterState_Wander()
     {
         m_agent.Stop();
-        Vector3 randomDirection = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
+        Vector3 randomPoint = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
         NavMeshHit navHit;
 
-        if (NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+        if (NavMesh.SamplePosition(randomPoint, out navHit, 10, m_defaultNavMeshLayer))
         {
             m_agent.SetDestination(navHit.position);
         }
@@ -283,10 +283,10 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
     {
         if (m_agent.remainingDistance <= m_agent.stoppingDistance)
         {
-            Vector3 randomDirection = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
+            Vector3 randomPoint = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
             NavMeshHit navHit;
 
-            if (NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+            if (NavMesh.SamplePosition(randomPoint, out navHit, 10, m_defaultNavMeshLayer))
             {
                 m_agent.SetDestination(navHit.position);
             }
@@ -373,10 +373,10 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
         m_agent.Stop();
 
         float fleeDistance = maxAttackDistance - Vector3.Distance(m_transform.position, m_playerTransform.position);
-        Vector3 randomDirection = m_transform.position - (m_playerTransform.position - m_transform.position).normalized * fleeDistance;
+        Vector3 fleePosition = m_transform.position - (m_playerTransform.position - m_transform.position).normalized * fleeDistance;
         NavMeshHit navHit;
 
-        if (NavMesh.SamplePosition(randomDirection, out navHit, fleeDistance, m_defaultNavMeshLayer))
+        if (NavMesh.SamplePosition(fleePosition, out navHit, fleeDistance, m_defaultNavMeshLayer))
         {
             m_agent.SetDestination(navHit.position);
         }
