@@ -1,26 +1,28 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
-public class Enemy_Controller_Officer : Enemy_Controller_Base
+public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
 {
-    public HeadLookController headLook;
-
-    public float minAttackDistance = 5f;
-    public float maxAttackDistance = 15f;
-    public float minPanicHealthModifier = 0.6f;
-    public float attackStateTime = 2f;
-    public float attackRotationSpeed = 6f;
-
-    public float playerHitCheerTime = 1.5f;
-    public AudioClip[] cheerVoiceClips;
+    public AudioSource meleeHitAudio;
+    public AudioClip[] hitClips;
     public AudioClip[] hitVoiceClips;
+    public AudioClip[] playerSpottedClips;
+    public int damage = 20;
+    public float attackDistance = 1f;
+    public float attackRotationSpeed = 8f;
+    public float attackTime = 1f;
+    public float playerSpottedAudioChance = 0.1f;
+    public bool alwaysSeePlayer;
 
     private Enemy_Animator_Human m_animationScript;
     private int m_defaultNavMeshLayer;
-    private float m_attackStateTimer;
-    private float m_playerHitCheerTimer;
-
+    private float m_attackTimer;
+    private bool m_attackDone;
     private bool m_playerHit;
+    private static bool m_playerSpottedAudioPlaying;
+
+    private float m_defaultHitAudioPitch;
 
     protected override void Awake()
     {
@@ -30,19 +32,17 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
             m_animationScript = animationScript as Enemy_Animator_Human;
         }
 
-        m_defaultNavMeshLayer = (1 << UnityEngine.NavMesh.GetNavMeshLayerFromName("Default"));
+        m_defaultNavMeshLayer = (1 << NavMesh.GetNavMeshLayerFromName("Default"));
     }
 
     protected override void OnEnable()
     {
         base.OnEnable();
-        weapon.onPlayerHitEvent += HandlePlayerHit;
     }
 
     protected override void OnDisable()
     {
         base.OnDisable();
-        weapon.onPlayerHitEvent -= HandlePlayerHit;
     }
 
     protected override void OnDestroy()
@@ -53,6 +53,8 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
     protected override void Start()
     {
         base.Start();
+
+        m_defaultHitAudioPitch = meleeHitAudio.pitch;
     }
 
     protected override void Update()
@@ -60,13 +62,12 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
         base.Update();
     }
 
-    #region IdleState
+    #region Idle State
 
     private void EnterState_Idle()
     {
         m_agent.enabled = true;
         m_agent.Stop();
-
         m_agent.updatePosition = true;
         m_agent.updateRotation = true;
         rigidbody.isKinematic = true;
@@ -86,10 +87,14 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
         Quaternion targetRotation = Quaternion.LookRotation(m_playerTransform.position - m_transform.position);
         m_transform.rotation = Quaternion.Slerp(m_transform.rotation, targetRotation, attackRotationSpeed * Time.deltaTime);
 
+        if (alwaysSeePlayer)
+        {
+            ExitState_Idle(EnterState_FollowPlayer);
+        }
 
         if (CanSeePlayer())
         {
-            ExitState_Idle(EnterState_Guard);
+            ExitState_Idle(EnterState_Attack);
         }
     }
 
@@ -97,10 +102,10 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
     {
         m_stateHandler = targetState;
     }
+
     #endregion
 
     #region Spawn State
-
     private void EnterState_Spawn()
     {
         m_agent.updatePosition = true;
@@ -136,13 +141,8 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
             m_hit = false;
         }
 
-        if (m_playerHit)
-        {
-            m_playerHit = false;
-            m_animationScript.SetCheerAnimation(false);
-        }
-
         m_stateHandler = State_Spawn;
+
     }
 
     private void State_Spawn()
@@ -166,6 +166,7 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
         {
             ExitState_Spawn(EnterState_FollowPlayer);
         }
+
     }
 
     private void ExitState_Spawn(HandleState targetState)
@@ -182,85 +183,48 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
     }
     #endregion
 
-    #region Guard State
-
-    private void EnterState_Guard()
+    #region Attack State
+    private void EnterState_Attack()
     {
         m_agent.Stop();
-        m_animationScript.SetAimMode(true);
 
-        m_attackStateTimer = attackStateTime;
-        m_agent.updateRotation = false;
-
-        headLook.enabled = true;
-
-        Vector3 randomDirection = m_transform.position + m_playerTransform.right * UnityEngine.Random.Range(-5, 5);
-        UnityEngine.NavMeshHit navHit;
-
-        if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
-        {
-            m_agent.SetDestination(navHit.position);
-        }
-
-        m_stateHandler = State_Guard;
+        m_stateHandler = State_Attack;
     }
 
-    private void State_Guard()
+    private void State_Attack()
     {
-        headLook.target = m_playerTransform.position;
-
         Quaternion targetRotation = Quaternion.LookRotation(m_playerTransform.position - m_transform.position);
         m_transform.rotation = Quaternion.Slerp(m_transform.rotation, targetRotation, attackRotationSpeed * Time.deltaTime);
 
-        weapon.SetTarget(m_playerTransform.position);
-        m_animationScript.FireWeapon(true);
-
-        weapon.FireWeapon();
-
-        m_attackStateTimer -= Time.deltaTime;
-
-        if (m_attackStateTimer <= 0)
-        {
-            m_attackStateTimer = attackStateTime;
-
-            Vector3 randomDirection = m_transform.position + m_playerTransform.right * UnityEngine.Random.Range(-5, 5);
-            UnityEngine.NavMeshHit navHit;
-            if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
-            {
-                m_agent.SetDestination(navHit.position);
-            }
-
-            if (!CanSeePlayer() || PlayerDistance > maxAttackDistance)
-            {
-                ExitState_Guard(EnterState_FollowPlayer);
-            }
-
-            if (PlayerDistance <= minAttackDistance)
-            {
-                ExitState_Guard(EnterState_Flee);
-            }
-
-            if (m_playerHit)
-            {
-                ExitState_Guard(EnterState_Cheer);
-            }
-        }
-
         if (m_hit && healthScript.CurImpactThreshold <= 0)
         {
-            ExitState_Guard(EnterState_Hit);
+            ExitState_Attack(EnterState_Hit);
+        }
+
+        if (!m_attackDone)
+        {
+            m_animationScript.SetMeleeAnimation(true);
+            MeleeAttackPlayer();
+        }
+        else
+        {
+            if (!CanSeePlayer() || PlayerDistance > attackDistance)
+            {
+                ExitState_Attack(EnterState_FollowPlayer);
+            }
+            else
+            {
+                m_animationScript.SetMeleeAnimation(false);
+                m_attackDone = false;
+            }
         }
     }
 
-    private void ExitState_Guard(HandleState targetState)
+    private void ExitState_Attack(HandleState targetState)
     {
-        headLook.enabled = false;
-
-        m_agent.updateRotation = true;
-        m_animationScript.SetAimMode(false);
+        m_animationScript.SetMeleeAnimation(false);
         m_stateHandler = targetState;
     }
-
     #endregion
 
     #region Wander State
@@ -268,10 +232,10 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
     private void EnterState_Wander()
     {
         m_agent.Stop();
-        Vector3 randomDirection = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
-        UnityEngine.NavMeshHit navHit;
+        Vector3 randomPoint = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
+        NavMeshHit navHit;
 
-        if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+        if (NavMesh.SamplePosition(randomPoint, out navHit, 10, m_defaultNavMeshLayer))
         {
             m_agent.SetDestination(navHit.position);
         }
@@ -283,24 +247,24 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
     {
         if (m_agent.remainingDistance <= m_agent.stoppingDistance)
         {
-            Vector3 randomDirection = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
-            UnityEngine.NavMeshHit navHit;
+            Vector3 randomPoint = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
+            NavMeshHit navHit;
 
-            if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+            if (NavMesh.SamplePosition(randomPoint, out navHit, 10, m_defaultNavMeshLayer))
             {
                 m_agent.SetDestination(navHit.position);
             }
         }
 
-        if (CanSeePlayer() && PlayerDistance <= maxAttackDistance)
+        if (CanSeePlayer())
         {
-            if (PlayerDistance <= minAttackDistance)
+            if (PlayerDistance <= attackDistance)
             {
-                ExitState_Wander(EnterState_Flee);
+                ExitState_Wander(EnterState_Attack);
             }
             else
             {
-                ExitState_Wander(EnterState_Guard);
+                ExitState_Wander(EnterState_FollowPlayer);
             }
         }
 
@@ -322,36 +286,32 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
     private void EnterState_FollowPlayer()
     {
         m_agent.Stop();
-        m_agent.SetDestination(LastKnownPlayerPosition);
+        m_agent.SetDestination(m_playerTransform.position);
+
+        if (!m_playerSpottedAudioPlaying)
+        {
+            if(UnityEngine.Random.value <= playerSpottedAudioChance)
+            {
+                speechAudio.clip = playerSpottedClips[UnityEngine.Random.Range(0, playerSpottedClips.Length)];
+                speechAudio.Play();
+                m_playerSpottedAudioPlaying = true;
+            }
+        }
+        else
+        {
+            m_playerSpottedAudioPlaying = false;
+        }
 
         m_stateHandler = State_FollowPlayer;
     }
 
     private void State_FollowPlayer()
     {
+        m_agent.SetDestination(m_playerTransform.position);
 
-        if (CanSeePlayer() && PlayerDistance <= maxAttackDistance)
+        if (PlayerDistance <= attackDistance)
         {
-            if (PlayerDistance <= minAttackDistance)
-            {
-                ExitState_FollowPlayer(EnterState_Flee);
-            }
-            else
-            {
-                ExitState_FollowPlayer(EnterState_Guard);
-            }
-        }
-
-        if (m_agent.remainingDistance <= m_agent.stoppingDistance)
-        {
-            if (CanSeePlayer())
-            {
-                ExitState_FollowPlayer(EnterState_Guard);
-            }
-            else
-            {
-                ExitState_FollowPlayer(EnterState_Wander);
-            }
+            ExitState_FollowPlayer(EnterState_Attack);
         }
 
         if (m_hit && healthScript.CurImpactThreshold <= 0)
@@ -362,61 +322,62 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
 
     private void ExitState_FollowPlayer(HandleState targetState)
     {
-        m_stateHandler = targetState;
-    }
-    #endregion
-
-    #region FleeState
-
-    private void EnterState_Flee()
-    {
         m_agent.Stop();
 
-        float fleeDistance = maxAttackDistance - Vector3.Distance(m_transform.position, m_playerTransform.position);
-        Vector3 randomDirection = m_transform.position - (m_playerTransform.position - m_transform.position).normalized * fleeDistance;
-        UnityEngine.NavMeshHit navHit;
-
-        if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, fleeDistance, m_defaultNavMeshLayer))
-        {
-            m_agent.SetDestination(navHit.position);
-        }
-        else
-        {
-            m_stateHandler = EnterState_Wander;
-            return;
-        }
-
-        m_stateHandler = State_Flee;
+        m_stateHandler = targetState;
     }
 
-    private void State_Flee()
+    #endregion
+
+    #region Panic State
+
+    private void EnterState_Panic()
+    {
+        m_agent.Stop();
+        // Current position + 10 m behind enemy
+        Vector3 panicPosition = m_transform.position - m_transform.forward * 10f;
+        NavMeshHit navHit;
+
+        if (NavMesh.SamplePosition(panicPosition, out navHit, 10, m_defaultNavMeshLayer))
+        {
+            m_agent.SetDestination(navHit.position);
+            m_animationScript.SetPanicAnimation(true);
+        }
+
+        m_stateHandler = State_Panic;
+    }
+
+    private void State_Panic()
     {
         if (m_agent.remainingDistance <= m_agent.stoppingDistance)
         {
             if (CanSeePlayer())
             {
-                ExitState_Flee(EnterState_Guard);
+                if (PlayerDistance <= attackDistance)
+                {
+                    ExitState_Panic(EnterState_Attack);
+                }
+                else
+                {
+                    ExitState_Panic(EnterState_FollowPlayer);
+                }
             }
             else
             {
-                ExitState_Flee(EnterState_Wander);
+                ExitState_Panic(EnterState_Wander);
             }
         }
 
         if (m_hit && healthScript.CurImpactThreshold <= 0)
         {
-            ExitState_Flee(EnterState_Hit);
-        }
-
-        if (m_playerHit)
-        {
-            ExitState_Flee(EnterState_Cheer);
+            ExitState_Panic(EnterState_Hit);
         }
     }
 
-    private void ExitState_Flee(HandleState targetState)
+    private void ExitState_Panic(HandleState targetState)
     {
         m_agent.Stop();
+        m_animationScript.SetPanicAnimation(false);
 
         m_stateHandler = targetState;
     }
@@ -451,18 +412,24 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
             {
                 if (CanSeePlayer())
                 {
-                    ExitState_Hit(EnterState_Guard);
+                    if (PlayerDistance <= attackDistance)
+                    {
+                        ExitState_Hit(EnterState_Attack);
+                    }
+                    else
+                    {
+                        ExitState_Hit(EnterState_FollowPlayer);
+                    }
                 }
                 else
                 {
-                    ExitState_Hit(EnterState_FollowPlayer);
+                    ExitState_Hit(EnterState_Wander);
                 }
             }
             else
             {
                 m_hitTimer = 0.2f;
                 m_hit = false;
-                m_animationScript.SetHitAnimation(true);
             }
         }
 
@@ -484,49 +451,7 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
         m_stateHandler = targetState;
     }
     #endregion
-
-    #region Cheer State
-
-    private void EnterState_Cheer()
-    {
-        m_agent.Stop();
-
-        m_playerHitCheerTimer = playerHitCheerTime;
-        m_animationScript.SetCheerAnimation(true);
-
-        if (!speechAudio.isPlaying)
-        {
-            speechAudio.clip = cheerVoiceClips[UnityEngine.Random.Range(0, cheerVoiceClips.Length)];
-            speechAudio.Play();
-        }
-
-        m_stateHandler = State_Cheer;
-    }
-
-    private void State_Cheer()
-    {
-        if (m_playerHitCheerTimer <= 0)
-        {
-            ExitState_Cheer(EnterState_FollowPlayer);
-        }
-
-        m_playerHitCheerTimer -= Time.deltaTime;
-
-        if (m_hit && healthScript.CurImpactThreshold <= 0)
-        {
-            ExitState_Cheer(EnterState_Hit);
-        }
-    }
-
-    private void ExitState_Cheer(HandleState targetState)
-    {
-        m_playerHit = false;
-        m_animationScript.SetCheerAnimation(false);
-
-        m_stateHandler = targetState;
-    }
-    #endregion
-
+    
     public override void SetIdle()
     {
         base.SetIdle();
@@ -551,8 +476,32 @@ public class Enemy_Controller_Officer : Enemy_Controller_Base
         base.SetHit(hitDirection);
     }
 
-    private void HandlePlayerHit()
+    private void MeleeAttackPlayer()
     {
-        m_playerHit = true;
+        //damage algorithm added to do melee damage to the player
+        if (m_attackTimer <= 0f)
+        {
+            m_attackTimer = attackTime;
+            m_attackDone = true;
+            m_playerHit = false;
+        }
+
+        m_attackTimer -= Time.deltaTime;
+
+        if (m_attackTimer <= attackTime / 2 && !m_playerHit && PlayerDistance <= attackDistance && Vector3.Angle(m_transform.forward, (m_playerTransform.position - m_transform.position)) < 90)
+        {
+            Player_Health.Instance.attackerPos = m_transform.position;
+            Player_Health.Instance.hitPoint = m_transform.position;
+            Player_Health.Instance.hitDirection = m_playerTransform.position - m_transform.position;
+            Player_Health.Instance.SetDamage(damage);
+
+            TP_Camera.Instance.StartShake(0.2f, 0.5f);
+
+            meleeHitAudio.clip = hitClips[UnityEngine.Random.Range(0, hitClips.Length)];
+            meleeHitAudio.pitch = m_defaultHitAudioPitch + UnityEngine.Random.Range(-0.07f, 0.07f);
+            meleeHitAudio.Play();
+
+            m_playerHit = true;
+        }
     }
 }

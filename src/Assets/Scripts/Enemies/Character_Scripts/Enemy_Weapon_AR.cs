@@ -1,14 +1,19 @@
 using UnityEngine;
 
-public class Enemy_Weapon_RPG : Enemy_Weapon_Base
+public class Enemy_Weapon_AR : Enemy_Weapon_Base
 {
 	public Enemy_Projectile_Base[] projectiles;
-	public GameObject 	projectilePrefab;
+	public GameObject	projectilePrefab;
+	public Transform 	rotateMuzzleFlash, scaleMuzzleFlash;
 
 	private int			m_currentProjectileID;
 	private float 		m_fireRate,
-						m_fireRateTimer;
+						m_fireRateTimer,
+						m_muzzleFlashScale;
+	private int			m_lastFrameShot;
+	private Vector3		m_muzzleFlashEuler;
 	private AudioSource m_fireAudio;
+	private MeshRenderer[] m_muzzleFlashes;
 
 	protected override void Awake ()
 	{
@@ -18,17 +23,21 @@ public class Enemy_Weapon_RPG : Enemy_Weapon_Base
 
 		if (projectiles == null || projectiles.Length == 0)
 		{
-			int _count = 10;
+			int _count = 15;
 			projectiles = new Enemy_Projectile_Base[_count];
 
 			for (int i = 0; i < _count; i++) 
 			{
 				GameObject _go = GameObject.Instantiate (projectilePrefab, transform.position, transform.rotation) as GameObject;
-				_go.name = "Enemy RPG rocket " + i;
-				projectiles[i] = _go.GetComponent<Enemy_Projectile_RPG>();
+				_go.name = "Enemy Pistol bullet " + i;
+				projectiles[i] = _go.GetComponent<Enemy_Projectile_Pistol>();
 				projectiles[i].owner = this;
 			}
 		}
+
+		m_muzzleFlashes = new MeshRenderer[2];
+		m_muzzleFlashes[0] = rotateMuzzleFlash.GetComponent<MeshRenderer>();
+		m_muzzleFlashes[1] = scaleMuzzleFlash.GetComponent<MeshRenderer>();
 
 		foreach (Enemy_Projectile_Base _p in projectiles) 
 		{
@@ -37,7 +46,7 @@ public class Enemy_Weapon_RPG : Enemy_Weapon_Base
 		}
 		m_currentProjectileID = 0;
 
-		m_fireRate = 60f / (float)fireRatePerMinute;
+		m_fireRate = 60f / fireRatePerMinute;
 		m_fireRateTimer = 0f;
 	}
 
@@ -54,6 +63,9 @@ public class Enemy_Weapon_RPG : Enemy_Weapon_Base
 	protected override void Start ()
 	{
 		base.Start();
+
+		m_muzzleFlashScale = scaleMuzzleFlash.localScale.x;
+		m_muzzleFlashEuler = rotateMuzzleFlash.localEulerAngles;
 	}
 
 	protected override void OnDestroy ()
@@ -64,7 +76,29 @@ public class Enemy_Weapon_RPG : Enemy_Weapon_Base
 	protected override void Update ()
 	{
 		base.Update();
-		
+
+	}
+
+	private void LateUpdate()
+	{
+		if(m_lastFrameShot == Time.frameCount)
+		{
+			scaleMuzzleFlash.localScale = Vector3.one * (m_muzzleFlashScale * Random.Range(0.7f, 1.3f));
+			rotateMuzzleFlash.localEulerAngles = m_muzzleFlashEuler + (Vector3.forward * Random.Range(0, 359));
+			m_fireAudio.Play();
+
+			for (int i = 0; i < m_muzzleFlashes.Length; i++)
+			{
+				m_muzzleFlashes[i].enabled = true;
+			}
+		}
+		else
+		{
+			for (int i = 0; i < m_muzzleFlashes.Length; i++)
+			{
+				m_muzzleFlashes[i].enabled = false;
+			}
+		}
 	}
 
 	public override void FireWeapon()
@@ -80,9 +114,8 @@ public class Enemy_Weapon_RPG : Enemy_Weapon_Base
 			{
 				m_currentProjectileID = 0;
 			}
-			m_fireAudio.Play();
+			m_lastFrameShot = Time.frameCount;
 			m_fireRateTimer = m_fireRate;
-
 		}
 		m_fireRateTimer -= Time.deltaTime;
 	}

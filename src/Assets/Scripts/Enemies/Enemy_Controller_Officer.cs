@@ -1,28 +1,26 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 
-public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
+public class Enemy_Controller_Officer : Enemy_Controller_Base
 {
-    public UnityEngine.AudioSource meleeHitAudio;
-    public AudioClip[] hitClips;
+    public HeadLookController headLook;
+
+    public float minAttackDistance = 5f;
+    public float maxAttackDistance = 15f;
+    public float minPanicHealthModifier = 0.6f;
+    public float attackStateTime = 2f;
+    public float attackRotationSpeed = 6f;
+
+    public float playerHitCheerTime = 1.5f;
+    public AudioClip[] cheerVoiceClips;
     public AudioClip[] hitVoiceClips;
-    public AudioClip[] playerSpottedClips;
-    public int damage = 20;
-    public float attackDistance = 1f;
-    public float attackRotationSpeed = 8f;
-    public float attackTime = 1f;
-    public float playerSpottedAudioChance = 0.1f;
-    public bool alwaysSeePlayer;
 
     private Enemy_Animator_Human m_animationScript;
     private int m_defaultNavMeshLayer;
-    private float m_attackTimer;
-    private bool m_attackDone;
-    private bool m_playerHit;
-    private static bool m_playerSpottedAudioPlaying;
+    private float m_attackStateTimer;
+    private float m_playerHitCheerTimer;
 
-    private float m_defaultHitAudioPitch;
+    private bool m_playerHit;
 
     protected override void Awake()
     {
@@ -32,17 +30,19 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
             m_animationScript = animationScript as Enemy_Animator_Human;
         }
 
-        m_defaultNavMeshLayer = (1 << UnityEngine.NavMesh.GetNavMeshLayerFromName("Default"));
+        m_defaultNavMeshLayer = (1 << NavMesh.GetNavMeshLayerFromName("Default"));
     }
 
     protected override void OnEnable()
     {
         base.OnEnable();
+        weapon.onPlayerHitEvent += HandlePlayerHit;
     }
 
     protected override void OnDisable()
     {
         base.OnDisable();
+        weapon.onPlayerHitEvent -= HandlePlayerHit;
     }
 
     protected override void OnDestroy()
@@ -53,8 +53,6 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
     protected override void Start()
     {
         base.Start();
-
-        m_defaultHitAudioPitch = meleeHitAudio.pitch;
     }
 
     protected override void Update()
@@ -62,12 +60,13 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
         base.Update();
     }
 
-    #region Idle State
+    #region IdleState
 
     private void EnterState_Idle()
     {
         m_agent.enabled = true;
         m_agent.Stop();
+
         m_agent.updatePosition = true;
         m_agent.updateRotation = true;
         rigidbody.isKinematic = true;
@@ -87,14 +86,10 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
         Quaternion targetRotation = Quaternion.LookRotation(m_playerTransform.position - m_transform.position);
         m_transform.rotation = Quaternion.Slerp(m_transform.rotation, targetRotation, attackRotationSpeed * Time.deltaTime);
 
-        if (alwaysSeePlayer)
-        {
-            ExitState_Idle(EnterState_FollowPlayer);
-        }
 
         if (CanSeePlayer())
         {
-            ExitState_Idle(EnterState_Attack);
+            ExitState_Idle(EnterState_Guard);
         }
     }
 
@@ -102,10 +97,10 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
     {
         m_stateHandler = targetState;
     }
-
     #endregion
 
     #region Spawn State
+
     private void EnterState_Spawn()
     {
         m_agent.updatePosition = true;
@@ -141,8 +136,13 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
             m_hit = false;
         }
 
-        m_stateHandler = State_Spawn;
+        if (m_playerHit)
+        {
+            m_playerHit = false;
+            m_animationScript.SetCheerAnimation(false);
+        }
 
+        m_stateHandler = State_Spawn;
     }
 
     private void State_Spawn()
@@ -166,7 +166,6 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
         {
             ExitState_Spawn(EnterState_FollowPlayer);
         }
-
     }
 
     private void ExitState_Spawn(HandleState targetState)
@@ -183,48 +182,85 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
     }
     #endregion
 
-    #region Attack State
-    private void EnterState_Attack()
+    #region Guard State
+
+    private void EnterState_Guard()
     {
         m_agent.Stop();
+        m_animationScript.SetAimMode(true);
 
-        m_stateHandler = State_Attack;
+        m_attackStateTimer = attackStateTime;
+        m_agent.updateRotation = false;
+
+        headLook.enabled = true;
+
+        Vector3 randomPoint = m_transform.position + m_playerTransform.right * UnityEngine.Random.Range(-5, 5);
+        NavMeshHit navHit;
+
+        if (NavMesh.SamplePosition(randomPoint, out navHit, 10, m_defaultNavMeshLayer))
+        {
+            m_agent.SetDestination(navHit.position);
+        }
+
+        m_stateHandler = State_Guard;
     }
 
-    private void State_Attack()
+    private void State_Guard()
     {
+        headLook.target = m_playerTransform.position;
+
         Quaternion targetRotation = Quaternion.LookRotation(m_playerTransform.position - m_transform.position);
         m_transform.rotation = Quaternion.Slerp(m_transform.rotation, targetRotation, attackRotationSpeed * Time.deltaTime);
 
+        weapon.SetTarget(m_playerTransform.position);
+        m_animationScript.FireWeapon(true);
+
+        weapon.FireWeapon();
+
+        m_attackStateTimer -= Time.deltaTime;
+
+        if (m_attackStateTimer <= 0)
+        {
+            m_attackStateTimer = attackStateTime;
+
+            Vector3 randomPoint = m_transform.position + m_playerTransform.right * UnityEngine.Random.Range(-5, 5);
+            NavMeshHit navHit;
+            if (NavMesh.SamplePosition(randomPoint, out navHit, 10, m_defaultNavMeshLayer))
+            {
+                m_agent.SetDestination(navHit.position);
+            }
+
+            if (!CanSeePlayer() || PlayerDistance > maxAttackDistance)
+            {
+                ExitState_Guard(EnterState_FollowPlayer);
+            }
+
+            if (PlayerDistance <= minAttackDistance)
+            {
+                ExitState_Guard(EnterState_Flee);
+            }
+
+            if (m_playerHit)
+            {
+                ExitState_Guard(EnterState_Cheer);
+            }
+        }
+
         if (m_hit && healthScript.CurImpactThreshold <= 0)
         {
-            ExitState_Attack(EnterState_Hit);
-        }
-
-        if (!m_attackDone)
-        {
-            m_animationScript.SetMeleeAnimation(true);
-            MeleeAttackPlayer();
-        }
-        else
-        {
-            if (!CanSeePlayer() || PlayerDistance > attackDistance)
-            {
-                ExitState_Attack(EnterState_FollowPlayer);
-            }
-            else
-            {
-                m_animationScript.SetMeleeAnimation(false);
-                m_attackDone = false;
-            }
+            ExitState_Guard(EnterState_Hit);
         }
     }
 
-    private void ExitState_Attack(HandleState targetState)
+    private void ExitState_Guard(HandleState targetState)
     {
-        m_animationScript.SetMeleeAnimation(false);
+        headLook.enabled = false;
+
+        m_agent.updateRotation = true;
+        m_animationScript.SetAimMode(false);
         m_stateHandler = targetState;
     }
+
     #endregion
 
     #region Wander State
@@ -232,10 +268,10 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
     private void EnterState_Wander()
     {
         m_agent.Stop();
-        Vector3 randomDirection = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
-        UnityEngine.NavMeshHit navHit;
+        Vector3 randomPoint = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
+        NavMeshHit navHit;
 
-        if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+        if (NavMesh.SamplePosition(randomPoint, out navHit, 10, m_defaultNavMeshLayer))
         {
             m_agent.SetDestination(navHit.position);
         }
@@ -247,24 +283,24 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
     {
         if (m_agent.remainingDistance <= m_agent.stoppingDistance)
         {
-            Vector3 randomDirection = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
-            UnityEngine.NavMeshHit navHit;
+            Vector3 randomPoint = m_transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x * 10, 0.0f, UnityEngine.Random.insideUnitCircle.y * 10);
+            NavMeshHit navHit;
 
-            if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+            if (NavMesh.SamplePosition(randomPoint, out navHit, 10, m_defaultNavMeshLayer))
             {
                 m_agent.SetDestination(navHit.position);
             }
         }
 
-        if (CanSeePlayer())
+        if (CanSeePlayer() && PlayerDistance <= maxAttackDistance)
         {
-            if (PlayerDistance <= attackDistance)
+            if (PlayerDistance <= minAttackDistance)
             {
-                ExitState_Wander(EnterState_Attack);
+                ExitState_Wander(EnterState_Flee);
             }
             else
             {
-                ExitState_Wander(EnterState_FollowPlayer);
+                ExitState_Wander(EnterState_Guard);
             }
         }
 
@@ -286,32 +322,36 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
     private void EnterState_FollowPlayer()
     {
         m_agent.Stop();
-        m_agent.SetDestination(m_playerTransform.position);
-
-        if (!m_playerSpottedAudioPlaying)
-        {
-            if(UnityEngine.Random.value <= playerSpottedAudioChance)
-            {
-                speechAudio.clip = playerSpottedClips[UnityEngine.Random.Range(0, playerSpottedClips.Length)];
-                speechAudio.Play();
-                m_playerSpottedAudioPlaying = true;
-            }
-        }
-        else
-        {
-            m_playerSpottedAudioPlaying = false;
-        }
+        m_agent.SetDestination(LastKnownPlayerPosition);
 
         m_stateHandler = State_FollowPlayer;
     }
 
     private void State_FollowPlayer()
     {
-        m_agent.SetDestination(m_playerTransform.position);
 
-        if (PlayerDistance <= attackDistance)
+        if (CanSeePlayer() && PlayerDistance <= maxAttackDistance)
         {
-            ExitState_FollowPlayer(EnterState_Attack);
+            if (PlayerDistance <= minAttackDistance)
+            {
+                ExitState_FollowPlayer(EnterState_Flee);
+            }
+            else
+            {
+                ExitState_FollowPlayer(EnterState_Guard);
+            }
+        }
+
+        if (m_agent.remainingDistance <= m_agent.stoppingDistance)
+        {
+            if (CanSeePlayer())
+            {
+                ExitState_FollowPlayer(EnterState_Guard);
+            }
+            else
+            {
+                ExitState_FollowPlayer(EnterState_Wander);
+            }
         }
 
         if (m_hit && healthScript.CurImpactThreshold <= 0)
@@ -322,62 +362,61 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
 
     private void ExitState_FollowPlayer(HandleState targetState)
     {
-        m_agent.Stop();
-
         m_stateHandler = targetState;
     }
-
     #endregion
 
-    #region Panic State
+    #region FleeState
 
-    private void EnterState_Panic()
+    private void EnterState_Flee()
     {
         m_agent.Stop();
-        // Current position + 10 m behind enemy
-        Vector3 randomDirection = m_transform.position - m_transform.forward * 10f;
-        UnityEngine.NavMeshHit navHit;
 
-        if (UnityEngine.NavMesh.SamplePosition(randomDirection, out navHit, 10, m_defaultNavMeshLayer))
+        float fleeDistance = maxAttackDistance - Vector3.Distance(m_transform.position, m_playerTransform.position);
+        Vector3 fleePosition = m_transform.position - (m_playerTransform.position - m_transform.position).normalized * fleeDistance;
+        NavMeshHit navHit;
+
+        if (NavMesh.SamplePosition(fleePosition, out navHit, fleeDistance, m_defaultNavMeshLayer))
         {
             m_agent.SetDestination(navHit.position);
-            m_animationScript.SetPanicAnimation(true);
+        }
+        else
+        {
+            m_stateHandler = EnterState_Wander;
+            return;
         }
 
-        m_stateHandler = State_Panic;
+        m_stateHandler = State_Flee;
     }
 
-    private void State_Panic()
+    private void State_Flee()
     {
         if (m_agent.remainingDistance <= m_agent.stoppingDistance)
         {
             if (CanSeePlayer())
             {
-                if (PlayerDistance <= attackDistance)
-                {
-                    ExitState_Panic(EnterState_Attack);
-                }
-                else
-                {
-                    ExitState_Panic(EnterState_FollowPlayer);
-                }
+                ExitState_Flee(EnterState_Guard);
             }
             else
             {
-                ExitState_Panic(EnterState_Wander);
+                ExitState_Flee(EnterState_Wander);
             }
         }
 
         if (m_hit && healthScript.CurImpactThreshold <= 0)
         {
-            ExitState_Panic(EnterState_Hit);
+            ExitState_Flee(EnterState_Hit);
+        }
+
+        if (m_playerHit)
+        {
+            ExitState_Flee(EnterState_Cheer);
         }
     }
 
-    private void ExitState_Panic(HandleState targetState)
+    private void ExitState_Flee(HandleState targetState)
     {
         m_agent.Stop();
-        m_animationScript.SetPanicAnimation(false);
 
         m_stateHandler = targetState;
     }
@@ -412,24 +451,18 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
             {
                 if (CanSeePlayer())
                 {
-                    if (PlayerDistance <= attackDistance)
-                    {
-                        ExitState_Hit(EnterState_Attack);
-                    }
-                    else
-                    {
-                        ExitState_Hit(EnterState_FollowPlayer);
-                    }
+                    ExitState_Hit(EnterState_Guard);
                 }
                 else
                 {
-                    ExitState_Hit(EnterState_Wander);
+                    ExitState_Hit(EnterState_FollowPlayer);
                 }
             }
             else
             {
                 m_hitTimer = 0.2f;
                 m_hit = false;
+                m_animationScript.SetHitAnimation(true);
             }
         }
 
@@ -451,7 +484,49 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
         m_stateHandler = targetState;
     }
     #endregion
-    
+
+    #region Cheer State
+
+    private void EnterState_Cheer()
+    {
+        m_agent.Stop();
+
+        m_playerHitCheerTimer = playerHitCheerTime;
+        m_animationScript.SetCheerAnimation(true);
+
+        if (!speechAudio.isPlaying)
+        {
+            speechAudio.clip = cheerVoiceClips[UnityEngine.Random.Range(0, cheerVoiceClips.Length)];
+            speechAudio.Play();
+        }
+
+        m_stateHandler = State_Cheer;
+    }
+
+    private void State_Cheer()
+    {
+        if (m_playerHitCheerTimer <= 0)
+        {
+            ExitState_Cheer(EnterState_FollowPlayer);
+        }
+
+        m_playerHitCheerTimer -= Time.deltaTime;
+
+        if (m_hit && healthScript.CurImpactThreshold <= 0)
+        {
+            ExitState_Cheer(EnterState_Hit);
+        }
+    }
+
+    private void ExitState_Cheer(HandleState targetState)
+    {
+        m_playerHit = false;
+        m_animationScript.SetCheerAnimation(false);
+
+        m_stateHandler = targetState;
+    }
+    #endregion
+
     public override void SetIdle()
     {
         base.SetIdle();
@@ -476,32 +551,8 @@ public class Enemy_Controller_Guard_Melee : Enemy_Controller_Base
         base.SetHit(hitDirection);
     }
 
-    private void MeleeAttackPlayer()
+    private void HandlePlayerHit()
     {
-        //damage algorithm added to do melee damage to the player
-        if (m_attackTimer <= 0f)
-        {
-            m_attackTimer = attackTime;
-            m_attackDone = true;
-            m_playerHit = false;
-        }
-
-        m_attackTimer -= Time.deltaTime;
-
-        if (m_attackTimer <= attackTime / 2 && !m_playerHit && PlayerDistance <= attackDistance && Vector3.Angle(m_transform.forward, (m_playerTransform.position - m_transform.position)) < 90)
-        {
-            Player_Health.Instance.attackerPos = m_transform.position;
-            Player_Health.Instance.hitPoint = m_transform.position;
-            Player_Health.Instance.hitDirection = m_playerTransform.position - m_transform.position;
-            Player_Health.Instance.SetDamage(damage);
-
-            TP_Camera.Instance.StartShake(0.2f, 0.5f);
-
-            meleeHitAudio.clip = hitClips[UnityEngine.Random.Range(0, hitClips.Length)];
-            meleeHitAudio.pitch = m_defaultHitAudioPitch + UnityEngine.Random.Range(-0.07f, 0.07f);
-            meleeHitAudio.Play();
-
-            m_playerHit = true;
-        }
+        m_playerHit = true;
     }
 }
