@@ -372,7 +372,7 @@ public class Enemy_Boss_BigBoss_Controller : MonoBehaviour
 
     bool CanSeePlayer()
     {
-        if (!Physics.Linecast(m_transform.position, m_player.position, (int) visibilityLayers) &&
+        if (!Physics.Linecast(m_transform.position, m_player.position, visibilityLayers) &&
             Vector3.Angle(m_transform.forward, m_player.transform.position - m_transform.position) < 120f
             && m_player.gameObject.activeInHierarchy)
         {

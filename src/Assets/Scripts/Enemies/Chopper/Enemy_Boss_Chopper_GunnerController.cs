@@ -104,7 +104,7 @@ public class Enemy_Boss_Chopper_GunnerController
 		m_handleState = EnterState_Idle;
 		m_playerLayer = playerHealth.gameObject.layer;
 		m_floorLayer = LayerMask.NameToLayer("Floor");
-		m_fireRate = 60f / (float)fireRatePerMinute;
+		m_fireRate = 60f / fireRatePerMinute;
 		m_lastFrameShot = -1;
 		m_muzzleFlashRenderers = new MeshRenderer[2];
 		m_muzzleFlashRenderers[0] = horizontalMuzzleFlash.GetComponent<MeshRenderer>();

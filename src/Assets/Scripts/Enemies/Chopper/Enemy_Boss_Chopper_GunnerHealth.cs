@@ -75,7 +75,7 @@ public class Enemy_Boss_Chopper_GunnerHealth : Enemy_Health_Base, ITargetable<Co
 
 	public override void Spawn()
 	{
-		if ((bool)ragdoll)
+		if (ragdoll)
 		{
 			ragdoll.gameObject.SetActive(false);
 		}
