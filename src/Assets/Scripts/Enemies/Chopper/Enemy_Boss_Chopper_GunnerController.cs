@@ -109,13 +109,12 @@ public class Enemy_Boss_Chopper_GunnerController
 		m_muzzleFlashRenderers = new MeshRenderer[2];
 		m_muzzleFlashRenderers[0] = horizontalMuzzleFlash.GetComponent<MeshRenderer>();
 		m_muzzleFlashRenderers[1] = verticalMuzzleFlash.GetComponent<MeshRenderer>();
-		HitParticles[] array = hitParticles;
-		foreach (HitParticles hitParticles in array)
+		foreach (HitParticles hitParticle in hitParticles)
 		{
-			for (int j = 0; j < hitParticles.particles.Length; j++)
+			for (int j = 0; j < hitParticle.particles.Length; j++)
 			{
-				hitParticles.particles[j].Stop();
-				hitParticles.particles[j].transform.parent = null;
+				hitParticle.particles[j].Stop();
+				hitParticle.particles[j].transform.parent = null;
 			}
 		}
 		for (int k = 0; k < m_muzzleFlashRenderers.Length; k++)

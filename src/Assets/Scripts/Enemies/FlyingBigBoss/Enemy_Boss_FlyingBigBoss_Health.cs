@@ -89,8 +89,7 @@ public class Enemy_Boss_FlyingBigBoss_Health : Enemy_Health_Base, ITargetable<Co
 	public override void Kill(bool spawnRagdoll)
 	{
 		m_isTargetable = false;
-		Level_Explosion[] explosions = Level_Manager.explosions;
-		foreach (Level_Explosion explosion in explosions)
+		foreach (Level_Explosion explosion in Level_Manager.explosions)
 		{
 			Transform transform = explosion.transform;
 			if (!transform.gameObject.activeInHierarchy)
