@@ -95,7 +95,7 @@ public class Enemy_Boss_FlyingBigBoss_Controller : MonoBehaviour
 
 	private void Update()
 	{
-		if (Level_Manager.Instance.gameState != 0)
+		if (Level_Manager.Instance.gameState != Level_Manager.GameState.Play)
 		{
 			return;
 		}

@@ -76,10 +76,10 @@ public class Enemy_Boss_Granzilla_Stone : MonoBehaviour
 			{
 				for (int i = 0; i < stoneRagdollObjects.Length; i++)
 				{
-					stoneRagdollObjects[i].transform.localScale = Vector3.Lerp(m_ragdollRelativeScale[i], Vector3.one * 0.1f, 1f - m_ragdollScaleTimer / 1f);
+					stoneRagdollObjects[i].transform.localScale = Vector3.Lerp(m_ragdollRelativeScale[i], Vector3.one * 0.1f, 1f - m_ragdollScaleTimer / m_ragdollScaleTime);
 				}
 			}
-			if (m_ragdollScaleTimer <= 1f)
+			if (m_ragdollScaleTimer <= m_ragdollScaleTime)
 			{
 				m_ragdollScaleStarted = true;
 			}
@@ -108,7 +108,7 @@ public class Enemy_Boss_Granzilla_Stone : MonoBehaviour
 				{
 					stoneRagdollParent.position = m_transform.position;
 					stoneRagdollParent.gameObject.SetActive(true);
-					m_ragdollScaleTimer = 4f;
+					m_ragdollScaleTimer = m_ragdollScaleDelay + m_ragdollScaleTime;
 					m_ragdollSpawned = true;
 				}
 				for (int i = 0; i < stoneRagdollObjects.Length; i++)
