@@ -68,7 +68,7 @@ public class Enemy_Boss_Goliswath_Animator : MonoBehaviour {
         if (m_animation == null) { m_animation = enemyMeshTransform.GetComponent<Animation>(); }
 
         m_moveAnimations = new Dictionary<AnimationState, string>();
-        foreach (MoveAnimation a in moveAnimations) { m_moveAnimations.Add(a.direction, a.animClip.name); }
+        foreach (MoveAnimation anim in moveAnimations) { m_moveAnimations.Add(anim.direction, anim.animClip.name); }
 
         m_transform = transform;
 
@@ -87,10 +87,10 @@ public class Enemy_Boss_Goliswath_Animator : MonoBehaviour {
     
     // Determine which direction the character is moving in.
     public void DetermineMoveDirection() {
-        bool f = false;
-        bool b = false;
-        bool l = false;
-        bool r = false;
+        bool forward = false;
+        bool backward = false;
+        bool left = false;
+        bool right = false;
 
         Vector3 myVelocity = Vector3.zero;
 
@@ -101,23 +101,23 @@ public class Enemy_Boss_Goliswath_Animator : MonoBehaviour {
            myVelocity = m_transform.InverseTransformDirection(rigidbody.velocity.normalized);
         }
 
-        if (myVelocity.z > 0) { f = true; }
-        if (myVelocity.z < 0) { b = true; }
-        if (myVelocity.x > 0) { r = true; }
-        if (myVelocity.x < 0) { l = true; }
+        if (myVelocity.z > 0) { forward = true; }
+        if (myVelocity.z < 0) { backward = true; }
+        if (myVelocity.x > 0) { right = true; }
+        if (myVelocity.x < 0) { left = true; }
 
-        if (f) {
-            if (l && myVelocity.x < -0.3f) { MoveDirection = Direction.LeftForward; }
-            else if (r && myVelocity.x > 0.3f) { MoveDirection = Direction.RightForward; }
+        if (forward) {
+            if (left && myVelocity.x < -0.3f) { MoveDirection = Direction.LeftForward; }
+            else if (right && myVelocity.x > 0.3f) { MoveDirection = Direction.RightForward; }
             else { MoveDirection = Direction.Forward; }
         }
-        else if (b) {
-            if (l && myVelocity.x < -0.3f) { MoveDirection = Direction.LeftBackward; }
-            else if (r && myVelocity.x > 0.3f) { MoveDirection = Direction.RightBackward; }
+        else if (backward) {
+            if (left && myVelocity.x < -0.3f) { MoveDirection = Direction.LeftBackward; }
+            else if (right && myVelocity.x > 0.3f) { MoveDirection = Direction.RightBackward; }
             else { MoveDirection = Direction.Backward; }
         }
-        else if (l) { MoveDirection = Direction.Left; }
-        else if (r) { MoveDirection = Direction.Right; }
+        else if (left) { MoveDirection = Direction.Left; }
+        else if (right) { MoveDirection = Direction.Right; }
         else        { MoveDirection = Direction.Stationary; }
     }
 

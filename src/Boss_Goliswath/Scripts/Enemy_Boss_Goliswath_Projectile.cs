@@ -99,8 +99,8 @@ public class Enemy_Boss_Goliswath_Projectile : MonoBehaviour, ITargetable<Collid
 		
 		if (m_fired)
 		{
-			float d = Vector3.Distance (m_firedFromPosition, m_transform.position);
-			if (d > distance)
+			float curDist = Vector3.Distance (m_firedFromPosition, m_transform.position);
+			if (curDist > distance)
 			{
 				DestroyProjectile ();
 				return;
@@ -116,7 +116,7 @@ public class Enemy_Boss_Goliswath_Projectile : MonoBehaviour, ITargetable<Collid
 				trailParticles.Play ();
 			}
 
-			m_curSeekSpeed = Mathf.Lerp (minSeekSpeed, maxSeekSpeed, d / distance);
+			m_curSeekSpeed = Mathf.Lerp (minSeekSpeed, maxSeekSpeed, curDist / distance);
 
 			float sinVal = Mathf.Sin ((Time.time + m_sinTimingOffset) * sinSpeed.x) * sinAmount.x;
 			float cosVal = Mathf.Cos (Time.time * sinSpeed.y) * sinAmount.y;
@@ -141,7 +141,7 @@ public class Enemy_Boss_Goliswath_Projectile : MonoBehaviour, ITargetable<Collid
 				m_transform.Rotate (-Vector3.right * m_curSeekSpeed * Time.deltaTime);
 			}
 
-			if (d < 3)
+			if (curDist < 3)
 			{
 				m_rigidbody.velocity = (m_transform.forward + Vector3.up) * speed;
 			}

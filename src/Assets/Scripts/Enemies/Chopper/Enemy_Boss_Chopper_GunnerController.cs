@@ -223,9 +223,9 @@ public class Enemy_Boss_Chopper_GunnerController
 			m_curAttackPos.y = hitInfo.point.y;
 		}
 		m_attackTimer -= Time.deltaTime;
-		Vector3 vector = m_toAttackPos - m_curAttackPos;
-		vector.y = 0f;
-		if (vector.magnitude <= 0.1f)
+		Vector3 remaining = m_toAttackPos - m_curAttackPos;
+		remaining.y = 0f;
+		if (remaining.magnitude <= 0.1f)
 		{
 			m_attackTimer = verticalAttackSpeed;
 			if (m_attacksLeft > 0)
@@ -249,13 +249,13 @@ public class Enemy_Boss_Chopper_GunnerController
 		}
 		if (m_fireRateTimer <= 0f)
 		{
-			Vector3 vector2 = m_curAttackPos + Random.insideUnitSphere * verticalAttackRadius;
-			vector2.z = m_curAttackPos.z;
-			tracerParticles.transform.LookAt(vector2);
+			Vector3 shotPos = m_curAttackPos + Random.insideUnitSphere * verticalAttackRadius;
+			shotPos.z = m_curAttackPos.z;
+			tracerParticles.transform.LookAt(shotPos);
 			tracerParticles.Emit(1);
 			for (int i = 0; i < hitParticles[m_lastHitParticleID].particles.Length; i++)
 			{
-				hitParticles[m_lastHitParticleID].particles[i].transform.position = vector2;
+				hitParticles[m_lastHitParticleID].particles[i].transform.position = shotPos;
 				hitParticles[m_lastHitParticleID].particles[i].Play();
 			}
 			if (m_lastHitParticleID < hitParticles.Length - 1)
@@ -333,9 +333,9 @@ public class Enemy_Boss_Chopper_GunnerController
 			m_curAttackPos.y = hitInfo.point.y;
 		}
 		m_attackTimer -= Time.deltaTime;
-		Vector3 vector = m_toAttackPos - m_curAttackPos;
-		vector.y = 0f;
-		if (vector.magnitude <= 0.1f)
+		Vector3 remaining = m_toAttackPos - m_curAttackPos;
+		remaining.y = 0f;
+		if (remaining.magnitude <= 0.1f)
 		{
 			m_attackTimer = horizontalAttackSpeed;
 			if (m_attacksLeft > 0)
@@ -359,13 +359,13 @@ public class Enemy_Boss_Chopper_GunnerController
 		}
 		if (m_fireRateTimer <= 0f)
 		{
-			Vector3 vector2 = m_curAttackPos + Random.insideUnitSphere * horizontalAttackRadius;
-			vector2.z = m_curAttackPos.z;
-			tracerParticles.transform.LookAt(vector2);
+			Vector3 shotPos = m_curAttackPos + Random.insideUnitSphere * horizontalAttackRadius;
+			shotPos.z = m_curAttackPos.z;
+			tracerParticles.transform.LookAt(shotPos);
 			tracerParticles.Emit(1);
 			for (int i = 0; i < hitParticles[m_lastHitParticleID].particles.Length; i++)
 			{
-				hitParticles[m_lastHitParticleID].particles[i].transform.position = vector2;
+				hitParticles[m_lastHitParticleID].particles[i].transform.position = shotPos;
 				hitParticles[m_lastHitParticleID].particles[i].Play();
 			}
 			if (m_lastHitParticleID < hitParticles.Length - 1)

@@ -138,17 +138,17 @@ public class Enemy_Boss_FlyingBigBoss_Controller : MonoBehaviour
 		LookAtPlayer(6f);
 		if (CanSeePlayer())
 		{
-			Vector3 vector = m_playerTransform.position - m_transform.position;
-			vector.y = 0f;
-			float magnitude = vector.magnitude;
-			Vector3 vector2 = m_playerTransform.position;
-			if (magnitude > 5f)
+			Vector3 toPlayer = m_playerTransform.position - m_transform.position;
+			toPlayer.y = 0f;
+			float playerDistance = toPlayer.magnitude;
+			Vector3 aimPos = m_playerTransform.position;
+			if (playerDistance > 5f)
 			{
-				float value = Mathf.PingPong(Time.time, 1f);
-				vector2 = m_playerTransform.position + Vector3.up * Mathf.Lerp(1f, 0f, magnitude / attackDistance) + Vector3.Lerp((-m_playerTransform.right) * Mathf.Lerp(0f, 5f, magnitude / attackDistance), m_playerTransform.right * Mathf.Lerp(0f, 5f, magnitude / attackDistance), value);
+				float sweep = Mathf.PingPong(Time.time, 1f);
+				aimPos = m_playerTransform.position + Vector3.up * Mathf.Lerp(1f, 0f, playerDistance / attackDistance) + Vector3.Lerp((-m_playerTransform.right) * Mathf.Lerp(0f, 5f, playerDistance / attackDistance), m_playerTransform.right * Mathf.Lerp(0f, 5f, playerDistance / attackDistance), sweep);
 			}
-			weapon.SetTarget(vector2);
-			headlook.target = vector2;
+			weapon.SetTarget(aimPos);
+			headlook.target = aimPos;
 			weapon.FireWeapon();
 		}
 		else
@@ -234,10 +234,10 @@ public class Enemy_Boss_FlyingBigBoss_Controller : MonoBehaviour
 
 	private void LookAtPlayer(float rotationSpeed)
 	{
-		Vector3 vector = m_playerTransform.position - lookRotationTransform.position;
-		vector.y = 0f;
-		Quaternion to = Quaternion.LookRotation(vector);
-		lookRotationTransform.rotation = Quaternion.Slerp(lookRotationTransform.rotation, to, rotationSpeed * Time.deltaTime);
+		Vector3 direction = m_playerTransform.position - lookRotationTransform.position;
+		direction.y = 0f;
+		Quaternion targetRotation = Quaternion.LookRotation(direction);
+		lookRotationTransform.rotation = Quaternion.Slerp(lookRotationTransform.rotation, targetRotation, rotationSpeed * Time.deltaTime);
 	}
 
 	private bool CanSeePlayer()

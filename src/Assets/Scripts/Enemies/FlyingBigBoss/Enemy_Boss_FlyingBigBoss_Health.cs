@@ -91,13 +91,13 @@ public class Enemy_Boss_FlyingBigBoss_Health : Enemy_Health_Base, ITargetable<Co
 		m_isTargetable = false;
 		foreach (Level_Explosion explosion in Level_Manager.explosions)
 		{
-			Transform transform = explosion.transform;
-			if (!transform.gameObject.activeInHierarchy)
+			Transform explosionTransform = explosion.transform;
+			if (!explosionTransform.gameObject.activeInHierarchy)
 			{
-				m_explosion = transform;
+				m_explosion = explosionTransform;
 				m_explosion.position = base.transform.position;
 				m_explosion.rotation = base.transform.rotation;
-				transform.gameObject.SetActive(true);
+				explosionTransform.gameObject.SetActive(true);
 				break;
 			}
 		}
