@@ -1,6 +1,6 @@
 using UnityEngine;
 
-//the laser phase (Enemy_Boss_Granzilla_Controller:338 calls the ranged attack of the Laser state): fires the game's death ray for a while
+//the laser phase (Enemy_Boss_Granzilla_Controller calls the ranged attack of the Laser state): fires the game's death ray for a while
 public class Enemy_Boss_Granzilla_RangedLaser : Enemy_Boss_Granzilla_RangedBase
 {
 	//PUBLIC MEMBERS ----------------------
