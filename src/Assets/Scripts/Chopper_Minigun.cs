@@ -143,7 +143,7 @@ public class Chopper_Minigun : MonoBehaviour {
 			enemyHealthBar.enabled = false;
 			if(!enemyHealthBar.gameObject.activeInHierarchy) enemyHealthBar.gameObject.SetActive(true);
 			//if it hit something in 3D space
-			if(Physics.Raycast(m_ray, out m_hit, Mathf.Infinity, (int)visibilityLayers)) {
+			if(Physics.Raycast(m_ray, out m_hit, Mathf.Infinity, visibilityLayers)) {
 				//query rotation
 				if(chopperCamera != null && chopperCamera.enabled) {
 					Quaternion lookRotation = Quaternion.LookRotation(m_hit.point - m_transform.position);
@@ -155,7 +155,7 @@ public class Chopper_Minigun : MonoBehaviour {
 							if(Level_Manager.Instance.CurrentRoom.EnemyList[i].healthScript.hitBox == m_hit.collider) {
 								enemyHealthBar.enabled = true;
 								enemyHealthBar.rectTransform.position = crosshair.rectTransform.position;
-								enemyHealthBar.fillAmount = (float)Level_Manager.Instance.CurrentRoom.EnemyList[i].healthScript.CurHealth / (float)Level_Manager.Instance.CurrentRoom.EnemyList[i].healthScript.maxHealth;
+								enemyHealthBar.fillAmount = (float)Level_Manager.Instance.CurrentRoom.EnemyList[i].healthScript.CurHealth / Level_Manager.Instance.CurrentRoom.EnemyList[i].healthScript.maxHealth;
 							
 								break;
 							}
@@ -165,7 +165,7 @@ public class Chopper_Minigun : MonoBehaviour {
 						if(Level_Manager.destructibles[i].GetCollider() == m_hit.collider) {
 							enemyHealthBar.enabled = true;
 							enemyHealthBar.rectTransform.position = crosshair.rectTransform.position;
-							enemyHealthBar.fillAmount = (float)Level_Manager.destructibles[i].GetCurHealth() / (float)Level_Manager.destructibles[i].GetMaxHealth();
+							enemyHealthBar.fillAmount = (float)Level_Manager.destructibles[i].GetCurHealth() / Level_Manager.destructibles[i].GetMaxHealth();
 							break;
 						}
 					}
@@ -267,7 +267,7 @@ public class Chopper_Minigun : MonoBehaviour {
 		if(m_fireRateTimer <= 0f) {
 			//do raycast
 			m_hit = new RaycastHit();
-			if(Physics.Raycast(m_ray, out m_hit, range, (int)hitLayers)) {
+			if(Physics.Raycast(m_ray, out m_hit, range, hitLayers)) {
 				//handle particles
 				for(int i = 0; i < hitParticles.Length; i++) {
 					if(hitParticles[i].material == m_hit.collider.sharedMaterial) {

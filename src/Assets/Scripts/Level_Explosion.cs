@@ -71,7 +71,7 @@ public class Level_Explosion : MonoBehaviour
 
 	protected virtual IEnumerator Explode()
 	{
-		m_hitColliders = Physics.OverlapSphere(transform.position, radius, (int)damageLayers);
+		m_hitColliders = Physics.OverlapSphere(transform.position, radius, damageLayers);
 		TP_Camera.Instance.StartShake(shakeDuration, shakeAmount);
 
 		for(int i = 0; i < particles.Length; i++)
@@ -82,7 +82,7 @@ public class Level_Explosion : MonoBehaviour
 		for(int i = 0; i < m_hitColliders.Length; i++)
 		{
 			//if the explosion is not obstructed
-			if(!Physics.Linecast(transform.position, m_hitColliders[i].transform.position, out m_currentHit, (int)obstacleLayers))
+			if(!Physics.Linecast(transform.position, m_hitColliders[i].transform.position, out m_currentHit, obstacleLayers))
 			{
 				//if the explosion damages players
 				if(canDamagePlayer && m_hitColliders[i].collider.CompareTag("Player"))
@@ -123,11 +123,11 @@ public class Level_Explosion : MonoBehaviour
 
 		//apply physics force to rdigidbodies within range
 		yield return null;
-		m_hitColliders = Physics.OverlapSphere(transform.position, radius, (int)ragdollLayers);
+		m_hitColliders = Physics.OverlapSphere(transform.position, radius, ragdollLayers);
 		for(int i = 0; i < m_hitColliders.Length; i++)
 		{
 			//if the explosion is not obstructed, apply physics force
-			if(!Physics.Linecast(transform.position, m_hitColliders[i].transform.position, out m_currentHit, (int)obstacleLayers) &&
+			if(!Physics.Linecast(transform.position, m_hitColliders[i].transform.position, out m_currentHit, obstacleLayers) &&
 			   m_hitColliders[i].rigidbody != null)
 			{
 				m_hitColliders[i].rigidbody.AddExplosionForce(100.0f, transform.position, radius);

@@ -64,12 +64,12 @@ public class Level_GasExplosion : MonoBehaviour
 
 		while(m_tickCounter > 0)
 		{
-			m_hitColliders = Physics.OverlapSphere(transform.position, radius, (int)damageLayers);
+			m_hitColliders = Physics.OverlapSphere(transform.position, radius, damageLayers);
 
 			for(int i = 0; i < m_hitColliders.Length; i++)
 			{
 				//if the explosion is not obstructed, damage the player
-				if(!Physics.Linecast(transform.position, m_hitColliders[i].transform.position, out m_currentHit, (int)obstacleLayers) &&
+				if(!Physics.Linecast(transform.position, m_hitColliders[i].transform.position, out m_currentHit, obstacleLayers) &&
 				    m_hitColliders[i].collider.CompareTag("Player"))
 				{
 					Player_Health.Instance.SetDamage(damage);

@@ -94,7 +94,7 @@ public class Level_Turret : MonoBehaviour {
 
         }
 
-        if (Physics.Raycast (m_ray, out m_hit, seekDistance, (int) visibilityLayers) && m_seekState) {
+        if (Physics.Raycast (m_ray, out m_hit, seekDistance, visibilityLayers) && m_seekState) {
 
             if (m_hit.collider.CompareTag ("Player")) {
 
