@@ -89,7 +89,7 @@ public class Level_Factory_AcidSprinkler : MonoBehaviour
                 m_botRenderers[i].material.SetFloat("_Alpha", Mathf.Lerp(0.0f, 1.0f, m_disableTimer / disableTime));
             }
 
-            m_disableTimer -= Time.timeScale * 0.0f + Time.deltaTime;
+            m_disableTimer -= Time.deltaTime;
         }
     }
 

@@ -50,7 +50,7 @@ public class Level_Factory_AcidSprinklerBarrel : MonoBehaviour, IDestructible
                 SetDamage(1);
                 m_burningDamageTimer = burningDamageTick;
             }
-            m_burningDamageTimer -= Time.timeScale * 0.0f + Time.deltaTime;
+            m_burningDamageTimer -= Time.deltaTime;
         }
     }
 
