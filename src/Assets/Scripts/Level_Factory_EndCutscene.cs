@@ -111,8 +111,8 @@ public class Level_Factory_EndCutscene : MonoBehaviour
             }
 
             // make camera track the target
-            Quaternion lookTargetVector = Quaternion.LookRotation(cameraLookTarget.position - cutsceneCamera.transform.position);
-            cutsceneCamera.transform.rotation = Quaternion.Slerp(cutsceneCamera.transform.rotation, lookTargetVector, 3.0f * Time.deltaTime);
+            Quaternion lookTargetRotation = Quaternion.LookRotation(cameraLookTarget.position - cutsceneCamera.transform.position);
+            cutsceneCamera.transform.rotation = Quaternion.Slerp(cutsceneCamera.transform.rotation, lookTargetRotation, 3.0f * Time.deltaTime);
 
             // check if we should open the bunker door
             if (m_cutsceneTimer < (cutsceneTime - doorOpenDelay))

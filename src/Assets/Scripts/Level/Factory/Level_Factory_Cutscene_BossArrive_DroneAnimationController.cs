@@ -42,12 +42,12 @@ public class Level_Factory_BossArriveCutscene_DroneAnimationController : MonoBeh
         bossAnimator[bossGrabClip.name].weight = 10.0f;
         bossAnimator[bossGrabClip.name].wrapMode = WrapMode.ClampForever;
 
-        AnimationEvent eventAnimator = new AnimationEvent();
-        eventAnimator.functionName = "AnimEvent";
-        eventAnimator.messageOptions = SendMessageOptions.DontRequireReceiver;
-        eventAnimator.time = time;
+        AnimationEvent animEvent = new AnimationEvent();
+        animEvent.functionName = "AnimEvent";
+        animEvent.messageOptions = SendMessageOptions.DontRequireReceiver;
+        animEvent.time = time;
 
-        m_animator[droneClip.name].clip.AddEvent(eventAnimator);
+        m_animator[droneClip.name].clip.AddEvent(animEvent);
     }
 
 #endregion

@@ -38,12 +38,12 @@ public class Level_Factory_BossRunCutscene_DroneAnimationController : MonoBehavi
 
     void Start()
     {
-        AnimationEvent eventAnimator = new AnimationEvent();
-        eventAnimator.functionName = "AnimEvent";
-        eventAnimator.messageOptions = SendMessageOptions.DontRequireReceiver;
-        eventAnimator.time = time;
+        AnimationEvent animEvent = new AnimationEvent();
+        animEvent.functionName = "AnimEvent";
+        animEvent.messageOptions = SendMessageOptions.DontRequireReceiver;
+        animEvent.time = time;
 
-        m_animator[droneClip.name].clip.AddEvent(eventAnimator);
+        m_animator[droneClip.name].clip.AddEvent(animEvent);
     }
 
     void Update()
