@@ -286,7 +286,7 @@ public class GUI_Ingame_PauseMenu : MonoBehaviour {
             PlayerPrefs.Save();
             sensitivityText.text = m_curSensVal.ToString();
 
-            mainCamera.touchSensitivity = Mathf.Lerp(minSensitivity, maxSensitivity, (float) m_curSensVal / 10.0f);
+            mainCamera.touchSensitivity = Mathf.Lerp(minSensitivity, maxSensitivity, m_curSensVal / 10.0f);
         }
     }
 
@@ -297,7 +297,7 @@ public class GUI_Ingame_PauseMenu : MonoBehaviour {
             PlayerPrefs.Save();
             sensitivityText.text = m_curSensVal.ToString();
 
-            mainCamera.touchSensitivity = Mathf.Lerp(minSensitivity, maxSensitivity, (float) m_curSensVal / 10.0f);
+            mainCamera.touchSensitivity = Mathf.Lerp(minSensitivity, maxSensitivity, m_curSensVal / 10.0f);
         }
     }
 
