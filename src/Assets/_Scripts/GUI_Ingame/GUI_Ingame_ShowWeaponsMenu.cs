@@ -28,7 +28,7 @@ public class GUI_Ingame_ShowWeaponsMenu : MonoBehaviour {
     private bool m_weaponsScrolling;
     private bool m_scrollingRight;
 
-    private Vector3 m_tempDistBetweenPoints;
+    private Vector3 m_distBetweenPoints;
 
     private Vector3 m_touchBeganPos;
     private Vector3 m_previousTouchPos;
@@ -50,7 +50,7 @@ public class GUI_Ingame_ShowWeaponsMenu : MonoBehaviour {
         exitButton.gameObject.SetActive(false);
         backgroundCanvas.enabled = false;
 
-        m_tempDistBetweenPoints = previewPoints[1].position - previewPoints[0].position;
+        m_distBetweenPoints = previewPoints[1].position - previewPoints[0].position;
     }
 
     private void OnEnable () {
@@ -88,7 +88,7 @@ public class GUI_Ingame_ShowWeaponsMenu : MonoBehaviour {
                                         weapons[j].weapon.transform.position = previewPoints[weapons[j].curPreviewPoint].position;
                                         weapons[j].curPreviewPoint--;
                                         if (weapons[j].curPreviewPoint < 0) {
-                                            weapons[j].weapon.transform.position = previewPoints[previewPoints.Length - 1].position + m_tempDistBetweenPoints;
+                                            weapons[j].weapon.transform.position = previewPoints[previewPoints.Length - 1].position + m_distBetweenPoints;
                                             weapons[j].curPreviewPoint = previewPoints.Length - 1;
                                         }
                                     }
@@ -105,7 +105,7 @@ public class GUI_Ingame_ShowWeaponsMenu : MonoBehaviour {
                                         weapons[j].weapon.transform.position = previewPoints[weapons[j].curPreviewPoint].position;
                                         weapons[j].curPreviewPoint++;
                                         if (weapons[j].curPreviewPoint >= previewPoints.Length) {
-                                            weapons[j].weapon.transform.position = previewPoints[0].position - m_tempDistBetweenPoints;
+                                            weapons[j].weapon.transform.position = previewPoints[0].position - m_distBetweenPoints;
                                             weapons[j].curPreviewPoint = 0;
                                         }
                                     }
@@ -134,14 +134,14 @@ public class GUI_Ingame_ShowWeaponsMenu : MonoBehaviour {
                                 weapons[i].weapon.transform.position = previewPoints[weapons[i].curPreviewPoint].position;
                                 weapons[i].curPreviewPoint++;
                                 if (weapons[i].curPreviewPoint >= previewPoints.Length) {
-                                    weapons[i].weapon.transform.position = previewPoints[0].position - m_tempDistBetweenPoints;
+                                    weapons[i].weapon.transform.position = previewPoints[0].position - m_distBetweenPoints;
                                     weapons[i].curPreviewPoint = 0;
                                 }
                             } else {
                                 weapons[i].weapon.transform.position = previewPoints[weapons[i].curPreviewPoint].position;
                                 weapons[i].curPreviewPoint--;
                                 if (weapons[i].curPreviewPoint < 0) {
-                                    weapons[i].weapon.transform.position = previewPoints[previewPoints.Length - 1].position + m_tempDistBetweenPoints;
+                                    weapons[i].weapon.transform.position = previewPoints[previewPoints.Length - 1].position + m_distBetweenPoints;
                                     weapons[i].curPreviewPoint = previewPoints.Length - 1;
                                 }
                             }
