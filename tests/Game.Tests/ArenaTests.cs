@@ -29,7 +29,7 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
-	public void A1_TheIntroCutscenePlaysOverThePracticeTargetsAndHandsBackControl()
+	public void TheIntroCutscenePlaysOverThePracticeTargetsAndHandsBackControl()
 	{
 		Load();
 		Assert.True(State(Level_Manager.GameState.Cutscene));
@@ -41,7 +41,7 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
-	public void A2_TheFrozenGeneratorsSwitchedOffStartTheRadarCutscene()
+	public void TheFrozenGeneratorsSwitchedOffStartTheRadarCutscene()
 	{
 		Load();
 		PlayUntil(() => m_arena.generatorsObjective.Complete);
@@ -53,7 +53,7 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
-	public void A3_TheRadarCutsceneRevealsGoliswath()
+	public void TheRadarCutsceneRevealsGoliswath()
 	{
 		Load();
 		PlayUntil(() => m_arena.radarCutscene.CutsceneFinished && State(Level_Manager.GameState.Play));
@@ -67,7 +67,7 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
-	public void A4_TheChoppersFlyInAndLandOnTheirPads()
+	public void TheChoppersFlyInAndLandOnTheirPads()
 	{
 		Load();
 		PlayUntil(() => Array.TrueForAll(m_arena.choppers.chopperControllers, chopper => chopper.gameObject.activeSelf));
@@ -77,7 +77,7 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
-	public void A5_TheBoardedChopperTakesOffAndItsMinigunHitsTheEngine()
+	public void TheBoardedChopperTakesOffAndItsMinigunHitsTheEngine()
 	{
 		Load();
 		PlayUntil(() => State(Level_Manager.GameState.Chopper) && m_arena.engine.CurHealth <= 300);
@@ -89,7 +89,7 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
-	public void A6_TheShotEngineSendsGoliswathChasingAndTheChopperLands()
+	public void TheShotEngineSendsGoliswathChasingAndTheChopperLands()
 	{
 		Load();
 		PlayUntil(() => m_arena.engine.CurHealth <= m_arena.engine.goliswathChaseHealthThreshold && State(Level_Manager.GameState.Play));
@@ -101,7 +101,7 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
-	public void A7_TheChopperHealsAfterAHitAndItsDeathKillsThePlayerWhoRespawnsAndBoardsAgain()
+	public void TheChopperHealsAfterAHitAndItsDeathKillsThePlayerWhoRespawnsAndBoardsAgain()
 	{
 		Load();
 		PlayUntil(() => State(Level_Manager.GameState.Chopper) && m_arena.engine.CurHealth <= 300);
@@ -128,7 +128,7 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
-	public void A8_GoliswathKilledTheKillCutsceneLoadsTheNextLevel()
+	public void GoliswathKilledTheKillCutsceneLoadsTheNextLevel()
 	{
 		int level = Load(true);
 		PlayUntil(() => m_arena.killObjective.Active && State(Level_Manager.GameState.Play));
@@ -137,7 +137,7 @@ public class ArenaTests : GameTest
 	}
 
 	[Fact]
-	public void A9_TheEngineDestroyedGoliswathsKillCutsceneLoadsTheNextLevel()
+	public void TheEngineDestroyedGoliswathsKillCutsceneLoadsTheNextLevel()
 	{
 		int level = Load();
 		PlayUntil(() => Application.loadedLevel != level, 120f);

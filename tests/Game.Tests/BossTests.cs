@@ -4,7 +4,7 @@ using Xunit;
 public class BossTests : GameTest
 {
 	[Fact]
-	public void B1_TurretShellsHurtThePlayerARepairmanRestoresAGeneratorAndAllGeneratorsDownEndTheFight()
+	public void TurretShellsHurtThePlayerARepairmanRestoresAGeneratorAndAllGeneratorsDownEndTheFight()
 	{
 		Enemy_Boss_Turret_Controller turret = null;
 		LevelScene level = LoadLevel(() =>
@@ -58,7 +58,7 @@ public class BossTests : GameTest
 	}
 
 	[Fact]
-	public void B2_FlyingBigBossFiresBurstsAroundThePlayerMovesBetweenClipsAndRunsAwayAtLowHealth()
+	public void FlyingBigBossFiresBurstsAroundThePlayerMovesBetweenClipsAndRunsAwayAtLowHealth()
 	{
 		Level_Factory_DefeatBossObjective objective = null;
 		LevelScene level = BossLevel(2, new Vector3(0f, 1f, 4f), new Vector3(16f, 2f, 16f), (scene, room) =>
@@ -116,7 +116,7 @@ public class BossTests : GameTest
 	}
 
 	[Fact]
-	public void B6_GranzillaThrowsStonesAPhaseABodyPartGrabsHisArmAndHisDeathCompletesTheObjective()
+	public void GranzillaThrowsStonesAPhaseABodyPartGrabsHisArmAndHisDeathCompletesTheObjective()
 	{
 		LevelScene level;
 		Level_Skytek_DefeatGranzillaObjective objective = LoadGranzilla(out level);
@@ -191,7 +191,7 @@ public class BossTests : GameTest
 	}
 
 	[Fact]
-	public void B7_GrannyShootsTheAllyGuardFirstThenThePlayerWhileTheAllyGuardFightsHer()
+	public void GrannyShootsTheAllyGuardFirstThenThePlayerWhileTheAllyGuardFightsHer()
 	{
 		Enemy_Tutorial_GrannyController granny = null;
 		Player_Tutorial_GuardController ally = null;
@@ -234,7 +234,7 @@ public class BossTests : GameTest
 	}
 
 	[Fact]
-	public void B3_ChopperBossGunnersStrafeInTurnItSwoopsOnANearPlayerAndItsDeathOpensTheRoom()
+	public void ChopperBossGunnersStrafeInTurnItSwoopsOnANearPlayerAndItsDeathOpensTheRoom()
 	{
 		Enemy_Boss_Chopper_FlyInTrigger trigger = null;
 		LevelScene level = BossLevel(1, new Vector3(0f, 1f, 40f), new Vector3(20f, 2f, 4f), (scene, bossRoom) =>
@@ -276,7 +276,7 @@ public class BossTests : GameTest
 	}
 
 	[Fact]
-	public void B4_GoliswathFiresHomingRocketsThatCanBeShotDownPatrolsAndSmashesTheWall()
+	public void GoliswathFiresHomingRocketsThatCanBeShotDownPatrolsAndSmashesTheWall()
 	{
 		Enemy_Boss_Goliswath_Controller boss = null;
 		LevelScene level = BossLevel(1, new Vector3(0f, 1f, 60f), new Vector3(30f, 2f, 4f), (scene, room) =>
@@ -322,7 +322,7 @@ public class BossTests : GameTest
 	}
 
 	[Fact]
-	public void B5_BigBossMinigunsRepairsHisDeathRaysJumpsDownFiresRocketsAndHisDefeatCompletesTheObjective()
+	public void BigBossMinigunsRepairsHisDeathRaysJumpsDownFiresRocketsAndHisDefeatCompletesTheObjective()
 	{
 		LevelScene level;
 		Level_Skytek_DefeatBossObjective objective = LoadBigBoss(out level);

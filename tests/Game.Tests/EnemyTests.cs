@@ -64,7 +64,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E1_GuardSeesThePlayerGuardsAndFiresCheersWhenHitAndPanicsUpClose()
+	public void GuardSeesThePlayerGuardsAndFiresCheersWhenHitAndPanicsUpClose()
 	{
 		Fight(() => Spawner(Scenes.GuardPrefab()));
 		Enemy_Controller_Base guard = room.EnemyList[0];
@@ -82,7 +82,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E1_TheGuardsFireAnimationKeepsTimeWithHisGun()
+	public void TheGuardsFireAnimationKeepsTimeWithHisGun()
 	{
 		Fight(() => Spawner(Scenes.GuardPrefab(EnemyGun.AR)));
 		Enemy_Controller_Base guard = room.EnemyList[0];
@@ -94,7 +94,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E1_AnIdleGuardWaitsUntilTheWallBetweenThemIsGone()
+	public void AnIdleGuardWaitsUntilTheWallBetweenThemIsGone()
 	{
 		GameObject wall = null;
 		Fight(() => new Enemy_Spawner[0], () =>
@@ -113,7 +113,7 @@ public class EnemyTests : GameTest
 	[Theory]
 	[InlineData("Guard")]
 	[InlineData("Swat")]
-	public void E1_AnEnemySpawnedWithoutASpawnerTakesOnThePlayerWhereHeStands(string kind)
+	public void AnEnemySpawnedWithoutASpawnerTakesOnThePlayerWhereHeStands(string kind)
 	{
 		Fight(() => new Enemy_Spawner[0], () =>
 		{
@@ -127,7 +127,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E2_MeleeGuardFollowsAndHitsOnceASwingWithCameraShake()
+	public void MeleeGuardFollowsAndHitsOnceASwingWithCameraShake()
 	{
 		Fight(() => Spawner(Scenes.MeleeGuardPrefab()));
 		Enemy_Controller_Guard_Melee guard = (Enemy_Controller_Guard_Melee)room.EnemyList[0];
@@ -143,7 +143,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E3_OfficerStrafesWhileFiringWithHisHeadOnThePlayer()
+	public void OfficerStrafesWhileFiringWithHisHeadOnThePlayer()
 	{
 		Fight(() => Spawner(Scenes.OfficerPrefab()));
 		Enemy_Controller_Officer officer = (Enemy_Controller_Officer)room.EnemyList[0];
@@ -165,7 +165,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E4_SwatFiresInBurstsAndReloadsBetween()
+	public void SwatFiresInBurstsAndReloadsBetween()
 	{
 		Fight(() => Spawner(Scenes.SwatPrefab()));
 		Enemy_Controller_Swat swat = (Enemy_Controller_Swat)room.EnemyList[0];
@@ -190,7 +190,7 @@ public class EnemyTests : GameTest
 	[InlineData("Officer")]
 	[InlineData("Swat")]
 	[InlineData("SwatShield")]
-	public void E4_UpCloseAGuardOfficerOrSwatBacksAwayFromThePlayerThenTurnsAsHeWalks(string kind)
+	public void UpCloseAGuardOfficerOrSwatBacksAwayFromThePlayerThenTurnsAsHeWalks(string kind)
 	{
 		//the player walks up to where he comes out of his spawner
 		Fight(() => Spawner(kind == "Guard" ? Scenes.GuardPrefab() : kind == "Officer" ? Scenes.OfficerPrefab() : kind == "Swat" ? Scenes.SwatPrefab() : Scenes.SwatShieldPrefab()));
@@ -209,7 +209,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E5_ShieldSwatTurnsOnlyBetweenBursts()
+	public void ShieldSwatTurnsOnlyBetweenBursts()
 	{
 		Fight(() => Spawner(Scenes.SwatShieldPrefab()));
 		Enemy_Controller_SwatShield swat = (Enemy_Controller_SwatShield)room.EnemyList[0];
@@ -233,7 +233,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E6_DroidLobsGasGrenadesRaisesItsShieldWhenHitAndTheShieldBreaks()
+	public void DroidLobsGasGrenadesRaisesItsShieldWhenHitAndTheShieldBreaks()
 	{
 		//released aslant onto the floor, as a level's spawner does: it settles a hair above the floor and still sees the player
 		Fight(() => new[] { Scenes.EnemySpawner(new Vector3(3f, 0f, 18f), new Vector3(0f, 0f, 14f), Scenes.DroidPrefab()) });
@@ -262,7 +262,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E7_DronePatrolsItsWaypointsAndDropsBombsOnAttackRuns()
+	public void DronePatrolsItsWaypointsAndDropsBombsOnAttackRuns()
 	{
 		Vector3[] path = { new Vector3(-6f, 6f, 14f), new Vector3(-6f, 6f, 26f), new Vector3(6f, 6f, 26f), new Vector3(6f, 6f, 14f) };
 		Fight(() => new[] { Scenes.DroneSpawner(new Vector3(0f, 6f, 30f), new Vector3(0f, 6f, 20f), path, Scenes.DronePrefab()) });
@@ -291,7 +291,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E8_RepairmanWalksToTheDamagedLineRepairsItAndWalksHome()
+	public void RepairmanWalksToTheDamagedLineRepairsItAndWalksHome()
 	{
 		Level_Factory_ProductionLine line = null;
 		Enemy_Spawner spawner = null;
@@ -321,7 +321,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E9_EnemyBulletsRocketsAndGasHitThePlayer()
+	public void EnemyBulletsRocketsAndGasHitThePlayer()
 	{
 		GameObject[] guns = { Scenes.GuardPrefab(EnemyGun.Pistol), Scenes.GuardPrefab(EnemyGun.AR), Scenes.GuardPrefab(EnemyGun.SMG), Scenes.GuardPrefab(EnemyGun.RPG) };
 		Fight(() => new[] {
@@ -354,7 +354,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E9_ARocketThatMissesExplodesAtTheEndOfItsRange()
+	public void ARocketThatMissesExplodesAtTheEndOfItsRange()
 	{
 		level = LoadLevel();
 		Engine.Run(3.1f);
@@ -367,7 +367,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E10_EnemiesTakeDamageOnlyWhenTargetableStaggerAndLeaveRagdollWreckOrIcedoll()
+	public void EnemiesTakeDamageOnlyWhenTargetableStaggerAndLeaveRagdollWreckOrIcedoll()
 	{
 		Vector3[] path = { new Vector3(-8f, 6f, 10f), new Vector3(8f, 6f, 10f) };
 		Fight(() => new[] { Scenes.EnemySpawner(new Vector3(-3f, 0f, 22f), new Vector3(-3f, 0f, 18f), Scenes.GuardPrefab(), Scenes.GuardPrefab()),
@@ -411,7 +411,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E11_FrozenSlowsAndStopsCorrodedEatsHealthShockedStunsAndTicks()
+	public void FrozenSlowsAndStopsCorrodedEatsHealthShockedStunsAndTicks()
 	{
 		Fight(() => new[] { Scenes.EnemySpawner(new Vector3(-3f, 0f, 22f), new Vector3(-3f, 0f, 18f), Scenes.OfficerPrefab()),
 			Scenes.EnemySpawner(new Vector3(0f, 0f, 22f), new Vector3(0f, 0f, 18f), Scenes.OfficerPrefab()),
@@ -444,7 +444,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E11_ALethalDoseOfAcidCountsOneKill()
+	public void ALethalDoseOfAcidCountsOneKill()
 	{
 		Fight(() => new[] { Scenes.EnemySpawner(new Vector3(-3f, 0f, 22f), new Vector3(-3f, 0f, 18f), Scenes.GuardPrefab(), Scenes.GuardPrefab()) });
 		Enemy_Controller_Base guard = room.EnemyList[0];
@@ -456,7 +456,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E12_FenceBusAndChopperSpawnersReleaseTheirEnemiesAndTheRoomCountsThem()
+	public void FenceBusAndChopperSpawnersReleaseTheirEnemiesAndTheRoomCountsThem()
 	{
 		Level_EnemySpawner_Bus bus = null;
 		Level_EnemySpawner_Chopper chopper = null;
@@ -496,7 +496,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E13_ExplosionHurtsWhatIsInReachAndInSightPushesRagdollsAndSparesThePlayer()
+	public void ExplosionHurtsWhatIsInReachAndInSightPushesRagdollsAndSparesThePlayer()
 	{
 		Level_Factory_ProductionLine line = null;
 		Fight(() => new[] { Scenes.EnemySpawner(new Vector3(-2f, 0f, 22f), new Vector3(-2f, 0f, 18f), Scenes.GuardPrefab()),
@@ -531,7 +531,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void E14_TurretFiresAtThePlayerItsLaserFindsAndItsSwitchTurnsItOff()
+	public void TurretFiresAtThePlayerItsLaserFindsAndItsSwitchTurnsItOff()
 	{
 		Level_Turret turret = null;
 		Level_TurretSwitch turretSwitch = null;

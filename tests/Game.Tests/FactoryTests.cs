@@ -70,7 +70,7 @@ public class FactoryTests : GameTest
 	}
 
 	[Fact]
-	public void F1_StartCutsceneRidesTheElevatorThenTheJarsAreTakenWithTheActionButton()
+	public void StartCutsceneRidesTheElevatorThenTheJarsAreTakenWithTheActionButton()
 	{
 		Load(0);
 		Assert.Equal(Level_Manager.GameState.Cutscene, f.level.manager.gameState);
@@ -92,7 +92,7 @@ public class FactoryTests : GameTest
 	}
 
 	[Fact]
-	public void F2_EachPumpStationCountsAndTheLastCompletesTheObjective()
+	public void EachPumpStationCountsAndTheLastCompletesTheObjective()
 	{
 		Load(1);
 		Assert.Equal("Activate the pump stations 0/2", f.level.hud.objectiveText.objectiveText.text);
@@ -111,7 +111,7 @@ public class FactoryTests : GameTest
 	}
 
 	[Fact]
-	public void F3_BurnedBarrelsSetOffTheSprinklersAndTheClearedRoomEndsTheBotStorage()
+	public void BurnedBarrelsSetOffTheSprinklersAndTheClearedRoomEndsTheBotStorage()
 	{
 		Load(2);
 		foreach(Level_Factory_AcidSprinkler sprinkler in f.botStorage.sprinklers)
@@ -134,7 +134,7 @@ public class FactoryTests : GameTest
 	}
 
 	[Fact]
-	public void F4_DamagedLinesCallRepairmenAndDestroyedLinesInAClearedHallEndTheObjective()
+	public void DamagedLinesCallRepairmenAndDestroyedLinesInAClearedHallEndTheObjective()
 	{
 		Load(3);
 		Level_Factory_ProductionLine line = f.productionLines.productionLines[0];
@@ -164,7 +164,7 @@ public class FactoryTests : GameTest
 	}
 
 	[Fact]
-	public void F4_EachLineCallsItsOwnRepairmenOnceAndTheDoorClosesBehindThem()
+	public void EachLineCallsItsOwnRepairmenOnceAndTheDoorClosesBehindThem()
 	{
 		Load(3, TwoRepairmenALine);
 		Level_Factory_ProductionLineObjective lines = f.productionLines;
@@ -189,7 +189,7 @@ public class FactoryTests : GameTest
 	}
 
 	[Fact]
-	public void F4_ARepairmanKilledBeforeThePlayerDiesIsNotSentAgainAfterTheRespawn()
+	public void ARepairmanKilledBeforeThePlayerDiesIsNotSentAgainAfterTheRespawn()
 	{
 		Load(3);
 		Level_Factory_ProductionLine line = f.productionLines.productionLines[0];
@@ -208,7 +208,7 @@ public class FactoryTests : GameTest
 	}
 
 	[Fact]
-	public void F5_TheBossArrivesOnTheLiftIsGrabbedByHisDroneAndRunsWhenBeaten()
+	public void TheBossArrivesOnTheLiftIsGrabbedByHisDroneAndRunsWhenBeaten()
 	{
 		Load(4);
 		Engine.Run(1f);
@@ -230,7 +230,7 @@ public class FactoryTests : GameTest
 	}
 
 	[Fact]
-	public void F6_TheBossRunCutsceneThenFollowingHimToTheBunkerPlaysTheEndCutsceneWhichLoadsTheNextLevel()
+	public void TheBossRunCutsceneThenFollowingHimToTheBunkerPlaysTheEndCutsceneWhichLoadsTheNextLevel()
 	{
 		Load(5);
 		Assert.True(f.bossRun.IsPlaying);

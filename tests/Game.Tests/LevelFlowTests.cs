@@ -5,7 +5,7 @@ using Xunit;
 public class LevelFlowTests : GameTest
 {
 	[Fact]
-	public void L1_LevelStartActivatesTheFirstObjectiveSpawnsThePlayerAndSaves()
+	public void LevelStartActivatesTheFirstObjectiveSpawnsThePlayerAndSaves()
 	{
 		LevelScene level = LoadLevel();
 		Engine.Run(0.3f);
@@ -25,7 +25,7 @@ public class LevelFlowTests : GameTest
 	}
 
 	[Fact]
-	public void L1_ALevelWithoutObjectivesStartsOnAnotherLevelsSave()
+	public void ALevelWithoutObjectivesStartsOnAnotherLevelsSave()
 	{
 		WriteSave(new SaveData { levelID = 7, objectiveID = 2, clearedSectorIDs = new bool[0] });
 		LevelScene level = null;
@@ -38,7 +38,7 @@ public class LevelFlowTests : GameTest
 	}
 
 	[Fact]
-	public void L2_ObjectiveTriggerAdvancesTheObjectiveAndTheLastLoadsTheNextLevel()
+	public void ObjectiveTriggerAdvancesTheObjectiveAndTheLastLoadsTheNextLevel()
 	{
 		LevelScene level = null, next = null;
 		Engine.LoadScene(() =>

@@ -13,7 +13,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void M1_MainMenuFadesInChangesStateAndQuitsThroughItsDialog()
+	public void MainMenuFadesInChangesStateAndQuitsThroughItsDialog()
 	{
 		Engine.LoadScene(() => menu = Scenes.Menu());
 		Engine.Step();
@@ -58,7 +58,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void M2_OptionsWriteTheSettingsMuteTheMusicAndHoldOnTheNextStart()
+	public void OptionsWriteTheSettingsMuteTheMusicAndHoldOnTheNextStart()
 	{
 		LoadMenu();
 		Assert.True(menu.music.mute);
@@ -84,7 +84,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void M3_LevelSelectLoadsTheLevelWithAllWeapons()
+	public void LevelSelectLoadsTheLevelWithAllWeapons()
 	{
 		LevelScene level = null;
 		Scenes.RegisterLevels();
@@ -122,7 +122,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void M4_ASaveResumesItsLevelKeepsTheWeaponsInTheNextAndTheMenuDeletesIt()
+	public void ASaveResumesItsLevelKeepsTheWeaponsInTheNextAndTheMenuDeletesIt()
 	{
 		LevelScene level = null;
 		Engine.RegisterLevel(0, () => menu = Scenes.Menu());
@@ -166,7 +166,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void M5_PauseMenuPausesTogglesSoundSetsSensitivityAndLoadsTheMainMenu()
+	public void PauseMenuPausesTogglesSoundSetsSensitivityAndLoadsTheMainMenu()
 	{
 		Engine.RegisterLevel(0, () => menu = Scenes.Menu());
 		LevelScene level = LoadLevel();
@@ -220,7 +220,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void M6_WeaponsMenuPausesShowsEachSlotsAmmoAndSwitchesToTheChosenWeapon()
+	public void WeaponsMenuPausesShowsEachSlotsAmmoAndSwitchesToTheChosenWeapon()
 	{
 		LevelScene level = LoadLevel();
 		HudMenus menus = level.hud.menus;
@@ -254,7 +254,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void M7_UnlockTriggerShowsTheNewWeaponCurrentAndSavesIt()
+	public void UnlockTriggerShowsTheNewWeaponCurrentAndSavesIt()
 	{
 		LevelScene level = LoadLevel();
 		HudMenus menus = level.hud.menus;
@@ -301,7 +301,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void M8_FootstepsTauntsAnimationEventsAndSeagullsPlayTheirSounds()
+	public void FootstepsTauntsAnimationEventsAndSeagullsPlayTheirSounds()
 	{
 		Audio_BigBoss_TauntController boss = null;
 		Audio_AnimationAudioPlayer door = null;
@@ -346,7 +346,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void M9_CinematicFrameRateAndDeviceStatsPrinter()
+	public void CinematicFrameRateAndDeviceStatsPrinter()
 	{
 		Text stats = null;
 		Engine.LoadScene(() =>

@@ -11,7 +11,7 @@ public class OldtownTests : GameTest
 	}
 
 	[Fact]
-	public void O1_SeagullCrashThenTheSteeredSkydiveCatchesTheParachute()
+	public void SeagullCrashThenTheSteeredSkydiveCatchesTheParachute()
 	{
 		OldtownScene s = Load();
 		Assert.True(s.crashCutscene.IsPlaying);
@@ -31,7 +31,7 @@ public class OldtownTests : GameTest
 	}
 
 	[Fact]
-	public void O1_SkydiverHittingTheSeagullDiesAndFallsAgain()
+	public void SkydiverHittingTheSeagullDiesAndFallsAgain()
 	{
 		OldtownScene s = Load();
 		Engine.Run(9f);
@@ -52,7 +52,7 @@ public class OldtownTests : GameTest
 	}
 
 	[Fact]
-	public void O2_LandingCutsceneAfterTheParachuteHandsControlBack()
+	public void LandingCutsceneAfterTheParachuteHandsControlBack()
 	{
 		OldtownScene s = Load();
 		Engine.Run(5f);
@@ -71,7 +71,7 @@ public class OldtownTests : GameTest
 	}
 
 	[Fact]
-	public void O3_ReachingTheChopperOnceItsGuardsAreDownPlaysTheOutOfGasCutscene()
+	public void ReachingTheChopperOnceItsGuardsAreDownPlaysTheOutOfGasCutscene()
 	{
 		OldtownScene s = Load(1);
 		Walk(s.level, new Vector3(0f, 0f, 50f));
@@ -92,7 +92,7 @@ public class OldtownTests : GameTest
 	}
 
 	[Fact]
-	public void O4_JerryCansArePickedUpWithTheActionButton()
+	public void JerryCansArePickedUpWithTheActionButton()
 	{
 		OldtownScene s = Load(2);
 		foreach(Level_Oldtown_JerryCan can in s.jerryCans.jerryCans)
@@ -109,7 +109,7 @@ public class OldtownTests : GameTest
 	}
 
 	[Fact]
-	public void O5_PushedCartAndClearedGasStationPlayTheKeysCutscene()
+	public void PushedCartAndClearedGasStationPlayTheKeysCutscene()
 	{
 		OldtownScene s = Load(3);
 		Walk(s.level, new Vector3(0f, 0f, 106.5f));
@@ -131,7 +131,7 @@ public class OldtownTests : GameTest
 	}
 
 	[Fact]
-	public void O6_GhostHouseClearedOpensTheKeysWhileADroneTakesTheFollowerThenTheHotRide()
+	public void GhostHouseClearedOpensTheKeysWhileADroneTakesTheFollowerThenTheHotRide()
 	{
 		OldtownScene s = Load(4);
 		Walk(s.level, new Vector3(0f, 0f, 154f));
@@ -167,7 +167,7 @@ public class OldtownTests : GameTest
 	}
 
 	[Fact]
-	public void O6_GhostHouseClearedBeforeTheKeysObjectiveHoldsTheKeysUntilItIsClearedAgain()
+	public void GhostHouseClearedBeforeTheKeysObjectiveHoldsTheKeysUntilItIsClearedAgain()
 	{
 		OldtownScene s = Load(3);
 		s.level.manager.SetRoomCleared(s.level.rooms[2]);
@@ -184,7 +184,7 @@ public class OldtownTests : GameTest
 	}
 
 	[Fact]
-	public void O6_TheDroneCutsceneSkippedByAHeldTouchTakesTheDroneAndTheFollowerAway()
+	public void TheDroneCutsceneSkippedByAHeldTouchTakesTheDroneAndTheFollowerAway()
 	{
 		OldtownScene s = Load(4);
 		Walk(s.level, new Vector3(0f, 0f, 154f));
@@ -204,7 +204,7 @@ public class OldtownTests : GameTest
 	}
 
 	[Fact]
-	public void O7_BossChopperFliesInWithItsGUIAndShootingItsGunnersPlaysTheKillCutscene()
+	public void BossChopperFliesInWithItsGUIAndShootingItsGunnersPlaysTheKillCutscene()
 	{
 		OldtownScene s = Load(5);
 		Engine.Run(1.5f);
@@ -234,7 +234,7 @@ public class OldtownTests : GameTest
 	}
 
 	[Fact]
-	public void O8_BoardingTheChopperPlaysTheEndCutsceneAndLoadsTheNextLevel()
+	public void BoardingTheChopperPlaysTheEndCutsceneAndLoadsTheNextLevel()
 	{
 		OldtownScene s = Load(6);
 		int level = Application.loadedLevel;

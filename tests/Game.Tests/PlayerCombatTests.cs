@@ -4,7 +4,7 @@ using Xunit;
 public class PlayerCombatTests : GameTest
 {
 	[Fact]
-	public void L5_HoldingFireAutoAimsAtTheNearestGuardAndHurtsHim()
+	public void HoldingFireAutoAimsAtTheNearestGuardAndHurtsHim()
 	{
 		Level_Room room = null;
 		LevelScene level = LoadLevel(() =>

@@ -13,7 +13,7 @@ public class PlayerHealthTests : GameTest
 	}
 
 	[Fact]
-	public void L6_PlayerIsHurtDiesAndRespawnsAtTheCurrentSpawnerWithTheRoomReset()
+	public void PlayerIsHurtDiesAndRespawnsAtTheCurrentSpawnerWithTheRoomReset()
 	{
 		Level_Room room = null;
 		LevelScene level = LoadLevel(() =>
@@ -76,7 +76,7 @@ public class PlayerHealthTests : GameTest
 	}
 
 	[Fact]
-	public void L7_HealthPickupRestoresHealthOverTimeAndComesBackAfterTheDeathTriggerKills()
+	public void HealthPickupRestoresHealthOverTimeAndComesBackAfterTheDeathTriggerKills()
 	{
 		Level_HealthPickup pickup = null;
 		LevelScene level = LoadLevel(() =>
@@ -113,7 +113,7 @@ public class PlayerHealthTests : GameTest
 	}
 
 	[Fact]
-	public void L7_DyingWhileAPickupHealsRespawnsAtFullHealthAndTheNextPickupAddsOnlyItsAmount()
+	public void DyingWhileAPickupHealsRespawnsAtFullHealthAndTheNextPickupAddsOnlyItsAmount()
 	{
 		LevelScene level = LoadLevel(() =>
 		{
@@ -141,7 +141,7 @@ public class PlayerHealthTests : GameTest
 	}
 
 	[Fact]
-	public void L7_AHitTakenWhileAPickupHealsIsKept()
+	public void AHitTakenWhileAPickupHealsIsKept()
 	{
 		LevelScene level = LoadLevel(() =>
 		{
@@ -161,7 +161,7 @@ public class PlayerHealthTests : GameTest
 	}
 
 	[Fact]
-	public void L6_ADeathCameraWithNoWastedTextStillBringsThePlayerBack()
+	public void ADeathCameraWithNoWastedTextStillBringsThePlayerBack()
 	{
 		LevelScene level = LoadLevel();
 		level.player.deathCamera.wastedText = null;

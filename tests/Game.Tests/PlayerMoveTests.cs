@@ -4,7 +4,7 @@ using Xunit;
 public class PlayerMoveTests : GameTest
 {
 	[Fact]
-	public void L4_MoveTouchesWalkThePlayerRelativeToTheCameraAndADragOrbitsIt()
+	public void MoveTouchesWalkThePlayerRelativeToTheCameraAndADragOrbitsIt()
 	{
 		LevelScene level = LoadLevel();
 		Engine.Run(0.3f);

@@ -4,7 +4,7 @@ using Xunit;
 public class RoomFightTests : GameTest
 {
 	[Fact]
-	public void L3_EnteringARoomClosesItsDoorsAndTheLastKillClearsIt()
+	public void EnteringARoomClosesItsDoorsAndTheLastKillClearsIt()
 	{
 		Level_Room room = null;
 		LevelScene level = LoadLevel(() =>

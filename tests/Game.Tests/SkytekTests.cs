@@ -24,7 +24,7 @@ public class SkytekTests : GameTest
 		PlayUntil(m_player, done, seconds);
 	}
 
-	// the boss beaten, as the player's shots beat him once he is in reach (Sk3 plays that part)
+	// the boss beaten, as the player's shots beat him once he is in reach (the test of his death rays plays that part)
 	void BeatBoss()
 	{
 		m_base.boss.healthScript.Kill(true);
@@ -45,7 +45,7 @@ public class SkytekTests : GameTest
 	}
 
 	[Fact]
-	public void Sk1_TheChopperMinigunHoldsOffTheSoldiersThenFliesOutToTheNextScene()
+	public void TheChopperMinigunHoldsOffTheSoldiersThenFliesOutToTheNextScene()
 	{
 		int level = Load(0);
 		Level_Skytek_ChopperSceneController scene = Level_Skytek_ChopperSceneController.Instance;
@@ -61,7 +61,7 @@ public class SkytekTests : GameTest
 	}
 
 	[Fact]
-	public void Sk1_TheShotTankBlowsUpTheSoldiersAroundIt()
+	public void TheShotTankBlowsUpTheSoldiersAroundIt()
 	{
 		Load(0);
 		Level_Skytek_ChopperSceneController scene = Level_Skytek_ChopperSceneController.Instance;
@@ -80,7 +80,7 @@ public class SkytekTests : GameTest
 	}
 
 	[Fact]
-	public void Sk1_TheChopperShotDownReloadsTheScene()
+	public void TheChopperShotDownReloadsTheScene()
 	{
 		int level = Load(0);
 		Level_Skytek_ChopperSceneController scene = Level_Skytek_ChopperSceneController.Instance;
@@ -94,7 +94,7 @@ public class SkytekTests : GameTest
 	}
 
 	[Fact]
-	public void Sk2_TheEntranceEnemiesDefeatedTheEndCutsceneLoadsTheNextScene()
+	public void TheEntranceEnemiesDefeatedTheEndCutsceneLoadsTheNextScene()
 	{
 		int level = Load(1);
 		Level_Room room = Level_Manager.Instance.roomList[0];
@@ -105,7 +105,7 @@ public class SkytekTests : GameTest
 	}
 
 	[Fact]
-	public void Sk3_TheBossWalksInWithHisDeathRaysOnAndIsInReachOnceBothAreShotOut()
+	public void TheBossWalksInWithHisDeathRaysOnAndIsInReachOnceBothAreShotOut()
 	{
 		LoadBase();
 		Assert.True(m_base.boss.enabled);
@@ -118,7 +118,7 @@ public class SkytekTests : GameTest
 	}
 
 	[Fact]
-	public void Sk4_TheBeatenBossKicksTheBagOffAndThePlayerJumpsAfterIt()
+	public void TheBeatenBossKicksTheBagOffAndThePlayerJumpsAfterIt()
 	{
 		LoadBase();
 		BeatBoss();
@@ -131,7 +131,7 @@ public class SkytekTests : GameTest
 	}
 
 	[Fact]
-	public void Sk5_TheDiverSteeredOntoTheBagOpensTheParachute()
+	public void TheDiverSteeredOntoTheBagOpensTheParachute()
 	{
 		LoadBase();
 		BeatBoss();
@@ -145,7 +145,7 @@ public class SkytekTests : GameTest
 	}
 
 	[Fact]
-	public void Sk5_TheDiverLeftUnsteeredHitsTheTowerFallsAgainAndCatchesTheBag()
+	public void TheDiverLeftUnsteeredHitsTheTowerFallsAgainAndCatchesTheBag()
 	{
 		LoadBase();
 		BeatBoss();
@@ -168,7 +168,7 @@ public class SkytekTests : GameTest
 	}
 
 	[Fact]
-	public void Sk6_TheGranzillaIntroPowersHimUpAndHandsThePlayerTheFight()
+	public void TheGranzillaIntroPowersHimUpAndHandsThePlayerTheFight()
 	{
 		LoadBase();
 		BeatBoss();
@@ -183,7 +183,7 @@ public class SkytekTests : GameTest
 	}
 
 	[Fact]
-	public void Sk7_GranzillaBeatenTheEndCutsceneLoadsPastTheLastLevel()
+	public void GranzillaBeatenTheEndCutsceneLoadsPastTheLastLevel()
 	{
 		LoadBase();
 		BeatBoss();

@@ -4,7 +4,7 @@ using Xunit;
 public class StartTests : GameTest
 {
 	[Fact]
-	public void S1_TheMenuLoadLevelButtonLoadsTheLevel()
+	public void TheMenuLoadLevelButtonLoadsTheLevel()
 	{
 		MenuScene menu = null;
 		LevelScene level = null;

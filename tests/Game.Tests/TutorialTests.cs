@@ -14,7 +14,7 @@ public class TutorialTests : GameTest
 	}
 
 	[Fact]
-	public void T1_GrannyIntroCutscenePlaysAndHandsBackControl()
+	public void GrannyIntroCutscenePlaysAndHandsBackControl()
 	{
 		TutorialScene tutorial = Load();
 		Assert.Same(tutorial.grannyObjective, Level_Manager.Instance.CurObjective);
@@ -32,7 +32,7 @@ public class TutorialTests : GameTest
 	}
 
 	[Fact]
-	public void T2_GrannyBeatsThePlayerAndHerChopperCutsceneLoadsTheNextLevel()
+	public void GrannyBeatsThePlayerAndHerChopperCutsceneLoadsTheNextLevel()
 	{
 		TutorialScene tutorial = Load();
 		Engine.Run(10f);

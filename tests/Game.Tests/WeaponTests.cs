@@ -46,7 +46,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W1_PistolShotsHitALockedGuardFarAway()
+	public void PistolShotsHitALockedGuardFarAway()
 	{
 		LevelScene level = Arm(Scenes.PistolPrefab(), new Vector3(-3f, 0f, 18f));
 		Player_Weapon_Base pistol = level.player.weapons.currentWeapon;
@@ -63,7 +63,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W2_SMGSpreadGrowsWhileFiringAndSettlesAfter()
+	public void SMGSpreadGrowsWhileFiringAndSettlesAfter()
 	{
 		LevelScene level = Arm(Scenes.SMGPrefab(), new Vector3(0f, 0f, 10f));
 		Player_Weapon_SMG smg = (Player_Weapon_SMG)level.player.weapons.currentWeapon;
@@ -95,7 +95,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W2_SMGFiredWithNoTargetKeepsItsAim()
+	public void SMGFiredWithNoTargetKeepsItsAim()
 	{
 		LevelScene level = Arm(Scenes.SMGPrefab());
 		Transform muzzle = level.player.weapons.currentWeapon.muzzle;
@@ -105,7 +105,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W3_ExplosiveShotgunFiresEightPelletsThatExplode()
+	public void ExplosiveShotgunFiresEightPelletsThatExplode()
 	{
 		LevelScene level = Arm(Scenes.ExplosiveShotgunPrefab(), new Vector3(0f, 0f, 8f));
 		Scenes.Box("Wall", new Vector3(0f, 1f, 11f), new Vector3(20f, 4f, 1f));
@@ -127,7 +127,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W3_HeldFireLaunchesEightPelletsForEveryShellItUses()
+	public void HeldFireLaunchesEightPelletsForEveryShellItUses()
 	{
 		GameObject prefab = Scenes.ExplosiveShotgunPrefab();
 		prefab.GetComponent<Player_Weapon_ExplosiveShotgun>().fireRatePerMinute = 120;
@@ -154,7 +154,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W4_MinigunHitsSpinsUpThenOverheatsAndStaysLockedUntilItCools()
+	public void MinigunHitsSpinsUpThenOverheatsAndStaysLockedUntilItCools()
 	{
 		LevelScene level = Arm(Scenes.MinigunPrefab(), new Vector3(0f, 0f, 8f));
 		Player_Weapon_Minigun minigun = (Player_Weapon_Minigun)level.player.weapons.currentWeapon;
@@ -189,7 +189,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W5_AcidgunCorrodesTheGuardAndSplashesTheOneBehind()
+	public void AcidgunCorrodesTheGuardAndSplashesTheOneBehind()
 	{
 		LevelScene level = Arm(Scenes.AcidgunPrefab(), new Vector3(0f, 0f, 8f), new Vector3(0f, 0f, 9.5f));
 		Fire(level, 0.1f);
@@ -204,7 +204,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W5_ABlobThatStrikesAGuardCorrodesHimOnceNotAgainByItsSplash()
+	public void ABlobThatStrikesAGuardCorrodesHimOnceNotAgainByItsSplash()
 	{
 		LevelScene level = Arm(Scenes.AcidgunPrefab(), new Vector3(0f, 0f, 8f));
 		level.hud.fireButton.OnPointerDown();
@@ -216,7 +216,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W6_IcegunSlowsAndFreezesTheGuardThenAFrozenGenerator()
+	public void IcegunSlowsAndFreezesTheGuardThenAFrozenGenerator()
 	{
 		Level_Arena_GeneratorFrozenEffect generator = null;
 		LevelScene level = Arm(Scenes.IcegunPrefab(), () =>
@@ -253,7 +253,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W7_ElectrogunShocksTheGuardAndChainsToTheNextWithLightning()
+	public void ElectrogunShocksTheGuardAndChainsToTheNextWithLightning()
 	{
 		LevelScene level = Arm(Scenes.ElectrogunPrefab(), new Vector3(0f, 0f, 8f), new Vector3(2.5f, 0f, 10f));
 		level.hud.fireButton.OnPointerDown();
@@ -265,7 +265,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W7_AGuardListedBeforeTheTargetTakesTheChainsDoubleShock()
+	public void AGuardListedBeforeTheTargetTakesTheChainsDoubleShock()
 	{
 		LevelScene level = Arm(Scenes.ElectrogunPrefab(), new Vector3(2.5f, 0f, 10f), new Vector3(0f, 0f, 8f));
 		Assert.Same(room.EnemyList[1].transform, level.player.targeting.TargetTransform);
@@ -284,7 +284,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W8_MeleeHitsTheGuardInReachAndInFrontOnceASwing()
+	public void MeleeHitsTheGuardInReachAndInFrontOnceASwing()
 	{
 		LevelScene level = Arm(Scenes.PistolPrefab(), HoldingGuard, new Vector3(0f, 0f, 1.5f), new Vector3(0f, 0f, -1.5f));
 		Player_Weapon_Base pistol = level.player.weapons.currentWeapon;
@@ -303,7 +303,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W8_ASwingThatMissesEndsAndNoBlowLandsWhenHeWalksBackUpToTheGuard()
+	public void ASwingThatMissesEndsAndNoBlowLandsWhenHeWalksBackUpToTheGuard()
 	{
 		LevelScene level = Arm(Scenes.PistolPrefab(), HoldingGuard, new Vector3(0f, 0f, 1.5f));
 		//the swing starts with the stick pulled back: he is out of reach when the blow would land
@@ -322,7 +322,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W9_AnEmptyWeaponSwitchesToOneWithAmmoAndRespawnRefills()
+	public void AnEmptyWeaponSwitchesToOneWithAmmoAndRespawnRefills()
 	{
 		//level select's way to all the weapons: Test_AddAllWeapons on the save object across the level load
 		LevelScene level = null;
@@ -364,7 +364,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W9_ASecondChoiceFromTheWeaponsMenuAfterTheSwapIsTheWeaponHeEndsWith()
+	public void ASecondChoiceFromTheWeaponsMenuAfterTheSwapIsTheWeaponHeEndsWith()
 	{
 		LevelScene level = LoadLevel();
 		HudMenus menus = level.hud.menus;
@@ -386,7 +386,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W9_AWeaponUnlockedByItsTriggerStaysHolsteredUntilTheSwap()
+	public void AWeaponUnlockedByItsTriggerStaysHolsteredUntilTheSwap()
 	{
 		LevelScene level = LoadLevel();
 		Player_WeaponController weapons = level.player.weapons;
@@ -401,7 +401,7 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
-	public void W10_PracticeTargetsRiseFallWhenHitAndRiseAgain()
+	public void PracticeTargetsRiseFallWhenHitAndRiseAgain()
 	{
 		LevelScene level = null;
 		Level_PracticeTargetTrigger trigger = null;
