@@ -5,15 +5,15 @@ public class FactoryTests : GameTest
 {
 	FactoryScene f;
 
-	// Loads the factory as its build index would, resumed at objective k from a save of this level (as a reload does).
-	FactoryScene Load(int k, System.Action<FactoryScene> build = null)
+	// Loads the factory as its build index would, resumed at the given objective from a save of this level (as a reload does).
+	FactoryScene Load(int objective, System.Action<FactoryScene> build = null)
 	{
 		Scenes.RegisterLevels();
 		int index = Scenes.firstLevelIndex[2];
 		Engine.RegisterLevel(index, () => { f = Scenes.Factory(); if(build != null) build(f); });
-		if(k > 0)
+		if(objective > 0)
 		{
-			WriteSave(new SaveData { levelID = index, objectiveID = k, currentPlayerSpawnerID = k, clearedSectorIDs = new bool[3] });
+			WriteSave(new SaveData { levelID = index, objectiveID = objective, currentPlayerSpawnerID = objective, clearedSectorIDs = new bool[3] });
 		}
 		Application.LoadLevel(index);
 		Engine.Run(0.2f);

@@ -30,11 +30,11 @@ public class SkytekTests : GameTest
 		m_base.boss.healthScript.Kill(true);
 		PlayUntil(() => m_base.fall.paraGuiParent.activeSelf, 20f);
 	}
-	// loads Skytek's scene k (in build order) as the level before it would, and returns its build index
-	static int Load(int k)
+	// loads Skytek's scene of that number (in build order) as the level before it would, and returns its build index
+	static int Load(int scene)
 	{
 		Scenes.RegisterLevels();
-		Application.LoadLevel(Scenes.firstLevelIndex[7] + k);
+		Application.LoadLevel(Scenes.firstLevelIndex[7] + scene);
 		Engine.Step();
 		return Application.loadedLevel;
 	}
