@@ -80,7 +80,7 @@ public static partial class Scenes
 		Text skipText;
 		Image skipFill = SkipImage(hud, out skipText);
 
-		//A1 the intro over the practice targets
+		//the intro over the practice targets
 		s.targets = new Level_Arena_PracticeTarget[] { ArenaPracticeTarget(new Vector3(-8f, 0f, -26f)), ArenaPracticeTarget(new Vector3(8f, 0f, -26f)) };
 		Level_CutsceneCamera startCam = ArenaCam("StartCutsceneCamera", canvas, new Vector3(0f, 8f, -10f), 4f, "arenaIntro");
 		startCam.animation.clip = startCam.animation.GetClip("arenaIntro");
@@ -93,7 +93,7 @@ public static partial class Scenes
 		s.startCutscene.skipText = skipText;
 		s.startCutscene.mainCam = player.camera;
 
-		//A2 the tesla generators with their ice cubes and live cables, and the switch that turns them off
+		//the tesla generators with their ice cubes and live cables, and the switch that turns them off
 		s.generators = new Level_Arena_GeneratorFrozenEffect[2];
 		for(int i = 0; i < 2; i++)
 		{
@@ -134,7 +134,7 @@ public static partial class Scenes
 		s.boss.healthScript.maxHealth = 1500;
 		Obj("Engine", s.boss.transform, s.boss.transform.position + new Vector3(0f, 3f, 1f)).AddComponent<Rigidbody>();
 
-		//A3 the radar cutscene: outside, then inside the radar station; Goliswath jumps down, lands, his name shows
+		//the radar cutscene: outside, then inside the radar station; Goliswath jumps down, lands, his name shows
 		Level_CutsceneCamera radarCam = ArenaCam("RadarCutsceneCamera", canvas, new Vector3(20f, 10f, 45f), 2.5f, "radarOutside", "radarInside");
 		GameObject fakeBoss = Obj("GoliswathCutscene", null, new Vector3(0f, 0f, 65f));
 		Animation fakeAnim = ArenaAnim(fakeBoss, 1.5f, "goliswathJump", "goliswathLanded");
@@ -166,7 +166,7 @@ public static partial class Scenes
 		s.radarCutscene.radarRotation = Obj("Radar", null, new Vector3(0f, 12f, 80f)).AddComponent<RoatateMe_Euler>();
 		s.generatorsObjective.disableRadarCutscene = s.radarCutscene;
 
-		//A4 the choppers fly in as the radar cutscene ends (its inside clip's events); A5 A7 each can be boarded and takes off
+		//the choppers fly in as the radar cutscene ends (its inside clip's events); each can be boarded and takes off
 		s.choppers = radarCam.gameObject.AddComponent<Level_Arena_ChopperSceneController>();
 		s.choppers.flyInAnimators = new Animation[2];
 		s.choppers.fakeChoppers = new GameObject[2];
@@ -178,7 +178,7 @@ public static partial class Scenes
 			ArenaChopper(s, i, new Vector3(i == 0 ? -14f : 14f, 0f, 22f), player, hud);
 		}
 
-		//A6 the engine cutscene when the first chopper is boarded, the engine objective and its kill cutscene
+		//the engine cutscene when the first chopper is boarded, the engine objective and its kill cutscene
 		GameObject engineCam = Obj("EngineCutsceneCamera", null, new Vector3(0f, 8f, 45f));
 		engineCam.AddComponent<AudioListener>();
 		s.engineCutscene = engineCam.AddComponent<Level_Arena_GoliswathEngineCutscene>();
@@ -225,7 +225,7 @@ public static partial class Scenes
 		s.engineKillCutscene.mainCam = player.camera;
 		s.engine.killCutscene = s.engineKillCutscene;
 
-		//A8 the kill cutscene of the other ending
+		//the kill cutscene of the other ending
 		s.killCutscene = Obj("KillGoliswathCutscene").AddComponent<Level_Arena_KillGoliswathCutscene>();
 		s.killCutscene.cutsceneCamera = ArenaCam("KillGoliswathCamera", canvas, new Vector3(-12f, 6f, 45f));
 		s.killCutscene.flyOutCamera = ArenaCam("KillGoliswathFlyOutCamera", canvas, new Vector3(0f, 10f, 12f));

@@ -25,7 +25,7 @@ public static partial class Scenes
 		return clips;
 	}
 
-	// ---- B1 the turret boss (Lobby) ----
+	// ---- the turret boss (Lobby) ----
 
 	// The turret on its mount at position, its pooled explosive shells, a generator at each of generatorPositions (with its
 	// death trigger) and two repairmen who come out of the spawner at repairmanSpawn. Build the room first: the turret's Start uses its lists.
@@ -94,7 +94,7 @@ public static partial class Scenes
 		return turret;
 	}
 
-	// ---- B2 the flying big boss (Factory) ----
+	// ---- the flying big boss (Factory) ----
 
 	// A cutscene camera with its fade plane and (disabled) audio listener.
 	public static Level_CutsceneCamera CutsceneCamera(string name, Vector3 position)
@@ -194,7 +194,7 @@ public static partial class Scenes
 		return objective;
 	}
 
-	// ---- B6 Granzilla (Skytek) ----
+	// ---- Granzilla (Skytek) ----
 
 	// An Animator whose states play these clips (the first is the default state's), each clip with its events: "state:clip event@time,...".
 	public static Animator StateAnimator(GameObject go, params string[] states)
@@ -356,7 +356,7 @@ public static partial class Scenes
 		return objective;
 	}
 
-	// ---- B7 Granny (Tutorial) and the ally guard ----
+	// ---- Granny (Tutorial) and the ally guard ----
 
 	// Granny, a non-spawnable enemy of room at position facing facing, with her pistol (her bullets hurt the player, or the allies
 	// given) and melee; each ally guard given fights her (Scenes.TutorialGuard). Build the allies first.
@@ -423,7 +423,7 @@ public static partial class Scenes
 		return (Player_Tutorial_GuardController)Object.Instantiate(prefab, position, Quaternion.identity);
 	}
 
-	// ---- B3 the chopper boss (Oldtown) ----
+	// ---- the chopper boss (Oldtown) ----
 
 	// The boss chopper: the player walking into the trigger at triggerPosition starts its fly-in cutscene; then it hovers at
 	// hoverPosition while its gunners (one a hover state, two of them) strafe the ground in turn, and swoops at the player when he
@@ -500,7 +500,7 @@ public static partial class Scenes
 		return trigger;
 	}
 
-	// ---- B4 Goliswath (Arena) ----
+	// ---- Goliswath (Arena) ----
 
 	// Goliswath at position facing facing, enemy of room: he guards firing homing rockets (which can be shot down), then patrols
 	// his waypoints; a destructible wall stands at wallPosition across his way to the first of them.
@@ -594,7 +594,7 @@ public static partial class Scenes
 		return boss;
 	}
 
-	// ---- B5 the big boss (Skytek) ----
+	// ---- the big boss (Skytek) ----
 
 	// A homing rocket like Goliswath's and the big boss's RPG fire: its hit box can be shot down, its explosion hurts the player.
 	static GameObject BigBossRocketPrefab()

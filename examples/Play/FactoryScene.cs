@@ -109,14 +109,14 @@ public static partial class Scenes
 		start.skipFillImage = Image("SkipFill", level.hud.manager.transform);
 		start.skipText = Text("SkipText", level.hud.manager.transform);
 
-		//F1 the acid jars at the elevator's door, taken with the action button
+		//the acid jars at the elevator's door, taken with the action button
 		f.jars = Objective<Level_Factory_CollectAcidJars>("Collect the acid jars", new Vector3(0f, 1f, 14f), new Vector3(4f, 2f, 4f));
 		f.jars.actionButton = level.hud.actionButton;
 		f.jars.startCutscene = start;
 		f.jars.jarObjects = new GameObject[] { Obj("AcidJar", f.jars.transform, new Vector3(-1f, 1f, 14f)), Obj("AcidJar", f.jars.transform, new Vector3(1f, 1f, 14f)) };
 		f.jars.collectAudio = Audio(Obj("CollectAudio", f.jars.transform));
 
-		//F2 two pump stations, the second one's reach spanning the way to the first
+		//two pump stations, the second one's reach spanning the way to the first
 		f.pumps.pumpStations = new Level_Factory_PumpStation[] { PumpStation(new Vector3(0f, 1f, 24f), new Vector3(1.5f, 2f, 1.5f)),
 			PumpStation(new Vector3(3f, 1f, 26f), new Vector3(8f, 2f, 10f)) };
 		foreach(Level_Factory_PumpStation pump in f.pumps.pumpStations)
@@ -124,7 +124,7 @@ public static partial class Scenes
 			pump.actionButton = level.hud.actionButton;
 		}
 
-		//F4's production lines, their repairmen (scene enemies, sent out through the hall's side door) and the trigger that starts them
+		//the production lines, their repairmen (scene enemies, sent out through the hall's side door) and the trigger that starts them
 		f.productionLines = Objective<Level_Factory_ProductionLineObjective>("Destroy the production lines", new Vector3(0f, 0f, 70f));
 		Level_Factory_ProductionLineObjective lines = f.productionLines;
 		lines.productionLines = new Level_Factory_ProductionLine[] { ProductionLine(new Vector3(-4f, 0f, 70f)), ProductionLine(new Vector3(4f, 0f, 70f)) };
@@ -142,7 +142,7 @@ public static partial class Scenes
 		trigger.productionLineObjective = lines;
 		lines.objectiveTrigger = trigger.collider;
 
-		//F5 the boss arrives on the lift (his prefab brings the cutscene and the objective), his cutscene drone grabs him
+		//the boss arrives on the lift (his prefab brings the cutscene and the objective), his cutscene drone grabs him
 		f.defeatBoss = FlyingBigBoss(level, bossArena, new Vector3(0f, 4f, 100f), new Vector3(0f, 0f, 128f));
 		Level_Factory_BossArriveCutscene arrive = f.defeatBoss.arriveCutscene;
 		arrive.cutsceneCamera.transform.LookAt(arrive.bossMoveTarget);
@@ -157,7 +157,7 @@ public static partial class Scenes
 		grab.bossDroneParent = Obj("BossHook", arrive.droneObject.transform, arrive.droneObject.transform.position - Vector3.up * 2f).transform;
 		grab.bossCutsceneAnimator = arriveBoss;
 
-		//F6 the boss runs: his drone drops him and he runs for the bunker, followed to its door
+		//the boss runs: his drone drops him and he runs for the bunker, followed to its door
 		f.followBoss = Objective<Level_Factory_FollowBossObjective>("Follow the boss", new Vector3(0f, 0f, 110f));
 		f.followBoss.bossController = f.defeatBoss.bossController;
 		f.followBoss.runController = f.defeatBoss.runController;
@@ -206,7 +206,7 @@ public static partial class Scenes
 		end.skipFillImage = start.skipFillImage;
 		end.skipText = start.skipText;
 
-		//F3 the bot storage: its sprinklers set off and its room cleared raise the lift
+		//the bot storage: its sprinklers set off and its room cleared raise the lift
 		f.botStorage = Objective<Level_Factory_BotStorageObjective>("Clear the bot storage", new Vector3(0f, 0f, 46f));
 		f.botStorage.sprinklers = new Level_Factory_AcidSprinkler[] { Sprinkler(new Vector3(0f, 3f, 46f), new Vector3(-1.5f, 0.75f, 42f)),
 			Sprinkler(new Vector3(5f, 3f, 47f), new Vector3(4f, 0.75f, 43f)) };

@@ -77,7 +77,7 @@ public static partial class Scenes
 		Level_Room ghostHouse = Room("GhostHouse", new Vector3(0f, 1f, 145f), new Vector3(24f, 2f, 20f),
 			EnemySpawner(new Vector3(8f, 0f, 152f), new Vector3(4f, 0f, 148f), GuardPrefab()));
 		Level_Room square = Room("Square", new Vector3(0f, 1f, 78f), new Vector3(24f, 2f, 12f));
-		//O4: the jerry cans, each picked up with the action button; built before the level manager, whose Awake shows them on a resumed save
+		//the jerry cans, each picked up with the action button; built before the level manager, whose Awake shows them on a resumed save
 		s.jerryCans = Objective<Level_Oldtown_CollectJerryCans>("Collect the jerry cans", new Vector3(0f, 1f, 70f));
 		s.jerryCans.collectAudio = Audio(Obj("CanCollectAudio", s.jerryCans.transform));
 		Vector3[] canPositions = { new Vector3(10f, 1f, 70f), new Vector3(-10f, 1f, 80f), new Vector3(0f, 1f, 92f) };
@@ -102,7 +102,7 @@ public static partial class Scenes
 		}
 		s.jerryCans.playerSpawner = level.spawners[2];
 
-		//O1: the skydive. The player falls around a pivot and steers round it to the parachute bag, past a seagull
+		//the skydive. The player falls around a pivot and steers round it to the parachute bag, past a seagull
 		Vector3 sky = new Vector3(0f, 400f, -60f);
 		GameObject pivot = Obj("FallPivot", null, sky);
 		GameObject fallCamObj = Obj("FallCamera", pivot.transform, sky + new Vector3(0f, 6f, -3f));
@@ -170,7 +170,7 @@ public static partial class Scenes
 		s.fallChopper.lowHealthAudio = Audio(Obj("Alarm", fallingChopper.transform));
 		fall.fallChopper = s.fallChopper;
 
-		//O1: the seagull crash cutscene that opens the level, its clip's event crashing the seagull into the chopper
+		//the seagull crash cutscene that opens the level, its clip's event crashing the seagull into the chopper
 		Level_CutsceneCamera crashCam = CutsceneCamera("SeagullCutsceneCamera", sky + new Vector3(-15f, 5f, -10f));
 		s.crashCutscene = crashCam.gameObject.AddComponent<Level_Oldtown_ChopperFallCutscene>();
 		Level_Oldtown_ChopperFallCutscene crash = s.crashCutscene;
@@ -205,7 +205,7 @@ public static partial class Scenes
 		crash.lowHealthLight = Obj("CockpitAlarm", crash.chopperObject.transform).AddComponent<Light>();
 		crash.lowHealthAudio = Audio(Obj("CockpitAlarmAudio", crash.chopperObject.transform));
 
-		//O2: the landing cutscene: the parachutist glides down to where the player stands
+		//the landing cutscene: the parachutist glides down to where the player stands
 		Level_CutsceneCamera landCam = CutsceneCamera("LandingCutsceneCamera", new Vector3(10f, 8f, -15f));
 		s.landingCutscene = landCam.gameObject.AddComponent<Level_Oldtown_StartCutscene>();
 		Level_Oldtown_StartCutscene land = s.landingCutscene;
@@ -224,7 +224,7 @@ public static partial class Scenes
 		fall.fallObjective = fallObjective;
 		objectives[0] = fallObjective;
 
-		//O3: reach the crashed chopper past its guards; the out-of-gas cutscene, its clip's event the pilot's line
+		//reach the crashed chopper past its guards; the out-of-gas cutscene, its clip's event the pilot's line
 		s.reachChopper = Objective<Level_Oldtown_EnterChopper>("Reach the chopper", new Vector3(0f, 1f, 50f), new Vector3(4f, 2f, 4f));
 		s.reachChopper.room = crashSite;
 		Level_CutsceneCamera gasCam = CutsceneCamera("OutOfGasCutsceneCamera", new Vector3(6f, 4f, 44f));
@@ -244,7 +244,7 @@ public static partial class Scenes
 		s.reachChopper.collectCutscene = gas;
 		objectives[1] = s.reachChopper;
 
-		//O5: push the cart of cans to the chopper through the gas station's guards; the keys cutscene and its clip events
+		//push the cart of cans to the chopper through the gas station's guards; the keys cutscene and its clip events
 		s.cart = Trigger<Level_Oldtown_PushCart>("Objective: Push the cart", new Vector3(0f, 1f, 108f), new Vector3(3f, 2f, 3f));
 		s.cart.objectiveText = "Push the cart to the chopper";
 		s.cart.enemySpawnRoom = gasStation;
@@ -277,7 +277,7 @@ public static partial class Scenes
 		s.cart.keysCutscene = keysCut;
 		objectives[3] = s.cart;
 
-		//O6: the keys in the ghost house's container, open once its guards are down; the ghosts that haunt it
+		//the keys in the ghost house's container, open once its guards are down; the ghosts that haunt it
 		s.keys = Trigger<Level_Oldtown_CollectKeysObjective>("Objective: Get the keys", new Vector3(0f, 1f, 154f), new Vector3(3f, 2f, 3f));
 		s.keys.objectiveText = "Get the chopper keys";
 		s.keys.actionButton = action;
@@ -289,7 +289,7 @@ public static partial class Scenes
 		keysCut.containerCloseClip = s.keys.containerCloseClip;
 		s.keys.keyObject = Obj("ChopperKeys", s.keys.transform, new Vector3(0f, 1f, 156f));
 
-		//O7: the player's follower, and the drone that carries it off when the container opens (the open clip's event)
+		//the player's follower, and the drone that carries it off when the container opens (the open clip's event)
 		s.follower = Obj("Follower", null, new Vector3(2f, 0f, -2f)).AddComponent<Player_Follower_Controller>();
 		s.follower.GetComponent<NavMeshAgent>().speed = 6f;
 		ClipEvents(s.keys.containerDoorAnimator, "containerOpen", 1f, 0.5f, "PlayCutscene");
@@ -322,7 +322,7 @@ public static partial class Scenes
 				Obj("GhostWaypoint", null, new Vector3(-4f + 8f * i, 3f, 145f)).transform };
 		}
 
-		//O6: the hot ride: the mine cart out of the ghost house, taken with the action button once the house is cleared
+		//the hot ride: the mine cart out of the ghost house, taken with the action button once the house is cleared
 		s.hotRide = Trigger<Level_Oldtown_HotRide>("HotRide", new Vector3(0f, 1f, 128f), new Vector3(4f, 2f, 2f));
 		s.hotRide.actionButton = action;
 		s.hotRide.fireButton = level.hud.fireButton;
@@ -340,7 +340,7 @@ public static partial class Scenes
 		s.hotRide.cartAudio = Audio(s.hotRide.cartAnimator.gameObject);
 		s.hotRide.accelerateTime = 2f;
 
-		//O7: the boss chopper, in the scene from the start; its fly-in is started by the objective, its clip's event
+		//the boss chopper, in the scene from the start; its fly-in is started by the objective, its clip's event
 		//shows the boss's name frozen on screen; both its gunners shot down play the kill cutscene
 		Enemy_Boss_Chopper_FlyInTrigger flyIn = ChopperBoss(level, square, new Vector3(0f, 1f, 84f), new Vector3(8f, 5f, 70f));
 		flyIn.gameObject.SetActive(false);
@@ -364,7 +364,7 @@ public static partial class Scenes
 		s.killBoss.killBossCutscene = s.killBossCutscene;
 		objectives[5] = s.killBoss;
 
-		//O8: board the chopper: the end cutscene flies it out and loads the next level
+		//board the chopper: the end cutscene flies it out and loads the next level
 		s.boardChopper = Objective<Level_Oldtown_EnterChopper>("Board the chopper", new Vector3(0f, 1f, 53f), new Vector3(4f, 2f, 4f));
 		s.boardChopper.lastObjective = true;
 		Level_CutsceneCamera endCam = CutsceneCamera("EndCutsceneCamera", new Vector3(10f, 4f, 40f));

@@ -96,7 +96,7 @@ public static partial class Scenes
 		}
 	}
 
-	// ---- Sk1 the chopper scene: the player's chopper flies in over the base and he holds off the soldiers below with
+	// ---- the chopper scene: the player's chopper flies in over the base and he holds off the soldiers below with
 	// its minigun until enough are killed or the chopper is hurt enough, then it flies out to the next scene ----
 	public static SkytekChopperScene SkytekChopper()
 	{
@@ -227,7 +227,7 @@ public static partial class Scenes
 		return controller;
 	}
 
-	// ---- Sk2 the entrance: the soldiers at the gate are defeated, then the doors open and the player walks in ----
+	// ---- the entrance: the soldiers at the gate are defeated, then the doors open and the player walks in ----
 	public static SkytekEntranceScene SkytekEntrance()
 	{
 		SkytekEntranceScene s = new SkytekEntranceScene();
@@ -262,10 +262,10 @@ public static partial class Scenes
 		return s;
 	}
 
-	// ---- the base: Sk3 the big boss walks in and his death rays come on (the player shoots out each ray's emitter from
-	// inside its zone, the boss repairs between them, then jumps down and fights with rockets); Sk4 beaten, he kicks the
-	// parachute bag off the edge and jetpacks away as the player runs and jumps after it; Sk5 the skydive, steered left
-	// and right onto the bag; Sk6 Granzilla is powered up and grabs the boss; Sk7 Granzilla beaten, the end cutscene
+	// ---- the base: the big boss walks in and his death rays come on (the player shoots out each ray's emitter from
+	// inside its zone, the boss repairs between them, then jumps down and fights with rockets); beaten, he kicks the
+	// parachute bag off the edge and jetpacks away as the player runs and jumps after it; the skydive, steered left
+	// and right onto the bag; Granzilla is powered up and grabs the boss; Granzilla beaten, the end cutscene
 	// loads loadedLevel + 1: Skytek is the last level, so that is past the build order (the game's end) ----
 	public static SkytekBaseScene SkytekBase()
 	{
@@ -280,7 +280,7 @@ public static partial class Scenes
 		Text skipText;
 		Image skipFill = SkipImage(hud, out skipText);
 
-		//Sk3 the big boss at his post, his death rays and his entrance cutscene (the bosses' builder), laid out in the hall: each
+		//the big boss at his post, his death rays and his entrance cutscene (the bosses' builder), laid out in the hall: each
 		//ray's emitter out of the player's reach from the other ray's zone, and the triggers that tell the boss which zone he is in
 		s.bossObjective = BigBoss(s.level, hall, new Vector3(0f, 0f, 50f), -Vector3.forward);
 		s.entranceCutscene = s.bossObjective.entranceCutscene;
@@ -308,7 +308,7 @@ public static partial class Scenes
 			set.bossController = s.boss;
 		}
 
-		//Sk5 the skydive: the falling player turns about the pivot falling with him; the bag waits lower down, fixed in the
+		//the skydive: the falling player turns about the pivot falling with him; the bag waits lower down, fixed in the
 		//world as Oldtown's is (a retry starts at the top again), and turns about the pivot's vertical axis
 		Transform pivot = Obj("FallPivot", null, new Vector3(0f, 300f, 200f)).transform;
 		GameObject diver = Obj("Skydiver", null, pivot.position + new Vector3(0f, 0f, -10f));
@@ -384,7 +384,7 @@ public static partial class Scenes
 		s.fall.fallObjects = new GameObject[] { tower, blast };
 		s.fall.deathTriggers = new Level_Fall_DeathTrigger[] { s.fallDeath };
 
-		//Sk4 the jump down: the boss kicks the bag off the edge (clip events), jetpacks off, the player runs and jumps after it
+		//the jump down: the boss kicks the bag off the edge (clip events), jetpacks off, the player runs and jumps after it
 		Level_CutsceneCamera jumpCam = ArenaCam("JumpDownCamera", canvas, new Vector3(10f, 5f, 70f), 6f, "jumpDown");
 		s.jumpCutscene = jumpCam.gameObject.AddComponent<Level_Skytek_JumpDownCutscene>();
 		AnimationClip jumpClip = jumpCam.animation.GetClip("jumpDown");
@@ -427,7 +427,7 @@ public static partial class Scenes
 		s.jumpObjective.playerSpawner = s.level.spawners[1];
 		s.fall.jumpObjective = s.jumpObjective;
 
-		//Sk6 Granzilla and the cutscene that powers him up: the hatch opens, he grabs the boss, cheers
+		//Granzilla and the cutscene that powers him up: the hatch opens, he grabs the boss, cheers
 		s.granzillaObjective = Granzilla(s.level, arena, new Vector3(100f, 0f, 40f), new Vector3(0f, 0f, -1f));
 		s.granzillaObjective.endCutscene.cutsceneCamera.cam.enabled = false;
 		Level_CutsceneCamera granzillaCam = ArenaCam("GranzillaCamera", canvas, new Vector3(90f, 8f, 15f));
