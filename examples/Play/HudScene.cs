@@ -1,4 +1,4 @@
-// The in-game menus of a level's HUD, built in code from the game's real classes (src/Repository/Assets/_Scripts/GUI_Ingame/,
+// The in-game menus of a level's HUD, built in code from the game's real classes (src/Assets/_Scripts/GUI_Ingame/,
 // src/Assets/Scripts/_GameControllers/GUI_Unlock_Controller.cs): the pause menu with the minimap and the weapons preview, the
 // weapons menu (the switch button and a slot a weapon), the weapon unlock screen, and the level's music and ambient sound.
 // Each uGUI button's OnClick calls the game's public method, as the scene file wires it.
