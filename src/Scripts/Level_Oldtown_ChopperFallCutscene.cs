@@ -1,5 +1,4 @@
 using UnityEngine;
-using Type = System.Type;
 using UnityEngine.UI;
 
 public class Level_Oldtown_ChopperFallCutscene : MonoBehaviour {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Type = System.Type;
 
 public class Level_Oldtown_CollectJerryCans : Level_Objective {
 

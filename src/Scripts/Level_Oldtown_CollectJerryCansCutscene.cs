@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Type = System.Type;
 
 public class Level_Oldtown_CollectJerryCansCutscene : MonoBehaviour {
     public Level_CutsceneCamera cutsceneCamera;
