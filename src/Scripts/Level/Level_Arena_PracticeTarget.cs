@@ -54,7 +54,7 @@ public class Level_Arena_PracticeTarget : MonoBehaviour, IDestructible
                     m_animPlaying = false;
                 }
             }
-            m_upTimer -= Time.timeScale * 0.0f + Time.deltaTime;
+            m_upTimer -= Time.deltaTime;
         }
     }
 
