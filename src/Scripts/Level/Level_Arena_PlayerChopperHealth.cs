@@ -170,7 +170,7 @@ public class Level_Arena_PlayerChopperHealth : MonoBehaviour, IDestructible
         m_curHealth -= amount;
         m_hit = true;
 
-        m_healTime = 60.0f * (((float)(maxHealth - m_curHealth)) / (float)healRate);
+        m_healTime = 60.0f * ((float)(maxHealth - m_curHealth) / healRate);
         m_healRateTimer = m_healTime;
 
         curHealthText.text = m_curHealth.ToString();
